@@ -1,0 +1,9 @@
+/// <summary>
+/// Wave is 0, the value of any unset field.
+/// </summary>
+public enum EnemyType
+{
+    Wave,
+    Continuous,
+    NoRegister
+}

@@ -1,0 +1,10 @@
+namespace NodeCanvas.Framework
+{
+    /// <summary>
+    /// Gives read and write access to a nested Graph.
+    /// </summary>
+    public interface IGraphAssignable
+    {
+        Graph nestedGraph { get; set; }
+    }
+}

@@ -1,0 +1,48 @@
+/// <summary>
+/// Values follow declaration order with no explicit numbers. Append new sounds at the end, since
+/// inserting shifts every later value in serialized data.
+/// </summary>
+public enum SfxType
+{
+    Whoosh,
+    AttackHit,
+    LightGrunt_Female1,
+    LightGrunt_Male1,
+    LightGrunt_Male2,
+    LightGrunt_Male3,
+    HeavyGrunt_Female1,
+    HeavyGrunt_Male1,
+    HeavyGrunt_Male2,
+    HeavyGrunt_Male3,
+    LightPain_Female1,
+    LightPain_Male1,
+    LightPain_Male2,
+    LightPain_Male3,
+    HeavyPain_Female1,
+    HeavyPain_Male1,
+    HeavyPain_Male2,
+    HeavyPain_Male3,
+    Death_Female1,
+    Death_Male1,
+    Scratch,
+    Block,
+    Greet,
+    Roll,
+    BodyFall,
+    WoodObjectTakeHit,
+    WoodObjectDestroy,
+    CeramicObjectDestroy,
+    Steps,
+    ButtonPress,
+    MenuOpen,
+    MenuClose,
+    MenuSwipe,
+    Narrative,
+    PerfectDefense,
+    Objective,
+    Dialog,
+    BullRushPowerup,
+    BullRushCharge,
+    BullRushImpact,
+    DeathBlow
+}

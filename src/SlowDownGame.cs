@@ -1,0 +1,43 @@
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+/// <summary>
+/// Asks TimeManager to slow time and finishes after the duration in real time.
+/// </summary>
+[ActionCategory("Shuyan Custom Actions")]
+public class SlowDownGame : FsmStateAction
+{
+    [RequiredField]
+    public FsmEvent eventToTrigger;
+    public float duration;
+    public float timeValue = 1;
+    private float timer;
+
+    public override void OnEnter()
+    {
+        if(TimeManager.Instance)
+        {
+            TimeManager.Instance.SlowTime(timeValue, duration, false);
+            // The real start time is recorded because scaled time is itself being slowed.
+            timer = Time.unscaledTime;
+        }
+        else
+        {
+            Finish();
+        }
+    }
+
+    public override void OnUpdate()
+    {
+        if (GameManager.IsPaused)
+        {
+            // Paused time extends the duration, so only unpaused time counts toward finishing.
+            duration += Time.unscaledDeltaTime;
+        }
+
+        if(timer + duration < Time.unscaledTime)
+        {
+            Finish();
+        }
+    }
+}
