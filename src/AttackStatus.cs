@@ -7,5 +7,6 @@ public enum AttackStatus
     InnerCircle,
     OuterCircle,
     FocusModeEnemy,
-    FocusMode
+    FocusMode,
+    None
 }

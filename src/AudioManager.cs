@@ -70,7 +70,7 @@ public class AudioManager : Singleton<AudioManager> {
 		}
 	}
 
-	public void PlaySfx(AudioClip clip, float ClipVolume, bool loop, float duck) {
+	public void PlaySfx(AudioClip clip, float ClipVolume, bool loop, float duck = 1.0f) {
 
 		// Starting a loop sets every one-shot channel to the duck value as their pitch; any
 		// non-loop call puts them back to 1.
@@ -96,7 +96,7 @@ public class AudioManager : Singleton<AudioManager> {
 		}
 	}
 
-	public void PlaySfx(AudioClip clip, float ClipVolume) {
+	public void PlaySfx(AudioClip clip, float ClipVolume = 1f) {
 		int ii=0;
 		foreach( AudioChannel _audioChannel in myChannels ) {
 			// Picks the first idle channel; when all five are busy the last one is used anyway and

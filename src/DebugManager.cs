@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Text;
 using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 
 
 public class DebugManager : Singleton<DebugManager> {

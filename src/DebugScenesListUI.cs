@@ -34,12 +34,12 @@ public class DebugScenesListUI : BaseGameUI
 
 	void SetDropDownValues()
 	{
-		if (ValdatixSceneManager.Instance != null)
+		if (ShuyanSceneManager.Instance != null)
 		{
-			sceneList = ValdatixSceneManager.Instance.GetScenesList();
+			sceneList = ShuyanSceneManager.Instance.GetScenesList();
 			if (sceneList != null && sceneList.Count > 0)
 			{
-				string currSceneName = ValdatixSceneManager.Instance.GetCurrentSceneName();
+				string currSceneName = ShuyanSceneManager.Instance.GetCurrentSceneName();
 				List<string> listOptions = new List<string>();
 
 				int currSceneInList = -1;
@@ -77,7 +77,7 @@ public class DebugScenesListUI : BaseGameUI
 			{
 				// The dropdown index matches sceneList because the options were built from it in
 				// the same order.
-				ValdatixSceneManager.Instance.LoadCustomScene(sceneList[selectedScene]);
+				ShuyanSceneManager.Instance.LoadCustomScene(sceneList[selectedScene]);
 			}
 		}
 	}

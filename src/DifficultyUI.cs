@@ -36,7 +36,7 @@ public class DifficultyUI : BaseGameUI
 			MainUIInterfaceManager.Instance.SetDifficulty((int)difficulty);
 			// The difficulty is applied before the game scene loads, so the scene starts with the
 			// chosen value.
-			MainUIInterfaceManager.Instance.LoadSpecificScene(MainUIInterfaceManager.Instance.sceneToLoadName, (int)ScenesType.GameScene);
+			MainUIInterfaceManager.Instance.LoadSpecificScene(MainUIInterfaceManager.Instance.sceneToLoadName, Singleton<ShuyanSceneManager>.Instance.currentEpisodeNumber);
 		}
 		
 		Hide();

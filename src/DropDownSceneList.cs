@@ -12,12 +12,12 @@ public class DropDownSceneList : MonoBehaviour
 	
 	public void ValueChanged()
 	{
-		if (ValdatixSceneManager.Instance != null)
+		if (ShuyanSceneManager.Instance != null)
 		{
-			List<string> listScenes = ValdatixSceneManager.Instance.GetScenesList();
+			List<string> listScenes = ShuyanSceneManager.Instance.GetScenesList();
 			if (listScenes != null && listScenes.Count > 0)
 			{				
-				string currSceneName = ValdatixSceneManager.Instance.GetCurrentSceneName();
+				string currSceneName = ShuyanSceneManager.Instance.GetCurrentSceneName();
 				int currSceneInList = -1;
 
 				for (int i = 0; i < listScenes.Count; i++)

@@ -105,7 +105,7 @@ public class DummyFighterController : MonoBehaviour
 					StopBlock();
 				}
 			}
-			else if (!Singleton<GameManager>.Instance.Shuyan.isDead() && Singleton<GameManager>.Instance.Shuyan.MidFightFocusMode == EMidFightFocusModes.NONE)
+			else if (!Singleton<GameManager>.Instance.Shuyan.isDead() && Singleton<GameManager>.Instance.Shuyan.MidFightFocusMode == Shuyan.MidFightFocusModes.None)
 			{
 				DecideAction();
 			}

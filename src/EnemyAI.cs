@@ -992,8 +992,8 @@ public class EnemyAI : MonoBehaviour
 
     internal bool IsSpecialAttack()
     {
-        // Relies on enum ordering: every value at or above SpecialAttackStarts counts as special.
-        return (int)currentAttack >= (int)AttackTypes.SpecialAttackStarts || currentAttack == AttackTypes.RangedAttack;
+        // Relies on enum ordering: every value at or above Special_BullRush counts as special.
+        return (int)currentAttack >= (int)AttackTypes.Special_BullRush || currentAttack == AttackTypes.RangedAttack;
     }
 
     public AttackDecision GetCurrentDecision()
@@ -1083,7 +1083,7 @@ public class EnemyAI : MonoBehaviour
         get
         {
             AttackStatus attackStatus = Singleton<EntityManager>.Instance.AttackManager.GetAttackStatus(enemyBase);
-            return (attackStatus == AttackStatus.Attacking || attackStatus == AttackStatus.InnerCircle);
+            return (attackStatus == AttackStatus.Attack || attackStatus == AttackStatus.InnerCircle);
         }
     }
     #endregion // Enemy Check Methods

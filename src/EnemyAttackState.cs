@@ -164,7 +164,7 @@ public class EnemyAttackState : State<EnemyStateMachine>
                     owner.GetFSM().ChangeState(owner.GetDefaultState());
                     return;
                 case AttackTypes.Dodge:
-                    if (enemy.AI.Dodge(Random.Range(0, 2) == 0 ? TriggerTypes.DodgeFront : TriggerTypes.DodgeBack))
+                    if (enemy.AI.Dodge(Random.Range(0, 2) == 0 ? EnemyAI.DODGE_LEFT : EnemyAI.DODGE_RIGHT))
                         performedAttack = true;
                     else
                         shouldCancelCombo = true;

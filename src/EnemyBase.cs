@@ -33,7 +33,8 @@ public class EnemyBase : MonoBehaviour
     public enum EnemyDeathTypes
     {
         Regular,
-        Ganbataar
+        Ganbataar,
+        Finisher
     }
     public EnemyDeathTypes EnemyDeathType;
 
@@ -593,7 +594,7 @@ public class EnemyBase : MonoBehaviour
 
             // Special case where a few of enemies won't exist till the death of parent
             // Since they cause lots of issues, we will remove them after a while
-            if (Type == EnemyType.Normal && !DontDelete)
+            if (Type == EnemyType.Wave && !DontDelete)
             {
                 Destroy(this.gameObject, 7f);
             }
@@ -739,7 +740,7 @@ public class EnemyBase : MonoBehaviour
     /// Zero or negative damage does nothing. DOT damage is applied raw; direct hits are scaled and
     /// may apply the EnergyStrike DOT debuff.
     /// </summary>
-    public void TakeDamage(float Damage, BaseAttackMove.TrailEffectTypes AttackType, bool DOTDamage)
+    public void TakeDamage(float Damage, BaseAttackMove.TrailEffectTypes AttackType, bool DOTDamage = false)
     {
         if (Damage > 0f)
         {
@@ -1286,7 +1287,7 @@ public class EnemyBase : MonoBehaviour
 					case BaseAttackMove.HitEffectTypes.HeavyEffect:
 						FeedbackManager.Instance.ShowHeavyHitImpact(AttackPoint.position, Rotation);
 						break;
-					case BaseAttackMove.HitEffectTypes.SpecialEffect:
+					case BaseAttackMove.HitEffectTypes.Special:
 						FeedbackManager.Instance.ShowSoftHitImpact(AttackPoint.position, Rotation);
 						break;
 					default:

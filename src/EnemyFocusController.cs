@@ -190,7 +190,7 @@ public class EnemyFocusController : MonoBehaviour
 						StopBlock();
 					}
 				}
-				else if (!InExposure && Singleton<GameManager>.Instance.Shuyan.MidFightFocusMode == GameManager.MidFightFocusModes.NA && !ReadyToReturnArena && !Singleton<GameManager>.Instance.Shuyan.FocusController.InSequence)
+				else if (!InExposure && Singleton<GameManager>.Instance.Shuyan.MidFightFocusMode == Shuyan.MidFightFocusModes.None && !ReadyToReturnArena && !Singleton<GameManager>.Instance.Shuyan.FocusController.InSequence)
 				{
 					DecideAction();
 				}
@@ -449,7 +449,7 @@ public class EnemyFocusController : MonoBehaviour
 		// Without a finisher type, and always for the Ganbataar death type, the enemy goes into
 		// exposure and collapses 0.7 seconds later through Update. A soft kung-fu hit selects the
 		// soft death.
-		if (HitAttack.FinisherType == FocusAttackMove.FinisherTypes.NA || Enemy.EnemyDeathType == EnemyBase.EnemyDeathTypes.Ganbataar)
+		if (HitAttack.FinisherType == FocusAttackMove.FinisherTypes.None || Enemy.EnemyDeathType == EnemyBase.EnemyDeathTypes.Ganbataar)
 		{
 			if (!InExposure)
 			{
@@ -629,7 +629,7 @@ public class EnemyFocusController : MonoBehaviour
 			return;
 		}
 		StopBlock();
-		if (CurrentAttack.SlowTimeMode == FocusAttackMove.SlowTimeModeTypes.AnticStart)
+		if (CurrentAttack.SlowTimeMode == FocusAttackMove.SlowTimeModeTypes.AttackStart)
 		{
 			Singleton<TimeManager>.Instance.SlowTime(CurrentAttack.TimeScaleValue, CurrentAttack.SlowTimeDuration);
 		}
@@ -647,7 +647,7 @@ public class EnemyFocusController : MonoBehaviour
 		Singleton<GameManager>.Instance.Shuyan.FocusController.EnemyAttackStarted(CurrentAttack, CurrentVolley);
 		// A speed-up on the wind-up is skipped once the player's offensive UI move has succeeded,
 		// and the speed falls back to 1.
-		if (CurrentAttack.AnimationSpeedModifyMode == FocusAttackMove.AnimationSpeedModifyTypes.AnticStart && !Singleton<GameManager>.Instance.Shuyan.FocusController.UIElementOffensiveSuccessed)
+		if (CurrentAttack.AnimationSpeedModifyMode == FocusAttackMove.AnimationSpeedModifyTypes.AttackStart && !Singleton<GameManager>.Instance.Shuyan.FocusController.UIElementOffensiveSuccessed)
 		{
 			SetAnimationSpeed(CurrentAttack);
 		}

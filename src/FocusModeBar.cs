@@ -170,7 +170,7 @@ public class FocusModeBar : MonoBehaviour
 			&& GameManager.Instance.Shuyan.InterruptionAllowed()
 			&& !GameManager.Instance.Shuyan.isInSoftTransition()
 			&& !GameManager.Instance.Shuyan.isInHardTransition()
-			&& (GameManager.Instance.GameMode == GameManager.GameModes.Platform
+			&& (GameManager.Instance.GameMode == GameManager.GameModes.Arena
 			    || !FocusModeManager.Instance.IsUIElementActive()
 			);
 
@@ -451,7 +451,7 @@ public class FocusModeBar : MonoBehaviour
         if (GameManager.Instance.GameMode == GameManager.GameModes.Focus) {
 
             if (GameManager.Instance.Shuyan.Focus >= 100) {
-                if (GameManager.Instance.Shuyan.PlayerType == Shuyan.Types.StaffFighter) {
+                if (GameManager.Instance.Shuyan.PlayerType == Shuyan.PlayerTypes.Shuyan) {
                     StartFocusRun ();
                     FocusModeManager.Instance.StartTechnique (0); //Use 0 to say that the basic technique is played
                 } else {
@@ -467,7 +467,7 @@ public class FocusModeBar : MonoBehaviour
         } else { //Shuyan Start soft or hard transition time
             if (GameManager.Instance.Shuyan.Focus >= 100) {
 
-                if (GameManager.Instance.Shuyan.PlayerType == Shuyan.Types.StaffFighter) {
+                if (GameManager.Instance.Shuyan.PlayerType == Shuyan.PlayerTypes.Shuyan) {
 
                     //Trigger animator ResourceUseAttack
                     if (FocusMeterAnimator && FocusMeterAnimator.gameObject.activeSelf) {

@@ -228,7 +228,7 @@ public class FollowCamera : MonoBehaviour
 			&& Vector3.Distance(CameraTransform.eulerAngles, TargetRotation.eulerAngles) < 0.1f)
 			{
 				// Focus mode is a one way ticket until the player cancels the focus
-				if(GameManager.Instance.GameMode == GameMode.FocusSlowMo)
+				if(GameManager.Instance.GameMode == GameManager.GameModes.Focus)
 				{
 					GameManager.Instance.SwitchToFocus(FocusModeManager.Instance.GetFocusEnemy(), false);
 				}

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using UnityEngine.UI;
 
-using Shuyan;
 
 public class HUDController : MonoBehaviour
 {
@@ -28,7 +27,7 @@ public class HUDController : MonoBehaviour
     public ObjectivesUI objectivesUIScript;
     
     private FeedbackTextUI FocusFeedbackTextUIScript;
-    private ShuyanSpecialPowers CurrentShuyanPower;
+    private Shuyan.ShuyanSpecialPowers CurrentShuyanPower;
     private float ShuyanPowerTimer;
     private Sprite[] powerIcons;
     private FeedbackTextUI FocusComboHitUIScript;
@@ -161,11 +160,11 @@ public class HUDController : MonoBehaviour
         }
     }
 
-    public void ShowShuyanPower(ShuyanSpecialPowers Power)
+    public void ShowShuyanPower(Shuyan.ShuyanSpecialPowers Power)
     {
         // Icons are indexed by the enum value minus one, so a power with value 3 uses
         // powerIcons[2]. NONE and values past the array end leave the images unchanged.
-        if(shuyanPowerImage && powerIcons != null && powerIcons.Length > 0 && Power != ShuyanSpecialPowers.NONE && ((int)Power) - 1 < powerIcons.Length)
+        if(shuyanPowerImage && powerIcons != null && powerIcons.Length > 0 && Power != Shuyan.ShuyanSpecialPowers.None && ((int)Power) - 1 < powerIcons.Length)
         {
             shuyanPowerImage.sprite = powerIcons[(int)Power - 1];
             shuyanPowerImage.gameObject.SetActive(true);

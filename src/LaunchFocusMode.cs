@@ -2,6 +2,7 @@ using UnityEngine;
 
 using HutongGames.PlayMaker;
 using Events;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 [ActionCategory("Shuyan Custom Actions")]
 public class LaunchFocusMode : FsmStateAction

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using HutongGames.PlayMaker;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 // Create a new ActionCategory to easily identify new custom actions
 [ActionCategory("Shuyan Custom Actions")]

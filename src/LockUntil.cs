@@ -31,7 +31,7 @@ public class LockUntil : MonoBehaviour
             return false;
         }
 		// An unlockEpisode of 0 or less means the mode is never locked.
-		return (unlockEpisode > 0 && !ValdatixSceneManager.Instance.IsSceneViewed(unlockEpisode, unlockScene));
+		return (unlockEpisode > 0 && !ShuyanSceneManager.Instance.IsSceneViewed(unlockEpisode, unlockScene));
 	}
 	/// <summary>
 	/// Runs only at Start, so it has to be called again after a scene is viewed for the lock to

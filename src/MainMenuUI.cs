@@ -164,7 +164,7 @@ public class MainMenuUI : BaseGameUI, ISelectHandler {
     /// renaming breaks the delayed prompt.
     /// </summary>
     public void UnlockAdventure() {
-        if (mainUIInterfaceMgr.popUpUIScript && Singleton<GameManager>.Instance.buildConfig.episodes == BuildConfig.EPISODES.FULL) {
+        if (mainUIInterfaceMgr.popUpUIScript && Singleton<GameManager>.Instance.buildConfig.episodes == BuildConfig.EPISODES.ALL_EPISODES) {
             string message = Singleton<LocalizationManager>.Instance.GetValue("ADVENTURE_UNLOCKED");
             if (Singleton<ShuyanSceneManager>.Instance.GetCurrentDifficulty() == GameManager.GameDifficulty.Easy) {
                 message += "\n" + Singleton<LocalizationManager>.Instance.GetValue("MODE_EASY");
@@ -185,7 +185,7 @@ public class MainMenuUI : BaseGameUI, ISelectHandler {
     /// Same as UnlockAdventure but for tournament mode; also called by name through Invoke.
     /// </summary>
     public void UnlockTournament() {
-        if (mainUIInterfaceMgr.popUpUIScript && Singleton<GameManager>.Instance.buildConfig.episodes == BuildConfig.EPISODES.FULL) {
+        if (mainUIInterfaceMgr.popUpUIScript && Singleton<GameManager>.Instance.buildConfig.episodes == BuildConfig.EPISODES.ALL_EPISODES) {
             string message = Singleton<LocalizationManager>.Instance.GetValue("TOURNAMENT_UNLOCKED");
             if (Singleton<ShuyanSceneManager>.Instance.GetCurrentDifficulty() == GameManager.GameDifficulty.Easy) {
                 message += "\n" + Singleton<LocalizationManager>.Instance.GetValue("MODE_EASY");
@@ -326,7 +326,7 @@ public class MainMenuUI : BaseGameUI, ISelectHandler {
 
             // Episode number 0 marks that a mode outside the episodes is being played.
             Singleton<ShuyanSceneManager>.Instance.currentEpisodeNumber = 0;
-            mainUIInterfaceMgr.LoadSpecificScene("COM_TournamentIntro", (int)eScene.TOURNAMENT_INTRO);
+            mainUIInterfaceMgr.LoadSpecificScene("COM_TournamentIntro", Singleton<ShuyanSceneManager>.Instance.currentEpisodeNumber);
             if (Singleton<AudioManagerUI>.Instance != null) {
                 AudioManagerUI.PlaySfx(SfxType.ButtonPress);
             }
@@ -352,7 +352,7 @@ public class MainMenuUI : BaseGameUI, ISelectHandler {
             }
 
             Singleton<ShuyanSceneManager>.Instance.currentEpisodeNumber = 0;
-            mainUIInterfaceMgr.LoadSpecificScene("NAR_ADVENTURE_SEQ01", (int)eScene.ADVENTURE_START);
+            mainUIInterfaceMgr.LoadSpecificScene("NAR_ADVENTURE_SEQ01", Singleton<ShuyanSceneManager>.Instance.currentEpisodeNumber);
             if (Singleton<AudioManagerUI>.Instance != null) {
                 AudioManagerUI.PlaySfx(SfxType.ButtonPress);
             }

@@ -92,7 +92,7 @@ public class MoveToOuterPosition : ActionTask
             // the distance rule releases it.
             HoldingPosition(enemy);
         }
-        else if (positionMode == EnemyPositioning.NearestPosition)
+        else if (positionMode == EnemyPositioning.Nearest)
         {
             if (NearestPositionMode(enemy))
             {

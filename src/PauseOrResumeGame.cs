@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using HutongGames.PlayMaker;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 [ActionCategory("Shuyan Custom Actions")]
 [TooltipAttribute("Pauses the game")]

@@ -1,7 +1,7 @@
 using Events;
 using HutongGames.PlayMaker;
-using Shuyan;
 using UnityEngine;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 	[ActionCategory("Shuyan Custom Actions")]
 	public class TriggerEventOnFocusAttack : FsmStateAction
@@ -187,7 +187,7 @@ using UnityEngine;
 		{
 			// Only a switch into ARENA fires the event. Switches into any other mode are ignored,
 			// and the action keeps listening.
-			if (switchedGameMode.GameMode == GameManager.GAMEMODE.ARENA)
+			if (switchedGameMode.GameMode == GameManager.GameModes.Arena)
 			{
 				// The listener is removed before the state event fires. Fsm.Event may leave the
 				// state and call OnExit, which removes it again, so removal has to tolerate an
@@ -403,7 +403,7 @@ using UnityEngine;
 		[RequiredField]
 		public FsmEvent eventToTrigger;
 
-		public ShuyanSpecialPowers CurrentMagicType;
+		public Shuyan.ShuyanSpecialPowers CurrentMagicType;
 
 		public override void OnEnter()
 		{
@@ -561,7 +561,7 @@ using UnityEngine;
 			if (resourceFullEvent != null)
 			{
 				// Every meter other than FOCUS falls into the frenzy branch.
-				if (resourceFullEvent.CurrentResourceType == UpgradeSystem.eResourceMeter.FOCUS)
+				if (resourceFullEvent.CurrentResourceType == ResourceFullEvent.ResourceType.Focus)
 				{
 					Fsm.Event(focusExecuteEvent);
 				}
@@ -609,7 +609,7 @@ using UnityEngine;
 			if (resourceFullEvent != null)
 			{
 				// Every meter other than FOCUS is treated as frenzy.
-				if (resourceFullEvent.CurrentResourceType == UpgradeSystem.eResourceMeter.FOCUS)
+				if (resourceFullEvent.CurrentResourceType == ResourceFullEvent.ResourceType.Focus)
 				{
 					Fsm.Event(focusFullEvent);
 				}
@@ -923,7 +923,7 @@ using UnityEngine;
         public override void OnEnter()
         {
             // NONE is skipped, so the meter is never set to it.
-            if (ShuyanSceneManager.Instance && ShuyanSceneManager.Instance.upgradeSystem != null && meterLevel != UpgradeSystem.eResourceMeterLevel.NONE)
+            if (ShuyanSceneManager.Instance && ShuyanSceneManager.Instance.upgradeSystem != null && meterLevel != UpgradeSystem.eResourceMeterLevel.None)
             {
                 int level = (int)ShuyanSceneManager.Instance.upgradeSystem.GetResourceMeterLevel();
                 // The meter level is only raised, never lowered. If the current level is 2, a

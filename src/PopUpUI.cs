@@ -68,7 +68,7 @@ public class PopUpUI : BaseGameUI
 			// A one-character title gives an empty remainder, which Substring(1) allows.
 			string firstChar = title[0].ToString();
 			string remainingStr = title.Substring(1);
-			if (Singleton<LocalizationManager>.Instance.GetLanguage() == Language.English)
+			if (Singleton<LocalizationManager>.Instance.GetLanguage() == LocalizationManager.LANGUAGE.en)
 			{
 				// In English the first letter is drawn larger (35 against 30) with rich-text size
 				// tags; other languages keep the title unchanged.

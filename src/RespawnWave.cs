@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using HutongGames.PlayMaker;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 //================================================================
 //Shuyan Custom Actions

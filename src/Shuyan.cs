@@ -303,7 +303,7 @@ public class Shuyan : MonoBehaviour {
 			}
 		    // The poison indicator is shown only for multi-tick poison, and the flag lets
 		    // UpdateDebuffs know it has to fade it out.
-		    if (DebuffType == Debuff.DebuffTypes.Poison && DebuffTickCount > 1) {
+		    if (DebuffType == Debuff.DebuffTypes.StatuePoision && DebuffTickCount > 1) {
 				TargetDebuff.DebuffIndicatorCreated = true;	
 				ShowPoisonedIndicator();	
 			}
@@ -492,7 +492,7 @@ public class Shuyan : MonoBehaviour {
 	}
 
 	void SwitchMaterialForGameMode() {
-		if (Singleton<GameManager>.Instance.GameMode == GameManager.GameModeTypes.HardCodePlayer) {
+		if (Singleton<GameManager>.Instance.GameMode == GameManager.GameModes.Arena) {
 			ShuyanRenderer.material.SetFloat("_Outline", 0.25f);
 
 		} else {
@@ -808,7 +808,7 @@ public class Shuyan : MonoBehaviour {
 		// reparented to the new limb.
 		DisableTrail();
 		Transform BodyPart = GetBodyPartTransform(AttackMove);
-		if (AttackMove.TrailEffectType == BaseAttackMove.TrailEffectTypes.Hard) {
+		if (AttackMove.TrailEffectType == BaseAttackMove.TrailEffectTypes.HardKungFu) {
 			ShowHardTrail(BodyPart);
 		}
 		else {

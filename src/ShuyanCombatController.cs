@@ -1319,7 +1319,7 @@ public class ShuyanCombatController : MonoBehaviour
                 {
                     ShuyanAnimator.SetInteger(AttackCountId, HeavyAttackCount);
                     
-                    if(Shuyan.PlayerType == ShuyanColorCode.ShuyanColor.Red)
+                    if(Shuyan.PlayerType == Shuyan.PlayerTypes.Shuyan)
                     {
                         ShuyanAnimator.SetInteger(RandomHeavyAttackId, Random.Range(1, 4));
                     }

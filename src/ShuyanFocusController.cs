@@ -172,7 +172,7 @@ public class ShuyanFocusController : MonoBehaviour
         }
         else if (Shuyan.MidFightFocusMode == Shuyan.MidFightFocusModes.Frenzy)
         {
-            if (Singleton<GameManager>.Instance.Shuyan.PlayerType == Shuyan.ShuyanTypes.Ki)
+            if (Singleton<GameManager>.Instance.Shuyan.PlayerType == Shuyan.PlayerTypes.Shuyan)
                 Singleton<FeedbackManager>.Instance.ShowKiStun();
             else
                 Singleton<FeedbackManager>.Instance.ShowBullrush();
@@ -1491,7 +1491,7 @@ public class ShuyanFocusController : MonoBehaviour
             ClearAttackBuffer();
 
             // Ki players use special attack 3 and other types use 5.
-            if (Shuyan.PlayerType == Shuyan.ShuyanTypes.Ki)
+            if (Shuyan.PlayerType == Shuyan.PlayerTypes.Shuyan)
                 ShuyanAnimator.SetInteger(FocusSpecialAttackNoId, 3);
             else
                 ShuyanAnimator.SetInteger(FocusSpecialAttackNoId, 5);

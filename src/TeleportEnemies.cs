@@ -24,7 +24,7 @@ public class TeleportEnemies : FsmStateAction
 
     public override void OnEnter()
     {
-        if (type == EnemyCombatController.TeleportType.INSIDE_TELEPORT)
+        if (type == EnemyCombatController.TeleportType.TeleportInside)
             insideTeleport = true;
 
         // Inside teleports also need points; when they are missing, the action logs an error and

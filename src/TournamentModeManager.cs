@@ -360,19 +360,19 @@ public class TournamentModeManager : Singleton<TournamentModeManager> {
         // permanently from its level on; the switch order does not matter.
         for (int i = 0; i <= m_iMoveLevel; i++)
         {
-            switch ((GameController.MoveLevel)i)
+            switch ((UpgradeSystem.MovesList)i)
             {
-                case GameController.MoveLevel.Movement_7:
+                case UpgradeSystem.MovesList.PhoenixLeap:
                     Singleton<GameManager>.Instance.Shuyan.FocusController.Combo_LLHHH_Enabled = true;
                     break;
-                case GameController.MoveLevel.Movement_6:
+                case UpgradeSystem.MovesList.SwayingFists:
                     Singleton<GameManager>.Instance.Shuyan.FocusController.Combo_HLLHH_Enabled = true;
                     break;
-                case GameController.MoveLevel.Movement_11:
+                case UpgradeSystem.MovesList.Greet:
                     Singleton<ArenaInputManager>.Instance.GreetEnabled = true;
                     Singleton<FocusInputManager>.Instance.GreetEnabled = true;
                     break;
-                case GameController.MoveLevel.Movement_13:
+                case UpgradeSystem.MovesList.GreetCounter:
                     Singleton<FocusInputManager>.Instance.GreetCounterEnabled = true;
                     // replace Arm Twist with Chest Flurry and Multi-Punch
                     Singleton<GameManager>.Instance.Shuyan.FocusController.ArmTwistEnabled = false;
@@ -380,29 +380,29 @@ public class TournamentModeManager : Singleton<TournamentModeManager> {
                     Singleton<GameManager>.Instance.Shuyan.FocusController.MultiPunchEnabled = true;                    
                     Singleton<GameManager>.Instance.Shuyan.FocusController.ArmBreakEnabled = true;
                     break;
-                case GameController.MoveLevel.Movement_5:
+                case UpgradeSystem.MovesList.WhipKick:
                     Singleton<GameManager>.Instance.Shuyan.FocusController.Combo_LHHLL_Enabled = true;
                     break;
-                case GameController.MoveLevel.Movement_9:
+                case UpgradeSystem.MovesList.HeavyAttack:
                     Singleton<ArenaInputManager>.Instance.HeavyAttackEnabled = true;
                     break;
-                case GameController.MoveLevel.Movement_4:
+                case UpgradeSystem.MovesList.ThunderPalm:
                     Singleton<GameManager>.Instance.Shuyan.FocusController.Combo_HHLLH_Enabled = true;
                     break;
-                case GameController.MoveLevel.Movement_10:
+                case UpgradeSystem.MovesList.Dodge:
                     Singleton<ArenaInputManager>.Instance.CombatRollEnabled = true;
                     break;
-                case GameController.MoveLevel.Movement_3:
+                case UpgradeSystem.MovesList.Block:
                     Singleton<FocusInputManager>.Instance.BlockHighEnabled = true;
                     Singleton<FocusInputManager>.Instance.BlockLowEnabled = true;
                     Singleton<ArenaInputManager>.Instance.BlockEnabled = true;
                     break;
-                case GameController.MoveLevel.Movement_2:
+                case UpgradeSystem.MovesList.LightAttack:
                     Singleton<ArenaInputManager>.Instance.LightAttackEnabled = true;
                     Singleton<FocusInputManager>.Instance.AttackHighEnabled = true;
                     Singleton<FocusInputManager>.Instance.AttackLowEnabled = true;
                     break;
-                case GameController.MoveLevel.Movement_1:
+                case UpgradeSystem.MovesList.Movement:
                     Singleton<ArenaInputManager>.Instance.MovementEnabled = true;
                     break;
             }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using Events;
+using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 
 [ActionCategory("Valdatix Custom Actions")]
 public class WaitForEvent : FsmStateAction {
