@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Component> awake = new List<Component>();               // awoken components, Awake order
         static readonly List<Component> startQueue = new List<Component>();
         static readonly List<(Object obj, double due)> destroyQueue = new List<(Object, double)>();
+        static readonly List<GameObject> prefabs = new List<GameObject>();
         internal static readonly List<string> sceneNames = new List<string>();
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static string pendingScene;
@@ -28,7 +29,17 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            objects.Clear(); awake.Clear(); startQueue.Clear(); destroyQueue.Clear();
+            // The last run's live objects are destroyed as at the end of play (OnDisable, OnDestroy);
+            // all its objects compare equal to null from now on.
+            foreach (var root in RootObjects) Object.Destroy(root);
+            RunDestroys();
+            foreach (var root in objects.Concat(prefabs).ToList())
+                foreach (var t in root.GetComponentsInChildren<Transform>(true))
+                {
+                    foreach (var c in t.gameObject.components) c.destroyed = true;
+                    t.gameObject.destroyed = true;
+                }
+            objects.Clear(); prefabs.Clear(); awake.Clear(); startQueue.Clear(); destroyQueue.Clear();
             sceneNames.Clear(); builders.Clear();
             pendingScene = null; loading = 0; QuitRequested = false;
             SceneManager.active = default;
@@ -50,6 +61,7 @@ namespace UnityEngine
         public static GameObject CreatePrefab(string name, Transform parent = null)
         {
             var go = new GameObject(name, true);
+            prefabs.Add(go);
             if (parent != null) go.transform.SetParent(parent, false);
             return go;
         }
@@ -63,13 +75,14 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime)
         {
             Time.BeginFrame(deltaTime);
+            RunStarts();   // Start comes before a component's first FixedUpdate too
             while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6)
             {
                 Time.fixedNow += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
-                Dispatch(m => m.FixedUpdate);
-                Physics.FixedStep();
-                Time.inFixedStep = false;
+                try { Dispatch(m => m.FixedUpdate); Physics.FixedStep(); }
+                catch (Exception e) { Debug.LogException(e); }
+                finally { Time.inFixedStep = false; }
                 MonoBehaviour.Resume(MonoBehaviour.Phase.Fixed);
             }
             RunStarts();

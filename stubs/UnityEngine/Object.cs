@@ -251,7 +251,7 @@ namespace UnityEngine
         {
             for (var t = src.GetType(); t != null && !engineTypes.Contains(t); t = t.BaseType)
                 foreach (var f in t.GetFields(Fields))
-                    if (!f.IsNotSerialized && !f.IsLiteral && TryCopy(f.GetValue(src), map, depth, out var v)) f.SetValue(dst, v);
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsLiteral && TryCopy(f.GetValue(src), map, depth, out var v)) f.SetValue(dst, v);
         }
 
         // Values a Unity copy would carry: engine objects (remapped), plain values, arrays, lists and
@@ -264,6 +264,7 @@ namespace UnityEngine
             if (v is Object o) { result = o is null || !map.TryGetValue(o, out var m) ? o : m; return true; }
             var type = v.GetType();
             if (type.IsValueType || v is string || v is Type) return true;
+            if (v is YieldInstruction || v is CustomYieldInstruction) return false;
             if (v is Delegate) return depth > 0;
             if (depth > 8) return false;
             if (v is Array a)
@@ -281,7 +282,7 @@ namespace UnityEngine
                 return true;
             }
             var ns = type.Namespace ?? "";
-            if (ns.StartsWith("System") || !(type.IsSerializable || ns.StartsWith("UnityEngine"))) return false;
+            if (ns.StartsWith("System") || !(type.IsDefined(typeof(SerializableAttribute), false) || ns.StartsWith("UnityEngine"))) return false;
             var n = New(type);
             CopyFields(v, n, map, depth + 1);
             result = n;
