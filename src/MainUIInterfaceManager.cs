@@ -261,7 +261,7 @@ public class MainUIInterfaceManager : Singleton<MainUIInterfaceManager>
 
             // The episode pack unlocks episodes 2 and 3 just like their single purchases. A
             // purchased but not yet reached episode shows PENDING.
-            if (PurchaseManager.Get().IsPurchased("com.shuyan.episode2")||PurchaseManager.Get().IsPurchased("com.shuyan.episodepack"))
+            if (PurchaseManager.Get().IsPurchased(PurchaseManager.PRODUCT_EPISODE2)||PurchaseManager.Get().IsPurchased(PurchaseManager.PRODUCT_EPISODEPACK))
             {
                 if (currentEpisode < 2)
                 {
@@ -276,7 +276,7 @@ public class MainUIInterfaceManager : Singleton<MainUIInterfaceManager>
                     mainMenuUIScript.SetPlayButtonStatus(2, MainMenuUI.eButtonStatus.COMPLETE);
                 }
             }
-            else if (PurchaseManager.Get().IsAvailable("com.shuyan.episode2"))
+            else if (PurchaseManager.Get().IsAvailable(PurchaseManager.PRODUCT_EPISODE2))
             {
                 mainMenuUIScript.SetPlayButtonStatus(2, MainMenuUI.eButtonStatus.AVAILABLE);
             }
@@ -285,7 +285,7 @@ public class MainUIInterfaceManager : Singleton<MainUIInterfaceManager>
                 mainMenuUIScript.SetPlayButtonStatus(2, MainMenuUI.eButtonStatus.COMING_SOON);
             }
 
-			if (PurchaseManager.Get().IsPurchased("com.shuyan.episode3")||PurchaseManager.Get().IsPurchased("com.shuyan.episodepack"))
+			if (PurchaseManager.Get().IsPurchased(PurchaseManager.PRODUCT_EPISODE3)||PurchaseManager.Get().IsPurchased(PurchaseManager.PRODUCT_EPISODEPACK))
 			{
 				if (currentEpisode < 3)
 				{
@@ -300,7 +300,7 @@ public class MainUIInterfaceManager : Singleton<MainUIInterfaceManager>
 					mainMenuUIScript.SetPlayButtonStatus(3, MainMenuUI.eButtonStatus.COMPLETE);
 				}
 			}
-			else if (PurchaseManager.Get().IsAvailable("com.shuyan.episode3") || PurchaseManager.Get().IsAvailable("com.shuyan.episodepack"))
+			else if (PurchaseManager.Get().IsAvailable(PurchaseManager.PRODUCT_EPISODE3) || PurchaseManager.Get().IsAvailable(PurchaseManager.PRODUCT_EPISODEPACK))
 			{
 				mainMenuUIScript.SetPlayButtonStatus(3, MainMenuUI.eButtonStatus.AVAILABLE);
 			}
@@ -368,9 +368,9 @@ public class MainUIInterfaceManager : Singleton<MainUIInterfaceManager>
 		if(episodeNum == 1){
 			return true;
 		}else if(episodeNum == 2){
-			return PurchaseManager.Get ().IsPurchased ("com.shuyan.episode2")||PurchaseManager.Get ().IsPurchased ("com.shuyan.episodepack");
+			return PurchaseManager.Get ().IsPurchased (PurchaseManager.PRODUCT_EPISODE2)||PurchaseManager.Get ().IsPurchased (PurchaseManager.PRODUCT_EPISODEPACK);
 		}else if(episodeNum == 3){
-			return PurchaseManager.Get ().IsPurchased ("com.shuyan.episode3")||PurchaseManager.Get ().IsPurchased ("com.shuyan.episodepack");
+			return PurchaseManager.Get ().IsPurchased (PurchaseManager.PRODUCT_EPISODE3)||PurchaseManager.Get ().IsPurchased (PurchaseManager.PRODUCT_EPISODEPACK);
 		}
 		return false;
 	}

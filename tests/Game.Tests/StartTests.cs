@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using GameStart;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,27 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // The start program's flow: the splash scene built by the same builders leads to the main menu.
-public class StartTests : IDisposable
+public class StartTests
 {
-    readonly StringWriter output = new StringWriter();
-    readonly string saveFolder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
-    {
-        if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
-    }
-
-    Host Boot()
-    {
-        EngineHost.Reset();
-        Application.persistentDataPath = saveFolder;
-        Application.streamingAssetsPath = Host.FindStreamingAssets();
-        var host = new Host(output);
-        host.Boot();
-        host.Execute("wait 5");
-        return host;
-    }
-
     static string TextOn(string name)
     {
         GameObject go = Host.FindActive(name);
@@ -38,7 +17,7 @@ public class StartTests : IDisposable
     [Fact]
     public void SplashLeadsToTheMainMenu()
     {
-        Boot();
+        using var game = new TestGame();
         Assert.Equal("intro", SceneManager.GetActiveScene().name);
         Assert.Null(Host.FindActive("Splash"));
         Assert.Equal("Profile", TextOn("ProfileButton"));
@@ -53,12 +32,12 @@ public class StartTests : IDisposable
     [Fact]
     public void ClickOnOptionsOpensTheOptions()
     {
-        Host host = Boot();
+        using var game = new TestGame();
         Assert.Null(Host.FindActive("Options"));
-        host.Execute("click OptionsButton");
+        game.Host.Execute("click OptionsButton");
         Assert.NotNull(Host.FindActive("Options"));
-        host.Execute("show");
-        Assert.Contains("MusicSlider slider=1", output.ToString());
-        Assert.Contains("\"Back\"", output.ToString());
+        game.Host.Execute("show");
+        Assert.Contains("MusicSlider slider=1", game.Output.ToString());
+        Assert.Contains("\"Back\"", game.Output.ToString());
     }
 }
