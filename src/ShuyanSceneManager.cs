@@ -297,7 +297,7 @@ public class ShuyanSceneManager : Singleton<ShuyanSceneManager>
         {
             PlayerData.LoadOrCreateSaveGame(slot);
         }
-        GameManager.Difficulty = (GameManager.GameDifficulty)PlayerPrefs.GetInt(difficultyKey + slot, (int)GameManager.Difficulty);
+        GameManager.Difficulty = (GameManager.GameDifficulty)PlayerPrefs.GetInt(difficultyKey + slot, (int)GameManager.GameDifficulty.Easy);
         LoadParameters(GetCurrentEpisode());
     }
 
@@ -372,7 +372,7 @@ public class ShuyanSceneManager : Singleton<ShuyanSceneManager>
         data.recentlyUnlockedMoves = upgradeSystem.GetRecentlyUnlockedMoves();
         data.resourceMeterLevel = (int)upgradeSystem.GetResourceMeterLevel();
 
-        if (sceneComplete && IsLastSceneInEpisode() && currentEpisodeNumber < savedEpisodes && currentEpisodeNumber < episodes.Count)
+        if (sceneComplete && IsLastSceneInEpisode() && currentEpisodeNumber < savedEpisodes)
         {
             // SaveEpisodeComplete writes the episode named by currentEpisodeNumber, so it is
             // pointed at the next one for the call: that episode starts with this progress.
@@ -447,7 +447,8 @@ public class ShuyanSceneManager : Singleton<ShuyanSceneManager>
         return PlayerData != null ? PlayerData.GetTrophy() : TournamentModeManager.eTrophyColor.NONE;
     }
 
-    // The difficulty is kept per save slot in PlayerPrefs (the save file has no field for it).
+    // The difficulty is kept per save slot in PlayerPrefs (the save file has no field for it); a
+    // slot with none is on Easy, the picker's default.
     public void SaveCurrentDifficulty()
     {
         PlayerPrefs.SetInt(difficultyKey + currentSaveSlot, (int)GameManager.Difficulty);
