@@ -14,8 +14,27 @@ namespace GameStart
         public static void Register()
         {
             buildConfig = ScriptableObject.CreateInstance<BuildConfig>();
+            Resources.Register("MusicManager", MusicManagerPrefab());
             EngineHost.RegisterScene(Splash.Name, Splash.Build);
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
+        }
+
+        // Resources/MusicManager: GameManager makes one from it when a scene starts without one.
+        static GameObject MusicManagerPrefab()
+        {
+            var prefab = EngineHost.CreatePrefab("MusicManager");
+            var music = prefab.AddComponent<MusicManager>();
+            // Two sources per music category: the manager cross-fades between them.
+            music.backgroundAudioSources = Sources(prefab);
+            music.actionAudioSources = Sources(prefab);
+            music.relaxAudioSources = Sources(prefab);
+            music.ambienceAudioSources = Sources(prefab);
+            return prefab;
+        }
+
+        static AudioSource[] Sources(GameObject go)
+        {
+            return new[] { go.AddComponent<AudioSource>(), go.AddComponent<AudioSource>() };
         }
     }
 }

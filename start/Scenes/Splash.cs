@@ -20,12 +20,8 @@ namespace GameStart
             sceneManager.episodes.Add(episode1);
 
             // Plays the splash music; the menu keeps it playing when it comes straight from here.
-            var music = new GameObject("MusicManager").AddComponent<MusicManager>();
+            var music = Object.Instantiate(Resources.Load<GameObject>("MusicManager")).GetComponent<MusicManager>();
             music.bFromIntro = true;
-            music.backgroundAudioSources = Sources(music.gameObject);
-            music.actionAudioSources = Sources(music.gameObject);
-            music.relaxAudioSources = Sources(music.gameObject);
-            music.ambienceAudioSources = Sources(music.gameObject);
 
             BuildLoadingScreen();
 
@@ -41,12 +37,6 @@ namespace GameStart
             Ui.Image("Logo", splash.transform);
             // A tap anywhere skips the splash once allowskipafter has passed.
             Ui.Button("SkipButton", splash.transform, intro.Load);
-        }
-
-        // Two sources per music category: the manager cross-fades between them.
-        static AudioSource[] Sources(GameObject go)
-        {
-            return new[] { go.AddComponent<AudioSource>(), go.AddComponent<AudioSource>() };
         }
 
         static void BuildLoadingScreen()
