@@ -183,9 +183,9 @@ public class CutsceneViewer : MonoBehaviour
 
             panelInitialized = false;
             int choice = (decider.madeChoice) ? choice = decider.choice : decider.choiceDefault;
-            // An index at or past the choice count gives null, so no XP, analytics or saved
-            // decision, but the panel still advances with that index.
-            var selectedChoice = (choice < decider.CutsceneChoices.Count) ? decider.CutsceneChoices[choice] : null;
+            // An index outside the choices gives null, so no XP, analytics or saved decision,
+            // but the panel still advances with that index.
+            var selectedChoice = (choice >= 0 && choice < decider.CutsceneChoices.Count) ? decider.CutsceneChoices[choice] : null;
             if (selectedChoice != null && !string.IsNullOrEmpty(selectedChoice.Key) && ShuyanSceneManager.Instance != null)
             {
                 // Negative XP is clamped to 0, so the totals never drop, and xpEarned stays true
@@ -386,11 +386,12 @@ public class CutsceneViewer : MonoBehaviour
     }
 
     /// <summary>
-    /// Ignored until the current panel is running, so it cannot skip a loader or advance twice.
+    /// Ignored until the current panel is running, so it cannot skip a loader or advance twice,
+    /// and on a decision, which only a choice (or its time-out) ends.
     /// </summary>
     public void NextPanel()
     {
-        if (!panelInitialized)
+        if (!panelInitialized || decider != null)
             return;
 
         panelInitialized = false;

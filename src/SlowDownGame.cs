@@ -31,8 +31,9 @@ public class SlowDownGame : FsmStateAction
     {
         if (GameManager.IsPaused)
         {
-            // Paused time extends the duration, so only unpaused time counts toward finishing.
-            duration += Time.unscaledDeltaTime;
+            // Paused time moves the start on, so only unpaused time counts toward finishing (the
+            // authored duration stays as it is for the next time the state is entered).
+            timer += Time.unscaledDeltaTime;
         }
 
         if(timer + duration < Time.unscaledTime)
