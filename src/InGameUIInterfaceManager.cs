@@ -86,7 +86,8 @@ public class InGameUIInterfaceManager : Singleton<InGameUIInterfaceManager>
         // visible; ResumeGameHandler restores them.
         HideCombatUI();
         HideInGameUI();
-        GameManager.Pause();
+        // The UI's pause (false): it mutes the game and leaves a level script's pause alone.
+        GameManager.Pause(false);
 
         ShowPauseScreen();
         ShowDebuggingOptions();
@@ -97,7 +98,7 @@ public class InGameUIInterfaceManager : Singleton<InGameUIInterfaceManager>
     {
         HideDebuggingOptions();
         HidePauseScreen();
-        GameManager.UnPause();
+        GameManager.UnPause(false);
 
         if (AudioManagerUI.Instance != null)
         {

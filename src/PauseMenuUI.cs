@@ -117,6 +117,8 @@ public class PauseMenuUI : BaseGameUI
 		{
 			ShowObjectives();
 		}
+		// A move the level taught since the last pause is marked too.
+		UpdateMoveUnlockIndicator();
 		
 		isShowing = true;
 		// Set isShowing before base.Show so Update can follow volume changes from the first frame.
