@@ -406,9 +406,12 @@ public class Shuyan : MonoBehaviour {
 		}
 		if (Singleton<FeedbackManager>.Instance != null) {		
 			SpecialPowerAuraEffect = Singleton<FeedbackManager>.Instance.ShowShuyanSpecialPower(Power);
-			// The aura is parented to the body and kept just above the ground.
-			SpecialPowerAuraEffect.transform.parent = ShuyanTransform;
-			SpecialPowerAuraEffect.transform.localPosition = new Vector3(0, 0.02f, 0);
+			// The aura is parented to the body and kept just above the ground. Energy Strike has
+			// none (null), as has a power whose effect prefab is unassigned.
+			if (SpecialPowerAuraEffect) {
+				SpecialPowerAuraEffect.transform.parent = ShuyanTransform;
+				SpecialPowerAuraEffect.transform.localPosition = new Vector3(0, 0.02f, 0);
+			}
 		}
 	}
 
