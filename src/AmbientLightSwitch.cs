@@ -28,6 +28,7 @@ public class AmbientLightSwitch : MonoBehaviour
         // Saved before any switch, so the light can always return to the scene's starting
         // settings.
         DefaultAmbientIntensity = RenderSettings.ambientIntensity;
+        oldColor = RenderSettings.ambientLight;
         lightmap_data = LightmapSettings.lightmaps;
         lightprobe_data = LightmapSettings.lightProbes;
 
@@ -77,9 +78,6 @@ public class AmbientLightSwitch : MonoBehaviour
 
             RenderSettings.ambientIntensity = AmbientIntensityInDark;
 
-            // The color is saved on every call, so calling this twice while dark saves black and
-            // the restore stays black.
-            oldColor = RenderSettings.ambientLight;
             RenderSettings.ambientLight = new Color(0f, 0f, 0f, 0f);
 
             if (GameManager.Instance && GameManager.Instance.Shuyan)

@@ -232,7 +232,7 @@ public class InventoryTracker : MonoBehaviour
 				if(ItemsPickedUpAnimators[i]!=null)
 				{
 					// Only jade figurines use the animator; other items switch it off and show the
-					// icon directly, so Hide and Break later skip them.
+					// icon directly, so Hide and Break later hide the icon directly.
 					if(ItemType==InteractableCarryItem.CarryItemType.JadeFigurine)
 					{
 						ItemsPickedUpAnimators[i].enabled=		true;
@@ -330,6 +330,10 @@ public class InventoryTracker : MonoBehaviour
 					}
 
 					ItemsPickedUpAnimators[i].SetTrigger(BreakTriggerId);
+				}
+				else if(ItemsPickedUpIconImages!=null && i<ItemsPickedUpIconImages.Length && ItemsPickedUpIconImages[i]!=null)
+				{
+					ItemsPickedUpIconImages[i].gameObject.SetActive(false);
 				}
 			}
 		}

@@ -70,9 +70,8 @@ public class ProjectileThrowTrap : MonoBehaviour
 		if(ProjectileShootType==ShootType.ShootAtTarget && Muzzle!=null && Target!=null)
 		{			
 			Muzzle.LookAt(Target.position, Vector3.up);
-			// The clamp uses raw eulerAngles in 0 to 360, so limits that cross 0 or 360 do not
-			// match the range shown above.
-			Muzzle.eulerAngles=				new Vector3(0.0f, Mathf.Clamp(Muzzle.eulerAngles.y, MinShootingAngle, MaxShootingAngle), 0.0f);
+			// The yaw is taken as an offset from the starting yaw, so limits that cross 0 or 360 hold.
+			Muzzle.eulerAngles=				new Vector3(0.0f, Mathf.Clamp(MuzzleInitialRotation.y + Mathf.DeltaAngle(MuzzleInitialRotation.y, Muzzle.eulerAngles.y), MinShootingAngle, MaxShootingAngle), 0.0f);
 		}
 
 		if(NextAttackTime<Time.timeSinceLevelLoad)

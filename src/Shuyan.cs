@@ -170,6 +170,7 @@ public class Shuyan : MonoBehaviour {
 		ArenaTakeHitFrenzy *= Singleton<ShuyanSceneManager>.Instance.GetFrenzyPenaltyMultiplier();
 		FocusTakeHitFrenzy *= Singleton<ShuyanSceneManager>.Instance.GetFrenzyPenaltyMultiplier();
 		ResourceGainMultiplier *= Singleton<ShuyanSceneManager>.Instance.GetResourceGainMultiplier();
+		DamageReductionFromUpgrade *= Singleton<ShuyanSceneManager>.Instance.upgradeElements?.DamageReductionMultiplier ?? 1f;
         if (CombatController)
         {
             CombatController.SweepKickEnabled = Singleton<ShuyanSceneManager>.Instance.GetSweepKickEnabled();

@@ -81,9 +81,11 @@ public class WaveManager
             return;
         }
 
-        // Respawn only restarts waves spawned before, without resetting their enemies.
+        // Respawn only restarts waves spawned before: their enemies come back reset, and an ended
+        // wave is active again.
         if (wavesThatHaveBeenSpawned.Contains(waveNumber))
         {
+            if (!activeEnemyWaves.Contains(waveNumber)) activeEnemyWaves.Add(waveNumber);
             List<EnemyBase> enemies = enemyWaves[waveNumber];
             EnableAIForWave(enemies, true);
         }
@@ -119,13 +121,14 @@ public class WaveManager
     
 	public void DamageWave(int waveNumber, int damage = 100)
 	{
-		// Damage only reaches waves currently active.
+		// Damage only reaches waves currently active, and only their living enemies.
 		if (activeEnemyWaves.Contains(waveNumber))
 		{
 			List<EnemyBase> enemies = enemyWaves[waveNumber];
 			foreach (var enemy in enemies)
 			{
-				enemy.TakeDamage(damage, BaseAttackMove.TrailEffectTypes.HardKungFu, false);
+				if (enemy != null && !enemy.isDead())
+					enemy.TakeDamage(damage, BaseAttackMove.TrailEffectTypes.HardKungFu, false);
 			}
 		}
 	}

@@ -22,7 +22,12 @@ namespace UnityEngine
         static string persistent, streaming, data;
 
         // Folders the host sets; by default they sit next to the program.
-        public static string persistentDataPath { get => persistent ??= Slashes(Path.Combine(AppContext.BaseDirectory, "PersistentData")); set => persistent = Slashes(value); }
+        // persistentDataPath always exists, as on a device.
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(persistent ??= Slashes(Path.Combine(AppContext.BaseDirectory, "PersistentData"))); return persistent; }
+            set => persistent = Slashes(value);
+        }
         public static string streamingAssetsPath { get => streaming ??= Slashes(Path.Combine(AppContext.BaseDirectory, "StreamingAssets")); set => streaming = Slashes(value); }
         public static string dataPath { get => data ??= Slashes(Path.Combine(AppContext.BaseDirectory, "Game_Data")); set => data = Slashes(value); }
 

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using GameStart;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Trophy = TournamentModeManager.eTrophyColor;
+
+// Tournament mode entered from the main menu once the first story scene is won (through Level).
+// The tournament scenes have no builder in the start program: these build what their scene files
+// would hold. Each is a focus-mode arena (GameManager with GameMode Focus and tournament set)
+// whose level script gives the player control once the ladder menu is done, wins on the
+// kill-enemies objective and loses on Shuyan's death; the intro scene also holds the
+// TournamentModeManager with the ladder menu, which lives on through the rounds. With no
+// Animator controller here, a test plays the state behaviours and clip events the engine would
+// call from that data at the point it names.
+sealed class Tournament : IDisposable
+{
+    public const string Intro = "COM_TournamentIntro", Arena = "COM_TournamentArena";
+    public readonly Level Level = new Level(fsm => fsm.AddState("Won", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win }));
+    public Host Host => Level.Game.Host;
+    public TournamentLadder Ladder;
+
+    public Tournament(params Trophy[] trophies)
+    {
+        Level.Wait(1f);   // the story scene won: back at the main menu
+        // Wave 0: EntityManager.Start registers the opponent GameManager.Start made with the first wave.
+        var enemies = new List<TournamentModeManager.EnemyInfo>();
+        for (int i = 0; i < trophies.Length; i++)
+            enemies.Add(new TournamentModeManager.EnemyInfo { enemyPrefab = Enemies.Prefab("Fighter" + i, 0), enemyName = "FIGHTER_" + i, trophy = trophies[i] });
+        BuildConfig config = ShuyanSceneManager.Instance.buildConfig;
+        EngineHost.RegisterScene(Intro, () => { BuildArena(config); BuildManager(enemies); });
+        EngineHost.RegisterScene(Arena, () => BuildArena(config));
+    }
+
+    public void Dispose() { Level.Dispose(); }
+
+    public bool Shown(string name) { return GameStart.Host.FindActive(name) != null; }
+
+    // The ladder menu of this round has scrolled and closed; the opponent's profile is open.
+    public bool ShowsRound(int round)
+    {
+        Host.Execute("wait 6");
+        return !Shown("TournamentMenu") && Ladder.transform.GetChild(Ladder.transform.childCount - round)
+            .GetComponent<Animator>().GetBool("Open");
+    }
+
+    // A tap on the focus input; when it starts an attack (the Animator takes the trigger), the
+    // attack state's ShuyanFocusBehaviour and the clip's hit event: a fatal blow.
+    public bool Strike()
+    {
+        var shuyan = GameObject.Find("Shuyan");
+        shuyan.GetComponent<Animator>().SetFloat("AllowAttack", 1);   // the focus idle clip's curve
+        Host.Execute("press FocusTapInput");
+        Host.Execute("release FocusTapInput");
+        if (!shuyan.GetComponent<Animator>().GetBool("FocusAttack")) return false;
+        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
+        move.Damage = 1000;
+        move.FinisherType = FocusAttackMove.FinisherTypes.Regular;
+        shuyan.GetComponent<ShuyanFocusController>().FocusAttackStarted(move);
+        shuyan.GetComponent<ShuyanFocusController>().FocusAttackHit();
+        Host.Execute("wait 1");
+        return true;
+    }
+
+    // The opponent's attack state (its EnemyFocusBehaviour) and the clip's hit event: a fatal blow.
+    public void Struck()
+    {
+        var enemy = TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<EnemyFocusController>();
+        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
+        move.Damage = 1000;
+        enemy.FocusAttackStarted(move);
+        enemy.FocusAttackHit();
+        Host.Execute("wait 1");
+    }
+
+    static GameObject Node(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction click, bool active = false)
+    {
+        var button = Node(name, parent, active).AddComponent<Button>();
+        button.onClick.AddListener(click);
+        return button;
+    }
+
+    static void BuildArena(BuildConfig config)
+    {
+        var game = new GameObject("GameManager").AddComponent<GameManager>();
+        game.buildConfig = config;
+        game.GameMode = GameManager.GameModes.Focus;
+        game.tournament = true;
+        var entities = new GameObject("EntityManager");
+        entities.AddComponent<EntityTunablesComponent>().Tunables.DefaultAttackControl = new EnemyAttackControl();
+        entities.AddComponent<EntityManager>();
+        new GameObject("FeedbackManager").AddComponent<FeedbackManager>();
+        new GameObject("TimeManager").AddComponent<TimeManager>();
+        new GameObject("AudioManager").AddComponent<AudioManager>().sfx = new List<SoundClip>();
+        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
+        new GameObject("ArenaInputManager").AddComponent<ArenaInputManager>();
+        new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
+        var focusUi = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
+        focusUi.FocusBar = Node("FocusBar", focusUi.transform).AddComponent<FocusModeBar>();
+        focusUi.FocusInput = Node("FocusTapInput", focusUi.transform);
+        focusUi.FocusInput.AddComponent<FocusInput>();
+        Node("TournamentCamRoot", Node("TournamentPackage").transform);
+
+        // The win objective whose enemy slot TournamentModeManager fills each round.
+        var objectives = new GameObject("LevelObjectivesManager").AddComponent<LevelObjectivesManager>();
+        var objective = Node("Opponent", objectives.transform).AddComponent<ObjectiveKillEnemiesAndDestroyObjects>();
+        objective.enemiesToKill = new EnemyBase[1];
+        objectives.winObjectives = new ObjectiveBase[] { objective };
+
+        var ui = new GameObject("InGameUI").AddComponent<InGameUIInterfaceManager>();
+        var victory = ui.victoryUIScript = Node("Victory", ui.transform).AddComponent<VictoryUI>();
+        victory.tournamentVictoryWindow = Node("TournamentVictory", victory.transform, false);
+        Button("NextButton", victory.tournamentVictoryWindow.transform, victory.NextButtonPressed, true);
+        var over = ui.gameOverUIScript = Node("GameOver", ui.transform, false).AddComponent<GameOverUI>();
+        over.replayButton = Button("ReplayButton", over.transform, over.ReplayGame);
+        over.mainMenuButton = Button("MainMenuButton", over.transform, over.GoToMainMenu);
+        over.continueButton = Button("ContinueButton", over.transform, over.ContinueGame);
+
+        var health = Node("ShuyanHealthBar");
+        health.AddComponent<Slider>();
+        health.AddComponent<ShuyanHealthBar>();
+        health.AddComponent<Animator>();
+        var shuyan = new GameObject("Shuyan") { layer = LayerMask.NameToLayer("Player") };
+        shuyan.AddComponent<Animator>();
+        shuyan.AddComponent<Rigidbody>();
+        shuyan.AddComponent<CapsuleCollider>();
+        var body = Node("Body", shuyan.transform).AddComponent<SkinnedMeshRenderer>();
+        body.material = new Material(Shader.Find("Toon/Outline"));
+        var s = shuyan.AddComponent<Shuyan>();
+        shuyan.AddComponent<ShuyanCombatController>();
+        shuyan.AddComponent<ShuyanFocusController>().enabled = false;
+        s.DefaultMaterial = body.material;
+        s.LeftHeadHitPoint = s.RightHeadHitPoint = s.LeftLegHitPoint = s.RightLegHitPoint = s.HighBlockPoint =
+            s.LowBlockPoint = s.SpinePoint = s.TrailPoint_LeftHand = s.TrailPoint_RightHand =
+            s.TrailPoint_LeftFoot = s.TrailPoint_RightFoot = shuyan.transform;
+
+        var script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>().Fsm;
+        script.AddState("Menu", new WaitForEvent { eventToListen = "MenuComplete", eventToTrigger = new FsmEvent("GO") })
+            .AddTransition("GO", "Controls");
+        script.AddState("Controls", new EnablePlayerInput { enable = true }).AddTransition("FINISHED", "Fight");
+        script.AddState("Fight",
+            new TriggerEventOnObjectiveWon { EventToTrigger = new FsmEvent("WON") },
+            new TriggerEventBasedWhenHealthAt { TargetEntity = shuyan, HealthPercentage = 0, EventToTrigger = new FsmEvent("DEAD") })
+            .AddTransition("WON", "Won").AddTransition("DEAD", "Lost");
+        script.AddState("Won", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win });
+        script.AddState("Lost", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Lose });
+    }
+
+    void BuildManager(List<TournamentModeManager.EnemyInfo> enemies)
+    {
+        var manager = new GameObject("TournamentModeManager").AddComponent<TournamentModeManager>();
+        manager.enemyList = enemies;
+        manager.levels = new List<string> { Arena };
+        manager.MenuMusic = manager.Music = manager.Music2 = manager.Victory = manager.Defeat = new AudioClip { name = "Music" };
+        var menu = Node("TournamentMenu", manager.transform).AddComponent<TournamentModeMenu>();
+        menu.ladder = Node("Ladder", menu.transform).AddComponent<TournamentLadder>();
+        menu.ladder.gameObject.AddComponent<RectTransform>();
+        Ladder = Ladder ?? menu.ladder;   // the first manager's: a later scene's copy destroys itself
+        var profile = EngineHost.CreatePrefab("EnemyProfile");
+        profile.AddComponent<RectTransform>();
+        profile.AddComponent<Animator>();
+        Node("Profile", profile.transform).AddComponent<Image>();
+        Node("Text", profile.transform).AddComponent<Text>();
+        menu.ladder.ProfilePrefab = profile;
+    }
+}
+
+public class TournamentTests
+{
+    // Rounds in the enemy list's order, each won by Shuyan's blow: the ladder moves up to the next
+    // opponent in the next arena, the trophy is saved as the rounds are won; a loss ends the run
+    // at the main menu, which shows the trophy.
+    [Fact]
+    public void RoundsGoUpTheLadderUntilALossAndTheTrophyIsKept()
+    {
+        using var t = new Tournament(Trophy.NONE, Trophy.BRONZE, Trophy.GOLD);
+        t.Host.Execute("click TournamentButton");
+        t.Host.Execute("wait 1");
+        Assert.Equal(Tournament.Intro, SceneManager.GetActiveScene().name);
+        for (int round = 1; round <= 2; round++)
+        {
+            Assert.True(t.ShowsRound(round));
+            Assert.Equal("Fighter" + (round - 1) + "(Clone)", TournamentModeManager.Instance.GetCurrentEnemy().name);
+            Assert.True(t.Strike());
+            Assert.True(t.Shown("TournamentVictory"));
+            t.Host.Execute("click NextButton");
+            t.Host.Execute("wait 1");
+            Assert.Equal(Tournament.Arena, SceneManager.GetActiveScene().name);
+        }
+        Assert.Equal(Trophy.BRONZE, ShuyanSceneManager.Instance.GetTrophy());
+
+        Assert.True(t.ShowsRound(3));
+        t.Struck();
+        Assert.False(t.Shown("TournamentVictory"));
+        t.Host.Execute("click MainMenuButton");
+        t.Host.Execute("wait 2");
+        Assert.Equal("intro", SceneManager.GetActiveScene().name);
+        Assert.Equal(TournamentModeManager.GetTrophyColor(Trophy.BRONZE), GameStart.Host.FindActive("Trophy").GetComponent<Image>().color);
+    }
+
+    // The branches a run takes: a replay after a loss refights the same opponent in the same
+    // arena; winning the last round goes back to the menu with that round's trophy; a new run
+    // starts again from the first opponent and the ladder's intro.
+    [Fact]
+    public void AReplayRefightsTheOpponentAndANewRunStartsOver()
+    {
+        using var t = new Tournament(Trophy.NONE, Trophy.GOLD);
+        t.Host.Execute("click TournamentButton");
+        t.Host.Execute("wait 1");
+        Assert.True(t.ShowsRound(1));
+        t.Struck();
+        t.Host.Execute("click ReplayButton");
+        t.Host.Execute("wait 1");
+        Assert.Equal(Tournament.Intro, SceneManager.GetActiveScene().name);
+        Assert.True(t.ShowsRound(1));
+        Assert.Equal("Fighter0(Clone)", TournamentModeManager.Instance.GetCurrentEnemy().name);
+
+        for (int round = 1; round <= 2; round++)
+        {
+            if (round == 2) Assert.True(t.ShowsRound(2));
+            Assert.True(t.Strike());
+            t.Host.Execute("click NextButton");
+            t.Host.Execute("wait 2");
+        }
+        Assert.Equal("intro", SceneManager.GetActiveScene().name);
+        Assert.Equal(TournamentModeManager.GetTrophyColor(Trophy.GOLD), GameStart.Host.FindActive("Trophy").GetComponent<Image>().color);
+
+        t.Host.Execute("click TournamentButton");
+        t.Host.Execute("wait 1");
+        Assert.True(t.ShowsRound(1));
+        Assert.Equal("Fighter0(Clone)", TournamentModeManager.Instance.GetCurrentEnemy().name);
+    }
+}
