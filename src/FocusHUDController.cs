@@ -177,14 +177,14 @@ public class FocusHUDController : MonoBehaviour
 	public void ShowEnemyPower (EnemyBase.EnemySpecialPowers Power)
 	{
 		if (EnemyPowerImage && PowerIcons != null && PowerIcons.Length > 0 && Power != EnemyBase.EnemySpecialPowers.None) {
-			// Power values start at 1 after None, so the value minus one is compared with the icon
-			// count.
+			// Power values start at 1 after None, so the icon is at the value minus one, as on
+			// Shuyan's HUD.
 			if ((int)Power - 1 < PowerIcons.Length) {
-				EnemyPowerImage.sprite = PowerIcons [3];
+				EnemyPowerImage.sprite = PowerIcons [(int)Power - 1];
 				EnemyPowerImage.gameObject.SetActive (true);
 
 				if (EnemyPowerTimerImage) {
-					EnemyPowerTimerImage.sprite = PowerIcons [3];
+					EnemyPowerTimerImage.sprite = PowerIcons [(int)Power - 1];
 					EnemyPowerTimerImage.fillAmount = 0.0f;
 					EnemyPowerTimerImage.gameObject.SetActive (true);
 				}

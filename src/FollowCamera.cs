@@ -227,8 +227,9 @@ public class FollowCamera : MonoBehaviour
 			if(Vector3.Distance(CameraTransform.position, TargetPosition) < 0.1f
 			&& Vector3.Distance(CameraTransform.eulerAngles, TargetRotation.eulerAngles) < 0.1f)
 			{
-				// Focus mode is a one way ticket until the player cancels the focus
-				if(GameManager.Instance.GameMode == GameManager.GameModes.Focus)
+				// Focus mode is a one way ticket until the player cancels the focus. The switch that
+				// PrepareSwitchToFocus set up (FocusModeTriggered) is carried out on arrival.
+				if(GameManager.Instance.FocusModeTriggered)
 				{
 					GameManager.Instance.SwitchToFocus(FocusModeManager.Instance.GetFocusEnemy(), false);
 				}

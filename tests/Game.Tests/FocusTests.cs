@@ -1,0 +1,356 @@
+using System.Collections.Generic;
+using Events;
+using GameStart;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Focus mode on CombatScene: entering and leaving it, the enemy's focus attacks with their UI
+// elements, Shuyan's techniques, the resource meter. As in CombatTests, with no Animator controller
+// or clip data here a test plays what the engine would call from that data at the point it names.
+public class FocusTests
+{
+    // The focus part of the scene, as a level's scene file holds it: the focus managers, the
+    // following camera, the focus HUD and interface (tap circle, swipe arrow, full-screen input)
+    // and the resource meter, whose buttons the inspector wires to their handlers. Both meters
+    // fill, Multi Punch is learnt, the enemy fights one volley.
+    sealed class Focus
+    {
+        public FocusModeBar Bar;
+        public EnemyFocusController Enemy;
+        public ShuyanFocusController Shuyan;
+        public Shuyan Hero;
+
+        public Focus(CombatScene s)
+        {
+            new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
+            new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
+            // The transitions' auras, prefabs the feedback manager spawns on Shuyan.
+            var feedback = Object.FindObjectOfType<FeedbackManager>();
+            feedback.FocusLoop = EngineHost.CreatePrefab("FocusLoop");
+            feedback.FrenzyLoop = EngineHost.CreatePrefab("FrenzyLoop");
+            var cam = GameObject.Find("Main Camera");
+            var follow = cam.AddComponent<FollowCamera>();
+            var shake = follow.CameraShake = cam.AddComponent<CameraShake>();
+            shake.xCurve = shake.yCurve = new AnimationCurve[0];
+            // The arena view looks at the enemy, so a tap at the screen centre lands on it.
+            follow.ArenaTargetOffset = s.Enemy.transform.position;
+
+            var hud = new GameObject("FocusHUD").AddComponent<FocusHUDController>();
+            hud.EnemyHealthBarRef = Child("EnemyHealthBar", hud.transform);
+            hud.EnemyHealthBarRef.AddComponent<Slider>();
+            hud.EnemyHealthBarRef.AddComponent<EnemyHealthBar>();
+            hud.EnemyPowerImage = Child("EnemyPower", hud.transform, false).AddComponent<Image>();
+            new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
+            var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
+            ui.FocusInput = Child("FocusInput", ui.transform);
+            ui.FocusInput.AddComponent<FocusInput>();
+            ui.TapCircle = Child("TapCircle", ui.transform, false).AddComponent<FocusTapCircleUIElement>();
+            ui.TapCircle.UIRectTransform = ui.TapCircle.gameObject.AddComponent<RectTransform>();
+            ui.TapCircle.gameObject.AddComponent<Button>().onClick.AddListener(ui.TapCircleClicked);
+            ui.SwipeArrow = Child("SwipeArrow", ui.transform, false).AddComponent<FocusArrowUIElement>();
+            ui.SwipeArrow.HardArrowImage = Child("HardArrow", ui.SwipeArrow.transform).AddComponent<Image>();
+            ui.SwipeArrow.SoftArrowImage = Child("SoftArrow", ui.SwipeArrow.transform).AddComponent<Image>();
+
+            // The meter sits on the HUD in both modes.
+            Bar = ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
+            Bar.FocusSlider = Child("FocusSlider", Bar.transform).AddComponent<Slider>();
+            Bar.FrenzySlider = Child("FrenzySlider", Bar.transform).AddComponent<Slider>();
+            Bar.ResourceButton = Child("FocusMeterUI", Bar.transform).AddComponent<Button>();
+            Bar.ResourceButton.onClick.AddListener(Bar.ResourceButtonClicked);
+            Bar.FocusMeterGlow = Child("FocusMeterGlow", Bar.transform, false);
+            Bar.FrenzyMeterGlow = Child("FrenzyMeterGlow", Bar.transform, false);
+
+            Hero = s.Shuyan.GetComponent<Shuyan>();
+            Hero.FocusGain = Hero.FrenzyGain = true;
+            Shuyan = s.Shuyan.GetComponent<ShuyanFocusController>();
+            Shuyan.MultiPunchEnabled = true;
+            Enemy = s.Enemy.GetComponent<EnemyFocusController>();
+            Enemy.Volley = 1;
+        }
+    }
+
+    static GameObject Child(string name, Transform parent, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    // A level that opens in focus against the scene's enemy (GameManager's inspector values).
+    static Focus StartInFocus(CombatScene s)
+    {
+        var gm = Object.FindObjectOfType<GameManager>();
+        gm.GameMode = GameManager.GameModes.Focus;
+        gm.StartFocusWithThisEnemy = s.EnemyBase;
+        return new Focus(s);
+    }
+
+    // A low blow (a jump dodges it) of the given damage.
+    static FocusAttackMove Blow(float damage)
+    {
+        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
+        move.Damage = damage;
+        return move;
+    }
+
+    static FocusUIElementMove Dodge(FocusUIElementMove.UIElementTypes type)
+    {
+        var ui = ScriptableObject.CreateInstance<FocusUIElementMove>();
+        ui.UIElementType = type;
+        ui.ActionType = FocusUIElementMove.ActionTypes.Dodge;
+        return ui;
+    }
+
+    // The enemy's one focus decision of one pattern: its attacks, each with its UI element or none.
+    static FocusAttackPattern Pattern(CombatScene s, params FocusUIElementMove[] elements)
+    {
+        var pattern = new FocusAttackPattern();
+        foreach (var ui in elements)
+            pattern.Attacks.Add(new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft, UIElement = ui });
+        var decision = new FocusAttackDecision();
+        decision.AttackPatterns.Add(pattern);
+        s.Tunables.NormalTunables.FocusAttackDecisions = new[] { decision };
+        return pattern;
+    }
+
+    static FocusTechniqueAttack TechniqueMove(FocusTechniqueAttack.VisualTypes visual, float damage, bool last = false)
+    {
+        var move = ScriptableObject.CreateInstance<FocusTechniqueAttack>();
+        move.VisualType = visual;
+        move.Damage = damage;
+        move.LastAttack = last;
+        return move;
+    }
+
+    // A tap on the focus screen's lower half in her focus idle (whose clip's curve allows
+    // attacks), then the low attack's state behaviour and hit event.
+    static void TapAttack(TestGame game, CombatScene scene, Focus f, float damage)
+    {
+        f.Shuyan.FocusIdleStarted();
+        scene.ShuyanAnimator.SetFloat("AllowAttack", 1);
+        game.Host.Execute("press FocusInput");
+        game.Host.Execute("release FocusInput");
+        Assert.Equal((1, true), (scene.ShuyanAnimator.GetInteger("FocusAttackType"), scene.ShuyanAnimator.GetBool("FocusAttack")));
+        f.Shuyan.FocusAttackStarted(Blow(damage));
+        f.Shuyan.FocusAttackHit();
+    }
+
+    [Fact]
+    public void LaunchFocusModeSwitchesToFocusAndTheSpentVolleysReturnToTheArena()
+    {
+        using var game = new TestGame(boot: false);
+        Focus f = null;
+        PlayMakerFSM level = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = new Focus(s);
+            f.Enemy.Volley = 0;
+            s.Tree.SetTasks(new FocusMode());
+            level = new GameObject("FocusFSM").AddComponent<PlayMakerFSM>();
+            level.Fsm.AddState("Launch", new LaunchFocusMode { Enemy = s.EnemyBase, EventToTrigger = new FsmEvent("FOCUS") })
+                .AddTransition("FOCUS", "InFocus");
+            level.Fsm.AddState("InFocus");
+        });
+        // The enemy's FocusMode task starts its focus attack; the camera flies in, then focus starts.
+        game.Host.Wait(1.5f);
+        Assert.Equal((GameManager.GameModes.Focus, "InFocus"), (GameManager.Instance.GameMode, level.Fsm.ActiveStateName));
+        Assert.True(f.Shuyan.enabled && f.Enemy.enabled && !scene.ShuyanCombat.enabled && !scene.EnemyCombat.enabled);
+        Assert.True(Host.FindActive("EnemyHealthBar") && Host.FindActive("FocusInput") && !Host.FindActive("TapInput"));
+
+        // With no volleys to fight, once both are in their focus idle states (the states'
+        // behaviours on entry) the duel ends.
+        f.Enemy.ReturnedToIdle();
+        f.Shuyan.FocusIdleStarted();
+        game.Host.Wait(0.1f);
+        Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
+        Assert.True(!f.Shuyan.enabled && !f.Enemy.enabled && scene.ShuyanCombat.enabled && scene.EnemyCombat.enabled);
+        Assert.True(!Host.FindActive("EnemyHealthBar") && !Host.FindActive("FocusInput") && Host.FindActive("TapInput"));
+    }
+
+    [Fact]
+    public void ADodgeElementAnsweredInTimeAvoidsTheBlowAndAMissedOneLetsItLand()
+    {
+        using var game = new TestGame(boot: false);
+        Focus f = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = StartInFocus(s);
+            Pattern(s, Dodge(FocusUIElementMove.UIElementTypes.TapCircle), Dodge(FocusUIElementMove.UIElementTypes.SwipeArrow));
+        });
+        // Both in their focus idle states (the states' behaviours on entry): the enemy attacks.
+        f.Enemy.ReturnedToIdle();
+        f.Shuyan.FocusIdleStarted();
+        game.Host.Wait(0.1f);
+        Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
+
+        // The attack state's behaviour, then the clip's wind-up event: the tap circle shows on its
+        // hand with the game nearly still. Its button is wired to the interface's handler.
+        f.Enemy.FocusAttackStarted(Blow(30));
+        f.Enemy.FocusAttackWarmed();
+        Assert.Equal((true, 0.01f), (Host.FindActive("TapCircle") != null, Time.timeScale));
+        game.Host.Execute("click TapCircle");
+        Assert.Null(Host.FindActive("TapCircle"));
+        // A jump, in slow motion for 0.7 s; the jump clip's curve marks the dodge, and the enemy
+        // clip's hit event misses her.
+        Assert.Equal((2, 0.4f), (scene.ShuyanAnimator.GetInteger("FocusDodgeType"), Time.timeScale));
+        scene.ShuyanAnimator.SetFloat("Dodging", 1);
+        f.Enemy.FocusAttackHit();
+        game.Host.Wait(0.7f);
+        Assert.Equal((250f, 1f), (scene.ShuyanHealth.value, Time.timeScale));
+
+        // The next blow brings the swipe arrow; a swipe the wrong way (down, not up) and the time
+        // running out let it land.
+        scene.ShuyanAnimator.SetFloat("Dodging", 0);
+        f.Enemy.FocusAttackStarted(Blow(30));
+        f.Enemy.FocusAttackWarmed();
+        Assert.Equal((true, 0.005f), (Host.FindActive("SwipeArrow") != null, Time.timeScale));
+        game.Host.Execute("press SwipeArrow");
+        game.Host.Execute("drag SwipeArrow 0 -400");
+        game.Host.Execute("release SwipeArrow");
+        Assert.NotNull(Host.FindActive("SwipeArrow"));
+        game.Host.Wait(1.3f);
+        Assert.Equal((false, 1f), (Host.FindActive("SwipeArrow") != null, Time.timeScale));
+        f.Enemy.FocusAttackHit();
+        game.Host.Frame();
+        Assert.Equal(220f, scene.ShuyanHealth.value);
+    }
+
+    [Fact]
+    public void TheLitMeterArmsATapIntoATechniqueWhoseLastMoveFinishesAFinisherEnemy()
+    {
+        using var game = new TestGame(boot: false);
+        Focus f = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = new Focus(s);
+            s.EnemyBase.EnemyDeathType = EnemyBase.EnemyDeathTypes.Finisher;
+        });
+        var deaths = new List<bool>();
+        EventManager.EventListenerDelegate<EnemyDeathTypeEvent> onDeath = e => deaths.Add(e.SoftDeathType);
+        EventManager.Instance.AddListener(onDeath);
+        try
+        {
+            // The focus meter fills (as her greets fill it) and lights; its button arms the soft
+            // transition, and her next tap on the enemy switches to focus straight into a focus
+            // run of the one technique she knows.
+            f.Shuyan.AddToFocus(100);
+            game.Host.Frame();
+            Assert.NotNull(Host.FindActive("FocusMeterGlow"));
+            game.Host.Execute("click FocusMeterUI");
+            Assert.True(f.Hero.isInSoftTransition());
+            scene.Tap();
+            Assert.Equal(GameManager.GameModes.Focus, GameManager.Instance.GameMode);
+            Assert.True(f.Hero.isInSequence() && f.Bar.isFocusRunActive());
+            Assert.Equal(1, scene.ShuyanAnimator.GetInteger("SeqTechNo"));
+
+            // The technique clip's events name each move: a tap circle on the head, then the last
+            // move behind a swipe arrow pointing left. The focus HUD's bar follows the health.
+            f.Shuyan.TechniqueAttackStart(TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 30));
+            game.Host.Execute("click TapCircle");
+            Assert.Equal(70f, Host.FindActive("EnemyHealthBar").GetComponent<Slider>().value);
+            f.Shuyan.TechniqueAttackStart(TechniqueMove(FocusTechniqueAttack.VisualTypes.SwipeArrow, 70, last: true));
+            game.Host.Execute("press SwipeArrow");
+            game.Host.Execute("drag SwipeArrow -400 0");
+            Assert.True(f.Enemy.isDead() && scene.EnemyBase.GetCurrentHealth() == 0 && !f.Bar.isFocusRunActive());
+            Assert.True(scene.EnemyAnimator.GetBool("SeqFinisher"));
+            Assert.Equal(new[] { true }, deaths);
+
+            // The death clip's closing event ends the duel.
+            scene.EnemyBase.EnemyDiedFinished();
+            Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
+        }
+        finally { EventManager.Instance.RemoveListener(onDeath); }
+    }
+
+    [Fact]
+    public void ARegularEnemyCannotBeFinishedByATechniqueAndCollapsesFromAFatalBlow()
+    {
+        using var game = new TestGame(boot: false);
+        Focus f = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = StartInFocus(s);
+            f.Enemy.DisableFocusAI = true;
+        });
+        var deaths = new List<bool>();
+        EventManager.EventListenerDelegate<EnemyDeathTypeEvent> onDeath = e => deaths.Add(e.SoftDeathType);
+        EventManager.Instance.AddListener(onDeath);
+        try
+        {
+            // In focus, the lit meter's button starts the technique at once; a move of it that
+            // would kill interrupts it instead: no element, no damage, the run over.
+            f.Shuyan.AddToFocus(100);
+            game.Host.Frame();
+            game.Host.Execute("click FocusMeterUI");
+            Assert.True(f.Hero.isInSequence());
+            f.Shuyan.TechniqueAttackStart(TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 100, last: true));
+            Assert.True(!Host.FindActive("TapCircle") && scene.ShuyanAnimator.GetBool("SeqTechInterrupt"));
+            Assert.Equal((100f, false), (scene.EnemyBase.GetCurrentHealth(), f.Bar.isFocusRunActive()));
+
+            // A fatal tap attack: the enemy is exposed and collapses 0.7 s later.
+            TapAttack(game, scene, f, 100);
+            Assert.True(f.Enemy.isDead() && !scene.EnemyBase.isDead());
+            game.Host.Wait(0.75f);
+            Assert.True(scene.EnemyBase.isDead() && scene.EnemyAnimator.GetBool("Death"));
+            Assert.Equal(new[] { false }, deaths);
+        }
+        finally { EventManager.Instance.RemoveListener(onDeath); }
+    }
+
+    [Fact]
+    public void TheLitFrenzyMeterArmsATapThatExposesTheEnemyUntilTheFrenzyRunEnds()
+    {
+        using var game = new TestGame(boot: false);
+        Focus f = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = new Focus(s);
+            f.Shuyan.FrenzyDuration = 3;
+        });
+        f.Shuyan.AddToFrenzy(100);
+        game.Host.Frame();
+        Assert.NotNull(Host.FindActive("FrenzyMeterGlow"));
+        game.Host.Execute("click FocusMeterUI");
+        scene.Tap();
+        Assert.Equal(GameManager.GameModes.Focus, GameManager.Instance.GameMode);
+        Assert.True(scene.ShuyanAnimator.GetBool("FocusSpecialAttack") && f.Bar.isFrenzyRunActive());
+        // The special attack clip's event starts the run's clock; her blows land on the exposed
+        // enemy meanwhile, and its end returns to the arena.
+        f.Shuyan.StartExposureRun();
+        TapAttack(game, scene, f, 20);
+        Assert.Equal((80f, 1f), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyAnimator.GetFloat("ExposureActive")));
+        game.Host.Wait(3f);
+        Assert.False(f.Bar.isFrenzyRunActive());
+        Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
+    }
+
+    [Fact]
+    public void AnEnemySpellShowsItsOwnIconStrengthensItsBlowsAndWearsOffAfterTwentySeconds()
+    {
+        using var game = new TestGame(boot: false);
+        Focus f = null;
+        var icons = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = StartInFocus(s);
+            Pattern(s, null, null).Attacks[0].AttakType = FocusAttackTypes.Spell_KiFist;
+            Object.FindObjectOfType<FeedbackManager>().PowerIcons = icons;
+        });
+        game.Host.Wait(0.1f);
+        // The spell's attack state and its clip's events, then the blow's.
+        f.Enemy.FocusAttackStarted(Blow(0));
+        f.Enemy.FocusAttackHit();
+        f.Enemy.FocusAttackFinished();
+        Assert.Same(icons[(int)EnemyBase.EnemySpecialPowers.KiFist - 1], Host.FindActive("EnemyPower").GetComponent<Image>().sprite);
+        f.Enemy.FocusAttackStarted(Blow(20));
+        f.Enemy.FocusAttackWarmed();
+        f.Enemy.FocusAttackHit();
+        game.Host.Frame();
+        Assert.Equal(220f, scene.ShuyanHealth.value);
+        game.Host.Wait(20f);
+        Assert.Null(Host.FindActive("EnemyPower"));
+    }
+}
