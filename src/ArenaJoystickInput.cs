@@ -47,13 +47,15 @@ public class ArenaJoystickInput : MonoBehaviour, IPointerDownHandler, IPointerUp
 
 		// Gives StopCoroutine in ToggleVisibility an enumerator before any fade has run.
 		toggleCoroutine = ShowInputVisible(0);
+		// Options applied before Start (canvasGroup was not yet set) take effect now.
+		ToggleVisibility(showInput);
     }
 
     // Update is called once per frame
     void Update()
     {
 		if (tap) {
-			Vector2 drag = (Vector2) joystickReticule.rectTransform.position - (Vector2) defaultPosition;
+			Vector2 drag = currentPointerPos - (Vector2) defaultPosition;
 			float angle = Mathf.Atan2(drag.y, drag.x) * Mathf.Rad2Deg;
 			float dist = Vector2.Distance(currentPointerPos, defaultPosition);
 			dist = Mathf.Clamp(dist, 0, joystickClampWidth);

@@ -13,6 +13,7 @@ public class CameraShake : MonoBehaviour
 
 	Vector3 initialPos;
 	float curveLength = 1.0f;
+	int runningShakes;
 
 
 
@@ -89,9 +90,12 @@ public class CameraShake : MonoBehaviour
         // Scales the caller's intensity down. An intensity of 10 gives an amplitude factor of
         // 0.15.
         shakeIntensity *= 0.015f; // Around 0.07 is too much camera shake
-		// The start position is taken from the current position at each call. If a second shake
-		// starts while one is running, it records the displaced position and restores to that.
-		initialPos						= transform.localPosition;
+		// The start position is taken from the current position unless another shake is running:
+		// that one has displaced the object, and its rest position is kept.
+		if(runningShakes++ == 0)
+		{
+			initialPos					= transform.localPosition;
+		}
 		Vector3 newPos					= transform.localPosition;
 
 		float shakeCounter				= 0.0f;
@@ -116,6 +120,7 @@ public class CameraShake : MonoBehaviour
 			yield return null;
 		}
 
+		runningShakes--;
 		// Enforce reset to initial position always even if coroutine gets cut short
 		if(transform.localPosition	!= initialPos)
 		{

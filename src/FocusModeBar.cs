@@ -493,9 +493,9 @@ public class FocusModeBar : MonoBehaviour
 
     public void StartFocusRun()
     {
-        AudioManager.Instance.PlaySfx(FocusAttackSound, ShuyanSceneManager.Instance.optionsSerializeData.sfxVolume);
+        AudioManager.Instance.PlaySfx(FocusAttackSound);   // AudioManager applies the effects volume
         // Looping copy at 0.85; DelayedFocusSound plays the same clip with loop false to end it.
-        AudioManager.Instance.PlaySfx(FocusLoopSound, ShuyanSceneManager.Instance.optionsSerializeData.sfxVolume, true, 0.85f);
+        AudioManager.Instance.PlaySfx(FocusLoopSound, 1f, true, 0.85f);
 
         Dictionary<string, object> eventMessages = new Dictionary<string, object>();
         eventMessages.Add("type", "Soft");
@@ -524,17 +524,15 @@ public class FocusModeBar : MonoBehaviour
 
     private void DelayedFocusSound()
     {
-        AudioManager.Instance.PlaySfx(FocusRunEnd, 
-                                      ShuyanSceneManager.Instance.optionsSerializeData.sfxVolume);
+        AudioManager.Instance.PlaySfx(FocusRunEnd);
 
         //Stop loop sound
-        AudioManager.Instance.PlaySfx(FocusLoopSound, ShuyanSceneManager.Instance.optionsSerializeData.sfxVolume, 
-			                          false, 1.0f);
+        AudioManager.Instance.PlaySfx(FocusLoopSound, 1f, false, 1.0f);
     }
 
     public void StartFrenzyRun()
     {
-        AudioManager.Instance.PlaySfx(FrenzyAttackSound, ShuyanSceneManager.Instance.optionsSerializeData.sfxVolume);
+        AudioManager.Instance.PlaySfx(FrenzyAttackSound);
 
         Dictionary<string, object> eventMessages = new Dictionary<string, object>();
         eventMessages.Add("type", "Hard");

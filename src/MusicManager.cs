@@ -476,19 +476,14 @@ public class MusicManager : Singleton<MusicManager>
 	{
 		if (audioSource != null)
 		{
-			float currentVol = audioSource.volume;
-			// the step increment on the volume change towards the target - in order to sort out which direction we have to go
-			int multiplier = 1;
-			if (targetVol < currentVol)
-			{
-				multiplier = -1;
-			}
-
 			float optionsMusicVol = 1f;
 			if (Singleton<ShuyanSceneManager>.Instance && Singleton<ShuyanSceneManager>.Instance.optionsSerializeData != null)
 			{
 				optionsMusicVol = Singleton<ShuyanSceneManager>.Instance.optionsSerializeData.musicVolume;
 			}
+			// The fade runs on the unscaled level, as targetVol is; the source plays it times the
+			// options volume.
+			float currentVol = optionsMusicVol > 0f ? audioSource.volume / optionsMusicVol : 0f;
 			float target = targetVol * optionsMusicVol;
 			if (!audioSource.isPlaying)
 			{
@@ -503,14 +498,12 @@ public class MusicManager : Singleton<MusicManager>
 			{
 				timestep = Time.fixedDeltaTime;
 			}
-			// calculate the volume step of the fade (based on the fade time, and always keep in positive)
-			float offset = Mathf.Abs(audioSource.volume - target) * timestep / fadeTime;
 			while (Mathf.Abs(audioSource.volume - target) > 0.001f && fadeTime > 0)
 			{
-				// Update the offset, since it used for determining the direction of the fade.
-				offset = Mathf.Abs(audioSource.volume - target) * timestep / fadeTime;
+				// Each step covers its share of what is left, the last (shorter) one reaching the
+				// target exactly rather than overshooting it.
+				currentVol += (targetVol - currentVol) * Mathf.Min(1f, timestep / fadeTime);
 				fadeTime -= timestep;
-				currentVol += (offset * multiplier);
 				audioSource.volume = currentVol * optionsMusicVol;
 				if (Singleton<ShuyanSceneManager>.Instance && Singleton<ShuyanSceneManager>.Instance.optionsSerializeData != null &&
 				    optionsMusicVol != Singleton<ShuyanSceneManager>.Instance.optionsSerializeData.musicVolume)
@@ -545,6 +538,12 @@ public class MusicManager : Singleton<MusicManager>
 			{
 				musicAudioSourceList.Add(audioSource);
 				musicAudioSouceVolumeList.Add(audioSource.volume);
+			}
+			// The options' volume applies from the start, not only from the next slider move.
+			if (Singleton<ShuyanSceneManager>.Instance && Singleton<ShuyanSceneManager>.Instance.optionsSerializeData != null)
+			{
+				OptionsSerialize options = Singleton<ShuyanSceneManager>.Instance.optionsSerializeData;
+				audioSource.volume *= isSoundFX ? options.sfxVolume : options.musicVolume;
 			}
 		}
 	}

@@ -10,7 +10,7 @@ public class PlaySFXOnDestroy : MonoBehaviour
 		// checked.
 		if (clip != null && AudioManager.Instance != null && ShuyanSceneManager.Instance)
 		{
-			AudioManager.Instance.PlaySfx(clip, ShuyanSceneManager.Instance.optionsSerializeData.sfxVolume);
+			AudioManager.Instance.PlaySfx(clip);   // AudioManager applies the effects volume
 		}
 	}
 }

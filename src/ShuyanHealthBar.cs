@@ -61,6 +61,10 @@ public class ShuyanHealthBar : MonoBehaviour
             if (Singleton<GameManager>.Instance != null &&
                 Singleton<GameManager>.Instance.Shuyan != null)
             {
+                // Shuyan adds her upgrades' extra health in her own Start, which may come after
+                // this one's: both bars keep to her maximum.
+                HealthSlider.maxValue = Singleton<GameManager>.Instance.Shuyan.MaxHealth;
+                if (feedbackSlider) feedbackSlider.maxValue = HealthSlider.maxValue;
                 if (health != GameManager.Instance.Shuyan.CurrentHealth)
                 {
                     // Shakes only on a loss of more than 5 points; heals and small hits do not

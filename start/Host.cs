@@ -158,12 +158,12 @@ namespace GameStart
             var target = FindActive(name);
             if (target == null) { output.WriteLine("no active object named " + name); return; }
             var data = Pointer(target);
-            if (!Dispatch<IBeginDragHandler>(target, data, (h, e) => h.OnBeginDrag(e)))
-                output.WriteLine(name + " has no " + nameof(IBeginDragHandler));
+            bool began = Dispatch<IBeginDragHandler>(target, data, (h, e) => h.OnBeginDrag(e));
             Frame();
             data.delta = delta;
             data.position += delta;
-            Dispatch<IDragHandler>(target, data, (h, e) => h.OnDrag(e));
+            if (!Dispatch<IDragHandler>(target, data, (h, e) => h.OnDrag(e)) && !began)
+                output.WriteLine(name + " has no " + nameof(IDragHandler));
             Frame();
             data.delta = Vector2.zero;
             Dispatch<IEndDragHandler>(target, data, (h, e) => h.OnEndDrag(e));

@@ -112,9 +112,12 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnExit()
         {
-            // Leaving the state early still hides the dialog. The dialogClosed flag stops it from
-            // being hidden twice.
-            CloseDialog();
+            // Leaving the state early still hides a timed dialog; one kept up stays for
+            // HideDialogDialog. The dialogClosed flag stops it from being hidden twice.
+            if (CloseDialogOnComplete)
+            {
+                CloseDialog();
+            }
         }
 
         private void CloseDialog()
