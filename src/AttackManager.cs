@@ -190,7 +190,7 @@ public class AttackManager
         }
         else if (attackQueueIndex < Singleton<EntityManager>.Instance.Tunables.MaxEnemiesInInnerCircle)
         {
-            return AttackStatus.Attack;
+            return AttackStatus.InnerCircle;
         }
         else
         {

@@ -45,7 +45,8 @@ public class DefenseDecision : BaseDecision
             weights[i] = DefensePatterns[i].PatternWeight;
         }
 
-        return DefensePatterns[GetRandomPatternIndex(weights)];
+        // A failed roll (all weights 0, as a new list holds) falls back to the first list.
+        return DefensePatterns[Mathf.Max(0, GetRandomPatternIndex(weights))];
     }
 }
 

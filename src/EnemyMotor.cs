@@ -399,6 +399,8 @@ public class EnemyMotor : MonoBehaviour
 			steeringBehaviours.SetBehaviourEnabled(EnemySteeringBehaviours.Behaviours.Arrive, true);
 		}
 
+		// Heads for the current node, also when a new path was given mid-walk.
+		steeringBehaviours.SeekTarget = FollowPathNodes[currentPathNodeIndex].transform.position;
 		// A node counts as reached within 0.5 units. Its script acts on the enemy before the index
 		// advances.
 		if (Vector3.Distance (Enemy.EnemyTransform.position, FollowPathNodes[currentPathNodeIndex].transform.position) <= 0.5f)

@@ -91,8 +91,10 @@ public class TeleportEnemies : FsmStateAction
         int j = 0;
         while (i < enemiesList.Count)
         {
-            // Without random mode each enemy gets the next point, wrapping around; null points are
-            // skipped and the previous list is reused.
+            // Without random mode each enemy gets the point at its own index, wrapping around, so one
+            // retried later does not land on a point already taken; null points are skipped and the
+            // previous list is reused.
+            if (insideTeleport) j = enemiesList[i] % insideTeleportPoints.Length;
             if (insideTeleport && j < insideTeleportPoints.Length && insideTeleportPoints[j] != null && !randomizeForInsideTeleport)
             {
                 insideTeleportPosList.Clear();

@@ -1,0 +1,553 @@
+using System.Collections.Generic;
+using GameStart;
+using HutongGames.PlayMaker;
+using NodeCanvas.BehaviourTrees;
+using NodeCanvas.Framework;
+using UnityEngine;
+using Xunit;
+
+// Enemy behaviours beyond the basic attack on CombatScene: paths, posts, the circles round Shuyan,
+// defence, volleys, throws, teleports, the bosses' scripts and the level actions that drive
+// enemies. As in CombatTests, a test plays what the engine would do from clip data at the point it
+// names: a state's behaviour, a clip's event or curve, and (Walk) the locomotion clips' root
+// motion, which carries a body at the speeds its motor sets on the Animator.
+public class EnemyAITests
+{
+    static FsmEvent E(string name) { return new FsmEvent(name); }
+
+    static GameObject Node(string name, float x, float z)
+    {
+        var go = new GameObject(name);
+        go.transform.position = new Vector3(x, 0, z);
+        return go;
+    }
+
+    static Fsm Script() { return new GameObject("LevelScript").AddComponent<PlayMakerFSM>().Fsm; }
+
+    // The enemy's AI: its behaviour tree's tasks, or its state machine when useStateMachine is set.
+    static GameObject Use(GameObject enemy, bool stateMachine, params ActionTask[] tasks)
+    {
+        enemy.GetComponent<EnemyAI>().useStateMachine = stateMachine;
+        enemy.GetComponent<BehaviourTreeOwner>().SetTasks(tasks);
+        return enemy;
+    }
+
+    static ActionTask[] Fighting() { return new ActionTask[] { new MoveToOuterPosition(), new MoveToAttackPosition(), new Attack() }; }
+
+    static GameObject Thug(float x, float z, bool stateMachine, params ActionTask[] tasks)
+    {
+        var thug = Object.Instantiate(Enemies.Prefab("Thug", 0), new Vector3(x, 0, z), Quaternion.Euler(0, 180, 0));
+        return Use(thug.gameObject, stateMachine, tasks);
+    }
+
+    static void Walk(TestGame game, float seconds, params GameObject[] bodies)
+    {
+        for (int i = 0; i < Mathf.RoundToInt(seconds / Host.FrameTime); i++)
+        {
+            game.Host.Frame();
+            foreach (var body in bodies)
+            {
+                var a = body.GetComponent<Animator>();
+                body.transform.position += body.transform.TransformDirection(new Vector3(a.GetFloat("SpeedX"), 0, a.GetFloat("SpeedZ"))) * Host.FrameTime;
+            }
+        }
+    }
+
+    static AttackDecision Decision(string name, int volleys, AttackTypes attack)
+    {
+        var decision = new AttackDecision { DecisionName = name, Volleys = volleys, CooldownMin = 0, CooldownMax = 0 };
+        decision.AttackPatterns.Add(new AttackPattern { Attacks = { attack } });
+        return decision;
+    }
+
+    // Frames in which each attack the enemy's AI starts (the Animator takes the trigger) plays its
+    // clip's events (the wind-up, the blow), then its idle state's behaviour. Returns the attacks'
+    // numbers.
+    static List<int> Fight(TestGame game, CombatScene scene, float seconds)
+    {
+        var attacks = new List<int>();
+        for (int i = 0; i < Mathf.RoundToInt(seconds / Host.FrameTime); i++)
+        {
+            game.Host.Frame();
+            if (!scene.EnemyAnimator.GetBool("ArenaAttack")) continue;
+            attacks.Add(scene.EnemyAnimator.GetInteger("ArenaAttackNo"));
+            scene.EnemyAnimator.ResetTrigger("ArenaAttack");
+            scene.EnemyStrikes(CombatScene.Move(1));
+            scene.EnemyCombat.ReturnedToIdle();
+        }
+        return attacks;
+    }
+
+    static ArenaAttackMove Hard(float damage, float knockdown = 0)
+    {
+        var move = CombatScene.Move(damage);
+        move.TrailEffectType = BaseAttackMove.TrailEffectTypes.HardKungFu;
+        move.KnockdownPower = knockdown;
+        return move;
+    }
+
+    // Shuyan in her idle taps the enemy and her attack state lands the blow.
+    static void Blow(CombatScene scene, ArenaAttackMove move)
+    {
+        scene.PlayIdle();
+        scene.Tap();
+        scene.ShuyanStrikes(move);
+    }
+
+    // A level script hands an enemy behind a door its path (FollowPath); its AI (FollowPathTask, or
+    // EnemyFollowPathState on the state machine) walks it node by node, the door node
+    // (FollowPathNode) brings it into sight, and at the path's end it joins the fight.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnEnemyWalksItsScriptedPathAndTheDoorNodeBringsItIntoSight(bool stateMachine)
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 3f, s =>
+        {
+            Use(s.Enemy, stateMachine, new FollowPathTask(), new MoveToAttackPosition(), new Attack());
+            s.Enemy.transform.position = new Vector3(3, 0, 6);
+            s.EnemyBase.EnemyRenderer.enabled = s.Enemy.GetComponent<Collider>().enabled = false;
+            var door = Node("Door", 3, 4).AddComponent<FollowPathNode>();
+            door.Colliders = door.Renderers = FollowPathNode.StateChange.Enable;
+            Script().AddState("Enter", new FollowPath { EntityToMove = s.Enemy, Path = new[] { door.gameObject, Node("Hall", 0, 3) } });
+        });
+        Walk(game, 1f, scene.Enemy);
+        Assert.False(scene.EnemyBase.EnemyRenderer.enabled);
+        Walk(game, 2f, scene.Enemy);
+        Assert.True(scene.EnemyBase.EnemyRenderer.enabled && scene.Enemy.GetComponent<Collider>().enabled);
+        Assert.False(scene.Enemy.GetComponent<EnemyMotor>().IsFollowingPath());
+        Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, new Vector3(0, 0, 3)), 0, 0.6f);
+        Walk(game, 2f, scene.Enemy);
+        Assert.True(scene.EnemyAnimator.GetBool("ArenaAttack"));
+    }
+
+    // An enemy with an anchor walks back to its post while Shuyan is out of its view; when she
+    // walks within its start-attack range it leaves the post to attack her, and when she is out of
+    // view again it goes home (StayAtAnchoredPositionTask, EnemyStayAtAnchoredPositionState).
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnAnchoredEnemyKeepsItsPostUntilShuyanComesNear(bool stateMachine)
+    {
+        using var game = new TestGame(boot: false);
+        var post = new Vector3(0, 0, 6);
+        var scene = CombatScene.Load(game, 6f, s =>
+        {
+            Use(s.Enemy, stateMachine, new StayAtAnchoredPositionTask(), new MoveToAttackPosition(), new Attack());
+            s.Enemy.GetComponent<EnemyAI>().anchorPoint = Node("Post", 0, 6).transform;
+            s.Enemy.transform.position = new Vector3(2, 0, 6);
+        });
+        Walk(game, 2.4f, scene.Enemy);
+        Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, post), 0, 0.3f);
+        scene.Shuyan.transform.position = new Vector3(0, 0, 4.2f);
+        Walk(game, 1.8f, scene.Enemy);
+        Assert.True(scene.EnemyAnimator.GetBool("ArenaAttack"));
+        Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, scene.Shuyan.transform.position), 0, 1.5f);
+        scene.Shuyan.transform.position = Vector3.zero;
+        Walk(game, 1.8f, scene.Enemy);
+        Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, post), 0, 0.3f);
+    }
+
+    // Four enemies share the circles round Shuyan through the AttackManager's queue: the nearest
+    // attacks; the second (its slot taken) comes up beside it, steered aside by separation, not
+    // into it; the third holds on the outer ring (MoveToOuterPosition, EnemyInnerAndOuterCircleState);
+    // a Retreat enemy backs off her. When the attacker falls, the third comes in.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void EnemiesShareTheCirclesRoundShuyan(bool stateMachine)
+    {
+        using var game = new TestGame(boot: false);
+        GameObject b = null, c = null, d = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            Use(s.Enemy, stateMachine, Fighting());
+            b = Thug(0, 2.5f, stateMachine, Fighting());
+            c = Thug(3, 6, stateMachine, Fighting());
+            d = Thug(-0.8f, -0.5f, stateMachine, Fighting());
+            var retreat = Decision("Archer", 1, AttackTypes.Thug_Light_Jap_HeadLeft);
+            retreat.Positioning = EnemyPositioning.Retreat;
+            d.GetComponent<EnemyTunablesComponent>().NormalTunables.AttackDecisions = new[] { retreat };
+        });
+        var a = scene.Enemy;
+        System.Func<GameObject, AttackStatus> status = e => e.GetComponent<EnemyAI>().GetAttackStatus();
+        Walk(game, 3f, a, b, c, d);
+        Assert.True(scene.EnemyAnimator.GetBool("ArenaAttack"));
+        Assert.Equal((AttackStatus.Attack, AttackStatus.Attack, AttackStatus.OuterCircle, AttackStatus.OuterCircle), (status(a), status(b), status(c), status(d)));
+        Assert.InRange(Vector3.Distance(a.transform.position, b.transform.position), 0.9f, 2f);
+        Assert.InRange(c.transform.position.magnitude, 4f, 4.99f);
+        Assert.InRange(d.transform.position.magnitude, 2f, 4f);
+
+        Blow(scene, CombatScene.Move(150));
+        Walk(game, 3f, b, c, d);
+        Assert.Equal(AttackStatus.Attack, status(c));
+        Assert.InRange(c.transform.position.magnitude, 1.2f, 1.6f);
+    }
+
+    // The enemy's defence decision holds one pattern list, block then dodge. As Shuyan's blow
+    // starts (her attack state's behaviour tells her target) it blocks, and the blow lands on the
+    // guard; at the next it dodges and the blow misses. Blocking and Dodging are the block and
+    // dodge clips' curves; ReturnedToIdle is its idle state's behaviour.
+    [Fact]
+    public void TheEnemyBlocksThenDodgesAsItsDefencePatternSays()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 1.2f, s => s.Tunables.NormalTunables.DefenseDecisions = new[]
+        {
+            new DefenseDecision { DefensePatterns = new[] { new PatternList { Patterns = new[] { DefenseAction.Block, DefenseAction.Dodge }, PatternWeight = 100 } } }
+        });
+        var move = CombatScene.Move(25);
+        scene.Tap();
+        scene.ShuyanCombat.ArenaAttackStarted(move);
+        Assert.True(scene.EnemyAnimator.GetBool("Block"));
+        scene.EnemyAnimator.SetFloat("Blocking", 1);
+        scene.ShuyanCombat.AttackHit();
+        Assert.True(scene.EnemyAnimator.GetBool("BlockSuccess"));
+
+        scene.EnemyAnimator.SetFloat("Blocking", 0);
+        scene.EnemyCombat.ReturnedToIdle();
+        scene.PlayIdle();
+        scene.Tap();
+        scene.ShuyanCombat.ArenaAttackStarted(move);
+        Assert.True(scene.EnemyAnimator.GetBool("Dodge"));
+        scene.EnemyAnimator.SetFloat("Dodging", 1);
+        scene.ShuyanCombat.AttackHit();
+        Assert.Equal(100, scene.EnemyBase.GetCurrentHealth());
+    }
+
+    // Two attack decisions of one-attack patterns: the first (useAsFirst) is fought for its two
+    // volleys before the AI changes decision; the other's one volley hands back.
+    [Fact]
+    public void TheEnemyFightsADecisionsVolleysBeforeChangingIt()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            var jabs = Decision("Jabs", 2, AttackTypes.Thug_Light_Jap_HeadLeft);
+            jabs.useAsFirst = true;
+            s.Tunables.NormalTunables.AttackDecisions = new[] { jabs, Decision("Hooks", 1, AttackTypes.Thug_Light_Hook_HeadLeft) };
+            Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
+        });
+        int jab = (int)AttackTypes.Thug_Light_Jap_HeadLeft, hook = (int)AttackTypes.Thug_Light_Hook_HeadLeft;
+        Assert.Equal(new[] { jab, jab, hook, jab, jab, hook }, Fight(game, scene, 3f).GetRange(0, 6));
+    }
+
+    static FocusAttackDecision FocusDecision(string name, int volleys, FocusAttackTypes attack)
+    {
+        var pattern = new FocusAttackPattern();
+        pattern.Attacks.Add(new FocusAttackPatternElement { AttakType = attack });
+        var decision = new FocusAttackDecision { DecisionName = name, Volleys = volleys, CooldownMin = 0, CooldownMax = 0 };
+        decision.AttackPatterns.Add(pattern);
+        return decision;
+    }
+
+    // A level that opens in a focus duel against an enemy of one volley, whose Hooks decision is
+    // off (volleys -1): its script gives the duel three volleys (SetVolleyCount) and swaps the
+    // decisions (SetAttackDecisionVolleys). The enemy throws three hooks, then the duel ends. Each
+    // focus attack plays its state's behaviour and the clip's hit event, then both fighters' idle
+    // states' behaviours.
+    [Fact]
+    public void ALevelScriptSetsTheFocusDuelsVolleysAndTheEnemysDecisions()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            // The focus manager, interface and meter that the duel's start reads.
+            new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
+            var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
+            ui.FocusInput = new GameObject("FocusInput");
+            ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
+            var gm = Object.FindObjectOfType<GameManager>();
+            gm.GameMode = GameManager.GameModes.Focus;
+            gm.StartFocusWithThisEnemy = s.EnemyBase;
+            s.Enemy.GetComponent<EnemyFocusController>().Volley = 1;
+            s.Tunables.NormalTunables.FocusAttackDecisions = new[]
+            {
+                FocusDecision("Jabs", 1, FocusAttackTypes.Thug_Jap_HeadLeft), FocusDecision("Hooks", -1, FocusAttackTypes.Thug_Hook_HeadLeft)
+            };
+            Script().AddState("Duel", new SetVolleyCount { volleyCount = 3 }, new SetAttackDecisionVolleys { DecisionName = "Jabs", VolleyCount = -1 },
+                new SetAttackDecisionVolleys { DecisionName = "Hooks", VolleyCount = 1 });
+        });
+        var enemy = scene.Enemy.GetComponent<EnemyFocusController>();
+        var shuyan = scene.Shuyan.GetComponent<ShuyanFocusController>();
+        var attacks = new List<int>();
+        enemy.ReturnedToIdle();
+        shuyan.FocusIdleStarted();
+        for (int i = 0; i < 120; i++)
+        {
+            game.Host.Frame();
+            if (!scene.EnemyAnimator.GetBool("FocusAttack")) continue;
+            attacks.Add(scene.EnemyAnimator.GetInteger("FocusAttackNo"));
+            enemy.FocusAttackStarted(ScriptableObject.CreateInstance<FocusAttackMove>());
+            enemy.FocusAttackHit();
+            enemy.ReturnedToIdle();
+            shuyan.FocusIdleStarted();
+        }
+        int hook = (int)FocusAttackTypes.Thug_Hook_HeadLeft;
+        Assert.Equal(new[] { hook, hook, hook }, attacks);
+        Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
+    }
+
+    // An enemy whose pattern is a ranged attack throws (the Animator takes RangeAttack); the throw
+    // clip's event releases the knife prefab at its hand along its facing; the physics engine (not
+    // here: the test moves it along its velocity) carries it into Shuyan, who takes its damage.
+    [Fact]
+    public void ARangedEnemyThrowsAKnifeThatWoundsShuyan()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 3f, s =>
+        {
+            s.Tunables.NormalTunables.AttackDecisions = new[] { Decision("Knives", 1, AttackTypes.RangedAttack) };
+            var prefab = EngineHost.CreatePrefab("Knife");
+            prefab.AddComponent<Rigidbody>();
+            prefab.AddComponent<SphereCollider>().isTrigger = true;
+            var knife = prefab.AddComponent<EnemyProjectile>();
+            knife.projectileType = EnemyProjectile.ProjectileType.Knife;
+            knife.RangedAttackMove = CombatScene.Move(30);
+            knife.RangedAttackMove.RangeAttack = true;
+            s.Enemy.GetComponent<EnemyAI>().ProjectilePrefab = knife;
+            Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
+        });
+        game.Host.Wait(0.2f);
+        Assert.True(scene.EnemyAnimator.GetBool("RangeAttack"));
+        scene.EnemyCombat.ProjectileFired();
+        var thrown = Object.FindObjectOfType<EnemyProjectile>();
+        for (int i = 0; i < 40; i++)
+        {
+            game.Host.Frame();
+            thrown.transform.position += thrown.GetComponent<Rigidbody>().velocity * Host.FrameTime;
+        }
+        Assert.Equal(220f, scene.ShuyanHealth.value);
+        Assert.False(thrown.GetComponent<Collider>().enabled);
+    }
+
+    // TeleportEnemies sends the living enemies to its points, each to the point of its place in the
+    // list; one under Shuyan's blow (she has left her idle state going for it) waits until she is
+    // back in idle. Fault: the one retried took the first point, already taken, as the retry counted
+    // the points afresh.
+    [Fact]
+    public void TeleportEnemiesWaitsOutShuyansBlowAndGivesEachEnemyItsOwnPoint()
+    {
+        using var game = new TestGame(boot: false);
+        Fsm script = null;
+        GameObject b = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            b = Thug(2, 3, false);
+            script = Script();
+            script.AddState("Fight", new WaitForTick { Ticks = 5, eventToTrigger = E("GO") }).AddTransition("GO", "Away");
+            script.AddState("Away", new TeleportEnemies
+            {
+                type = EnemyCombatController.TeleportType.TeleportInside, eventToTrigger = E("GONE"),
+                enemiesToTeleport = new[] { b.GetComponent<EnemyCombatController>(), s.EnemyCombat },
+                insideTeleportPoints = new[] { Node("Gate", 5, 5).transform, Node("Roof", -5, 5).transform },
+            }).AddTransition("GONE", "Gone");
+            script.AddState("Gone");
+        });
+        scene.Tap();
+        scene.ShuyanCombat.ArenaIdleExit();
+        game.Host.Wait(0.3f);
+        Assert.Equal(("Away", new Vector3(5, 0, 5), new Vector3(0, 0, 1.2f)), (script.ActiveStateName, b.transform.position, scene.Enemy.transform.position));
+        scene.ShuyanCombat.ArenaIdleStarted();
+        game.Host.Wait(0.2f);
+        Assert.Equal(("Gone", new Vector3(-5, 0, 5)), (script.ActiveStateName, scene.Enemy.transform.position));
+    }
+
+    // GhostGuer turns ethereal (no collider, the ghost material) after its change time, solid again
+    // after the shorter ethereal time, and teleports to its points on its own timer.
+    [Fact]
+    public void TheGhostTurnsEtherealAndSolidByTurnsAndTeleports()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            var ghost = s.Enemy.AddComponent<GhostGuer>();
+            ghost.minChangeTime = ghost.maxChangeTime = 1;
+            ghost.etherealWeight = 0.5f;
+            ghost.minTeleportTime = ghost.maxTeleportTime = 2;
+            ghost.Collider = s.Enemy.GetComponent<Collider>();
+            ghost.ghostMaterial = new Material(Shader.Find("Ghost"));
+            ghost.teleports = new List<GameObject> { Node("Shrine", 3, 3) };
+        });
+        var mesh = scene.Enemy.GetComponentInChildren<SkinnedMeshRenderer>();
+        var collider = scene.Enemy.GetComponent<Collider>();
+        game.Host.Wait(1.1f);
+        Assert.Equal((false, "Ghost"), (collider.enabled, mesh.material.shader.name));
+        game.Host.Wait(0.5f);
+        Assert.Equal((true, "Toon/Outline", new Vector3(0, 0, 1.2f)), (collider.enabled, mesh.material.shader.name, scene.Enemy.transform.position));
+        game.Host.Wait(0.5f);
+        Assert.Equal(new Vector3(3, 0, 3), scene.Enemy.transform.position);
+    }
+
+    // Ganbataar's spell: GanbataarSpellTimer shows the enemy's spell bar and drains 10 health a
+    // second from it until the script hides the bar, which stops the drain.
+    [Fact]
+    public void TheSpellTimerDrainsTheEnemyUntilTheScriptHidesItsBar()
+    {
+        using var game = new TestGame(boot: false);
+        GameObject bar = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            bar = new GameObject("SpellBar");
+            var ui = bar.AddComponent<ObjectHealthBarUI>();
+            ui.objectToShowHealthFor = s.EnemyCombat;
+            bar.SetActive(false);
+            var script = Script();
+            script.AddState("Spell", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 10 })
+                .AddTransition("FINISHED", "Wait");
+            script.AddState("Wait", new WaitForTick { Ticks = 120, eventToTrigger = E("BROKEN") }).AddTransition("BROKEN", "Broken");
+            script.AddState("Broken", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Hide, healthBarToUse = ui });
+        });
+        game.Host.Wait(1f);
+        Assert.True(bar.activeSelf);
+        Assert.InRange(scene.EnemyBase.GetCurrentHealth(), 89.5f, 90.5f);
+        game.Host.Wait(2f);
+        float health = scene.EnemyBase.GetCurrentHealth();
+        Assert.InRange(health, 79.5f, 80.5f);
+        game.Host.Wait(1f);
+        Assert.Equal((false, health), (bar.activeSelf, scene.EnemyBase.GetCurrentHealth()));
+    }
+
+    // A boss's level script: at half health (TriggerEventBasedWhenHealthAt) it rages: its health is
+    // restored (ModifyEnemyCurrentHealth, capped at its maximum), hard blows deal half
+    // (ModifyEnemyPowerResistance) and its knockdown meter takes 200 and keeps it down 5 s
+    // (ModifyEnemyKnockDownParameters). Its fall wins the fight (TriggerEventOnEnemyDefeat).
+    // GetUpFromKnockdown is the get-up state's behaviour on exit.
+    [Fact]
+    public void ABossScriptRestoresHardensAndSteadiesTheBossAtHalfHealth()
+    {
+        using var game = new TestGame(boot: false);
+        Fsm script = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            script = Script();
+            script.AddState("Fight", new TriggerEventBasedWhenHealthAt { TargetEntity = s.Enemy, HealthPercentage = 50, EventToTrigger = E("HALF") })
+                .AddTransition("HALF", "Rage");
+            script.AddState("Rage", new ModifyEnemyCurrentHealth { enemy = s.EnemyBase, newHealth = 150 },
+                new ModifyEnemyPowerResistance { enemy = s.EnemyBase, HardResistance = 2 },
+                new ModifyEnemyKnockDownParameters { enemy = s.EnemyCombat, knockDownMeterMax = 200, knockDownDuration = 5, FSMVariable = "" })
+                .AddTransition("FINISHED", "Last");
+            script.AddState("Last", new TriggerEventOnEnemyDefeat { Enemies = new[] { s.EnemyBase }, EventToTrigger = E("DOWN") }).AddTransition("DOWN", "Won");
+            script.AddState("Won");
+        });
+        Blow(scene, Hard(60));
+        game.Host.Frame();
+        Assert.Equal(("Last", 100f), (script.ActiveStateName, scene.EnemyBase.GetCurrentHealth()));
+        Blow(scene, Hard(60, 150));
+        Assert.Equal((70f, false), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
+        Blow(scene, Hard(60, 150));
+        Assert.Equal((40f, true), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
+        game.Host.Wait(4.9f);
+        Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
+        game.Host.Wait(0.2f);
+        Assert.False(scene.EnemyAnimator.GetBool("Knockdown"));
+        scene.EnemyCombat.GetUpFromKnockdown();
+        Blow(scene, Hard(100));
+        game.Host.Frame();
+        Assert.Equal("Won", script.ActiveStateName);
+    }
+
+    // OverrideEnemyAttackControl: two attacks, then two seconds without; then its event moves the
+    // script on and, the override gone, the default control's five attacks are back.
+    [Fact]
+    public void AnAttackControlOverrideRationsTheAttacksUntilItsDelayIsOver()
+    {
+        using var game = new TestGame(boot: false);
+        Fsm script = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            s.Tunables.NormalTunables.AttackDecisions = new[] { Decision("Jabs", 1, AttackTypes.Thug_Light_Jap_HeadLeft) };
+            Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
+            script = Script();
+            script.AddState("Hold", new OverrideEnemyAttackControl
+            {
+                AttackControl = new EnemyAttackControl { AttackCount = 2, DelayMin = 2, DelayMax = 2 }, eventToTrigger = E("DONE")
+            }).AddTransition("DONE", "Free");
+            script.AddState("Free");
+        });
+        Assert.Equal((2, "Hold"), (Fight(game, scene, 2f).Count, script.ActiveStateName));
+        Assert.Equal((5, "Free"), (Fight(game, scene, 1f).Count, script.ActiveStateName));
+    }
+
+    // PauseOrResumeAI: a cutscene state stops the enemies' AI and movement, a later one resumes it.
+    [Fact]
+    public void ACutsceneStateHoldsTheEnemyAndALaterStateLetsItGo()
+    {
+        using var game = new TestGame(boot: false);
+        Fsm script = null;
+        var scene = CombatScene.Load(game, 5f, s =>
+        {
+            Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
+            script = Script();
+            script.AddState("Walk", new WaitForTick { Ticks = 30, eventToTrigger = E("CUT") }).AddTransition("CUT", "Cutscene");
+            script.AddState("Cutscene", new PauseOrResumeAI { SetEnemyAITo = PauseOrResumeAI.AIToggle.Disabled, SetEnemyMovementTo = PauseOrResumeAI.AIToggle.Disabled })
+                .AddTransition("FINISHED", "Talk");
+            script.AddState("Talk", new WaitForTick { Ticks = 120, eventToTrigger = E("GO") }).AddTransition("GO", "Fight");
+            script.AddState("Fight", new PauseOrResumeAI());
+        });
+        Walk(game, 0.75f, scene.Enemy);
+        var held = scene.Enemy.transform.position;
+        Walk(game, 1.5f, scene.Enemy);
+        Assert.Equal("Talk", script.ActiveStateName);
+        Assert.InRange(Vector3.Distance(held, scene.Enemy.transform.position), 0, 0.05f);
+        Walk(game, 1.5f, scene.Enemy);
+        Assert.Equal("Fight", script.ActiveStateName);
+        Assert.True(scene.Enemy.transform.position.z < held.z - 1);
+    }
+
+    // Fault: a path given while the enemy walked another left the motor seeking the old node: the
+    // enemy stopped there, following a path it could never finish, out of the fight for good.
+    [Fact]
+    public void AnEnemyGivenANewPathMidWalkFollowsIt()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 3f, s =>
+        {
+            Use(s.Enemy, false, new FollowPathTask(), new MoveToAttackPosition(), new Attack());
+            s.Enemy.transform.position = new Vector3(3, 0, 8);
+            var script = Script();
+            script.AddState("In", new FollowPath { EntityToMove = s.Enemy, Path = new[] { Node("In", 3, 2) } }).AddTransition("FINISHED", "Wait");
+            script.AddState("Wait", new WaitForTick { Ticks = 60, eventToTrigger = E("FLEE") }).AddTransition("FLEE", "Out");
+            script.AddState("Out", new FollowPath { EntityToMove = s.Enemy, Path = new[] { Node("Out", -3, 8) } });
+        });
+        Walk(game, 3.5f, scene.Enemy);
+        Assert.True(scene.Enemy.transform.position.x < -2);
+        Assert.False(scene.Enemy.GetComponent<EnemyMotor>().IsFollowingPath());
+    }
+
+    // Fault: the AttackManager gave Attack where it meant InnerCircle (queue places past the
+    // attackers but within MaxEnemiesInInnerCircle), so no enemy ever took the inner ring and each
+    // such one crowded in to attack range.
+    [Fact]
+    public void AnEnemyWithinTheInnerCircleLimitWaitsOnTheInnerRing()
+    {
+        using var game = new TestGame(boot: false);
+        GameObject b = null, c = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            Object.FindObjectOfType<EntityTunablesComponent>().Tunables.MaxEnemiesInInnerCircle = 3;
+            Use(s.Enemy, false, Fighting());
+            b = Thug(-1.5f, 2.5f, false, Fighting());
+            c = Thug(3, 6, false, Fighting());
+        });
+        Walk(game, 4f, scene.Enemy, b, c);
+        Assert.Equal(AttackStatus.InnerCircle, c.GetComponent<EnemyAI>().GetAttackStatus());
+        Assert.InRange(c.transform.position.magnitude, 1.4f, 1.5f);
+    }
+
+    // Fault: a defence pattern list left at weight 0 (a new list's value) failed the weighted roll
+    // and DefenseDecision indexed -1: the enemy's AI threw at its start and never defended.
+    [Fact]
+    public void ADefenceListLeftAtWeightZeroStillDefends()
+    {
+        using var game = new TestGame(boot: false);
+        var scene = CombatScene.Load(game, 1.2f, s => s.Tunables.NormalTunables.DefenseDecisions = new[]
+        {
+            new DefenseDecision { DefensePatterns = new[] { new PatternList { Patterns = new[] { DefenseAction.Block } } } }
+        });
+        scene.Tap();
+        scene.ShuyanCombat.ArenaAttackStarted(CombatScene.Move(25));
+        Assert.True(scene.EnemyAnimator.GetBool("Block"));
+    }
+}
