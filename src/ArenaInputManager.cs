@@ -83,15 +83,15 @@ public class ArenaInputManager : Singleton<ArenaInputManager> {
 			return;
 		}
 
-		shuyanArenaActionEvent.ArenaAction = Events.ShuyanArenaActionEvent.ActionType.TappedOnTarget;
-		Events.EventManager.Instance.SendEvent<Events.ShuyanArenaActionEvent>(shuyanArenaActionEvent);
-
-		// With heavy attacks disabled a heavy tap becomes a light attack, which still checks
-		// LightAttackEnabled and sends TappedOnTarget a second time.
+		// With heavy attacks disabled a heavy tap becomes a light attack, which checks
+		// LightAttackEnabled and sends the one TappedOnTarget itself.
 		if (!HeavyAttackEnabled){
 			LightAttackClicked(AttackTargetObject);
 			return;
 		}
+
+		shuyanArenaActionEvent.ArenaAction = Events.ShuyanArenaActionEvent.ActionType.TappedOnTarget;
+		Events.EventManager.Instance.SendEvent<Events.ShuyanArenaActionEvent>(shuyanArenaActionEvent);
 
 		GameManager.Instance.Shuyan.CombatController.HeavyAttack(AttackTargetObject);
 	}

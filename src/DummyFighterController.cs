@@ -357,8 +357,9 @@ public class DummyFighterController : MonoBehaviour
 
 	public void FocusAttackHit()
 	{
-		// The cooldown starts when the hit lands, not when the attack animation ends. The next
-		// move is picked right away so the animator already holds it.
+		// The attack and its cooldown end and start when the hit lands, not when the attack
+		// animation ends. The next move is picked right away so the animator already holds it.
+		StopFocusAttack();
 		StartAttackCooldown(UnityEngine.Random.Range(CooldownAfterPatternMin, CooldownAfterPatternMax));
 
 		if (DummyAttackMove && AttackTarget)

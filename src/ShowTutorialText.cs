@@ -96,9 +96,9 @@ public class ShowTutorialText : FsmStateAction
 
         if(GameManager.IsPaused)
         {
-            // While paused, the duration grows by each frame's real time, so paused time does not
-            // count. This field is changed for the rest of the run.
-            DisplayTextForSeconds += Time.unscaledDeltaTime;
+            // While paused, the start moves on by each frame's real time, so paused time does not
+            // count (the authored duration stays as it is for the next time the state is entered).
+            startTime += Time.unscaledDeltaTime;
         }
 
         if (completedTimedDisplay == false)

@@ -1,0 +1,518 @@
+using System;
+using GameStart;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Tutorial levels on CombatScene: the lesson scripts as PlayMaker FSMs built in code (as in
+// LevelTests) beside the tutorial UI a training scene holds, and the training dummy. As in
+// CombatTests, with no Animator controller or clip data here a test plays what the engine would
+// call from that data at the point it names.
+public class TutorialTests
+{
+    static FsmEvent E(string name) { return new FsmEvent(name); }
+
+    static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // The arena scene with the tutorial canvas (TutorialUIController with its text box, info icon,
+    // dark overlay and drill timer) and the lesson script, written by script.
+    static (CombatScene, Fsm) Lesson(TestGame game, Action<CombatScene, Fsm> script)
+    {
+        Fsm fsm = null;
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            var canvas = new GameObject("TutorialCanvas");
+            canvas.AddComponent<Canvas>();
+            var ui = canvas.AddComponent<TutorialUIController>();
+            ui.tutorialTextLayoutObj = Child("TutorialBox", canvas.transform);
+            ui.tutorialText = Child("TutorialText", ui.tutorialTextLayoutObj.transform).AddComponent<Text>();
+            ui.tutorialIconObj = Child("InfoIcon", ui.tutorialTextLayoutObj.transform);
+            ui.tutorialBackground = Child("Overlay", canvas.transform);
+            ui.TimerText = Child("TimerText", canvas.transform).AddComponent<Text>();
+            ui.TimerText.gameObject.SetActive(false);
+            fsm = new GameObject("Tutorial").AddComponent<PlayMakerFSM>().Fsm;
+            script(s, fsm);
+        });
+        return (scene, fsm);
+    }
+
+    static string Shown(string name)
+    {
+        var go = Host.FindActive(name);
+        return go == null ? null : go.GetComponent<Text>()?.text ?? "";
+    }
+
+    // A tap held on the dummy past the tap time: a heavy attack, if allowed.
+    static void Hold(TestGame game)
+    {
+        game.Host.Execute("press TapInput");
+        game.Host.Wait(0.15f);
+        game.Host.Execute("release TapInput");
+    }
+
+    // Every arena input off but those named.
+    static ToggleArenaInput Only(bool tap = false, bool hold = false, bool block = false, bool greet = false, bool roll = false)
+    {
+        return new ToggleArenaInput
+        {
+            ArenaMovementEnabled = false, ArenaLightAttackEnabled = tap, ArenaHeavyAttackEnabled = hold, ArenaBlockEnabled = block, ArenaGreetEnabled = greet, ArenaCombatRollEnabled = roll
+        };
+    }
+
+    // The opening lesson: both fighters relax and no input counts while the welcome text shows;
+    // then only the tap is allowed, the tap icon follows the dummy over the dark overlay, and the
+    // player's tap on it moves the script on, clearing icon, text and overlay.
+    [Fact]
+    public void TheTapLessonIgnoresInputUntilItsTextEndsThenWaitsForATapOnTheDummy()
+    {
+        using var game = new TestGame(boot: false);
+        var icon = EngineHost.CreatePrefab("TapIcon");
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            s.Tree.SetTasks(new MoveToAttackPosition(), new Attack());
+            var shuyan = s.Shuyan.GetComponent<Shuyan>();
+            fsm.AddState("Welcome", Only(), new ToggleEnemyArenaAI { enemies = new[] { s.EnemyBase } },
+                new SetIdleType { ShuyanReference = shuyan, EnemyReference = s.EnemyBase, IdleType = SetIdleType.IdleTypes.Relax },
+                new ShowTutorialText { Text = "Welcome", DisplayTextForSeconds = 1 }).AddTransition("FINISHED", "Tap");
+            fsm.AddState("Tap", Only(tap: true), new SetIdleType { ShuyanReference = shuyan },
+                new ShowTutorialIcon { TutorialIconPrefab = icon, TargetObject = s.Enemy },
+                new ShowTutorialText { Text = "Tap the dummy" },
+                new TriggerEventOnArenaAttack { EventToTrigger = E("TAPPED"), TappedOnTarget = 1 }).AddTransition("TAPPED", "Next");
+            fsm.AddState("Next");
+        });
+        scene.PlayIdle();
+        scene.Tap();
+        game.Host.Wait(0.5f);
+        Assert.Equal(("Welcome", "Welcome"), (fsm.ActiveStateName, Shown("TutorialText")));
+        Assert.False(scene.ShuyanAnimator.GetBool("LightAttack") || scene.EnemyAnimator.GetBool("ArenaAttack"));
+        Assert.InRange(scene.ShuyanAnimator.GetFloat("IdleType"), 2.9f, 3f);
+        Assert.Equal(3f, scene.EnemyAnimator.GetFloat("BlockIdle"));
+
+        game.Host.Wait(0.6f);
+        Assert.Equal(("Tap", "Tap the dummy", 0f), (fsm.ActiveStateName, Shown("TutorialText"), scene.ShuyanAnimator.GetFloat("IdleType")));
+        var shownIcon = Host.FindActive("TapIcon(Clone)");
+        Assert.True(Vector3.Distance(new Vector3(960, 540, 0), shownIcon.transform.position) < 0.01f);   // on the dummy
+        Assert.NotNull(Host.FindActive("Overlay"));
+        scene.Tap();
+        Assert.True(scene.ShuyanAnimator.GetBool("LightAttack"));
+        Assert.Equal("Next", fsm.ActiveStateName);
+        Assert.True(shownIcon == null && Shown("TutorialText") == null && Host.FindActive("Overlay") == null);
+    }
+
+    // The block lesson: the dummy's AI wakes, its first attack moves the script to the block step,
+    // where a tap does nothing and a held block moves on.
+    [Fact]
+    public void TheBlockLessonWaitsForTheEnemysAttackThenForABlock()
+    {
+        using var game = new TestGame(boot: false);
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            s.Tree.SetTasks(new MoveToAttackPosition(), new Attack());
+            var enemies = new[] { s.EnemyBase };
+            fsm.AddState("Rest", new ToggleEnemyArenaAI { enemies = enemies }, new WaitForTick { Ticks = 30, eventToTrigger = E("GO") })
+                .AddTransition("GO", "Watch");
+            fsm.AddState("Watch", new ToggleEnemyArenaAI { enableAI = true, enableMovement = true, enemies = enemies },
+                new TriggerEventBeforeEnemyAttack { EventToTrigger = E("INCOMING") }).AddTransition("INCOMING", "Block");
+            fsm.AddState("Block", Only(block: true), new ShowTutorialText { Text = "Hold to block" },
+                new TriggerEventOnArenaAttack { EventToTrigger = E("BLOCKED"), Blocks = 1 }).AddTransition("BLOCKED", "Done");
+            fsm.AddState("Done");
+        });
+        game.Host.Wait(0.4f);
+        Assert.Equal(("Rest", false), (fsm.ActiveStateName, scene.EnemyAnimator.GetBool("ArenaAttack")));
+        game.Host.Wait(0.2f);
+        Assert.Equal(("Block", true), (fsm.ActiveStateName, scene.EnemyAnimator.GetBool("ArenaAttack")));
+        scene.PlayIdle();
+        scene.Tap();
+        Assert.False(scene.ShuyanAnimator.GetBool("LightAttack"));
+        Input.SetMouse(Vector3.zero, 1, true);
+        game.Host.Execute("press TapInput");
+        Assert.Equal(("Done", true), (fsm.ActiveStateName, scene.ShuyanAnimator.GetBool("Block")));
+    }
+
+    // The heavy lesson, its blows halved: the dummy blocks (its defence pattern), a block-breaking
+    // heavy blow breaks it and moves the script on; then a blow that fills its knockdown meter
+    // knocks it down and ends the lesson.
+    [Fact]
+    public void TheHeavyLessonWaitsForABrokenBlockThenForAKnockdown()
+    {
+        using var game = new TestGame(boot: false);
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            var defence = new DefenseDecision { DefensePatterns = new[] { new PatternList { PatternWeight = 100, Patterns = new[] { DefenseAction.Block } } } };
+            defence.HealthRequirement.UpperPercent = 100;
+            s.Tunables.NormalTunables.DefenseDecisions = new[] { defence };
+            fsm.AddState("Break", Only(hold: true), new SetShuyanDamageMultiplier { damageMultiplier = 0.5f },
+                new TriggerEventOnBlockBroken { EventToTrigger = E("BROKEN"), BlocksBroken = 1 }).AddTransition("BROKEN", "KnockDown");
+            fsm.AddState("KnockDown", new TriggerEventOnEnemyKnockDown { eventTotrigger = E("DOWN"), enemy = s.EnemyCombat })
+                .AddTransition("DOWN", "Done");
+            fsm.AddState("Done");
+        });
+        foreach (var (breaks, power, health, state) in new[] { (true, 0f, 80f, "KnockDown"), (false, 100f, 60f, "Done") })
+        {
+            scene.PlayIdle();
+            Hold(game);
+            Assert.True(scene.ShuyanAnimator.GetBool("HeavyAttack"));
+            scene.ShuyanAnimator.ResetTrigger("HeavyAttack");
+            // The attack state's behaviour warns the dummy, which blocks; the block clip's curve
+            // holds the first blow's pose, then the blow's hit event.
+            var move = CombatScene.Move(40);
+            move.BreakBlock = breaks;
+            move.KnockdownPower = power;
+            scene.ShuyanCombat.ArenaAttackStarted(move);
+            Assert.True(scene.EnemyAnimator.GetBool("Block"));
+            scene.EnemyAnimator.SetFloat("Blocking", breaks ? 1 : 0);
+            scene.ShuyanCombat.AttackHit();
+            Assert.Equal((health, state), (scene.EnemyBase.GetCurrentHealth(), fsm.ActiveStateName));
+        }
+        Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
+    }
+
+    // The greet lesson: a swipe hint runs over the overlay from Shuyan to the dummy and rests
+    // there, until her swipe greets it.
+    [Fact]
+    public void TheGreetLessonShowsTheSwipeHintUntilHerSwipe()
+    {
+        using var game = new TestGame(boot: false);
+        var hint = EngineHost.CreatePrefab("SwipeHint");
+        hint.AddComponent<TutorialSwipeUI>();
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            fsm.AddState("Greet", Only(greet: true), new ShowTutorialSwipe { tutorialPrefab = hint, swipeStartObject = s.Shuyan, swipeEndObject = s.Enemy },
+                new TriggerEventOnArenaAttack { EventToTrigger = E("GREETED"), Greets = 1 }).AddTransition("GREETED", "Done");
+            fsm.AddState("Done");
+        });
+        var shown = Host.FindActive("SwipeHint(Clone)");
+        Assert.InRange(shown.transform.position.y, 420f, 450f);   // Shuyan's screen point is at 428
+        game.Host.Wait(1f);
+        Assert.InRange(Vector3.Distance(shown.transform.position, new Vector3(960, 540, 0)), 1f, 1080 * 0.015f);
+        Assert.NotNull(Host.FindActive("Overlay"));
+
+        scene.PlayIdle();
+        game.Host.Execute("press TapInput");
+        game.Host.Execute("drag TapInput 0 400");
+        game.Host.Execute("release TapInput");
+        Assert.True(scene.ShuyanAnimator.GetBool("Greet"));
+        Assert.True(fsm.ActiveStateName == "Done" && shown == null && Host.FindActive("Overlay") == null);
+    }
+
+    // The roll lesson: the script rolls Shuyan once toward a mark to show the move and limits her
+    // rolls to straight ahead and back; her double tap on the floor beside her is refused, one
+    // behind her rolls and ends the lesson.
+    [Fact]
+    public void TheRollLessonShowsARollThenTakesOnlyRollsAlongTheCameraAxis()
+    {
+        using var game = new TestGame(boot: false);
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50, 1, 50);
+            floor.transform.position = new Vector3(0, -0.5f, 0);
+            UnityEngine.Object.FindObjectOfType<ArenaTapInput>().floorLayer = 1 << floor.layer;
+            var mark = new GameObject("Mark");
+            mark.transform.position = new Vector3(-3, 0, 0);
+            fsm.AddState("Show", new LimitCombatRoll { limitRollDirection = true }, new PlayCombatRoll { TargetLocation = mark })
+                .AddTransition("FINISHED", "Roll");
+            fsm.AddState("Roll", Only(roll: true), new TriggerEventOnArenaAttack { EventToTrigger = E("ROLLED"), CombatRolls = 1 })
+                .AddTransition("ROLLED", "Done");
+            fsm.AddState("Done");
+            // Her idle clip's curves allow the roll from the start.
+            s.ShuyanAnimator.SetFloat("AllowRoll", 1);
+            s.ShuyanAnimator.SetFloat("AllowInterruption", 1);
+        });
+        Assert.Equal(("Roll", 270f), (fsm.ActiveStateName, Mathf.Round(scene.Shuyan.transform.eulerAngles.y)));
+        var camera = Camera.main.transform;
+        foreach (var (at, state) in new[] { (new Vector3(3, 10, 0), "Roll"), (new Vector3(0, 10, -3), "Done") })
+        {
+            scene.ShuyanAnimator.ResetTrigger("CombatRoll");
+            camera.position = at;
+            game.Host.Wait(0.5f);
+            for (int i = 0; i < 2; i++)
+            {
+                game.Host.Execute("press TapInput");
+                game.Host.Execute("release TapInput");
+            }
+            Assert.Equal((state, state == "Done"), (fsm.ActiveStateName, scene.ShuyanAnimator.GetBool("CombatRoll")));
+        }
+        Assert.Equal(180f, Mathf.Round(scene.Shuyan.transform.eulerAngles.y));
+    }
+
+    // A lesson branches on the arena input the player chose in the options, whichever the arena
+    // interface shows: the tap screen or the joystick.
+    [Theory]
+    [InlineData(1, "TapLesson")]
+    [InlineData(0, "StickLesson")]
+    public void ALessonBranchesOnTheInputChosenInTheOptions(int tapInput, string lesson)
+    {
+        using var game = new TestGame(boot: false);
+        PlayerPrefs.SetInt("TapInputEnabled", tapInput);
+        var (_, fsm) = Lesson(game, (s, fsm) =>
+        {
+            var ui = UnityEngine.Object.FindObjectOfType<ArenaInterfaceManager>();
+            ui.JoystickInput = Child("JoystickInput", ui.transform);
+            ui.JoystickInput.SetActive(false);
+            var stick = Child("MoveNRoll", ui.JoystickInput.transform);
+            stick.AddComponent<RectTransform>();
+            ui.JoystickInput.AddComponent<ArenaJoystickInput>().moveNRollObject = stick;
+            fsm.AddState("Pick", new TriggerEventBasedOnActiveInput { TapInput = E("TAP"), Joystick = E("STICK") })
+                .AddTransition("TAP", "TapLesson").AddTransition("STICK", "StickLesson");
+            fsm.AddState("TapLesson");
+            fsm.AddState("StickLesson");
+        });
+        Assert.Equal(lesson, fsm.ActiveStateName);
+    }
+
+    // The focus part of a training scene, as FocusTests builds it: the focus managers, the
+    // following camera, the focus HUD with its input prompts, the focus interface with its screen
+    // input and the resource meter (focus and frenzy sliders, their glows, the meter button and
+    // the Inner Healing button, wired by the inspector to their handlers).
+    static FocusModeBar FocusHud(CombatScene s)
+    {
+        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
+        new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
+        var cam = GameObject.Find("Main Camera");
+        var follow = cam.AddComponent<FollowCamera>();
+        var shake = follow.CameraShake = cam.AddComponent<CameraShake>();
+        shake.xCurve = shake.yCurve = new AnimationCurve[0];
+        follow.ArenaTargetOffset = s.Enemy.transform.position;
+        var hud = new GameObject("FocusHUD").AddComponent<FocusHUDController>();
+        hud.EnemyHealthBarRef = Child("EnemyHealthBar", hud.transform);
+        hud.EnemyHealthBarRef.AddComponent<Slider>();
+        hud.EnemyHealthBarRef.AddComponent<EnemyHealthBar>();
+        hud.BlockUIText = Child("BlockUI", hud.transform).AddComponent<Text>();
+        hud.AttackLowUIText = Child("AttackLowUI", hud.transform).AddComponent<Text>();
+        (hud.BlockUI = hud.BlockUIText.gameObject).SetActive(false);
+        (hud.AttackLowUI = hud.AttackLowUIText.gameObject).SetActive(false);
+        new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
+        var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
+        ui.FocusInput = Child("FocusInput", ui.transform);
+        ui.FocusInput.AddComponent<FocusInput>();
+        var bar = ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
+        bar.FocusSlider = Child("FocusSlider", bar.transform).AddComponent<Slider>();
+        bar.FrenzySlider = Child("FrenzySlider", bar.transform).AddComponent<Slider>();
+        bar.FocusSlider.maxValue = bar.FrenzySlider.maxValue = 100;
+        bar.ResourceButton = Child("FocusMeterUI", bar.transform).AddComponent<Button>();
+        bar.ResourceButton.onClick.AddListener(bar.ResourceButtonClicked);
+        bar.InnerHealingButton = Child("InnerHealingButton", bar.transform);
+        bar.InnerHealingButton.AddComponent<Button>().onClick.AddListener(bar.InnerHealingButtonClicked);
+        bar.FocusMeterGlow = Child("FocusMeterGlow", bar.transform);
+        bar.FrenzyMeterGlow = Child("FrenzyMeterGlow", bar.transform);
+        foreach (var off in new[] { bar.InnerHealingButton, bar.FocusMeterGlow, bar.FrenzyMeterGlow }) off.SetActive(false);
+        s.Enemy.GetComponent<EnemyFocusController>().Volley = 1;
+        return bar;
+    }
+
+    // The meter lesson in the arena: with both gains off the meter is hidden; then focus gain and
+    // Inner Healing are on, the script fills the meter and keeps it full, and the meter button is
+    // locked: the lit meter offers the healing, which empties it, and it fills again.
+    [Fact]
+    public void TheMeterLessonFillsTheLockedMeterAndRefillsItWhenSpent()
+    {
+        using var game = new TestGame(boot: false);
+        Slider focus = null;
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            focus = FocusHud(s).FocusSlider;
+            fsm.AddState("Off", new ToggleResourceGain(), new WaitForTick { Ticks = 30, eventToTrigger = E("ON") }).AddTransition("ON", "Meter");
+            fsm.AddState("Meter", new ToggleResourceGain { focusGain = true, innerHealingPower = true },
+                new ToggleResourceBarInteractable(), new SetFocusValue { SetFocusTo = 100, SetFocusAgainAtZero = true });
+        });
+        game.Host.Wait(0.25f);
+        Assert.Equal(("Off", null), (fsm.ActiveStateName, Host.FindActive("FocusModeBar")));
+        game.Host.Wait(0.5f);
+        // The focus slider spans 23 (empty) to 77 (full).
+        Assert.Equal(("Meter", 77f), (fsm.ActiveStateName, focus.value));
+        Assert.True(Host.FindActive("FocusMeterGlow") && Host.FindActive("InnerHealingButton"));
+        game.Host.Execute("click FocusMeterUI");
+        Assert.False(scene.Shuyan.GetComponent<Shuyan>().isInSoftTransition());
+        // The healing is cast (her cast animation) and spends the meter, which the script fills.
+        game.Host.Execute("click InnerHealingButton");
+        Assert.Equal((true, 6), (scene.ShuyanAnimator.GetBool("Interact"), scene.ShuyanAnimator.GetInteger("InteractNo")));
+        game.Host.Frame();
+        Assert.True(focus.value == 77 && Host.FindActive("FocusMeterGlow"));
+    }
+
+    // A focus lesson against the still dummy: the low-tap prompt shows, the frenzy meter is half
+    // full and her tap carries only the hard combo the lesson teaches; the filled meter starts the
+    // one soft technique it teaches; then the block prompt replaces the tap one and the dummy's
+    // focus AI wakes and attacks.
+    [Fact]
+    public void TheFocusLessonTeachesItsComboAndTechniqueThenWakesTheDummyForTheBlock()
+    {
+        using var game = new TestGame(boot: false);
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            FocusHud(s);
+            var gm = UnityEngine.Object.FindObjectOfType<GameManager>();
+            gm.GameMode = GameManager.GameModes.Focus;
+            gm.StartFocusWithThisEnemy = s.EnemyBase;
+            var enemies = new[] { s.EnemyBase };
+            fsm.AddState("Tap", new ToggleEnemyFocusAI { enemies = enemies }, new ToggleHardCombos { Combo_LLHHH_Enabled = true },
+                new ToggleResourceGain { frenzyGain = true }, new SetFrenzyValue { SetFrenzyTo = 50 },
+                new ShowFocusInputTutorialUI { Action = ShowFocusInputTutorialUI.ActionType.Attack, Position = ShowFocusInputTutorialUI.PositionType.Low, TutorialText = "Tap low" },
+                new WaitForTick { Ticks = 60, eventToTrigger = E("NEXT") }).AddTransition("NEXT", "Technique");
+            fsm.AddState("Technique", new ToggleResourceGain { focusGain = true }, new ToggleSoftTechniques { ArmTwistEnabled = true },
+                new SetFocusValue { SetFocusTo = 100 }, new WaitForTick { Ticks = 30, eventToTrigger = E("NEXT") }).AddTransition("NEXT", "Block");
+            fsm.AddState("Block", new HideFocusInputTutorialUI(), new ToggleEnemyFocusAI { enableAI = true, enemies = enemies },
+                new ShowFocusInputTutorialUI { TutorialText = "Hold to block" });
+        });
+        var focus = scene.Shuyan.GetComponent<ShuyanFocusController>();
+        // Both in their focus idle states (the states' behaviours on entry); her idle clip's curve
+        // allows attacks.
+        scene.Enemy.GetComponent<EnemyFocusController>().ReturnedToIdle();
+        focus.FocusIdleStarted();
+        scene.ShuyanAnimator.SetFloat("AllowAttack", 1);
+        game.Host.Wait(0.5f);
+        Assert.Equal(("Tap low", false), (Shown("AttackLowUI"), scene.EnemyAnimator.GetBool("FocusAttack")));
+        Assert.Equal(50f, Host.FindActive("FrenzySlider").GetComponent<Slider>().value);
+        game.Host.Execute("press FocusInput");
+        game.Host.Execute("release FocusInput");
+        Assert.True(scene.ShuyanAnimator.GetBool("FocusAttack") && scene.ShuyanAnimator.GetBool("Combo_LLHHH"));
+        Assert.False(scene.ShuyanAnimator.GetBool("Combo_HHLLH"));
+
+        game.Host.Wait(0.6f);
+        Assert.Equal("Technique", fsm.ActiveStateName);
+        game.Host.Execute("click FocusMeterUI");
+        Assert.Equal(2, scene.ShuyanAnimator.GetInteger("SeqTechNo"));
+
+        game.Host.Wait(0.5f);
+        Assert.Equal(("Block", null, "Hold to block"), (fsm.ActiveStateName, Shown("AttackLowUI"), Shown("BlockUI")));
+        focus.FocusIdleStarted();
+        game.Host.Wait(0.1f);
+        Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
+    }
+
+    // A timed drill: the script titles it and counts down on the tutorial timer; when time runs out
+    // the drill starts over, its count of taps too, and three taps on the dummy in time pass it,
+    // hide the timer and open the ring's barrier.
+    [Fact]
+    public void ADrillCountsDownAndStartsOverUntilPassedThenOpensTheBarrier()
+    {
+        using var game = new TestGame(boot: false);
+        Collider barrier = null;
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            var title = new GameObject("DrillTitle").AddComponent<Text>();
+            barrier = new GameObject("Barrier").AddComponent<BoxCollider>();
+            fsm.AddState("Drill", new SetUGUIText { TargetObject = new FsmOwnerDefault { GameObject = title.gameObject }, Text = "Three taps!" },
+                new ShuyanGameTimer { Duration = 3, EventToTrigger = E("TIME") },
+                new TriggerEventOnArenaAttack { EventToTrigger = E("DONE"), TappedOnTarget = 3 })
+                .AddTransition("TIME", "Drill").AddTransition("DONE", "Passed");
+            fsm.AddState("Passed", new ToggleCollider { gameObjects = new[] { barrier.gameObject } });
+        });
+        game.Host.Wait(1f);
+        Assert.Equal("Three taps!", Shown("DrillTitle"));
+        scene.Tap();
+        scene.Tap();
+        game.Host.Wait(2f);
+        Assert.Equal(("Drill", "3"), (fsm.ActiveStateName, Shown("TimerText")));
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal("Drill", fsm.ActiveStateName);
+            scene.Tap();
+        }
+        Assert.Equal(("Passed", null, false), (fsm.ActiveStateName, Shown("TimerText"), barrier.enabled));
+    }
+
+    // Tutorial arrows shown one at a time in order, each for its active time with a gap between,
+    // round and round.
+    [Fact]
+    public void ToggleObjectsInOrderShowsEachInTurnWithGaps()
+    {
+        using var game = new TestGame(boot: false);
+        CombatScene.Load(game, 1.2f, s =>
+        {
+            var cycle = new GameObject("Arrows").AddComponent<ToggleObjectsInOrder>();
+            cycle.Objects = new[] { Child("A", cycle.transform), Child("B", cycle.transform) };
+            cycle.ActiveDuration = 0.5f;
+            cycle.PassiveDuration = 0.25f;
+        });
+        string Lit() => Host.FindActive("A") ? "A" : Host.FindActive("B") ? "B" : "-";
+        var seen = "";
+        game.Host.Wait(0.1f);
+        for (int i = 0; i < 12; i++)
+        {
+            seen += Lit();
+            game.Host.Wait(0.25f);
+        }
+        Assert.Equal("AA-BB-AA-BB-", seen);
+    }
+
+    // The training dummy: after its opening pause it starts the move its pattern names; the blow's
+    // hit event starts its cooldown, through which it stands, and then it attacks again.
+    [Fact]
+    public void TheTrainingDummyAttacksAgainOnlyWhenItsCooldownEnds()
+    {
+        using var game = new TestGame(boot: false);
+        DummyFighterController dummy = null;
+        Animator animator = null;
+        CombatScene.Load(game, 1.2f, s =>
+        {
+            var go = new GameObject("Dummy");
+            animator = go.AddComponent<Animator>();
+            var pattern = new FocusAttackPattern();
+            pattern.Attacks.Add(new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft });
+            var decision = new FocusAttackDecision();
+            decision.AttackPatterns.Add(pattern);
+            go.AddComponent<EnemyTunablesComponent>().NormalTunables.FocusAttackDecisions = new[] { decision };
+            dummy = go.AddComponent<DummyFighterController>();
+            dummy.CooldownAfterPatternMin = dummy.CooldownAfterPatternMax = 3;
+        });
+        game.Host.Wait(1.9f);
+        Assert.False(animator.GetBool("FocusAttack"));
+        game.Host.Wait(0.2f);
+        Assert.Equal((true, (int)FocusAttackTypes.Thug_Hook_HeadLeft), (animator.GetBool("FocusAttack"), animator.GetInteger("FocusAttackNo")));
+        // The attack clip's events (start, hit), then the idle state's.
+        dummy.FocusAttackStarted(ScriptableObject.CreateInstance<FocusAttackMove>());
+        dummy.FocusAttackHit();
+        dummy.ReturnedToIdle();
+        game.Host.Wait(2.9f);
+        Assert.False(animator.GetBool("FocusAttack"));
+        game.Host.Wait(0.2f);
+        Assert.True(animator.GetBool("FocusAttack"));
+    }
+
+    // A hint shown again after the game was paused during its first showing shows for its
+    // authored time: the pause does not carry over to the next visit.
+    [Fact]
+    public void AHintShownAgainAfterAPauseLastsAsAuthored()
+    {
+        using var game = new TestGame(boot: false);
+        var (_, fsm) = Lesson(game, (s, fsm) =>
+        {
+            fsm.AddState("Hint", new ShowTutorialText { Text = "Watch", DisplayTextForSeconds = 1 }).AddTransition("FINISHED", "Try");
+            fsm.AddState("Try", new WaitForTick { Ticks = 30, eventToTrigger = E("AGAIN") }).AddTransition("AGAIN", "Hint");
+        });
+        game.Host.Wait(0.5f);
+        InGameUIInterfaceManager.Instance.PauseMenuHandler();
+        game.Host.Wait(1f);
+        InGameUIInterfaceManager.Instance.ResumeGameHandler();
+        // The rest of the first showing, the gap, then the second showing, counted in frames.
+        game.Host.Wait(0.75f);
+        for (int i = 0; fsm.ActiveStateName != "Hint" && i < 60; i++) game.Host.Frame();
+        int frames = 0;
+        for (; fsm.ActiveStateName == "Hint" && frames < 200; frames++) game.Host.Frame();
+        Assert.InRange(frames, 58, 62);
+    }
+
+    // A held tap while heavy attacks are off plays as a light attack and is one tap on the dummy:
+    // a lesson counting two taps still waits after it.
+    [Fact]
+    public void AHeldTapWithHeavyAttacksOffCountsAsOneTap()
+    {
+        using var game = new TestGame(boot: false);
+        var (scene, fsm) = Lesson(game, (s, fsm) =>
+        {
+            fsm.AddState("Tap", Only(tap: true), new TriggerEventOnArenaAttack { EventToTrigger = E("TAPPED"), TappedOnTarget = 2 })
+                .AddTransition("TAPPED", "Next");
+            fsm.AddState("Next");
+        });
+        Hold(game);
+        Assert.Equal((true, "Tap"), (scene.ShuyanAnimator.GetBool("LightAttack"), fsm.ActiveStateName));
+    }
+}
