@@ -1,5 +1,5 @@
 // Scene "intro": the main menu (MainMenuUI under MainUIInterfaceManager) with the screens it opens,
-// GameManager and PurchaseManager.
+// GameManager, PurchaseManager and the menu sounds (AudioManagerUI).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -18,6 +18,7 @@ namespace GameStart
             game.buildConfig = Scenes.buildConfig;
             new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
             new GameObject("EventSystem").AddComponent<EventSystem>();
+            MenuSounds();
 
             var canvas = Ui.Node("MainMenuCanvas", null);
             canvas.AddComponent<Canvas>();
@@ -34,6 +35,16 @@ namespace GameStart
             manager.busyUIScript = Ui.Node("Busy", t, false).AddComponent<BusyUI>();
             Ui.Image("Spinner", manager.busyUIScript.transform);
             manager.popUpUIScript = PopUp(t);
+        }
+
+        // The UI sounds the menus play (blank clips). It lives on across scenes: the copy a later
+        // visit to the menu brings destroys itself.
+        static void MenuSounds()
+        {
+            var sounds = new GameObject("AudioManagerUI").AddComponent<AudioManagerUI>();
+            sounds.sfx = new List<SoundClip>();
+            foreach (var type in new[] { SfxType.ButtonPress, SfxType.MenuOpen, SfxType.MenuClose, SfxType.MenuSwipe, SfxType.Narrative, SfxType.Objective })
+                sounds.sfx.Add(new SoundClip { Type = type, Clips = new[] { new AudioClip { name = type.ToString() } } });
         }
 
         static MainMenuUI MainMenu(Transform parent, GraphicRaycaster raycaster)

@@ -16,10 +16,10 @@ namespace HutongGames.PlayMaker.Actions
 	   {
 		   // Get the root game object search
 		   GameObject goSearch = GameObject.Find(SearchRoot);
-		   // When no object has the SearchRoot name, this returns without calling Finish, so the
-		   // state never finishes.
+		   // With no object of the SearchRoot name there is nothing to change: the state goes on.
 		   if (goSearch == null)
 		   {
+			   Finish();
 			   return;
 		   }
 

@@ -94,9 +94,10 @@ namespace HutongGames.PlayMaker.Actions
                             // If the game object is still active, but we cannot get its current health, we will assume
                             // it's still alive and ignore it, even if the checkMode is AnyObject
                             triggerEvent = false;
-                            // An object with no Attackable stops the check at once and blocks the
-                            // event in both modes.
-                            break;
+                            if (checkMode == CheckMode.AllObjects)
+                            {
+                                break;
+                            }
                         }
                     }
                     else

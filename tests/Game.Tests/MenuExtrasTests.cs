@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using GameStart;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The rest of the menus as the game joins them: the credits, the menu sounds (AudioManagerUI in the
+// intro scene) and the debug scene list the pause shows once debug options are on (P, Z and Y held
+// together). Not run: BusyUI shows only while a purchase runs, and the stand-in store is offline,
+// so no buy button is enabled; nothing in the game holds InformationUI, BackUI, EpisodesUI,
+// SceneSelectUI, PauseMenu, DebugManager or DropDownSceneList, and nothing reads the Escape key.
+public class MenuExtrasTests
+{
+    // The credits wait a second, then drift down at 0.1 of their length a second; Back closes them.
+    [Fact]
+    public void TheCreditsScrollByThemselvesAfterASecondAndBackClosesThem()
+    {
+        using var game = new TestGame();
+        game.Host.Execute("click CreditsButton");
+        var scroll = Host.FindActive("ScrollView").GetComponent<ScrollRect>();
+        game.Host.Wait(0.9f);
+        Assert.Equal(1f, scroll.verticalNormalizedPosition);
+        game.Host.Wait(2.1f);
+        Assert.InRange(scroll.verticalNormalizedPosition, 0.79f, 0.81f);
+        game.Host.Execute("click CloseButton");
+        Assert.Null(Host.FindActive("Credits"));
+    }
+
+    // The menu's sound source plays at the effects volume the options set, and the one made by the
+    // first visit to the menu is the one still playing after a level, not a second copy.
+    [Fact]
+    public void MenuSoundsFollowTheEffectsVolumeAndTheirSourceOutlivesALevel()
+    {
+        using var game = new TestGame();
+        var sounds = AudioManagerUI.Instance;
+        var source = sounds.GetComponent<AudioSource>();
+        game.Host.Execute("click OptionsButton");
+        Host.FindActive("SfxSlider").GetComponent<Slider>().value = 0.4f;   // a drag
+        Assert.Equal(0.4f, source.volume);
+        game.Host.Execute("click CloseButton");
+
+        ShuyanSceneManager.Instance.LoadCustomScene("NAR_EP01_SEQ07c");
+        game.Host.Wait(0.1f);
+        ShuyanSceneManager.Instance.LoadScene(ShuyanSceneManager.CommonScenes.Intro);
+        game.Host.Wait(0.1f);
+        Assert.Same(sounds, AudioManagerUI.Instance);
+        Assert.Single(Object.FindObjectsOfType<AudioManagerUI>());
+        game.Host.Execute("click OptionsButton");
+        Assert.Equal(0.4f, source.volume);
+    }
+
+    // A pause shows the debug scene list only after P, Z and Y are held together; it lists the
+    // story scenes with the current one picked, and loads the one the player picks.
+    [Fact]
+    public void WithDebugOptionsOnThePauseListsTheScenesAndLoadsThePickedOne()
+    {
+        using var level = new Level(fsm => fsm.AddState("Play"), () =>
+        {
+            ShuyanSceneManager.Instance.episodes[0].scenes.Insert(0, new ShuyanSceneManager.SceneEntry { sceneName = "NAR_EP01_SEQ01" });
+            var ui = GameObject.Find("InGameUI");
+            var panel = new GameObject("DebugScenes");
+            panel.transform.SetParent(ui.transform, false);
+            panel.SetActive(false);
+            var list = ui.GetComponent<InGameUIInterfaceManager>().debugScenesListUIScript = panel.AddComponent<DebugScenesListUI>();
+            list.HUD = new List<GameObject>();
+            var dropdown = new GameObject("SceneDropdown");
+            dropdown.transform.SetParent(panel.transform, false);
+            list.dropDown = dropdown.AddComponent<Dropdown>();
+            var load = new GameObject("LoadSceneButton");
+            load.transform.SetParent(panel.transform, false);
+            load.AddComponent<Button>().onClick.AddListener(list.LoadSelectedScene);
+        });
+        InGameUIInterfaceManager.Instance.PauseMenuHandler();
+        level.Wait(0.1f);
+        Assert.False(level.Shown("DebugScenes"));
+        InGameUIInterfaceManager.Instance.ResumeGameHandler();
+
+        foreach (var key in new[] { KeyCode.P, KeyCode.Z, KeyCode.Y }) Input.SetKey(key, true);
+        level.Game.Host.Frame();
+        foreach (var key in new[] { KeyCode.P, KeyCode.Z, KeyCode.Y }) Input.SetKey(key, false);
+        InGameUIInterfaceManager.Instance.PauseMenuHandler();
+        level.Wait(0.1f);
+        var scenes = Host.FindActive("SceneDropdown").GetComponent<Dropdown>();
+        Assert.Equal(new[] { "0 . NAR_EP01_SEQ01", "1 . NAR_EP01_SEQ07c" }, scenes.options.ConvertAll(o => o.text));
+        Assert.Equal(1, scenes.value);
+        scenes.value = 0;   // the player's pick
+        level.Game.Host.Execute("click LoadSceneButton");
+        Assert.Equal("NAR_EP01_SEQ01", SceneManager.GetActiveScene().name);
+    }
+}
