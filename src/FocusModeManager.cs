@@ -286,7 +286,7 @@ public class FocusModeManager : Singleton<FocusModeManager>
         {
             if (Singleton<CameraControlManager>.Instance)
             {
-                if (UIDeffensiveMove.ActionType == FocusUIElementMove.ActionTypes.Dodge)
+                if (UIDeffensiveMove.ActionType == FocusUIElementMove.ActionTypes.Greet)
                 {
                     Singleton<CameraControlManager>.Instance.StartGreetAnimation(BaseAttackMove.isHighAttack(AttackObj));
                 }

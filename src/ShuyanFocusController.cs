@@ -629,6 +629,7 @@ public class ShuyanFocusController : MonoBehaviour
         if (PerfectBlockResultType == PerfectBlockResultTypes.Succeded)
         {
             EnemyFocusedController.StartAttackCooldown(0.5f);
+            PerfectBlockResultType = PerfectBlockResultTypes.Progress;
         }
     }
 
@@ -644,7 +645,9 @@ public class ShuyanFocusController : MonoBehaviour
     #region Greet and Heal
     public void EnemyStoppedAttacking()
     {
-        PerfectBlockResultType = PerfectBlockResultTypes.Progress;
+        // A perfect defence ends its pattern; its result lasts through her turn.
+        if (!ShuyansTurn || PerfectBlockResultType != PerfectBlockResultTypes.Succeded)
+            PerfectBlockResultType = PerfectBlockResultTypes.Progress;
     }
 
     public bool FocusGreetDodge()
