@@ -71,16 +71,6 @@ namespace NodeCanvas.Framework
         public string name;
         public IBlackboard bb;
 
-        // Naming a variable (even an empty name) makes the parameter use the blackboard.
-        public bool useBlackboard
-        {
-            get { return name != null; }
-            set { if (value) { if (name == null) name = string.Empty; } else name = null; }
-        }
-
-        // Set to use the blackboard, but no variable chosen.
-        public bool isNone { get { return name == string.Empty; } }
-
         protected bool boundToVariable { get { return bb != null && !string.IsNullOrEmpty(name); } }
     }
 

@@ -96,19 +96,12 @@ namespace UnityEngine
             this.shortHash = shortHash; this.fullHash = fullHash; normalized = normalizedTime;
         }
 
-        public int shortNameHash => shortHash;
-        public int fullPathHash => fullHash;
         public float normalizedTime => normalized;
         public float length => 1f;
         public float speed => 1f;
         // No controller data here, so states carry no tag.
         public int tagHash => 0;
         public bool IsTag(string tag) => Animator.StringToHash(tag) == tagHash;
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == shortHash || h == fullHash;
-        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

@@ -66,12 +66,6 @@ namespace UnityEngine
             return go;
         }
 
-        public static void RunFor(float seconds, float deltaTime = 1f / 60f)
-        {
-            int frames = (int)Math.Ceiling(seconds / deltaTime - 1e-4);
-            for (int i = 0; i < frames; i++) RunFrame(deltaTime);
-        }
-
         public static void RunFrame(float deltaTime)
         {
             Time.BeginFrame(deltaTime);

@@ -33,12 +33,6 @@ namespace UnityEngine
             set { alphas = (GradientAlphaKey[])value.Clone(); System.Array.Sort(alphas, (p, q) => p.time.CompareTo(q.time)); }
         }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = Color.white;

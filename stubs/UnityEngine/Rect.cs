@@ -18,9 +18,7 @@ namespace UnityEngine
         public Vector2 size { get => new Vector2(m_w, m_h); set { m_w = value.x; m_h = value.y; } }
         public Vector2 center => new Vector2(m_x + m_w / 2f, m_y + m_h / 2f);
         public float xMin => Math.Min(m_x, m_x + m_w);
-        public float xMax => Math.Max(m_x, m_x + m_w);
         public float yMin => Math.Min(m_y, m_y + m_h);
-        public float yMax => Math.Max(m_y, m_y + m_h);
 
         public bool Equals(Rect o) => m_x == o.m_x && m_y == o.m_y && m_w == o.m_w && m_h == o.m_h;
         public override bool Equals(object o) => o is Rect r && Equals(r);

@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int buildIndex) { sceneName = name; index = buildIndex; }
         public string name => sceneName;
         public int buildIndex => sceneName == null ? -1 : index;
-        public bool isLoaded => sceneName != null;
     }
 
     public static class SceneManager

@@ -79,7 +79,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.par) if (t == p) return true; return false; }
-        public int GetSiblingIndex() => par == null ? 0 : par.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (par == null) return;

@@ -124,23 +124,14 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
         float m_Min, m_Max = 1f, m_Value;
-        bool m_Whole;
 
         public float minValue { get { return m_Min; } set { m_Min = value; Set(m_Value); } }
         public float maxValue { get { return m_Max; } set { m_Max = value; Set(m_Value); } }
-        public bool wholeNumbers { get { return m_Whole; } set { m_Whole = value; Set(m_Value); } }
-        public virtual float value { get { return m_Whole ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, value); }
-            set { this.value = Mathf.Lerp(m_Min, m_Max, value); }
-        }
+        public virtual float value { get { return m_Value; } set { Set(value); } }
 
         void Set(float input)
         {
             float v = Mathf.Clamp(input, m_Min, m_Max);
-            if (m_Whole) v = Mathf.Round(v);
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);
