@@ -4,6 +4,7 @@ using HutongGames.PlayMaker;
 using NodeCanvas.BehaviourTrees;
 using UnityEngine;
 using UnityEngine.UI;
+using static TestGame;
 
 // An arena scene built in code the way a scene file holds it: the managers, the HUD pieces that
 // Awake/Start read, Shuyan at the origin facing +z, one wave-0 enemy facing her with its AI, a
@@ -72,6 +73,22 @@ public sealed class CombatScene
         game.Host.Frame();
     }
 
+    // A level that opens in focus against the scene's enemy (GameManager's inspector values).
+    public void OpensInFocus()
+    {
+        var gm = UnityEngine.Object.FindObjectOfType<GameManager>();
+        gm.GameMode = GameManager.GameModes.Focus;
+        gm.StartFocusWithThisEnemy = EnemyBase;
+    }
+
+    // Saves the active slot with the upgrades up to the one named, which the scene manager loads.
+    public static void SaveUpgrades(UpgradeSystem.UpgradesList upgrade)
+    {
+        var save = new PlayerDataManager("SAVE_GAME_SLOT_{0}");
+        save.GetEpisode(1).ShuyanSaveParameters.upgradeLevel = (int)upgrade;
+        save.SaveActiveGame();
+    }
+
     public static ArenaAttackMove Move(float damage, bool finisher = false)
     {
         var move = ScriptableObject.CreateInstance<ArenaAttackMove>();
@@ -88,13 +105,7 @@ public sealed class CombatScene
         sceneManager.buildConfig = ScriptableObject.CreateInstance<BuildConfig>();
         new GameObject("MusicManager").AddComponent<MusicManager>();
 
-        new GameObject("GameManager").AddComponent<GameManager>().buildConfig = sceneManager.buildConfig;
-        var entities = new GameObject("EntityManager");
-        entities.AddComponent<EntityTunablesComponent>().Tunables.DefaultAttackControl = new EnemyAttackControl();
-        entities.AddComponent<EntityManager>();
-        new GameObject("FeedbackManager").AddComponent<FeedbackManager>();
-        new GameObject("TimeManager").AddComponent<TimeManager>();
-        new GameObject("AudioManager").AddComponent<AudioManager>().sfx = new List<SoundClip>();
+        Managers(sceneManager.buildConfig);
         new GameObject("LevelObjectivesManager").AddComponent<LevelObjectivesManager>();
 
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -121,30 +132,16 @@ public sealed class CombatScene
         gameOverUi.mainMenuButton = Child("MainMenuButton", gameOver.transform).AddComponent<Button>();
         gameOverUi.continueButton = Child("ContinueButton", gameOver.transform).AddComponent<Button>();
 
-        Shuyan = Fighter("Shuyan", "Player", Vector3.zero, 0);
-        var shuyan = Shuyan.AddComponent<Shuyan>();
-        ShuyanCombat = Shuyan.AddComponent<ShuyanCombatController>();
-        Shuyan.AddComponent<ShuyanFocusController>().enabled = false;
-        shuyan.DefaultMaterial = Shuyan.GetComponentInChildren<Renderer>().material;
-        shuyan.LeftHeadHitPoint = shuyan.RightHeadHitPoint = shuyan.LeftLegHitPoint = shuyan.RightLegHitPoint =
-            shuyan.HighBlockPoint = shuyan.LowBlockPoint = shuyan.SpinePoint = shuyan.TrailPoint_LeftHand =
-            shuyan.TrailPoint_RightHand = shuyan.TrailPoint_LeftFoot = shuyan.TrailPoint_RightFoot = Shuyan.transform;
+        Shuyan = Fighter(new GameObject("Shuyan"), "Player", Vector3.zero, 0);
+        ShuyanParts(Shuyan);
+        ShuyanCombat = Shuyan.GetComponent<ShuyanCombatController>();
         ShuyanAnimator = Shuyan.GetComponent<Animator>();
 
-        Enemy = Fighter("Thug", "Enemies", new Vector3(0, 0, enemyDistance), 180);
-        Tunables = Enemy.AddComponent<EnemyTunablesComponent>();
-        EnemyBase = Enemy.AddComponent<EnemyBase>();
-        EnemyBase.EnemyRenderer = Enemy.GetComponentInChildren<Renderer>();
-        EnemyBase.MinimumDifficulty = GameManager.GameDifficulty.Easy;
-        EnemyBase.WaveNumber = 0;
-        EnemyBase.BodyPartPoint_Head = EnemyBase.LeftHandTrailPoint = EnemyBase.RightHandTrailPoint =
-            EnemyBase.LeftFoodTrailPoint = EnemyBase.RightFootTrailPoint = Enemy.transform;
-        EnemyCombat = Enemy.AddComponent<EnemyCombatController>();
-        Enemy.AddComponent<EnemyFocusController>();
-        Enemy.AddComponent<NodeCanvas.Framework.Blackboard>();
-        Enemy.AddComponent<EnemyMotor>();
-        Enemy.AddComponent<EnemyAI>();
-        Tree = Enemy.AddComponent<BehaviourTreeOwner>();
+        Enemy = Fighter(new GameObject("Thug"), "Enemies", new Vector3(0, 0, enemyDistance), 180);
+        EnemyBase = EnemyParts(Enemy, 0);
+        Tunables = Enemy.GetComponent<EnemyTunablesComponent>();
+        EnemyCombat = Enemy.GetComponent<EnemyCombatController>();
+        Tree = Enemy.GetComponent<BehaviourTreeOwner>();
         EnemyAnimator = Enemy.GetComponent<Animator>();
 
         var level = new GameObject("LevelFSM").AddComponent<PlayMakerFSM>();
@@ -155,17 +152,24 @@ public sealed class CombatScene
         level.Fsm.AddState("Lose", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Lose });
     }
 
-    static GameObject Child(string name, Transform parent)
+    // The managers every arena scene holds: the game, entity, feedback, time and audio managers.
+    public static GameManager Managers(BuildConfig config)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
+        var game = new GameObject("GameManager").AddComponent<GameManager>();
+        game.buildConfig = config;
+        var entities = new GameObject("EntityManager");
+        entities.AddComponent<EntityTunablesComponent>().Tunables.DefaultAttackControl = new EnemyAttackControl();
+        entities.AddComponent<EntityManager>();
+        new GameObject("FeedbackManager").AddComponent<FeedbackManager>();
+        new GameObject("TimeManager").AddComponent<TimeManager>();
+        new GameObject("AudioManager").AddComponent<AudioManager>().sfx = new List<SoundClip>();
+        return game;
     }
 
     // A body with what both fighters' Awake reads: animator, rigidbody, capsule, a skinned mesh.
-    static GameObject Fighter(string name, string layer, Vector3 position, float yaw)
+    public static GameObject Fighter(GameObject go, string layer, Vector3 position, float yaw)
     {
-        var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
+        go.layer = LayerMask.NameToLayer(layer);
         go.transform.position = position;
         go.transform.rotation = Quaternion.Euler(0, yaw, 0);
         go.AddComponent<Animator>();
@@ -176,5 +180,37 @@ public sealed class CombatScene
         capsule.center = new Vector3(0, 0.9f, 0);
         Child("Body", go.transform).AddComponent<SkinnedMeshRenderer>().material = new Material(Shader.Find("Toon/Outline"));
         return go;
+    }
+
+    // Shuyan's parts on her body: her controllers (focus off until a duel) and her hit and trail points.
+    public static void ShuyanParts(GameObject go)
+    {
+        var shuyan = go.AddComponent<Shuyan>();
+        go.AddComponent<ShuyanCombatController>();
+        go.AddComponent<ShuyanFocusController>().enabled = false;
+        shuyan.DefaultMaterial = go.GetComponentInChildren<Renderer>().material;
+        shuyan.LeftHeadHitPoint = shuyan.RightHeadHitPoint = shuyan.LeftLegHitPoint = shuyan.RightLegHitPoint =
+            shuyan.HighBlockPoint = shuyan.LowBlockPoint = shuyan.SpinePoint = shuyan.TrailPoint_LeftHand =
+            shuyan.TrailPoint_RightHand = shuyan.TrailPoint_LeftFoot = shuyan.TrailPoint_RightFoot = go.transform;
+    }
+
+    // An enemy's parts on its body, as the scene file or the enemy's prefab holds them: tunables,
+    // EnemyBase of the wave with its points, controllers, AI and behaviour tree.
+    public static EnemyBase EnemyParts(GameObject go, int wave)
+    {
+        go.AddComponent<EnemyTunablesComponent>();
+        var enemy = go.AddComponent<EnemyBase>();
+        enemy.EnemyRenderer = go.GetComponentInChildren<Renderer>();
+        enemy.MinimumDifficulty = GameManager.GameDifficulty.Easy;
+        enemy.WaveNumber = wave;
+        enemy.BodyPartPoint_Head = enemy.LeftHandTrailPoint = enemy.RightHandTrailPoint =
+            enemy.LeftFoodTrailPoint = enemy.RightFootTrailPoint = go.transform;
+        go.AddComponent<EnemyCombatController>();
+        go.AddComponent<EnemyFocusController>();
+        go.AddComponent<NodeCanvas.Framework.Blackboard>();
+        go.AddComponent<EnemyMotor>();
+        go.AddComponent<EnemyAI>();
+        go.AddComponent<BehaviourTreeOwner>();
+        return enemy;
     }
 }

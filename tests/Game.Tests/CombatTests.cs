@@ -28,10 +28,7 @@ public class CombatTests
     {
         using var game = new TestGame(boot: false);
         var scene = CombatScene.Load(game, 1.2f, s => s.Tunables.NormalTunables.MaxHealth = 40);
-        int deaths = 0;
-        EventManager.EventListenerDelegate<EnemyDeathTypeEvent> onDeath = e => deaths++;
-        EventManager.Instance.AddListener(onDeath);
-        try
+        TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
         {
             scene.Tap();
             Assert.True(scene.ShuyanAnimator.GetBool("LightAttack"));
@@ -44,13 +41,12 @@ public class CombatTests
             scene.ShuyanStrikes(CombatScene.Move(25, finisher: true));
             Assert.True(scene.EnemyBase.isDead());
             Assert.True(scene.EnemyAnimator.GetBool("Death"));
-            Assert.Equal(1, deaths);
+            Assert.Equal(1, deaths.Count);
             // The death clip's closing event hands the kill to the EntityManager, which clears the body.
             scene.EnemyBase.EnemyDiedFinished();
             game.Host.Wait(7.1f);
             Assert.True(scene.Enemy == null);
-        }
-        finally { EventManager.Instance.RemoveListener(onDeath); }
+        });
     }
 
     [Fact]
@@ -92,10 +88,7 @@ public class CombatTests
     {
         using var game = new TestGame(boot: false);
         var scene = CombatScene.Load(game, 1.2f);
-        int blocks = 0;
-        EventManager.EventListenerDelegate<ArenaShuyanBlockResult> onBlock = e => blocks++;
-        EventManager.Instance.AddListener(onBlock);
-        try
+        TestGame.Listening<ArenaShuyanBlockResult>(blocks =>
         {
             // The right button held on the arena blocks; the block clip's curve marks the pose.
             Input.SetMouse(Vector3.zero, 1, true);
@@ -105,15 +98,14 @@ public class CombatTests
             var move = CombatScene.Move(40);
             move.StaminaDamage = 60;
             scene.EnemyStrikes(move);
-            Assert.Equal((250f, 40f, 1), (scene.ShuyanHealth.value, scene.ShuyanStamina.value, blocks));
+            Assert.Equal((250f, 40f, 1), (scene.ShuyanHealth.value, scene.ShuyanStamina.value, blocks.Count));
             move.BreakBlock = true;
             scene.EnemyStrikes(move);
-            Assert.Equal((210f, 0f, 1), (scene.ShuyanHealth.value, scene.ShuyanStamina.value, blocks));
+            Assert.Equal((210f, 0f, 1), (scene.ShuyanHealth.value, scene.ShuyanStamina.value, blocks.Count));
             move.BreakBlock = false;
             scene.EnemyStrikes(move);
-            Assert.Equal((170f, 1), (scene.ShuyanHealth.value, blocks));
-        }
-        finally { EventManager.Instance.RemoveListener(onBlock); }
+            Assert.Equal((170f, 1), (scene.ShuyanHealth.value, blocks.Count));
+        });
     }
 
     [Fact]

@@ -258,9 +258,7 @@ public class EnemyAITests
             var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
             ui.FocusInput = new GameObject("FocusInput");
             ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
-            var gm = Object.FindObjectOfType<GameManager>();
-            gm.GameMode = GameManager.GameModes.Focus;
-            gm.StartFocusWithThisEnemy = s.EnemyBase;
+            s.OpensInFocus();
             s.Enemy.GetComponent<EnemyFocusController>().Volley = 1;
             s.Tunables.NormalTunables.FocusAttackDecisions = new[]
             {
@@ -438,10 +436,7 @@ public class EnemyAITests
         Assert.Equal((70f, false), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
         Blow(scene, Hard(60, 150));
         Assert.Equal((40f, true), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
-        game.Host.Wait(4.9f);
-        Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
-        game.Host.Wait(0.2f);
-        Assert.False(scene.EnemyAnimator.GetBool("Knockdown"));
+        game.FlagTurns(scene.EnemyAnimator, "Knockdown", false, 4.9f);
         scene.EnemyCombat.GetUpFromKnockdown();
         Blow(scene, Hard(100));
         game.Host.Frame();

@@ -3,6 +3,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 using Object = UnityEngine.Object;
 
 // The focus pieces FocusTests leaves out: the multi-tap circle, the multi-circle, the offensive
@@ -15,42 +16,25 @@ public class FocusElementsTests
     // multi-tap circle and the multi-circle's four circles, each a button the inspector wires.
     static Focus InFocus(CombatScene s)
     {
-        var gm = Object.FindObjectOfType<GameManager>();
-        gm.GameMode = GameManager.GameModes.Focus;
-        gm.StartFocusWithThisEnemy = s.EnemyBase;
+        s.OpensInFocus();
         var f = new Focus(s);
-        var tap = f.Ui.MultiTapCircle = Focus.Child("MultiTapCircle", f.Ui.transform, false).AddComponent<FocusMultiTapCircleUIElement>();
+        var tap = f.Ui.MultiTapCircle = Child("MultiTapCircle", f.Ui.transform, false).AddComponent<FocusMultiTapCircleUIElement>();
         tap.UIRectTransform = tap.gameObject.AddComponent<RectTransform>();
         tap.gameObject.AddComponent<Button>().onClick.AddListener(tap.CicleClicked);
-        var multi = f.Ui.MultiCircle = Focus.Child("MultiCircle", f.Ui.transform, false).AddComponent<FocusMultiCircleUIElement>();
+        var multi = f.Ui.MultiCircle = Child("MultiCircle", f.Ui.transform, false).AddComponent<FocusMultiCircleUIElement>();
         multi.multiCircleObjs = new RectTransform[4];
         for (int i = 0; i < 4; i++)
         {
-            var circle = Focus.Child("Circle" + i, multi.transform, false);
+            var circle = Child("Circle" + i, multi.transform, false);
             multi.multiCircleObjs[i] = circle.AddComponent<RectTransform>();
             circle.AddComponent<Button>().onClick.AddListener(multi.MultiCircleClicked);
         }
         // The chest point, which the multi-circle's circles gather round.
-        s.EnemyBase.BodyPartPoint_Chest = Focus.Child("Chest", s.Enemy.transform).transform;
+        s.EnemyBase.BodyPartPoint_Chest = Child("Chest", s.Enemy.transform).transform;
         s.EnemyBase.BodyPartPoint_Chest.localPosition = new Vector3(0, 1.2f, 1);
         f.Enemy.DisableFocusAI = true;
         f.Bar.FocusSlider.maxValue = f.Bar.FrenzySlider.maxValue = 100;
         return f;
-    }
-
-    static FocusTechniqueAttack Move(FocusTechniqueAttack.VisualTypes visual, float damage)
-    {
-        var move = ScriptableObject.CreateInstance<FocusTechniqueAttack>();
-        (move.VisualType, move.Damage) = (visual, damage);
-        return move;
-    }
-
-    // The focus meter fills and lights; its button starts Multi Punch.
-    static void Technique(TestGame game, Focus f)
-    {
-        f.Shuyan.AddToFocus(100);
-        game.Host.Frame();
-        game.Host.Execute("click FocusMeterUI");
     }
 
     static FsmEvent E(string name) { return new FsmEvent(name); }
@@ -103,8 +87,8 @@ public class FocusElementsTests
         using var game = new TestGame(boot: false);
         Focus f = null;
         var scene = CombatScene.Load(game, 1.2f, s => f = InFocus(s));
-        Technique(game, f);
-        f.Shuyan.TechniqueAttackStart(Move(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
+        f.Technique(game);
+        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
         game.Host.Wait(0.2f);
         Assert.Equal(-0.35f, scene.ShuyanAnimator.GetFloat("AnimationSpeed"));
         for (int i = 0; i < 14; i++)
@@ -117,9 +101,9 @@ public class FocusElementsTests
         Assert.Equal((null, 70f), (Host.FindActive("MultiTapCircle"), scene.EnemyBase.GetCurrentHealth()));
 
         // A tap-circle move between, then the next multi-tap.
-        f.Shuyan.TechniqueAttackStart(Move(FocusTechniqueAttack.VisualTypes.TapCircle, 0));
+        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 0));
         game.Host.Execute("click TapCircle");
-        f.Shuyan.TechniqueAttackStart(Move(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
+        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
         for (int i = 0; i < 14; i++) game.Host.Execute("click MultiTapCircle");
         game.Host.Wait(4f);
         Assert.Equal((null, true, 70f), (Host.FindActive("MultiTapCircle"), scene.ShuyanAnimator.GetBool("SeqTechInterrupt"), scene.EnemyBase.GetCurrentHealth()));
@@ -133,8 +117,8 @@ public class FocusElementsTests
         using var game = new TestGame(boot: false);
         Focus f = null;
         var scene = CombatScene.Load(game, 1.2f, s => f = InFocus(s));
-        Technique(game, f);
-        f.Shuyan.TechniqueAttackStart(Move(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
+        f.Technique(game);
+        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
         Assert.Equal((true, false, 0.01f), (Host.FindActive("Circle0") != null, Host.FindActive("Circle1") != null, Time.timeScale));
         game.Host.Execute("click Circle0");
         Assert.NotNull(Host.FindActive("Circle1"));
@@ -146,7 +130,7 @@ public class FocusElementsTests
         game.Host.Execute("click Circle3");
         Assert.Equal((null, 1f, 70f), (Host.FindActive("MultiCircle"), Time.timeScale, scene.EnemyBase.GetCurrentHealth()));
 
-        f.Shuyan.TechniqueAttackStart(Move(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
+        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
         game.Host.Execute("click Circle0");
         game.Host.Wait(2.5f);
         Assert.Null(Host.FindActive("MultiCircle"));
@@ -396,9 +380,6 @@ public class FocusElementsTests
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
         Assert.Equal((1f, false), (Time.timeScale, scene.EnemyAnimator.GetBool("FocusAttack")));
-        game.Host.Wait(0.4f);
-        Assert.False(scene.EnemyAnimator.GetBool("FocusAttack"));
-        game.Host.Wait(0.2f);
-        Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
+        game.FlagTurns(scene.EnemyAnimator, "FocusAttack", true, 0.4f);
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static TestGame;
 
 // The focus part of CombatScene (FocusTests, FocusElementsTests), as a level's scene file holds
 // it: the focus managers, the following camera, the focus HUD and interface (tap circle, swipe
@@ -15,12 +16,36 @@ public sealed class Focus
 
     public Focus(CombatScene s)
     {
-        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
-        new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
+        var (hud, ui) = Parts(s);
+        Ui = ui;
         // The transitions' auras, prefabs the feedback manager spawns on Shuyan.
         var feedback = Object.FindObjectOfType<FeedbackManager>();
         feedback.FocusLoop = EngineHost.CreatePrefab("FocusLoop");
         feedback.FrenzyLoop = EngineHost.CreatePrefab("FrenzyLoop");
+        hud.EnemyPowerImage = Child("EnemyPower", hud.transform, false).AddComponent<Image>();
+        ui.TapCircle = Child("TapCircle", ui.transform, false).AddComponent<FocusTapCircleUIElement>();
+        ui.TapCircle.UIRectTransform = ui.TapCircle.gameObject.AddComponent<RectTransform>();
+        ui.TapCircle.gameObject.AddComponent<Button>().onClick.AddListener(ui.TapCircleClicked);
+        ui.SwipeArrow = Child("SwipeArrow", ui.transform, false).AddComponent<FocusArrowUIElement>();
+        ui.SwipeArrow.HardArrowImage = Child("HardArrow", ui.SwipeArrow.transform).AddComponent<Image>();
+        ui.SwipeArrow.SoftArrowImage = Child("SoftArrow", ui.SwipeArrow.transform).AddComponent<Image>();
+
+        Bar = ui.FocusBar;
+        Hero = s.Shuyan.GetComponent<Shuyan>();
+        Hero.FocusGain = Hero.FrenzyGain = true;
+        Shuyan = s.Shuyan.GetComponent<ShuyanFocusController>();
+        Shuyan.MultiPunchEnabled = true;
+        Enemy = s.Enemy.GetComponent<EnemyFocusController>();
+    }
+
+    // What every focus scene holds (a training scene too): the focus managers, the following
+    // camera, the focus HUD with the enemy's health bar, the focus interface with its full-screen
+    // input and the meter (sliders, unlit glows, its button), which sits on the HUD in both modes.
+    // The enemy fights one volley.
+    public static (FocusHUDController, FocusInterfaceManager) Parts(CombatScene s)
+    {
+        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
+        new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
         var cam = GameObject.Find("Main Camera");
         var follow = cam.AddComponent<FollowCamera>();
         var shake = follow.CameraShake = cam.AddComponent<CameraShake>();
@@ -32,40 +57,35 @@ public sealed class Focus
         hud.EnemyHealthBarRef = Child("EnemyHealthBar", hud.transform);
         hud.EnemyHealthBarRef.AddComponent<Slider>();
         hud.EnemyHealthBarRef.AddComponent<EnemyHealthBar>();
-        hud.EnemyPowerImage = Child("EnemyPower", hud.transform, false).AddComponent<Image>();
         new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
-        var ui = Ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
+        var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
         ui.FocusInput = Child("FocusInput", ui.transform);
         ui.FocusInput.AddComponent<FocusInput>();
-        ui.TapCircle = Child("TapCircle", ui.transform, false).AddComponent<FocusTapCircleUIElement>();
-        ui.TapCircle.UIRectTransform = ui.TapCircle.gameObject.AddComponent<RectTransform>();
-        ui.TapCircle.gameObject.AddComponent<Button>().onClick.AddListener(ui.TapCircleClicked);
-        ui.SwipeArrow = Child("SwipeArrow", ui.transform, false).AddComponent<FocusArrowUIElement>();
-        ui.SwipeArrow.HardArrowImage = Child("HardArrow", ui.SwipeArrow.transform).AddComponent<Image>();
-        ui.SwipeArrow.SoftArrowImage = Child("SoftArrow", ui.SwipeArrow.transform).AddComponent<Image>();
-
-        // The meter sits on the HUD in both modes.
-        Bar = ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
-        Bar.FocusSlider = Child("FocusSlider", Bar.transform).AddComponent<Slider>();
-        Bar.FrenzySlider = Child("FrenzySlider", Bar.transform).AddComponent<Slider>();
-        Bar.ResourceButton = Child("FocusMeterUI", Bar.transform).AddComponent<Button>();
-        Bar.ResourceButton.onClick.AddListener(Bar.ResourceButtonClicked);
-        Bar.FocusMeterGlow = Child("FocusMeterGlow", Bar.transform, false);
-        Bar.FrenzyMeterGlow = Child("FrenzyMeterGlow", Bar.transform, false);
-
-        Hero = s.Shuyan.GetComponent<Shuyan>();
-        Hero.FocusGain = Hero.FrenzyGain = true;
-        Shuyan = s.Shuyan.GetComponent<ShuyanFocusController>();
-        Shuyan.MultiPunchEnabled = true;
-        Enemy = s.Enemy.GetComponent<EnemyFocusController>();
-        Enemy.Volley = 1;
+        var bar = ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
+        bar.FocusSlider = Child("FocusSlider", bar.transform).AddComponent<Slider>();
+        bar.FrenzySlider = Child("FrenzySlider", bar.transform).AddComponent<Slider>();
+        bar.ResourceButton = Button("FocusMeterUI", bar.transform, bar.ResourceButtonClicked);
+        bar.FocusMeterGlow = Child("FocusMeterGlow", bar.transform, false);
+        bar.FrenzyMeterGlow = Child("FrenzyMeterGlow", bar.transform, false);
+        s.Enemy.GetComponent<EnemyFocusController>().Volley = 1;
+        return (hud, ui);
     }
 
-    public static GameObject Child(string name, Transform parent, bool active = true)
+    // A move of a technique, as the technique clip's event names it: its UI element, its damage.
+    public static FocusTechniqueAttack TechniqueMove(FocusTechniqueAttack.VisualTypes visual, float damage, bool last = false)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.SetActive(active);
-        return go;
+        var move = ScriptableObject.CreateInstance<FocusTechniqueAttack>();
+        move.VisualType = visual;
+        move.Damage = damage;
+        move.LastAttack = last;
+        return move;
+    }
+
+    // The focus meter fills and lights; its button starts the technique (Multi Punch).
+    public void Technique(TestGame game)
+    {
+        Shuyan.AddToFocus(100);
+        game.Host.Frame();
+        game.Host.Execute("click FocusMeterUI");
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Events;
 using GameStart;
 using HutongGames.PlayMaker;
@@ -14,9 +13,7 @@ public class FocusTests
     // A level that opens in focus against the scene's enemy (GameManager's inspector values).
     static Focus StartInFocus(CombatScene s)
     {
-        var gm = Object.FindObjectOfType<GameManager>();
-        gm.GameMode = GameManager.GameModes.Focus;
-        gm.StartFocusWithThisEnemy = s.EnemyBase;
+        s.OpensInFocus();
         return new Focus(s);
     }
 
@@ -46,15 +43,6 @@ public class FocusTests
         decision.AttackPatterns.Add(pattern);
         s.Tunables.NormalTunables.FocusAttackDecisions = new[] { decision };
         return pattern;
-    }
-
-    static FocusTechniqueAttack TechniqueMove(FocusTechniqueAttack.VisualTypes visual, float damage, bool last = false)
-    {
-        var move = ScriptableObject.CreateInstance<FocusTechniqueAttack>();
-        move.VisualType = visual;
-        move.Damage = damage;
-        move.LastAttack = last;
-        return move;
     }
 
     // A tap on the focus screen's lower half in her focus idle (whose clip's curve allows
@@ -160,10 +148,7 @@ public class FocusTests
             f = new Focus(s);
             s.EnemyBase.EnemyDeathType = EnemyBase.EnemyDeathTypes.Finisher;
         });
-        var deaths = new List<bool>();
-        EventManager.EventListenerDelegate<EnemyDeathTypeEvent> onDeath = e => deaths.Add(e.SoftDeathType);
-        EventManager.Instance.AddListener(onDeath);
-        try
+        TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
         {
             // The focus meter fills (as her greets fill it) and lights; its button arms the soft
             // transition, and her next tap on the enemy switches to focus straight into a focus
@@ -180,21 +165,20 @@ public class FocusTests
 
             // The technique clip's events name each move: a tap circle on the head, then the last
             // move behind a swipe arrow pointing left. The focus HUD's bar follows the health.
-            f.Shuyan.TechniqueAttackStart(TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 30));
+            f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 30));
             game.Host.Execute("click TapCircle");
             Assert.Equal(70f, Host.FindActive("EnemyHealthBar").GetComponent<Slider>().value);
-            f.Shuyan.TechniqueAttackStart(TechniqueMove(FocusTechniqueAttack.VisualTypes.SwipeArrow, 70, last: true));
+            f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.SwipeArrow, 70, last: true));
             game.Host.Execute("press SwipeArrow");
             game.Host.Execute("drag SwipeArrow -400 0");
             Assert.True(f.Enemy.isDead() && scene.EnemyBase.GetCurrentHealth() == 0 && !f.Bar.isFocusRunActive());
             Assert.True(scene.EnemyAnimator.GetBool("SeqFinisher"));
-            Assert.Equal(new[] { true }, deaths);
+            Assert.Equal(new[] { true }, deaths.ConvertAll(e => e.SoftDeathType));
 
             // The death clip's closing event ends the duel.
             scene.EnemyBase.EnemyDiedFinished();
             Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
-        }
-        finally { EventManager.Instance.RemoveListener(onDeath); }
+        });
     }
 
     [Fact]
@@ -207,18 +191,13 @@ public class FocusTests
             f = StartInFocus(s);
             f.Enemy.DisableFocusAI = true;
         });
-        var deaths = new List<bool>();
-        EventManager.EventListenerDelegate<EnemyDeathTypeEvent> onDeath = e => deaths.Add(e.SoftDeathType);
-        EventManager.Instance.AddListener(onDeath);
-        try
+        TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
         {
             // In focus, the lit meter's button starts the technique at once; a move of it that
             // would kill interrupts it instead: no element, no damage, the run over.
-            f.Shuyan.AddToFocus(100);
-            game.Host.Frame();
-            game.Host.Execute("click FocusMeterUI");
+            f.Technique(game);
             Assert.True(f.Hero.isInSequence());
-            f.Shuyan.TechniqueAttackStart(TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 100, last: true));
+            f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 100, last: true));
             Assert.True(!Host.FindActive("TapCircle") && scene.ShuyanAnimator.GetBool("SeqTechInterrupt"));
             Assert.Equal((100f, false), (scene.EnemyBase.GetCurrentHealth(), f.Bar.isFocusRunActive()));
 
@@ -227,9 +206,8 @@ public class FocusTests
             Assert.True(f.Enemy.isDead() && !scene.EnemyBase.isDead());
             game.Host.Wait(0.75f);
             Assert.True(scene.EnemyBase.isDead() && scene.EnemyAnimator.GetBool("Death"));
-            Assert.Equal(new[] { false }, deaths);
-        }
-        finally { EventManager.Instance.RemoveListener(onDeath); }
+            Assert.Equal(new[] { false }, deaths.ConvertAll(e => e.SoftDeathType));
+        });
     }
 
     [Fact]

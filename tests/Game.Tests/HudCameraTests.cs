@@ -3,6 +3,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // The arena HUD, its feedback and the cameras, on CombatScene. As in CombatTests, a test plays
 // what the engine would call from Animator data at the point it names.
@@ -29,13 +30,6 @@ public class HudCameraTests
         text.animatedTextObject = Child("Text", go.transform).AddComponent<Text>();
         text.animatedTextObject.gameObject.AddComponent<Outline>();
         text.animateScaleCurve = new AnimationCurve();
-        return go;
-    }
-
-    static GameObject Child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
         return go;
     }
 
@@ -336,9 +330,7 @@ public class HudCameraTests
     // the camera rig and the focus HUD's combo panel: five step slots, each with done and to-do marks.
     static FeedbackComboUI Focus(CombatScene s)
     {
-        var gm = Object.FindObjectOfType<GameManager>();
-        gm.GameMode = GameManager.GameModes.Focus;
-        gm.StartFocusWithThisEnemy = s.EnemyBase;
+        s.OpensInFocus();
         new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
         new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
         var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
@@ -505,9 +497,7 @@ public class HudCameraTests
     public void TheHealthBarSpansTheUpgradedMaximum()
     {
         using var game = new TestGame(boot: false);
-        var save = new PlayerDataManager("SAVE_GAME_SLOT_{0}");
-        save.GetEpisode(1).ShuyanSaveParameters.upgradeLevel = (int)UpgradeSystem.UpgradesList.TranquilBody;
-        save.SaveActiveGame();
+        CombatScene.SaveUpgrades(UpgradeSystem.UpgradesList.TranquilBody);
         var scene = CombatScene.Load(game, 1.2f);
         game.Host.Frame();
         Assert.Equal((300f, 300f), (scene.ShuyanHealth.maxValue, scene.ShuyanHealth.value));

@@ -217,10 +217,7 @@ public class InteractableTests
         game.Host.Wait(0.2f);
         Assert.True(door.GetBool("OpenDoorTrigger"));
         scene.Enemy.transform.position = new Vector3(0, 0, 8);
-        game.Host.Wait(1.7f);
-        Assert.False(door.GetBool("CloseDoorTrigger"));
-        game.Host.Wait(0.4f);
-        Assert.True(door.GetBool("CloseDoorTrigger"));
+        game.FlagTurns(door, "CloseDoorTrigger", true, 1.7f, 0.4f);
     }
 
     [Fact]
@@ -236,15 +233,9 @@ public class InteractableTests
             spikes = trap.gameObject.AddComponent<Animator>();
         });
         scene.Shuyan.transform.position = new Vector3(0, 0, 3);
-        game.Host.Wait(0.4f);
-        Assert.False(spikes.GetBool("Active"));
-        game.Host.Wait(0.2f);
-        Assert.True(spikes.GetBool("Active"));
+        game.FlagTurns(spikes, "Active", true, 0.4f);
         scene.Shuyan.transform.position = Vector3.zero;
-        game.Host.Wait(0.9f);
-        Assert.True(spikes.GetBool("Active"));
-        game.Host.Wait(0.2f);
-        Assert.False(spikes.GetBool("Active"));
+        game.FlagTurns(spikes, "Active", false, 0.9f);
     }
 
     // The cloud is off for its first half second, then on. Inside, Shuyan is poisoned (3 a second,
@@ -423,9 +414,7 @@ public class InteractableTests
     public void GuardianTakesATenthOffAnEnemysBlow()
     {
         using var game = new TestGame(boot: false);
-        var save = new PlayerDataManager("SAVE_GAME_SLOT_{0}");
-        save.GetEpisode(1).ShuyanSaveParameters.upgradeLevel = (int)UpgradeSystem.UpgradesList.Guardian;
-        save.SaveActiveGame();
+        CombatScene.SaveUpgrades(UpgradeSystem.UpgradesList.Guardian);
         var scene = CombatScene.Load(game, 1.2f);
         scene.EnemyStrikes(CombatScene.Move(100));
         Assert.Equal(300 - 90, scene.ShuyanHealth.value, 3);

@@ -14,9 +14,7 @@ public class LevelActionTests
 
     static Destructible Crate(string name, Transform parent)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<Destructible>();
+        return TestGame.Child(name, parent).AddComponent<Destructible>();
     }
 
     [Fact]

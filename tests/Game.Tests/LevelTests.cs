@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // A minimal story level built in code, entered from the main menu as the game enters a level
 // (ShuyanSceneManager.LoadCustomScene): GameManager, TimeManager, LevelObjectivesManager, the
@@ -40,31 +41,20 @@ sealed class Level : IDisposable
         var victory = Child("Victory", ui.transform);
         victory.AddComponent<Animator>();   // shown and hidden by its animator, so it stays active
         ui.victoryUIScript = victory.AddComponent<VictoryUI>();
-        var over = Child("GameOver", ui.transform);
-        over.SetActive(false);
-        var gameOver = ui.gameOverUIScript = over.AddComponent<GameOverUI>();
-        gameOver.replayButton = Button("ReplayButton", over.transform, gameOver.ReplayGame);
-        gameOver.mainMenuButton = Button("MainMenuButton", over.transform, gameOver.GoToMainMenu);
-        gameOver.continueButton = Button("ContinueButton", over.transform, gameOver.ContinueGame);
+        GameOver(ui);
 
         build?.Invoke();
         Script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>();
         script(Script.Fsm);
     }
 
-    static GameObject Child(string name, Transform parent)
+    // The game-over screen, hidden, with its buttons wired to its handlers; it shows those it offers.
+    public static void GameOver(InGameUIInterfaceManager ui)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction click)
-    {
-        var button = Child(name, parent).AddComponent<Button>();
-        button.gameObject.SetActive(false);
-        button.onClick.AddListener(click);
-        return button;
+        var over = ui.gameOverUIScript = Child("GameOver", ui.transform, false).AddComponent<GameOverUI>();
+        over.replayButton = Button("ReplayButton", over.transform, over.ReplayGame, false);
+        over.mainMenuButton = Button("MainMenuButton", over.transform, over.GoToMainMenu, false);
+        over.continueButton = Button("ContinueButton", over.transform, over.ContinueGame, false);
     }
 
     public string State => Script.ActiveStateName;

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // A narrative scene built as a scene file holds it (CutsceneViewer, UNarrativeViewer and a panel
 // graph), entered from the menu and played with taps: Panel1 -> Panel2 -> Decider -> Consequence0 |
@@ -16,16 +17,7 @@ public class NarrativeTests
 
     static T Add<T>(string name, Transform parent) where T : Component
     {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
-    }
-
-    static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-    {
-        var button = Add<Button>(name, parent);
-        button.onClick.AddListener(onClick);
-        return button;
+        return Child(name, parent).AddComponent<T>();
     }
 
     static T Panel<T>(string name, Transform parent, string line, params CutscenePanel[] next) where T : CutscenePanel

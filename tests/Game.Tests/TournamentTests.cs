@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 using Trophy = TournamentModeManager.eTrophyColor;
 
 // Tournament mode entered from the main menu once the first story scene is won (through Level).
@@ -77,58 +78,33 @@ sealed class Tournament : IDisposable
         Host.Execute("wait 1");
     }
 
-    static GameObject Node(string name, Transform parent = null, bool active = true)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent, false);
-        go.SetActive(active);
-        return go;
-    }
-
-    static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction click, bool active = false)
-    {
-        var button = Node(name, parent, active).AddComponent<Button>();
-        button.onClick.AddListener(click);
-        return button;
-    }
-
     static void BuildArena(BuildConfig config)
     {
-        var game = new GameObject("GameManager").AddComponent<GameManager>();
-        game.buildConfig = config;
+        var game = CombatScene.Managers(config);
         game.GameMode = GameManager.GameModes.Focus;
         game.tournament = true;
-        var entities = new GameObject("EntityManager");
-        entities.AddComponent<EntityTunablesComponent>().Tunables.DefaultAttackControl = new EnemyAttackControl();
-        entities.AddComponent<EntityManager>();
-        new GameObject("FeedbackManager").AddComponent<FeedbackManager>();
-        new GameObject("TimeManager").AddComponent<TimeManager>();
-        new GameObject("AudioManager").AddComponent<AudioManager>().sfx = new List<SoundClip>();
         new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
         new GameObject("ArenaInputManager").AddComponent<ArenaInputManager>();
         new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
         var focusUi = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
-        focusUi.FocusBar = Node("FocusBar", focusUi.transform).AddComponent<FocusModeBar>();
-        focusUi.FocusInput = Node("FocusTapInput", focusUi.transform);
+        focusUi.FocusBar = Child("FocusBar", focusUi.transform).AddComponent<FocusModeBar>();
+        focusUi.FocusInput = Child("FocusTapInput", focusUi.transform);
         focusUi.FocusInput.AddComponent<FocusInput>();
-        Node("TournamentCamRoot", Node("TournamentPackage").transform);
+        Child("TournamentCamRoot", new GameObject("TournamentPackage").transform);
 
         // The win objective whose enemy slot TournamentModeManager fills each round.
         var objectives = new GameObject("LevelObjectivesManager").AddComponent<LevelObjectivesManager>();
-        var objective = Node("Opponent", objectives.transform).AddComponent<ObjectiveKillEnemiesAndDestroyObjects>();
+        var objective = Child("Opponent", objectives.transform).AddComponent<ObjectiveKillEnemiesAndDestroyObjects>();
         objective.enemiesToKill = new EnemyBase[1];
         objectives.winObjectives = new ObjectiveBase[] { objective };
 
         var ui = new GameObject("InGameUI").AddComponent<InGameUIInterfaceManager>();
-        var victory = ui.victoryUIScript = Node("Victory", ui.transform).AddComponent<VictoryUI>();
-        victory.tournamentVictoryWindow = Node("TournamentVictory", victory.transform, false);
-        Button("NextButton", victory.tournamentVictoryWindow.transform, victory.NextButtonPressed, true);
-        var over = ui.gameOverUIScript = Node("GameOver", ui.transform, false).AddComponent<GameOverUI>();
-        over.replayButton = Button("ReplayButton", over.transform, over.ReplayGame);
-        over.mainMenuButton = Button("MainMenuButton", over.transform, over.GoToMainMenu);
-        over.continueButton = Button("ContinueButton", over.transform, over.ContinueGame);
+        var victory = ui.victoryUIScript = Child("Victory", ui.transform).AddComponent<VictoryUI>();
+        victory.tournamentVictoryWindow = Child("TournamentVictory", victory.transform, false);
+        Button("NextButton", victory.tournamentVictoryWindow.transform, victory.NextButtonPressed);
+        Level.GameOver(ui);
 
-        var health = Node("ShuyanHealthBar");
+        var health = new GameObject("ShuyanHealthBar");
         health.AddComponent<Slider>();
         health.AddComponent<ShuyanHealthBar>();
         health.AddComponent<Animator>();
@@ -136,15 +112,8 @@ sealed class Tournament : IDisposable
         shuyan.AddComponent<Animator>();
         shuyan.AddComponent<Rigidbody>();
         shuyan.AddComponent<CapsuleCollider>();
-        var body = Node("Body", shuyan.transform).AddComponent<SkinnedMeshRenderer>();
-        body.material = new Material(Shader.Find("Toon/Outline"));
-        var s = shuyan.AddComponent<Shuyan>();
-        shuyan.AddComponent<ShuyanCombatController>();
-        shuyan.AddComponent<ShuyanFocusController>().enabled = false;
-        s.DefaultMaterial = body.material;
-        s.LeftHeadHitPoint = s.RightHeadHitPoint = s.LeftLegHitPoint = s.RightLegHitPoint = s.HighBlockPoint =
-            s.LowBlockPoint = s.SpinePoint = s.TrailPoint_LeftHand = s.TrailPoint_RightHand =
-            s.TrailPoint_LeftFoot = s.TrailPoint_RightFoot = shuyan.transform;
+        Child("Body", shuyan.transform).AddComponent<SkinnedMeshRenderer>().material = new Material(Shader.Find("Toon/Outline"));
+        CombatScene.ShuyanParts(shuyan);
 
         var script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>().Fsm;
         script.AddState("Menu", new WaitForEvent { eventToListen = "MenuComplete", eventToTrigger = new FsmEvent("GO") })
@@ -164,15 +133,15 @@ sealed class Tournament : IDisposable
         manager.enemyList = enemies;
         manager.levels = new List<string> { Arena };
         manager.MenuMusic = manager.Music = manager.Music2 = manager.Victory = manager.Defeat = new AudioClip { name = "Music" };
-        var menu = Node("TournamentMenu", manager.transform).AddComponent<TournamentModeMenu>();
-        menu.ladder = Node("Ladder", menu.transform).AddComponent<TournamentLadder>();
+        var menu = Child("TournamentMenu", manager.transform).AddComponent<TournamentModeMenu>();
+        menu.ladder = Child("Ladder", menu.transform).AddComponent<TournamentLadder>();
         menu.ladder.gameObject.AddComponent<RectTransform>();
         Ladder = Ladder ?? menu.ladder;   // the first manager's: a later scene's copy destroys itself
         var profile = EngineHost.CreatePrefab("EnemyProfile");
         profile.AddComponent<RectTransform>();
         profile.AddComponent<Animator>();
-        Node("Profile", profile.transform).AddComponent<Image>();
-        Node("Text", profile.transform).AddComponent<Text>();
+        Child("Profile", profile.transform).AddComponent<Image>();
+        Child("Text", profile.transform).AddComponent<Text>();
         menu.ladder.ProfilePrefab = profile;
     }
 }

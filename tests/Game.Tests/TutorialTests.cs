@@ -4,6 +4,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // Tutorial levels on CombatScene: the lesson scripts as PlayMaker FSMs built in code (as in
 // LevelTests) beside the tutorial UI a training scene holds, and the training dummy. As in
@@ -12,13 +13,6 @@ using Xunit;
 public class TutorialTests
 {
     static FsmEvent E(string name) { return new FsmEvent(name); }
-
-    static GameObject Child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
 
     // The arena scene with the tutorial canvas (TutorialUIController with its text box, info icon,
     // dark overlay and drill timer) and the lesson script, written by script.
@@ -267,43 +261,18 @@ public class TutorialTests
         Assert.Equal(lesson, fsm.ActiveStateName);
     }
 
-    // The focus part of a training scene, as FocusTests builds it: the focus managers, the
-    // following camera, the focus HUD with its input prompts, the focus interface with its screen
-    // input and the resource meter (focus and frenzy sliders, their glows, the meter button and
-    // the Inner Healing button, wired by the inspector to their handlers).
+    // The focus part of a training scene (Focus.Parts), with the focus HUD's input prompts and the
+    // meter's Inner Healing button, wired by the inspector to its handler.
     static FocusModeBar FocusHud(CombatScene s)
     {
-        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
-        new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-        var cam = GameObject.Find("Main Camera");
-        var follow = cam.AddComponent<FollowCamera>();
-        var shake = follow.CameraShake = cam.AddComponent<CameraShake>();
-        shake.xCurve = shake.yCurve = new AnimationCurve[0];
-        follow.ArenaTargetOffset = s.Enemy.transform.position;
-        var hud = new GameObject("FocusHUD").AddComponent<FocusHUDController>();
-        hud.EnemyHealthBarRef = Child("EnemyHealthBar", hud.transform);
-        hud.EnemyHealthBarRef.AddComponent<Slider>();
-        hud.EnemyHealthBarRef.AddComponent<EnemyHealthBar>();
+        var (hud, ui) = Focus.Parts(s);
         hud.BlockUIText = Child("BlockUI", hud.transform).AddComponent<Text>();
         hud.AttackLowUIText = Child("AttackLowUI", hud.transform).AddComponent<Text>();
         (hud.BlockUI = hud.BlockUIText.gameObject).SetActive(false);
         (hud.AttackLowUI = hud.AttackLowUIText.gameObject).SetActive(false);
-        new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
-        var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
-        ui.FocusInput = Child("FocusInput", ui.transform);
-        ui.FocusInput.AddComponent<FocusInput>();
-        var bar = ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
-        bar.FocusSlider = Child("FocusSlider", bar.transform).AddComponent<Slider>();
-        bar.FrenzySlider = Child("FrenzySlider", bar.transform).AddComponent<Slider>();
+        var bar = ui.FocusBar;
         bar.FocusSlider.maxValue = bar.FrenzySlider.maxValue = 100;
-        bar.ResourceButton = Child("FocusMeterUI", bar.transform).AddComponent<Button>();
-        bar.ResourceButton.onClick.AddListener(bar.ResourceButtonClicked);
-        bar.InnerHealingButton = Child("InnerHealingButton", bar.transform);
-        bar.InnerHealingButton.AddComponent<Button>().onClick.AddListener(bar.InnerHealingButtonClicked);
-        bar.FocusMeterGlow = Child("FocusMeterGlow", bar.transform);
-        bar.FrenzyMeterGlow = Child("FrenzyMeterGlow", bar.transform);
-        foreach (var off in new[] { bar.InnerHealingButton, bar.FocusMeterGlow, bar.FrenzyMeterGlow }) off.SetActive(false);
-        s.Enemy.GetComponent<EnemyFocusController>().Volley = 1;
+        bar.InnerHealingButton = Button("InnerHealingButton", bar.transform, bar.InnerHealingButtonClicked, false).gameObject;
         return bar;
     }
 
@@ -348,9 +317,7 @@ public class TutorialTests
         var (scene, fsm) = Lesson(game, (s, fsm) =>
         {
             FocusHud(s);
-            var gm = UnityEngine.Object.FindObjectOfType<GameManager>();
-            gm.GameMode = GameManager.GameModes.Focus;
-            gm.StartFocusWithThisEnemy = s.EnemyBase;
+            s.OpensInFocus();
             var enemies = new[] { s.EnemyBase };
             fsm.AddState("Tap", new ToggleEnemyFocusAI { enemies = enemies }, new ToggleHardCombos { Combo_LLHHH_Enabled = true },
                 new ToggleResourceGain { frenzyGain = true }, new SetFrenzyValue { SetFrenzyTo = 50 },
@@ -463,18 +430,13 @@ public class TutorialTests
             dummy = go.AddComponent<DummyFighterController>();
             dummy.CooldownAfterPatternMin = dummy.CooldownAfterPatternMax = 3;
         });
-        game.Host.Wait(1.9f);
-        Assert.False(animator.GetBool("FocusAttack"));
-        game.Host.Wait(0.2f);
-        Assert.Equal((true, (int)FocusAttackTypes.Thug_Hook_HeadLeft), (animator.GetBool("FocusAttack"), animator.GetInteger("FocusAttackNo")));
+        game.FlagTurns(animator, "FocusAttack", true, 1.9f);
+        Assert.Equal((int)FocusAttackTypes.Thug_Hook_HeadLeft, animator.GetInteger("FocusAttackNo"));
         // The attack clip's events (start, hit), then the idle state's.
         dummy.FocusAttackStarted(ScriptableObject.CreateInstance<FocusAttackMove>());
         dummy.FocusAttackHit();
         dummy.ReturnedToIdle();
-        game.Host.Wait(2.9f);
-        Assert.False(animator.GetBool("FocusAttack"));
-        game.Host.Wait(0.2f);
-        Assert.True(animator.GetBool("FocusAttack"));
+        game.FlagTurns(animator, "FocusAttack", true, 2.9f);
     }
 
     // A hint shown again after the game was paused during its first showing shows for its

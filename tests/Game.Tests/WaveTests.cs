@@ -2,7 +2,6 @@ using System;
 using Events;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
-using NodeCanvas.BehaviourTrees;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -12,31 +11,8 @@ static class Enemies
 {
     public static EnemyBase Prefab(string name, int wave)
     {
-        var go = EngineHost.CreatePrefab(name);
-        go.layer = LayerMask.NameToLayer("Enemies");
-        go.AddComponent<Animator>();
-        go.AddComponent<Rigidbody>();
-        var capsule = go.AddComponent<CapsuleCollider>();
-        capsule.radius = 0.3f;
-        capsule.height = 1.8f;
-        capsule.center = new Vector3(0, 0.9f, 0);
-        var body = new GameObject("Body");
-        body.transform.SetParent(go.transform, false);
-        body.AddComponent<SkinnedMeshRenderer>().material = new Material(Shader.Find("Toon/Outline"));
-        go.AddComponent<EnemyTunablesComponent>();
-        var enemy = go.AddComponent<EnemyBase>();
-        enemy.EnemyRenderer = body.GetComponent<Renderer>();
-        enemy.MinimumDifficulty = GameManager.GameDifficulty.Easy;
-        enemy.WaveNumber = wave;
-        enemy.BodyPartPoint_Head = enemy.LeftHandTrailPoint = enemy.RightHandTrailPoint =
-            enemy.LeftFoodTrailPoint = enemy.RightFootTrailPoint = go.transform;
-        go.AddComponent<EnemyCombatController>();
-        go.AddComponent<EnemyFocusController>();
-        go.AddComponent<NodeCanvas.Framework.Blackboard>();
-        go.AddComponent<EnemyMotor>();
-        go.AddComponent<EnemyAI>();
-        go.AddComponent<BehaviourTreeOwner>();
-        return enemy;
+        var go = CombatScene.Fighter(EngineHost.CreatePrefab(name), "Enemies", Vector3.zero, 0);
+        return CombatScene.EnemyParts(go, wave);
     }
 }
 
@@ -161,17 +137,13 @@ public class WaveTests
                 .AddTransition("NONE", "Cleared");
             script.Fsm.AddState("Cleared");
         });
-        int deaths = 0;
-        EventManager.EventListenerDelegate<EnemyDeathTypeEvent> onDeath = e => deaths++;
-        EventManager.Instance.AddListener(onDeath);
-        try
+        TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
         {
             Sweep(scene);
             game.Host.Wait(0.5f);
-            Assert.Equal(2, deaths);
+            Assert.Equal(2, deaths.Count);
             Assert.Equal("Count", script.ActiveStateName);
             Assert.Equal(2, EntityManager.Instance.GetActiveEnemies().FindAll(e => !e.isDead()).Count);
-        }
-        finally { EventManager.Instance.RemoveListener(onDeath); }
+        });
     }
 }
