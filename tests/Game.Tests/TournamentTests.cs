@@ -80,7 +80,7 @@ sealed class Tournament : IDisposable
 
     static void BuildArena(BuildConfig config)
     {
-        var game = CombatScene.Managers(config);
+        var game = LevelParts.Managers(config);
         game.GameMode = GameManager.GameModes.Focus;
         game.tournament = true;
         new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
@@ -113,7 +113,7 @@ sealed class Tournament : IDisposable
         shuyan.AddComponent<Rigidbody>();
         shuyan.AddComponent<CapsuleCollider>();
         Child("Body", shuyan.transform).AddComponent<SkinnedMeshRenderer>().material = new Material(Shader.Find("Toon/Outline"));
-        CombatScene.ShuyanParts(shuyan);
+        LevelParts.ShuyanParts(shuyan);
 
         var script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>().Fsm;
         script.AddState("Menu", new WaitForEvent { eventToListen = "MenuComplete", eventToTrigger = new FsmEvent("GO") })

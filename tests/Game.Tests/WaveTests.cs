@@ -1,5 +1,6 @@
 using System;
 using Events;
+using GameStart;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -11,8 +12,8 @@ static class Enemies
 {
     public static EnemyBase Prefab(string name, int wave)
     {
-        var go = CombatScene.Fighter(EngineHost.CreatePrefab(name), "Enemies", Vector3.zero, 0);
-        return CombatScene.EnemyParts(go, wave);
+        var go = LevelParts.Fighter(EngineHost.CreatePrefab(name), "Enemies", Vector3.zero, 0);
+        return LevelParts.EnemyParts(go, wave);
     }
 }
 
