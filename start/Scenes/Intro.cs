@@ -94,7 +94,8 @@ namespace GameStart
             return menu;
         }
 
-        // The modes stay locked until the first story scene is done (the popups: "Finish the story").
+        // The modes stay locked until episode 1's last scene, the narrative after its fights, is done
+        // (the popups: "Finish the story").
         static void Lock(Button button)
         {
             var lockUntil = button.gameObject.AddComponent<LockUntil>();
@@ -103,7 +104,7 @@ namespace GameStart
             lockUntil.label = button.GetComponentInChildren<Text>();
             lockUntil.LockOverlay = Ui.Image("LockOverlay", button.transform);
             lockUntil.unlockEpisode = 1;
-            lockUntil.unlockScene = 0;
+            lockUntil.unlockScene = ShuyanSceneManager.Instance.episodes[0].scenes.FindIndex(s => s.sceneName == Splash.StoryEnd);
             lockUntil.buildConfig = Scenes.buildConfig;
         }
 
@@ -131,7 +132,7 @@ namespace GameStart
             return ui;
         }
 
-        static OptionsUI Options(Transform parent)
+        internal static OptionsUI Options(Transform parent)
         {
             var go = Ui.Node("Options", parent, false);
             var ui = go.AddComponent<OptionsUI>();
@@ -214,7 +215,7 @@ namespace GameStart
             return option;
         }
 
-        static PopUpUI PopUp(Transform parent)
+        internal static PopUpUI PopUp(Transform parent)
         {
             var go = Ui.Node("PopUp", parent, false);
             var ui = go.AddComponent<PopUpUI>();

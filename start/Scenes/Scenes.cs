@@ -17,6 +17,8 @@ namespace GameStart
             Resources.Register("MusicManager", MusicManagerPrefab());
             EngineHost.RegisterScene(Splash.Name, Splash.Build);
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
+            EngineHost.RegisterScene(Arena.Name, Arena.Build);
+            EngineHost.RegisterScene(Arena.DuelName, Arena.BuildDuel);
         }
 
         // Resources/MusicManager: GameManager makes one from it when a scene starts without one.

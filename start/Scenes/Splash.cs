@@ -7,16 +7,18 @@ namespace GameStart
 {
     static class Splash
     {
-        public const string Name = "splash";
+        public const string Name = "splash", StoryEnd = "NAR_EP01_SEQ07c";
 
         public static void Build()
         {
             // Wakes first: LocalizationManager (made by LoadIntroScene) reads its options in Awake.
             var sceneManager = new GameObject("ShuyanSceneManager").AddComponent<ShuyanSceneManager>();
             sceneManager.buildConfig = Scenes.buildConfig;
-            // Only the story scene the code names: the demo's last scene (GameManager.FinalDemoScene).
+            // Episode 1: the fight scenes stand in for its levels, then the demo's last scene
+            // (GameManager.FinalDemoScene).
             var episode1 = new ShuyanSceneManager.EpisodeEntry();
-            episode1.scenes.Add(new ShuyanSceneManager.SceneEntry { sceneName = "NAR_EP01_SEQ07c" });
+            foreach (var scene in new[] { Arena.Name, Arena.DuelName, StoryEnd })
+                episode1.scenes.Add(new ShuyanSceneManager.SceneEntry { sceneName = scene });
             sceneManager.episodes.Add(episode1);
 
             // Plays the splash music; the menu keeps it playing when it comes straight from here.

@@ -14,7 +14,7 @@ using static TestGame;
 // in-game UI with its victory and game-over screens, and a PlayMakerFSM holding the level script.
 sealed class Level : IDisposable
 {
-    // The one story scene the start program lists (episode 1, scene 0).
+    // The story scene the start program lists after the two fights (episode 1, scene 2).
     public const string Name = "NAR_EP01_SEQ07c";
 
     public readonly TestGame Game = new TestGame();
@@ -100,10 +100,10 @@ public class LevelTests
             fsm.AddState("Won", new ShowVictoryScreenUI(), new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win });
         });
         Assert.Equal(Level.Name, SceneManager.GetActiveScene().name);
-        Assert.Null(new PlayerDataManager("SAVE_GAME_SLOT_{0}").GetScene(1, 0, false));
+        Assert.Null(new PlayerDataManager("SAVE_GAME_SLOT_{0}").GetScene(1, 2, false));
         level.Wait(1f);
         Assert.Equal("intro", SceneManager.GetActiveScene().name);
-        var saved = new PlayerDataManager("SAVE_GAME_SLOT_{0}").GetScene(1, 0, false);
+        var saved = new PlayerDataManager("SAVE_GAME_SLOT_{0}").GetScene(1, 2, false);
         Assert.Equal(SceneResult.Completed, saved.Result);
         Assert.False(Host.FindActive("AdventureButton").transform.Find("LockOverlay").GetComponent<Image>().enabled);
     }

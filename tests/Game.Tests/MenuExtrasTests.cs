@@ -57,7 +57,6 @@ public class MenuExtrasTests
     {
         using var level = new Level(fsm => fsm.AddState("Play"), () =>
         {
-            ShuyanSceneManager.Instance.episodes[0].scenes.Insert(0, new ShuyanSceneManager.SceneEntry { sceneName = "NAR_EP01_SEQ01" });
             var ui = GameObject.Find("InGameUI");
             var panel = new GameObject("DebugScenes");
             panel.transform.SetParent(ui.transform, false);
@@ -82,10 +81,10 @@ public class MenuExtrasTests
         InGameUIInterfaceManager.Instance.PauseMenuHandler();
         level.Wait(0.1f);
         var scenes = Host.FindActive("SceneDropdown").GetComponent<Dropdown>();
-        Assert.Equal(new[] { "0 . NAR_EP01_SEQ01", "1 . NAR_EP01_SEQ07c" }, scenes.options.ConvertAll(o => o.text));
-        Assert.Equal(1, scenes.value);
+        Assert.Equal(new[] { "0 . ArenaMode_TestScene", "1 . FocusMode_TestScene", "2 . NAR_EP01_SEQ07c" }, scenes.options.ConvertAll(o => o.text));
+        Assert.Equal(2, scenes.value);
         scenes.value = 0;   // the player's pick
         level.Game.Host.Execute("click LoadSceneButton");
-        Assert.Equal("NAR_EP01_SEQ01", SceneManager.GetActiveScene().name);
+        Assert.Equal("ArenaMode_TestScene", SceneManager.GetActiveScene().name);
     }
 }

@@ -32,6 +32,8 @@ public class MenuTests
         GameManager.Difficulty = GameManager.GameDifficulty.Easy;
         var host = new Host(game.Output);
         host.Boot();
+        // The story scenes alone: the fights before them have their own tests.
+        ShuyanSceneManager.Instance.episodes[0].scenes.RemoveRange(0, 2);
         ShuyanSceneManager.Instance.episodes[0].scenes.Add(new ShuyanSceneManager.SceneEntry { sceneName = NextScene });
         host.Execute("wait 5");
         return host;

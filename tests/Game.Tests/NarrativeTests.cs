@@ -89,6 +89,7 @@ public class NarrativeTests
         Directory.CreateDirectory(Path.Combine(tables, "Localization", "en"));
         File.WriteAllText(Path.Combine(tables, "Localization", "en", SceneName + ".txt"), "Panel2:=Panel two, translated.\n");
         Application.streamingAssetsPath = tables;
+        ShuyanSceneManager.Instance.episodes[0].scenes.RemoveRange(0, 2);   // the story scene alone, without the fights
         game.Host.Execute("click Ep1PlayButton");
         game.Host.Execute("click ContinueButton");
         game.Host.Execute("wait 1.5");
