@@ -241,21 +241,14 @@ namespace GameStart
             return over;
         }
 
-        // Shown and hidden by its Animator (no clips); the list of the upgrades a win unlocked.
+        // Shown and hidden by its Animator (no clips): the list of the upgrades a win unlocked, which
+        // a story level's victory shows before the next scene.
         static UpgradePopUpUI UpgradePopUp(Transform parent)
         {
             var go = Ui.Node("UpgradePopUp", parent);
             go.AddComponent<Animator>();
             var popUp = go.AddComponent<UpgradePopUpUI>();
-            var t = go.transform;
-            popUp.upgradeIconBackgroundImage = Ui.Image("UpgradeIconBackground", t);
-            popUp.upgradeIconImage = Ui.Image("UpgradeIcon", popUp.upgradeIconBackgroundImage.transform);
-            popUp.moveIconBackground = Ui.Image("MoveIconBackground", t);
-            popUp.moveIconImage = Ui.Image("MoveIcon", popUp.moveIconBackground.transform);
-            popUp.upgradeNameText = Ui.Label("UpgradeTitle", t);
-            popUp.upgradeDescriptionText = Ui.Label("UpgradeDescription", t);
-            popUp.upgradeContinueButton = Ui.Button("UpgradeContinueButton", t, null, "CONTINUE");
-            popUp.minimalUpgradeLayoutObj = Ui.Node("UnlockedUpgrades", t, false);
+            popUp.minimalUpgradeLayoutObj = Ui.Node("UnlockedUpgrades", go.transform, false);
             var slots = Enumerable.Range(1, 3).Select(i => Ui.Node("Slot" + i, popUp.minimalUpgradeLayoutObj.transform, false)).ToArray();
             popUp.minimalUpgradeIconImages = slots.Select(s => Ui.Image("Icon", s.transform)).ToArray();
             popUp.minimalUpgradeNameTexts = slots.Select(s => Ui.Label("UpgradeName", s.transform)).ToArray();
