@@ -17,6 +17,8 @@ namespace GameStart
             Resources.Register("MusicManager", MusicManagerPrefab());
             EngineHost.RegisterScene(Splash.Name, Splash.Build);
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
+            EngineHost.RegisterScene(Narrative.Episode1, () => Narrative.Build(Narrative.Episode1));
+            EngineHost.RegisterScene(Narrative.Adventure, () => Narrative.Build(Narrative.Adventure));
         }
 
         // Resources/MusicManager: GameManager makes one from it when a scene starts without one.

@@ -37,8 +37,9 @@ public class MenuTests
         return host;
     }
 
-    // The story scenes load empty (no builder): the level's end is put in as a level has it, its
-    // FSM's FinishLevel (Win) through the objectives manager, GameManager and the victory screen.
+    // Each story scene is won at once (the second loads empty, having no builder): the level's end
+    // is put in as a level has it, its FSM's FinishLevel (Win) through the objectives manager,
+    // GameManager and the victory screen.
     static void WinLevel(Host host)
     {
         new GameObject("GameManager").AddComponent<GameManager>().buildConfig = ShuyanSceneManager.Instance.buildConfig;
