@@ -62,6 +62,7 @@ namespace GameStart
         public static Slider Slider(string name, Transform parent, string key, float value)
         {
             var go = Node(name, parent);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(160f, 20f);   // the editor's new slider
             var slider = go.AddComponent<Slider>();
             slider.value = value;
             if (key != null) Label("Label", go.transform, key);

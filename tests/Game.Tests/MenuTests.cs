@@ -88,14 +88,14 @@ public class MenuTests
     {
         using var game = new TestGame();
         game.Host.Execute("click OptionsButton");
-        Host.FindActive("MusicSlider").GetComponent<Slider>().value = 0.25f;   // a drag (the stand-in slider takes none)
+        game.Host.Execute("drag MusicSlider -60 0");   // from its middle to 20 of its 160 width
         game.Host.Execute("click SubtitlesToggle");
         game.Host.Execute("click CloseButton");
 
         var host = Boot(game);
         host.Execute("click OptionsButton");
         host.Execute("show");
-        Assert.Contains("MusicSlider slider=0.25", game.Output.ToString());
+        Assert.Contains("MusicSlider slider=0.125", game.Output.ToString());
         Assert.Contains("SubtitlesToggle toggle=off", game.Output.ToString());
     }
 

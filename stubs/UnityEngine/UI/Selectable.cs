@@ -119,7 +119,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // Pointer down and drags set the value from the pointer's place along its rect, left to right.
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
@@ -135,6 +136,18 @@ namespace UnityEngine.UI
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) { if (Pressable(eventData)) SetFromPointer(eventData.position); }
+        public virtual void OnDrag(PointerEventData eventData) { if (Pressable(eventData)) SetFromPointer(eventData.position); }
+
+        // The root canvas is a screen overlay: its origin sits on the screen centre, a unit a pixel.
+        void SetFromPointer(Vector2 screen)
+        {
+            if (!(transform is RectTransform rt) || rt.rect.width <= 0f) return;
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            var local = rt.InverseTransformPoint(transform.root.position + (Vector3)(screen - centre));
+            value = Mathf.Lerp(m_Min, m_Max, (local.x - rt.rect.xMin) / rt.rect.width);
         }
     }
 
