@@ -104,7 +104,7 @@ namespace GameStart
             lockUntil.label = button.GetComponentInChildren<Text>();
             lockUntil.LockOverlay = Ui.Image("LockOverlay", button.transform);
             lockUntil.unlockEpisode = 1;
-            lockUntil.unlockScene = ShuyanSceneManager.Instance.episodes[0].scenes.FindIndex(s => s.sceneName == Splash.StoryEnd);
+            lockUntil.unlockScene = ShuyanSceneManager.Instance.episodes[0].scenes.FindIndex(s => s.sceneName == Narrative.Episode1);
             lockUntil.buildConfig = Scenes.buildConfig;
         }
 

@@ -19,6 +19,8 @@ namespace GameStart
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
             EngineHost.RegisterScene(Arena.Name, Arena.Build);
             EngineHost.RegisterScene(Arena.DuelName, Arena.BuildDuel);
+            EngineHost.RegisterScene(Narrative.Episode1, () => Narrative.Build(Narrative.Episode1));
+            EngineHost.RegisterScene(Narrative.Adventure, () => Narrative.Build(Narrative.Adventure));
         }
 
         // Resources/MusicManager: GameManager makes one from it when a scene starts without one.

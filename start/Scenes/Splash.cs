@@ -7,7 +7,7 @@ namespace GameStart
 {
     static class Splash
     {
-        public const string Name = "splash", StoryEnd = "NAR_EP01_SEQ07c";
+        public const string Name = "splash";
 
         public static void Build()
         {
@@ -17,7 +17,7 @@ namespace GameStart
             // Episode 1: the fight scenes stand in for its levels, then the demo's last scene
             // (GameManager.FinalDemoScene).
             var episode1 = new ShuyanSceneManager.EpisodeEntry();
-            foreach (var scene in new[] { Arena.Name, Arena.DuelName, StoryEnd })
+            foreach (var scene in new[] { Arena.Name, Arena.DuelName, Narrative.Episode1 })
                 episode1.scenes.Add(new ShuyanSceneManager.SceneEntry { sceneName = scene });
             sceneManager.episodes.Add(episode1);
 
