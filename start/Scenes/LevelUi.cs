@@ -214,7 +214,7 @@ namespace GameStart
             ui.totalXPAmountText = Ui.Label("TotalXPAmount", ui.victoryXpLayoutObj.transform);
             ui.hardXPAmountText = Ui.Label("HardXPAmount", ui.victoryXpLayoutObj.transform);
             ui.softXPAmountText = Ui.Label("SoftXPAmount", ui.victoryXpLayoutObj.transform);
-            ui.unlockedAllUpgradesTextObj = Ui.Label("AllUpgradesUnlocked", ui.victoryWindow.transform).gameObject;
+            ui.unlockedAllUpgradesTextObj = Ui.Label("VictoryAllUpgradesUnlocked", ui.victoryWindow.transform).gameObject;
             ui.unlockedAllUpgradesTextObj.SetActive(false);
             ui.victoryContinueButtonObj = Ui.Button("VictoryContinueButton", ui.victoryWindow.transform, ui.NextButtonPressed, "CONTINUE").gameObject;
             ui.failureWindow = Ui.Node("FailureWindow", t, false);

@@ -38,21 +38,12 @@ public class UpgradeTests
                 fsm.AddState(name, action).AddTransition("FINISHED", "Fight");
             }
 
+            // The in-game screens of the start's levels, and a HUD of just the pause button.
             var canvas = Node("InGameUI", null);
             canvas.AddComponent<Canvas>();
-            var ui = canvas.AddComponent<InGameUIInterfaceManager>();
-            var t = canvas.transform;
-            ui.movesListScriptableObj = List(typeof(UpgradeSystem.MovesList), 0);
-            ui.upgradesListScriptableObj = List(typeof(UpgradeSystem.UpgradesList), 1);
-            ui.combatUIGroup = Node("CombatUI", t).AddComponent<CanvasGroup>();
+            var ui = LevelUi.InGame(canvas);
+            ui.combatUIGroup = Node("CombatUI", canvas.transform).AddComponent<CanvasGroup>();
             Button("PauseButton", ui.combatUIGroup.transform, ui.PauseMenuHandler);
-            ui.pauseMenuUIScript = PauseMenu(t, ui);
-            ui.shuyanUIScript = ShuyanScreen(t);
-            ui.popUpUIScript = PopUp(t);
-            ui.upgradePopUpUIScript = UpgradePopUp(t);
-            var victory = Node("Victory", t);
-            victory.AddComponent<CanvasGroup>();
-            ui.victoryUIScript = victory.AddComponent<VictoryUI>();
         }
 
         static ObjectiveBase Objective(Component parent, string name)
@@ -60,95 +51,6 @@ public class UpgradeTests
             var objective = Node(name, parent.transform).AddComponent<ObjectiveBase>();
             objective.objectiveName = name;
             return objective;
-        }
-
-        // One element per enum entry (from skip), named as the entry.
-        static MovesUpgradesScriptableObject List(System.Type entries, int skip)
-        {
-            var list = ScriptableObject.CreateInstance<MovesUpgradesScriptableObject>();
-            list.elementsList = System.Enum.GetNames(entries).Skip(skip).TakeWhile(n => n != "COUNT")
-                .Select(n => new BaseMoveUpgradeElement { name = n, briefDescription = n + " description" }).ToList();
-            return list;
-        }
-
-        static PauseMenuUI PauseMenu(Transform parent, InGameUIInterfaceManager ui)
-        {
-            var go = Node("PauseMenu", parent, false);
-            go.AddComponent<AudioSource>();
-            var menu = go.AddComponent<PauseMenuUI>();
-            var t = go.transform;
-            menu.currentLocationText = Label("Location", t);
-            menu.objectiveTextLayoutObj = Node("ObjectiveList", t, false);
-            menu.objectiveTexts = Enumerable.Range(1, 3).Select(i => Label("Objective" + i, menu.objectiveTextLayoutObj.transform, false)).ToArray();
-            Button("ResumeButton", t, menu.ResumeGame);
-            Button("RestartButton", t, menu.RestartGame);
-            Button("MainMenuButton", t, menu.GoToMainMenu);
-            menu.skipButton = Button("SkipButton", t, menu.SkipLevel).gameObject;
-            menu.shuyanButton = Button("ShuyanButton", t, ui.ShuyanScreenHandler).gameObject;
-            menu.moveUnlockIndicator = Node("NewMoveIndicator", menu.shuyanButton.transform);
-            return menu;
-        }
-
-        // Shuyan's moves and upgrades: an entry per move (shown once unlocked, with its new-move
-        // marker) and per upgrade (with its locked overlay); a click shows the entry's details.
-        static ShuyanMovesUpgradesUI ShuyanScreen(Transform parent)
-        {
-            var go = Node("ShuyanScreen", parent, false);
-            var screen = go.AddComponent<ShuyanMovesUpgradesUI>();
-            var t = go.transform;
-            screen.xpSliderContentObj = Node("XP", t);
-            screen.totalXPSlider = screen.xpSliderContentObj.AddComponent<Slider>();
-            screen.totalXPAmountText = Label("XPAmount", screen.xpSliderContentObj.transform);
-            screen.xpToNextUpgradeText = Label("UpgradeLevel", screen.xpSliderContentObj.transform);
-            screen.unlockedAllUpgradesObj = Node("AllUpgradesUnlocked", t, false);
-            var moves = Node("Moves", t).AddComponent<ToggleGroup>();
-            screen.moveUnlockedIndicatorObjs = new GameObject[(int)UpgradeSystem.MovesList.COUNT];
-            for (int i = 0; i < screen.moveUnlockedIndicatorObjs.Length; i++)
-            {
-                int move = i;
-                var toggle = Toggle("Move" + i, moves, on => { if (on) { screen.ShowMoveInfo(move); screen.DisableMoveUnlockIndicator(move); } });
-                toggle.gameObject.SetActive(false);
-                screen.moveUnlockedIndicatorObjs[i] = Node("New", toggle.transform, false);
-            }
-            var upgrades = Node("Upgrades", t).AddComponent<ToggleGroup>();
-            screen.upgradeDisabledObjs = new GameObject[(int)UpgradeSystem.UpgradesList.COUNT - 1];
-            for (int i = 0; i < screen.upgradeDisabledObjs.Length; i++)
-            {
-                int upgrade = i;
-                var toggle = Toggle("Upgrade" + i, upgrades, on => { if (on) screen.ShowUpgradeInfo(upgrade); });
-                screen.upgradeDisabledObjs[i] = Node("Locked", toggle.transform);
-            }
-            screen.movesInfoIconParentObj = Node("MoveInfo", t, false);
-            screen.upgradesInfoIconParentObj = Node("UpgradeInfo", t, false);
-            screen.nameText = Label("Name", t);
-            screen.briefDescriptionText = Label("Description", t);
-            Button("CloseButton", t, screen.Hide);
-            return screen;
-        }
-
-        static PopUpUI PopUp(Transform parent)
-        {
-            var go = Node("PopUp", parent, false);
-            var popUp = go.AddComponent<PopUpUI>();
-            popUp.popUpSubHeadingText = Label("Title", go.transform);
-            popUp.popUpText = Label("Message", go.transform);
-            popUp.popUpIcon = Node("Icon", go.transform).AddComponent<Image>();
-            popUp.yesButton = Button("YesButton", go.transform, null);
-            popUp.noButton = Button("NoButton", go.transform, null);
-            return popUp;
-        }
-
-        // Shown and hidden by its Animator (no clips); the list of the upgrades a win unlocked.
-        static UpgradePopUpUI UpgradePopUp(Transform parent)
-        {
-            var go = Node("UpgradePopUp", parent);
-            go.AddComponent<Animator>();
-            var popUp = go.AddComponent<UpgradePopUpUI>();
-            popUp.minimalUpgradeLayoutObj = Node("UnlockedUpgrades", go.transform, false);
-            var slots = Enumerable.Range(1, 3).Select(i => Node("Slot" + i, popUp.minimalUpgradeLayoutObj.transform, false)).ToArray();
-            popUp.minimalUpgradeIconImages = slots.Select(s => Node("Icon", s.transform).AddComponent<Image>()).ToArray();
-            popUp.minimalUpgradeNameTexts = slots.Select(s => Label("UpgradeName", s.transform)).ToArray();
-            return popUp;
         }
     }
 
@@ -161,21 +63,11 @@ public class UpgradeTests
         return go;
     }
 
-    static Text Label(string name, Transform parent, bool active = true) => Node(name, parent, active).AddComponent<Text>();
-
     static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
     {
         var button = Node(name, parent).AddComponent<Button>();
         if (onClick != null) button.onClick.AddListener(onClick);
         return button;
-    }
-
-    static Toggle Toggle(string name, ToggleGroup group, UnityEngine.Events.UnityAction<bool> onChanged)
-    {
-        var toggle = Node(name, group.transform).AddComponent<Toggle>();
-        toggle.group = group;
-        toggle.onValueChanged.AddListener(onChanged);
-        return toggle;
     }
 
     // Boots to the main menu and plays the first level; the levels are the last scenes of episode 1.
