@@ -11,7 +11,7 @@ using static TestGame;
 
 // A minimal story level built in code, entered from the main menu as the game enters a level
 // (ShuyanSceneManager.LoadCustomScene): GameManager, TimeManager, LevelObjectivesManager, the
-// in-game UI with its victory and game-over screens, and a PlayMakerFSM holding the level script.
+// in-game screens of the start's levels (LevelUi), and a PlayMakerFSM holding the level script.
 sealed class Level : IDisposable
 {
     // The story scene the start program lists after the two fights (episode 1, scene 2).
@@ -37,11 +37,7 @@ sealed class Level : IDisposable
         new GameObject("TimeManager").AddComponent<TimeManager>();
         new GameObject("LevelObjectives").AddComponent<LevelObjectivesManager>();
 
-        var ui = new GameObject("InGameUI").AddComponent<InGameUIInterfaceManager>();
-        var victory = Child("Victory", ui.transform);
-        victory.AddComponent<Animator>();   // shown and hidden by its animator, so it stays active
-        ui.victoryUIScript = victory.AddComponent<VictoryUI>();
-        GameOver(ui);
+        LevelUi.InGame(Child("InGameUI", null));
 
         build?.Invoke();
         Script = new GameObject("LevelScript").AddComponent<PlayMakerFSM>();

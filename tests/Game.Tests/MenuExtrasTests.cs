@@ -55,21 +55,7 @@ public class MenuExtrasTests
     [Fact]
     public void WithDebugOptionsOnThePauseListsTheScenesAndLoadsThePickedOne()
     {
-        using var level = new Level(fsm => fsm.AddState("Play"), () =>
-        {
-            var ui = GameObject.Find("InGameUI");
-            var panel = new GameObject("DebugScenes");
-            panel.transform.SetParent(ui.transform, false);
-            panel.SetActive(false);
-            var list = ui.GetComponent<InGameUIInterfaceManager>().debugScenesListUIScript = panel.AddComponent<DebugScenesListUI>();
-            list.HUD = new List<GameObject>();
-            var dropdown = new GameObject("SceneDropdown");
-            dropdown.transform.SetParent(panel.transform, false);
-            list.dropDown = dropdown.AddComponent<Dropdown>();
-            var load = new GameObject("LoadSceneButton");
-            load.transform.SetParent(panel.transform, false);
-            load.AddComponent<Button>().onClick.AddListener(list.LoadSelectedScene);
-        });
+        using var level = new Level(fsm => fsm.AddState("Play"));
         InGameUIInterfaceManager.Instance.PauseMenuHandler();
         level.Wait(0.1f);
         Assert.False(level.Shown("DebugScenes"));
