@@ -34,19 +34,18 @@ namespace GameStart
         // The arena: a thug ahead of Shuyan, then two bandits coming in at her sides.
         public static void Build()
         {
-            Fight(("Thug", 0, new Vector3(0, 0, 1.2f)), ("Bandit", 1, new Vector3(0.8f, 0, 1.2f)), ("Bandit", 1, new Vector3(-0.8f, 0, 1.2f)));
+            Fight(("Thug", 0, new Vector3(0, 0, 1.1f)), ("Bandit", 1, new Vector3(0.8f, 0, 0.8f)), ("Bandit", 1, new Vector3(-0.8f, 0, 0.8f)));
         }
 
         // The duel: one thug, the focus opponent the level opens with (GameManager's inspector values).
         public static void BuildDuel()
         {
-            var duel = Fight(("Thug", 0, new Vector3(0, 0, 1.2f)));
+            var duel = Fight(("Thug", 0, new Vector3(0, 0, 1.1f)));
             duel.Game.GameMode = GameManager.GameModes.Focus;
             duel.Game.StartFocusWithThisEnemy = duel.Enemies[0];
         }
 
-        // A fight against the enemies given (name, wave, position), facing Shuyan at the origin;
-        // the camera looks at the first, so a tap at the screen centre lands on it.
+        // A fight against the enemies given (name, wave, position), facing Shuyan at the origin.
         public static Arena Fight(params (string name, int wave, Vector3 position)[] enemies)
         {
             var arena = Current = new Arena();
@@ -71,9 +70,11 @@ namespace GameStart
                 var yaw = Quaternion.LookRotation(-position).eulerAngles.y;
                 var enemy = LevelParts.EnemyParts(LevelParts.Fighter(new GameObject(name), "Enemies", position, yaw), wave);
                 enemy.GetComponent<BehaviourTreeOwner>().SetTasks(new MoveToOuterPosition(), new MoveToAttackPosition(), new Attack());
+                // Broader than her: a tap at her feet reaches one that stands at its attack range.
+                enemy.GetComponent<CapsuleCollider>().radius = 0.4f;
                 arena.Enemies.Add(enemy);
             }
-            arena.Camera = CameraRig(enemies.Length > 0 ? enemies[0].position : Vector3.zero);
+            arena.Camera = CameraRig();
             arena.Objectives();
             arena.Script();
             arena.Interface();
@@ -89,8 +90,10 @@ namespace GameStart
         }
 
         // The rig FollowCamera moves, the game camera under it with its shake (curves serialized
-        // empty) and the Animator its CameraController drives.
-        static FollowCamera CameraRig(Vector3 target)
+        // empty) and the Animator its CameraController drives. It looks at Shuyan's feet: a tap at
+        // the screen centre strikes the enemy at her side (ArenaInputManager.CheckEnemyNearTap), and
+        // one with none there does not move her.
+        static FollowCamera CameraRig()
         {
             var rig = new GameObject("CameraRig");
             var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -103,10 +106,9 @@ namespace GameStart
             follow.CameraShake = shake;
             follow.AnimationController = cam.AddComponent<CameraController>();
             follow.Mode = FollowCamera.CameraFollowMode.Arena;
-            follow.ArenaTargetOffset = target;
-            // Where the arena view stands at the start: above and behind the target, looking at it.
+            // Where the arena view stands at the start: above and behind her, looking at her.
             rig.transform.rotation = Quaternion.Euler(follow.lookAngle, 0, 0);
-            rig.transform.position = target - rig.transform.forward * follow.distanceFromTarget;
+            rig.transform.position = -rig.transform.forward * follow.distanceFromTarget;
             new GameObject("CameraControlManager").AddComponent<CameraControlManager>();
             return follow;
         }
