@@ -43,6 +43,23 @@ namespace GameStart
             var duel = Fight(("Thug", 0, new Vector3(0, 0, 1.1f)));
             duel.Game.GameMode = GameManager.GameModes.Focus;
             duel.Game.StartFocusWithThisEnemy = duel.Enemies[0];
+            // The thug's volley at every difficulty: a hook dodged at the tap circle, then a kick
+            // dodged along the swipe arrow.
+            var decision = new FocusAttackDecision();
+            decision.AttackPatterns.Add(new FocusAttackPattern { Attacks = {
+                new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft, UIElement = Dodge(FocusUIElementMove.UIElementTypes.TapCircle) },
+                new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_StraightKick_LowLeft, UIElement = Dodge(FocusUIElementMove.UIElementTypes.SwipeArrow) } } });
+            var tunables = duel.Enemies[0].GetComponent<EnemyTunablesComponent>();
+            foreach (var t in new[] { tunables.EasyTunables, tunables.NormalTunables, tunables.HardTunables })
+                t.FocusAttackDecisions = new[] { decision };
+        }
+
+        static FocusUIElementMove Dodge(FocusUIElementMove.UIElementTypes type)
+        {
+            var move = ScriptableObject.CreateInstance<FocusUIElementMove>();
+            move.UIElementType = type;
+            move.ActionType = FocusUIElementMove.ActionTypes.Dodge;
+            return move;
         }
 
         // A fight against the enemies given (name, wave, position), facing Shuyan at the origin.
