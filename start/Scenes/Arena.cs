@@ -66,7 +66,12 @@ namespace GameStart
         public static Arena Fight(params (string name, int wave, Vector3 position)[] enemies)
         {
             var arena = Current = new Arena();
-            arena.Game = LevelParts.Managers(Scenes.buildConfig);
+            // The build options the splash handed the scene manager, which lives on across scenes.
+            arena.Game = LevelParts.Managers(ShuyanSceneManager.Instance.buildConfig);
+            // The auras of the focus and frenzy runs, prefabs the feedback manager spawns on Shuyan.
+            var feedback = Object.FindObjectOfType<FeedbackManager>();
+            feedback.FocusLoop = EngineHost.CreatePrefab("FocusLoop");
+            feedback.FrenzyLoop = EngineHost.CreatePrefab("FrenzyLoop");
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
             var parameters = new GameObject("LevelSpecificParameters").AddComponent<LevelSpecificParameters>();

@@ -71,6 +71,7 @@ namespace GameStart
             var t = bar.transform;
             bar.FocusSlider = Ui.Slider("FocusSlider", t, null, 0f);
             bar.FrenzySlider = Ui.Slider("FrenzySlider", t, null, 0f);
+            bar.FocusSlider.maxValue = bar.FrenzySlider.maxValue = 100;   // the bar maps a meter onto 23..77
             bar.ResourceButton = Ui.Button("FocusMeterUI", t, bar.ResourceButtonClicked);
             bar.FocusMeterGlow = Ui.Node("FocusMeterGlow", t, false);
             bar.FrenzyMeterGlow = Ui.Node("FrenzyMeterGlow", t, false);
