@@ -40,9 +40,11 @@ namespace GameStart
             return go;
         }
 
-        // Shuyan's parts on her body: her controllers (focus off until a duel) and her hit and trail points.
+        // Shuyan's parts on her body: her Animator's controller, her controllers (focus off until a
+        // duel) and her hit and trail points.
         public static void ShuyanParts(GameObject go)
         {
+            Animate(go, Controllers.Shuyan());
             var shuyan = go.AddComponent<Shuyan>();
             go.AddComponent<ShuyanCombatController>();
             go.AddComponent<ShuyanFocusController>().enabled = false;
@@ -52,10 +54,12 @@ namespace GameStart
                 shuyan.TrailPoint_RightHand = shuyan.TrailPoint_LeftFoot = shuyan.TrailPoint_RightFoot = go.transform;
         }
 
-        // An enemy's parts on its body, as the scene file or the enemy's prefab holds them: tunables,
-        // EnemyBase of the wave with its points, controllers, AI and behaviour tree.
+        // An enemy's parts on its body, as the scene file or the enemy's prefab holds them: its
+        // Animator's controller, tunables, EnemyBase of the wave with its points, controllers, AI and
+        // behaviour tree.
         public static EnemyBase EnemyParts(GameObject go, int wave)
         {
+            Animate(go, Controllers.Enemy());
             go.AddComponent<EnemyTunablesComponent>();
             var enemy = go.AddComponent<EnemyBase>();
             enemy.EnemyRenderer = go.GetComponentInChildren<Renderer>();
@@ -70,6 +74,14 @@ namespace GameStart
             go.AddComponent<EnemyAI>();
             go.AddComponent<BehaviourTreeOwner>();
             return enemy;
+        }
+
+        // The body's Animator plays the fighter's controller, its clips' root motion moving the body.
+        static void Animate(GameObject go, AnimatorController controller)
+        {
+            var animator = go.GetComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            animator.applyRootMotion = true;
         }
     }
 }

@@ -82,6 +82,8 @@ namespace UnityEngine
             RunStarts();
             Dispatch(m => m.Update);
             MonoBehaviour.Resume(MonoBehaviour.Phase.Update);
+            foreach (var c in awake.ToArray())
+                if (c is Animator a && !a.destroyed && a.isOn && a.gameObject.activeInHierarchy) a.Step(Time.deltaTime);
             Dispatch(m => m.LateUpdate);
             MonoBehaviour.Resume(MonoBehaviour.Phase.EndOfFrame);
             RunDestroys();

@@ -73,6 +73,16 @@ public sealed class CombatScene
         game.Host.Frame();
     }
 
+    // A floor under the arena on the layer the tap input casts floor taps against (set before it
+    // starts, as the scene file holds it).
+    public void Floor()
+    {
+        var floor = new GameObject("Floor");
+        floor.AddComponent<BoxCollider>().size = new Vector3(50, 1, 50);
+        floor.transform.position = new Vector3(0, -0.5f, 0);
+        UnityEngine.Object.FindObjectOfType<ArenaTapInput>().floorLayer = 1 << floor.layer;
+    }
+
     // A level that opens in focus against the scene's enemy (GameManager's inspector values).
     public void OpensInFocus()
     {

@@ -8,9 +8,8 @@ using Xunit;
 
 // Enemy behaviours beyond the basic attack on CombatScene: paths, posts, the circles round Shuyan,
 // defence, volleys, throws, teleports, the bosses' scripts and the level actions that drive
-// enemies. As in CombatTests, a test plays what the engine would do from clip data at the point it
-// names: a state's behaviour, a clip's event or curve, and (Walk) the locomotion clips' root
-// motion, which carries a body at the speeds its motor sets on the Animator.
+// enemies. The fighters' Animator controllers play their states, clip events and curves, and the
+// locomotion's root motion carries a body at the speeds its motor sets on the Animator.
 public class EnemyAITests
 {
     static FsmEvent E(string name) { return new FsmEvent(name); }
@@ -40,19 +39,6 @@ public class EnemyAITests
         return Use(thug.gameObject, stateMachine, tasks);
     }
 
-    static void Walk(TestGame game, float seconds, params GameObject[] bodies)
-    {
-        for (int i = 0; i < Mathf.RoundToInt(seconds / Host.FrameTime); i++)
-        {
-            game.Host.Frame();
-            foreach (var body in bodies)
-            {
-                var a = body.GetComponent<Animator>();
-                body.transform.position += body.transform.TransformDirection(new Vector3(a.GetFloat("SpeedX"), 0, a.GetFloat("SpeedZ"))) * Host.FrameTime;
-            }
-        }
-    }
-
     static AttackDecision Decision(string name, int volleys, AttackTypes attack)
     {
         var decision = new AttackDecision { DecisionName = name, Volleys = volleys, CooldownMin = 0, CooldownMax = 0 };
@@ -60,20 +46,18 @@ public class EnemyAITests
         return decision;
     }
 
-    // Frames in which each attack the enemy's AI starts (the Animator takes the trigger) plays its
-    // clip's events (the wind-up, the blow), then its idle state's behaviour. Returns the attacks'
-    // numbers.
+    // Frames in which the enemy's AI starts attacks and its controller plays them; returns the
+    // attacks' numbers as each wind-up starts.
     static List<int> Fight(TestGame game, CombatScene scene, float seconds)
     {
         var attacks = new List<int>();
+        bool windingUp = false;
         for (int i = 0; i < Mathf.RoundToInt(seconds / Host.FrameTime); i++)
         {
             game.Host.Frame();
-            if (!scene.EnemyAnimator.GetBool("ArenaAttack")) continue;
-            attacks.Add(scene.EnemyAnimator.GetInteger("ArenaAttackNo"));
-            scene.EnemyAnimator.ResetTrigger("ArenaAttack");
-            scene.EnemyStrikes(CombatScene.Move(1));
-            scene.EnemyCombat.ReturnedToIdle();
+            bool antic = scene.EnemyAnimator.GetCurrentAnimatorStateInfo(0).IsTag("Antic");
+            if (antic && !windingUp) attacks.Add(scene.EnemyAnimator.GetInteger("ArenaAttackNo"));
+            windingUp = antic;
         }
         return attacks;
     }
@@ -112,14 +96,14 @@ public class EnemyAITests
             door.Colliders = door.Renderers = FollowPathNode.StateChange.Enable;
             Script().AddState("Enter", new FollowPath { EntityToMove = s.Enemy, Path = new[] { door.gameObject, Node("Hall", 0, 3) } });
         });
-        Walk(game, 1f, scene.Enemy);
+        game.Host.Wait(1f);
         Assert.False(scene.EnemyBase.EnemyRenderer.enabled);
-        Walk(game, 2f, scene.Enemy);
+        game.Host.Wait(2f);
         Assert.True(scene.EnemyBase.EnemyRenderer.enabled && scene.Enemy.GetComponent<Collider>().enabled);
         Assert.False(scene.Enemy.GetComponent<EnemyMotor>().IsFollowingPath());
         Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, new Vector3(0, 0, 3)), 0, 0.6f);
-        Walk(game, 2f, scene.Enemy);
-        Assert.True(scene.EnemyAnimator.GetBool("ArenaAttack"));
+        game.Host.Wait(2f);
+        Assert.NotEqual(0, scene.EnemyAnimator.GetInteger("ArenaAttackNo"));
     }
 
     // An enemy with an anchor walks back to its post while Shuyan is out of its view; when she
@@ -138,14 +122,14 @@ public class EnemyAITests
             s.Enemy.GetComponent<EnemyAI>().anchorPoint = Node("Post", 0, 6).transform;
             s.Enemy.transform.position = new Vector3(2, 0, 6);
         });
-        Walk(game, 2.4f, scene.Enemy);
+        game.Host.Wait(2.4f);
         Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, post), 0, 0.3f);
         scene.Shuyan.transform.position = new Vector3(0, 0, 4.2f);
-        Walk(game, 1.8f, scene.Enemy);
-        Assert.True(scene.EnemyAnimator.GetBool("ArenaAttack"));
+        game.Host.Wait(1.8f);
+        Assert.NotEqual(0, scene.EnemyAnimator.GetInteger("ArenaAttackNo"));
         Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, scene.Shuyan.transform.position), 0, 1.5f);
         scene.Shuyan.transform.position = Vector3.zero;
-        Walk(game, 1.8f, scene.Enemy);
+        game.Host.Wait(1.8f);
         Assert.InRange(Vector3.Distance(scene.Enemy.transform.position, post), 0, 0.3f);
     }
 
@@ -172,23 +156,22 @@ public class EnemyAITests
         });
         var a = scene.Enemy;
         System.Func<GameObject, AttackStatus> status = e => e.GetComponent<EnemyAI>().GetAttackStatus();
-        Walk(game, 3f, a, b, c, d);
-        Assert.True(scene.EnemyAnimator.GetBool("ArenaAttack"));
+        game.Host.Wait(3f);
+        Assert.NotEqual(0, scene.EnemyAnimator.GetInteger("ArenaAttackNo"));
         Assert.Equal((AttackStatus.Attack, AttackStatus.Attack, AttackStatus.OuterCircle, AttackStatus.OuterCircle), (status(a), status(b), status(c), status(d)));
         Assert.InRange(Vector3.Distance(a.transform.position, b.transform.position), 0.9f, 2f);
         Assert.InRange(c.transform.position.magnitude, 4f, 4.99f);
         Assert.InRange(d.transform.position.magnitude, 2f, 4f);
 
         Blow(scene, CombatScene.Move(150));
-        Walk(game, 3f, b, c, d);
+        game.Host.Wait(3f);
         Assert.Equal(AttackStatus.Attack, status(c));
         Assert.InRange(c.transform.position.magnitude, 1.2f, 1.6f);
     }
 
     // The enemy's defence decision holds one pattern list, block then dodge. As Shuyan's blow
     // starts (her attack state's behaviour tells her target) it blocks, and the blow lands on the
-    // guard; at the next it dodges and the blow misses. Blocking and Dodging are the block and
-    // dodge clips' curves; ReturnedToIdle is its idle state's behaviour.
+    // guard; at the next it dodges and the blow misses (the block and dodge clips' curves).
     [Fact]
     public void TheEnemyBlocksThenDodgesAsItsDefencePatternSays()
     {
@@ -197,22 +180,15 @@ public class EnemyAITests
         {
             new DefenseDecision { DefensePatterns = new[] { new PatternList { Patterns = new[] { DefenseAction.Block, DefenseAction.Dodge }, PatternWeight = 100 } } }
         });
-        var move = CombatScene.Move(25);
         scene.Tap();
-        scene.ShuyanCombat.ArenaAttackStarted(move);
         Assert.True(scene.EnemyAnimator.GetBool("Block"));
-        scene.EnemyAnimator.SetFloat("Blocking", 1);
-        scene.ShuyanCombat.AttackHit();
-        Assert.True(scene.EnemyAnimator.GetBool("BlockSuccess"));
+        game.Host.Wait(0.3f);
+        Assert.True(scene.EnemyAnimator.GetCurrentAnimatorStateInfo(0).IsTag("BlockSuccess"));
 
-        scene.EnemyAnimator.SetFloat("Blocking", 0);
-        scene.EnemyCombat.ReturnedToIdle();
-        scene.PlayIdle();
+        game.Host.Wait(0.6f);
         scene.Tap();
-        scene.ShuyanCombat.ArenaAttackStarted(move);
-        Assert.True(scene.EnemyAnimator.GetBool("Dodge"));
-        scene.EnemyAnimator.SetFloat("Dodging", 1);
-        scene.ShuyanCombat.AttackHit();
+        Assert.True(scene.EnemyAnimator.GetCurrentAnimatorStateInfo(0).IsTag("Dodge"));
+        game.Host.Wait(0.3f);
         Assert.Equal(100, scene.EnemyBase.GetCurrentHealth());
     }
 
@@ -230,7 +206,7 @@ public class EnemyAITests
             Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
         });
         int jab = (int)AttackTypes.Thug_Light_Jap_HeadLeft, hook = (int)AttackTypes.Thug_Light_Hook_HeadLeft;
-        Assert.Equal(new[] { jab, jab, hook, jab, jab, hook }, Fight(game, scene, 3f).GetRange(0, 6));
+        Assert.Equal(new[] { jab, jab, hook, jab, jab, hook }, Fight(game, scene, 8f).GetRange(0, 6));
     }
 
     static FocusAttackDecision FocusDecision(string name, int volleys, FocusAttackTypes attack)
@@ -321,8 +297,8 @@ public class EnemyAITests
     }
 
     // TeleportEnemies sends the living enemies to its points, each to the point of its place in the
-    // list; one under Shuyan's blow (she has left her idle state going for it) waits until she is
-    // back in idle. Fault: the one retried took the first point, already taken, as the retry counted
+    // list; one under Shuyan's blow (she has left her idle state going for it) waits until she and
+    // it are back in idle. Fault: the one retried took the first point, already taken, as the retry counted
     // the points afresh.
     [Fact]
     public void TeleportEnemiesWaitsOutShuyansBlowAndGivesEachEnemyItsOwnPoint()
@@ -344,11 +320,9 @@ public class EnemyAITests
             script.AddState("Gone");
         });
         scene.Tap();
-        scene.ShuyanCombat.ArenaIdleExit();
         game.Host.Wait(0.3f);
-        Assert.Equal(("Away", new Vector3(5, 0, 5), new Vector3(0, 0, 1.2f)), (script.ActiveStateName, b.transform.position, scene.Enemy.transform.position));
-        scene.ShuyanCombat.ArenaIdleStarted();
-        game.Host.Wait(0.2f);
+        Assert.Equal(("Away", new Vector3(5, 0, 5), 0f), (script.ActiveStateName, b.transform.position, scene.Enemy.transform.position.x));
+        game.Host.Wait(1f);
         Assert.Equal(("Gone", new Vector3(-5, 0, 5)), (script.ActiveStateName, scene.Enemy.transform.position));
     }
 
@@ -461,8 +435,8 @@ public class EnemyAITests
             }).AddTransition("DONE", "Free");
             script.AddState("Free");
         });
-        Assert.Equal((2, "Hold"), (Fight(game, scene, 2f).Count, script.ActiveStateName));
-        Assert.Equal((5, "Free"), (Fight(game, scene, 1f).Count, script.ActiveStateName));
+        Assert.Equal((2, "Hold"), (Fight(game, scene, 2.5f).Count, script.ActiveStateName));
+        Assert.Equal((5, "Free"), (Fight(game, scene, 6f).Count, script.ActiveStateName));
     }
 
     // PauseOrResumeAI: a cutscene state stops the enemies' AI and movement, a later one resumes it.
@@ -481,12 +455,12 @@ public class EnemyAITests
             script.AddState("Talk", new WaitForTick { Ticks = 120, eventToTrigger = E("GO") }).AddTransition("GO", "Fight");
             script.AddState("Fight", new PauseOrResumeAI());
         });
-        Walk(game, 0.75f, scene.Enemy);
+        game.Host.Wait(0.75f);
         var held = scene.Enemy.transform.position;
-        Walk(game, 1.5f, scene.Enemy);
+        game.Host.Wait(1.5f);
         Assert.Equal("Talk", script.ActiveStateName);
         Assert.InRange(Vector3.Distance(held, scene.Enemy.transform.position), 0, 0.05f);
-        Walk(game, 1.5f, scene.Enemy);
+        game.Host.Wait(1.5f);
         Assert.Equal("Fight", script.ActiveStateName);
         Assert.True(scene.Enemy.transform.position.z < held.z - 1);
     }
@@ -506,7 +480,7 @@ public class EnemyAITests
             script.AddState("Wait", new WaitForTick { Ticks = 60, eventToTrigger = E("FLEE") }).AddTransition("FLEE", "Out");
             script.AddState("Out", new FollowPath { EntityToMove = s.Enemy, Path = new[] { Node("Out", -3, 8) } });
         });
-        Walk(game, 3.5f, scene.Enemy);
+        game.Host.Wait(3.5f);
         Assert.True(scene.Enemy.transform.position.x < -2);
         Assert.False(scene.Enemy.GetComponent<EnemyMotor>().IsFollowingPath());
     }
@@ -526,9 +500,9 @@ public class EnemyAITests
             b = Thug(-1.5f, 2.5f, false, Fighting());
             c = Thug(3, 6, false, Fighting());
         });
-        Walk(game, 4f, scene.Enemy, b, c);
+        game.Host.Wait(4f);
         Assert.Equal(AttackStatus.InnerCircle, c.GetComponent<EnemyAI>().GetAttackStatus());
-        Assert.InRange(c.transform.position.magnitude, 1.4f, 1.5f);
+        Assert.InRange(c.transform.position.magnitude, 1.4f, 1.6f);
     }
 
     // Fault: a defence pattern list left at weight 0 (a new list's value) failed the weighted roll

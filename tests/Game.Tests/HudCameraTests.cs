@@ -198,8 +198,8 @@ public class HudCameraTests
         var bar = scene.Enemy.GetComponentInChildren<ArenaEnemyHealthBar>(true);
         Assert.False(bar.gameObject.activeSelf);
         scene.Tap();
-        scene.ShuyanStrikes(CombatScene.Move(25));
-        Assert.Equal((true, 0.75f), (bar.gameObject.activeSelf, bar.fillImage.fillAmount));
+        game.Host.Wait(0.3f);   // her light blow (10) lands at 0.25 s
+        Assert.Equal((true, 0.9f), (bar.gameObject.activeSelf, bar.fillImage.fillAmount));
         game.Host.Wait(1.9f);
         Assert.True(bar.gameObject.activeSelf);
         game.Host.Wait(0.2f);

@@ -320,13 +320,12 @@ public class InputAudioTests
             });
         });
         scene.Tap();
-        scene.ShuyanStrikes(CombatScene.Move(50));
-        game.Host.Wait(0.2f);
+        game.Host.Wait(0.45f);   // her light blow (10) lands at 0.25 s
         Assert.Equal(60f, Weight(scene.Enemy, 0));
         game.Host.Wait(0.6f);
-        Assert.Equal((25f, 80f), (Weight(scene.Enemy, 0), Weight(scene.Enemy, 1)));
+        Assert.Equal((5f, 80f), (Weight(scene.Enemy, 0), Weight(scene.Enemy, 1)));
         game.Host.Wait(1.7f);
-        Assert.Equal((25f, 0f), (Weight(scene.Enemy, 0), Weight(scene.Enemy, 1)));
+        Assert.Equal((5f, 0f), (Weight(scene.Enemy, 0), Weight(scene.Enemy, 1)));
     }
 
     // ---- Faults in the rules these rest on ----
@@ -343,10 +342,9 @@ public class InputAudioTests
         var scene = CombatScene.Load(game, 4f, Joysticks);
         game.Host.Execute("wait 1");
         Assert.Equal(0.3f, Host.FindActive("FreeJoystick").GetComponentInChildren<CanvasGroup>().alpha);
-        scene.ShuyanAnimator.SetFloat("AllowRoll", 1);
         game.Host.Execute("press FreeJoystick");
         game.Host.Execute("drag FreeJoystick -120 0");
-        Assert.True(scene.ShuyanAnimator.GetBool("CombatRoll"));
+        Assert.True(TestGame.InState(scene.ShuyanAnimator, "CombatRoll"));
         Assert.Equal(270f, scene.Shuyan.transform.eulerAngles.y, 1);
     }
 

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // Interactables, traps and hazards on CombatScene (the enemy stands idle 8 m ahead). The player taps
-// an object and Shuyan runs at it; with no root motion here the test puts her where the run takes
-// her, and plays the interaction clip's event (InterractObject) as CombatTests play attack events.
+// an object and Shuyan runs at it (her locomotion's root motion); in reach, her Animator plays the
+// interaction, whose clip's event (InterractObject) acts on it, or her blow.
 public class InteractableTests
 {
     static FsmEvent E(string name) { return new FsmEvent(name); }
@@ -22,29 +22,22 @@ public class InteractableTests
         return go.AddComponent<T>();
     }
 
-    // The player taps the object (the camera is put straight above it): Shuyan runs at it; set in
-    // reach, she acts on it in the next frame.
+    // Back in her idle state, the player taps the object (the camera is put straight above it):
+    // Shuyan runs at it until, in reach, she leaves her idle state to act on it.
     static void Reach(TestGame game, CombatScene scene, Component target)
     {
-        Vector3 at = target.transform.position;
-        Camera.main.transform.position = at + Vector3.up * 10;
-        scene.PlayIdle();
+        for (int i = 0; i < 300 && !scene.ShuyanAnimator.GetCurrentAnimatorStateInfo(0).IsTag("ArenaIdle"); i++) game.Host.Frame();
+        Camera.main.transform.position = target.transform.position + Vector3.up * 10;
         scene.Tap();
-        game.Host.Wait(0.05f);   // physics steps (50 a second) don't come every frame
-        Assert.True(scene.ShuyanAnimator.GetFloat("SpeedZ") > 0);
-        Vector3 away = scene.Shuyan.transform.position - at;
-        away.y = 0;
-        scene.Shuyan.transform.position = at + away.normalized * 0.8f;
-        game.Host.Wait(0.05f);
+        for (int i = 0; i < 300 && scene.ShuyanAnimator.GetCurrentAnimatorStateInfo(0).IsTag("ArenaIdle"); i++) game.Host.Frame();
     }
 
+    // Her interaction state plays out: its clip's InterractObject event acts on the object.
     static void Interact(TestGame game, CombatScene scene, Interactable target)
     {
-        scene.ShuyanAnimator.ResetTrigger("Interact");
         Reach(game, scene, target);
-        Assert.True(scene.ShuyanAnimator.GetBool("Interact"));
         Assert.Equal((int)target.ActionType, scene.ShuyanAnimator.GetInteger("InteractNo"));
-        scene.ShuyanCombat.InterractObject();
+        game.Host.Wait(1.1f);
     }
 
     static InteractableCarryItem Carry(string name, Vector3 position, Interactable.ActionTypes action, InventoryTracker inventory)
@@ -329,26 +322,25 @@ public class InteractableTests
         Destructible crate = null, gate = null;
         var scene = CombatScene.Load(game, 8f, s =>
         {
-            crate = Breakable("Crate", new Vector3(0, 0, 3), 40);
+            crate = Breakable("Crate", new Vector3(0, 0, 3), 20);
             gate = Breakable("Gate", new Vector3(3, 0, 3), 500);
             gate.AllowShuyanAttack = false;
             var fsm = Script().Fsm;
-            fsm.AddState("Wait", new WaitForTick { Ticks = 60, eventToTrigger = E("COLLAPSE") }).AddTransition("COLLAPSE", "Collapse");
+            fsm.AddState("Wait", new WaitForTick { Ticks = 240, eventToTrigger = E("COLLAPSE") }).AddTransition("COLLAPSE", "Collapse");
             fsm.AddState("Collapse", new ActivateDestructible { gameObjects = new[] { gate.gameObject } });
         });
         Reach(game, scene, crate);
-        Assert.True(scene.ShuyanAnimator.GetBool("LightAttack"));
-        scene.ShuyanStrikes(CombatScene.Move(25));
-        Assert.Equal(15, crate.GetCurrentHealth());
-        scene.PlayIdle();   // in reach now: the next tap strikes at once
+        Assert.True(scene.ShuyanAnimator.GetCurrentAnimatorStateInfo(0).IsTag("Attack"));
+        game.Host.Wait(0.3f);   // her light blow's AttackHit event
+        Assert.Equal(10, crate.GetCurrentHealth());
+        game.Host.Wait(0.4f);   // back in idle, in reach now: the next tap strikes at once
         scene.Tap();
-        scene.ShuyanStrikes(CombatScene.Move(25));
-        game.Host.Frame();
+        game.Host.Wait(0.3f);
         Assert.True(crate == null);
         Assert.Equal(new Vector3(0, 0, 3), GameObject.Find("CrateDebris(Clone)").transform.position);
 
         Assert.True(gate != null);
-        game.Host.Wait(1f);
+        game.Host.Wait(3f);
         Assert.True(gate == null);
         Assert.NotNull(GameObject.Find("GateDebris(Clone)"));
     }
@@ -396,7 +388,7 @@ public class InteractableTests
             fsm.AddState("Relit", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOn });
         });
         Reach(game, scene, torch);
-        scene.ShuyanStrikes(CombatScene.Move(10));
+        game.Host.Wait(0.3f);   // her blow's AttackHit event
         Assert.False(torch.Flames[0].enableEmission);
         Assert.Equal(0, torch.gameObject.layer);   // no longer a target for taps
         Assert.Equal((0.2f, 0f, new Color(0, 0, 0, 0)), (RenderSettings.ambientIntensity, lamp.intensity, RenderSettings.ambientLight));

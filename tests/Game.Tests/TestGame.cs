@@ -64,6 +64,9 @@ public sealed class TestGame : IDisposable
         finally { Events.EventManager.Instance.RemoveListener(listener); }
     }
 
+    // The animator's current state (layer 0) carries the tag.
+    public static bool InState(Animator animator, string tag) => animator.GetCurrentAnimatorStateInfo(0).IsTag(tag);
+
     // The animator's flag is not yet `to` after the first wait, and is after the second.
     public void FlagTurns(Animator animator, string flag, bool to, float before, float after = 0.2f)
     {

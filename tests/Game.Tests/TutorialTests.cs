@@ -7,9 +7,9 @@ using Xunit;
 using static TestGame;
 
 // Tutorial levels on CombatScene: the lesson scripts as PlayMaker FSMs built in code (as in
-// LevelTests) beside the tutorial UI a training scene holds, and the training dummy. As in
-// CombatTests, with no Animator controller or clip data here a test plays what the engine would
-// call from that data at the point it names.
+// LevelTests) beside the tutorial UI a training scene holds, and the training dummy. The
+// fighters' Animator controllers play their states; with no controller for the focus states here,
+// a focus test plays what the engine would call from that data at the point it names.
 public class TutorialTests
 {
     static FsmEvent E(string name) { return new FsmEvent(name); }
@@ -84,7 +84,7 @@ public class TutorialTests
         scene.Tap();
         game.Host.Wait(0.5f);
         Assert.Equal(("Welcome", "Welcome"), (fsm.ActiveStateName, Shown("TutorialText")));
-        Assert.False(scene.ShuyanAnimator.GetBool("LightAttack") || scene.EnemyAnimator.GetBool("ArenaAttack"));
+        Assert.True(InState(scene.ShuyanAnimator, "ArenaIdle") && scene.EnemyAnimator.GetInteger("ArenaAttackNo") == 0);
         Assert.InRange(scene.ShuyanAnimator.GetFloat("IdleType"), 2.9f, 3f);
         Assert.Equal(3f, scene.EnemyAnimator.GetFloat("BlockIdle"));
 
@@ -94,7 +94,7 @@ public class TutorialTests
         Assert.True(Vector3.Distance(new Vector3(960, 540, 0), shownIcon.transform.position) < 0.01f);   // on the dummy
         Assert.NotNull(Host.FindActive("Overlay"));
         scene.Tap();
-        Assert.True(scene.ShuyanAnimator.GetBool("LightAttack"));
+        Assert.True(InState(scene.ShuyanAnimator, "Attack"));
         Assert.Equal("Next", fsm.ActiveStateName);
         Assert.True(shownIcon == null && Shown("TutorialText") == null && Host.FindActive("Overlay") == null);
     }
@@ -118,19 +118,18 @@ public class TutorialTests
             fsm.AddState("Done");
         });
         game.Host.Wait(0.4f);
-        Assert.Equal(("Rest", false), (fsm.ActiveStateName, scene.EnemyAnimator.GetBool("ArenaAttack")));
+        Assert.Equal(("Rest", 0), (fsm.ActiveStateName, scene.EnemyAnimator.GetInteger("ArenaAttackNo")));
         game.Host.Wait(0.2f);
-        Assert.Equal(("Block", true), (fsm.ActiveStateName, scene.EnemyAnimator.GetBool("ArenaAttack")));
-        scene.PlayIdle();
+        Assert.Equal(("Block", true), (fsm.ActiveStateName, InState(scene.EnemyAnimator, "Antic")));
         scene.Tap();
-        Assert.False(scene.ShuyanAnimator.GetBool("LightAttack"));
+        Assert.False(InState(scene.ShuyanAnimator, "Attack"));
         Input.SetMouse(Vector3.zero, 1, true);
         game.Host.Execute("press TapInput");
         Assert.Equal(("Done", true), (fsm.ActiveStateName, scene.ShuyanAnimator.GetBool("Block")));
     }
 
-    // The heavy lesson, its blows halved: the dummy blocks (its defence pattern), a block-breaking
-    // heavy blow breaks it and moves the script on; then a blow that fills its knockdown meter
+    // The heavy lesson, her blows halved: the dummy blocks (its defence pattern), her block-breaking
+    // heavy blow breaks it and moves the script on; then the blow that fills its knockdown meter
     // knocks it down and ends the lesson.
     [Fact]
     public void TheHeavyLessonWaitsForABrokenBlockThenForAKnockdown()
@@ -141,28 +140,22 @@ public class TutorialTests
             var defence = new DefenseDecision { DefensePatterns = new[] { new PatternList { PatternWeight = 100, Patterns = new[] { DefenseAction.Block } } } };
             defence.HealthRequirement.UpperPercent = 100;
             s.Tunables.NormalTunables.DefenseDecisions = new[] { defence };
+            s.EnemyCombat.KnockdownMeterMax = 40;   // two of her heavy blows (25 each) knock it down
             fsm.AddState("Break", Only(hold: true), new SetShuyanDamageMultiplier { damageMultiplier = 0.5f },
                 new TriggerEventOnBlockBroken { EventToTrigger = E("BROKEN"), BlocksBroken = 1 }).AddTransition("BROKEN", "KnockDown");
             fsm.AddState("KnockDown", new TriggerEventOnEnemyKnockDown { eventTotrigger = E("DOWN"), enemy = s.EnemyCombat })
                 .AddTransition("DOWN", "Done");
             fsm.AddState("Done");
         });
-        foreach (var (breaks, power, health, state) in new[] { (true, 0f, 80f, "KnockDown"), (false, 100f, 60f, "Done") })
+        foreach (var (health, state) in new[] { (90f, "KnockDown"), (80f, "Done") })
         {
-            scene.PlayIdle();
+            // Her heavy attack state warns the dummy, which blocks; her block-breaking blow lands
+            // at the clip's hit event.
             Hold(game);
-            Assert.True(scene.ShuyanAnimator.GetBool("HeavyAttack"));
-            scene.ShuyanAnimator.ResetTrigger("HeavyAttack");
-            // The attack state's behaviour warns the dummy, which blocks; the block clip's curve
-            // holds the first blow's pose, then the blow's hit event.
-            var move = CombatScene.Move(40);
-            move.BreakBlock = breaks;
-            move.KnockdownPower = power;
-            scene.ShuyanCombat.ArenaAttackStarted(move);
-            Assert.True(scene.EnemyAnimator.GetBool("Block"));
-            scene.EnemyAnimator.SetFloat("Blocking", breaks ? 1 : 0);
-            scene.ShuyanCombat.AttackHit();
+            Assert.True(InState(scene.ShuyanAnimator, "Attack") && scene.EnemyAnimator.GetBool("Block"));
+            game.Host.Wait(0.5f);
             Assert.Equal((health, state), (scene.EnemyBase.GetCurrentHealth(), fsm.ActiveStateName));
+            game.Host.Wait(0.5f);
         }
         Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
     }
@@ -195,43 +188,38 @@ public class TutorialTests
         Assert.True(fsm.ActiveStateName == "Done" && shown == null && Host.FindActive("Overlay") == null);
     }
 
-    // The roll lesson: the script rolls Shuyan once toward a mark to show the move and limits her
-    // rolls to straight ahead and back; her double tap on the floor beside her is refused, one
-    // behind her rolls and ends the lesson.
+    // The roll lesson: the script rolls Shuyan once toward a mark to show the move (the roll's root
+    // motion carries her) and limits her rolls to straight ahead and back; her double tap on the
+    // floor beside her is refused, one behind her rolls and ends the lesson.
     [Fact]
     public void TheRollLessonShowsARollThenTakesOnlyRollsAlongTheCameraAxis()
     {
         using var game = new TestGame(boot: false);
         var (scene, fsm) = Lesson(game, (s, fsm) =>
         {
-            var floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(50, 1, 50);
-            floor.transform.position = new Vector3(0, -0.5f, 0);
-            UnityEngine.Object.FindObjectOfType<ArenaTapInput>().floorLayer = 1 << floor.layer;
+            s.Floor();
             var mark = new GameObject("Mark");
             mark.transform.position = new Vector3(-3, 0, 0);
+            fsm.AddState("Start", new WaitForTick { Ticks = 5, eventToTrigger = E("GO") }).AddTransition("GO", "Show");
             fsm.AddState("Show", new LimitCombatRoll { limitRollDirection = true }, new PlayCombatRoll { TargetLocation = mark })
                 .AddTransition("FINISHED", "Roll");
             fsm.AddState("Roll", Only(roll: true), new TriggerEventOnArenaAttack { EventToTrigger = E("ROLLED"), CombatRolls = 1 })
                 .AddTransition("ROLLED", "Done");
             fsm.AddState("Done");
-            // Her idle clip's curves allow the roll from the start.
-            s.ShuyanAnimator.SetFloat("AllowRoll", 1);
-            s.ShuyanAnimator.SetFloat("AllowInterruption", 1);
         });
+        game.Host.Wait(0.1f);   // in her idle state, whose clip's curves allow the roll
         Assert.Equal(("Roll", 270f), (fsm.ActiveStateName, Mathf.Round(scene.Shuyan.transform.eulerAngles.y)));
         var camera = Camera.main.transform;
         foreach (var (at, state) in new[] { (new Vector3(3, 10, 0), "Roll"), (new Vector3(0, 10, -3), "Done") })
         {
-            scene.ShuyanAnimator.ResetTrigger("CombatRoll");
-            camera.position = at;
             game.Host.Wait(0.5f);
+            camera.position = scene.Shuyan.transform.position + at;   // the floor beside her, behind her
             for (int i = 0; i < 2; i++)
             {
                 game.Host.Execute("press TapInput");
                 game.Host.Execute("release TapInput");
             }
-            Assert.Equal((state, state == "Done"), (fsm.ActiveStateName, scene.ShuyanAnimator.GetBool("CombatRoll")));
+            Assert.Equal((state, state == "Done"), (fsm.ActiveStateName, InState(scene.ShuyanAnimator, "CombatRoll")));
         }
         Assert.Equal(180f, Mathf.Round(scene.Shuyan.transform.eulerAngles.y));
     }
@@ -301,7 +289,7 @@ public class TutorialTests
         Assert.False(scene.Shuyan.GetComponent<Shuyan>().isInSoftTransition());
         // The healing is cast (her cast animation) and spends the meter, which the script fills.
         game.Host.Execute("click InnerHealingButton");
-        Assert.Equal((true, 6), (scene.ShuyanAnimator.GetBool("Interact"), scene.ShuyanAnimator.GetInteger("InteractNo")));
+        Assert.Equal((true, 6), (InState(scene.ShuyanAnimator, "Interact"), scene.ShuyanAnimator.GetInteger("InteractNo")));
         game.Host.Frame();
         Assert.True(focus.value == 77 && Host.FindActive("FocusMeterGlow"));
     }
@@ -475,6 +463,6 @@ public class TutorialTests
             fsm.AddState("Next");
         });
         Hold(game);
-        Assert.Equal((true, "Tap"), (scene.ShuyanAnimator.GetBool("LightAttack"), fsm.ActiveStateName));
+        Assert.Equal((true, "Tap"), (InState(scene.ShuyanAnimator, "Attack"), fsm.ActiveStateName));
     }
 }

@@ -105,9 +105,7 @@ public class WaveTests
 
         game.Host.Wait(1f);
         Sweep(scene);
-        runners[0].EnemyDiedFinished();
-        runners[1].EnemyDiedFinished();
-        game.Host.Wait(2.1f);
+        game.Host.Wait(4.1f);   // the death clip (its closing event at 2 s), then the fade
         Assert.Equal("001", inFight());
         Assert.False(runners[0].gameObject.activeSelf || runners[1].gameObject.activeSelf);
         game.Host.Wait(3f);

@@ -1,0 +1,237 @@
+// What the fighters' Animator controller assets hold: the states with their tags, behaviours
+// (and the attack moves set on them), clips (lengths, parameter curves, events), the transitions
+// by the parameters the combat and focus controllers set, and the locomotion's root motion. The
+// art is a placeholder, so lengths and times are plain values. Each fighter gets its own copy.
+using System.Collections.Generic;
+using UnityEngine;
+using static UnityEngine.AnimatorConditionMode;
+
+namespace GameStart
+{
+    public static class Controllers
+    {
+        // Shuyan's arena states.
+        public static AnimatorController Shuyan()
+        {
+            var m = new Machine();
+            var idle = m.State("ArenaIdle", "ArenaIdle", 1f, new ShuyanAnimationBehavior(), loop: true);
+            idle.rootMotionZ = "SpeedZ";
+            Curve(idle, "AllowInterruption", 1);
+            Curve(idle, "AllowRoll", 1);
+
+            // The attacks: the move on the state's behaviour, the blow at the clip's AttackHit event;
+            // she may be interrupted (and roll) once it has landed.
+            AnimatorState Attack(string name, float length, float hit, ArenaAttackMove move)
+            {
+                var s = m.State(name, "Attack", length, new ShuyanAnimationBehavior { AttackMove = move });
+                Event(s, hit, "AttackHit");
+                Curve(s, "AllowInterruption", 1, hit);
+                Curve(s, "AllowRoll", 1, hit);
+                m.Exit(s, idle);
+                return s;
+            }
+            m.Any(Attack("Finisher", 1.2f, 0.5f, Move(40, 5, 50, heavy: true, finisher: true)), If("CombatFinisher"));
+            for (int i = 1; i <= 5; i++)
+                m.Any(Attack("LightAttack" + i, 0.6f, 0.25f, Move(10, 2, 10)), If("LightAttack"), Eq("RandomLightAttack", i));
+            m.Any(Attack("SweepKick", 1f, 0.5f, Move(20, 3, 30, heavy: true, area: true)), If("HeavyAttack"), Greater("AttackCount", 2));
+            for (int i = 1; i <= 3; i++)
+                m.Any(Attack("HeavyAttack" + i, 0.9f, 0.45f, Move(20, 3, 25, heavy: true)), If("HeavyAttack"), Eq("RandomHeavyAttack", i));
+
+            var roll = m.State("CombatRoll", "CombatRoll", 0.6f, new ShuyanAnimationBehavior());
+            roll.velocity = new Vector3(0, 0, 4);
+            Curve(roll, "AllowInterruption", 1, 0.45f);
+            Curve(roll, "AllowRoll", 1, 0.45f);
+            m.Any(roll, If("CombatRoll"));
+            m.Exit(roll, idle);
+
+            // The block holds while the Block bool does; a parried blow plays its reaction.
+            var block = m.State("Block", "Block", 1f, null, loop: true);
+            Curve(block, "Blocking", 1);
+            Curve(block, "AllowInterruption", 1);
+            m.To(idle, block, If("Block"));
+            m.To(block, idle, IfNot("Block"));
+            var blocked = m.State("BlockSuccess", "BlockSuccess", 0.4f, null);
+            Curve(blocked, "Blocking", 1);
+            Curve(blocked, "AllowInterruption", 1);
+            m.Any(blocked, If("BlockSuccess"));
+            m.Exit(blocked, block);
+
+            var hit = m.State("TakeHit", "TakeHit", 0.5f, new ShuyanAnimationBehavior());
+            Curve(hit, "AllowInterruption", 1);
+            m.Any(hit, If("TakeHit"));
+            m.Exit(hit, idle);
+            Knockdown(m, idle, new ShuyanAnimationBehavior(), new ShuyanAnimationBehavior());
+
+            // The greet pose lasts while the Greet bool does; a catch grabs, spins and pushes.
+            var greet = m.State("Greet", "Greet", 1f, null, loop: true);
+            Curve(greet, "Greeting", 1);
+            Curve(greet, "AllowInterruption", 1);
+            m.Any(greet, If("GreetTrigger"));
+            m.To(greet, idle, IfNot("Greet"));
+            var grab = m.State("Grab", "Grab", 1f, new ShuyanAnimationBehavior(), loop: true);
+            m.Any(grab, If("GreetSuccess"));
+            var push = m.State("GreetPush", "GreetPush", 0.6f, null);
+            m.Any(push, If("GreetPush"));
+            m.Exit(push, idle);
+
+            var interact = m.State("Interact", "Interact", 1f, null);
+            Event(interact, 0.5f, "InterractObject");
+            m.Any(interact, If("Interact"));
+            m.Exit(interact, idle);
+
+            m.Any(m.State("Victory", "Victory", 1f, null, loop: true), If("Victory"));
+            var death = m.State("Death", "Death", 2f, null);
+            Event(death, 2f, "ShuyanDied");
+            m.Die(death);
+            return m.Controller;
+        }
+
+        // An enemy's arena states.
+        public static AnimatorController Enemy()
+        {
+            var m = new Machine();
+            m.Controller.floatDefaults["AnimationSpeed"] = 1;
+            var idle = m.State("Idle", "Idle", 1f, new EnemyAnimationBehavior(), loop: true);
+            idle.rootMotionX = "SpeedX";
+            idle.rootMotionZ = "SpeedZ";
+            Curve(idle, "AllowAttack", 1);
+            Curve(idle, "AllowRotation", 1);
+
+            // Each attack: its wind-up (Antic, at the AI's attack speed) carries the move and may be
+            // cut short by StartAttack; the swing's clip lands the blow at its AttackHit event.
+            AnimatorState Attack(string name, float antic, float length, float hit, ArenaAttackMove move)
+            {
+                var windUp = m.State(name + "Antic", "Antic", antic, new EnemyAnimationBehavior { AttackMove = move });
+                windUp.speedParameter = "AnimationSpeed";
+                Curve(windUp, "AllowRotation", 1);
+                Curve(windUp, "Interruptable", 1);
+                var swing = m.State(name, "ArenaAttack", length, new EnemyAnimationBehavior());
+                Event(swing, hit, "AttackHit");
+                m.To(windUp, swing, If("StartAttack"));
+                m.Exit(windUp, swing);
+                m.Exit(swing, idle);
+                return windUp;
+            }
+            // The attack numbers of AttackTypes: light 1-6, heavy 7-10, the tornado kick after.
+            var light = Attack("LightAttack", 0.6f, 0.5f, 0.2f, Move(10, 1, 10));
+            m.Any(light, If("ArenaAttack"), Less("ArenaAttackNo", 7));
+            m.Any(Attack("HeavyAttack", 0.9f, 0.6f, 0.25f, Move(20, 2, 25, heavy: true)), If("ArenaAttack"), Less("ArenaAttackNo", 11));
+            m.Any(Attack("TornadoKick", 1f, 0.8f, 0.35f, Move(30, 3, 40, heavy: true)), If("ArenaAttack"));
+            m.Any(light, If("Counter"));
+
+            var block = m.State("Block", "Block", 1f, null, loop: true);
+            Curve(block, "Blocking", 1);
+            m.Any(block, If("Block"));
+            m.To(block, idle, IfNot("Block"));
+            var blocked = m.State("BlockSuccess", "BlockSuccess", 0.4f, null);
+            Curve(blocked, "Blocking", 1);
+            m.Any(blocked, If("BlockSuccess"));
+            m.Exit(blocked, idle);
+            var dodge = m.State("Dodge", "Dodge", 0.6f, null);
+            Curve(dodge, "Dodging", 1, 0, 0.5f);
+            m.Any(dodge, If("Dodge"));
+            m.Exit(dodge, idle);
+            var fake = m.State("FakeAttack", "Fake", 0.6f, null);
+            m.Any(fake, If("FakeAttack"));
+            m.Exit(fake, idle);
+
+            var hit = m.State("TakeHit", "TakeHit", 0.5f, new EnemyAnimationBehavior());
+            m.Any(hit, If("TakeHit"));
+            m.Exit(hit, idle);
+            Knockdown(m, idle, new EnemyAnimationBehavior(), new EnemyAnimationBehavior());
+
+            // Grabbed by her greet, then thrown: the landing deals the throw's damage.
+            m.Any(m.State("Grabbed", "Grabbed", 1f, null, loop: true), If("GreetGrabed"));
+            var thrown = m.State("PushedBack", "PushedBack", 1f, null);
+            Event(thrown, 0.6f, "ThrowDamage", Move(15, 1, 30));
+            m.Any(thrown, If("PushedBack"));
+            m.Exit(thrown, idle);
+
+            var death = m.State("Death", "Death", 2f, null);
+            Event(death, 2f, "EnemyDiedFinished");
+            m.Die(death);
+            return m.Controller;
+        }
+
+        // Knocked down while the Knockdown bool holds, then the get-up clip.
+        static void Knockdown(Machine m, AnimatorState idle, StateMachineBehaviour down, StateMachineBehaviour up)
+        {
+            var knockdown = m.State("Knockdown", "Knockdown", 1f, down, loop: true);
+            var getUp = m.State("GetUp", "GetUp", 0.8f, up);
+            m.Any(knockdown, If("KnockdownTrigger"));
+            m.To(knockdown, getUp, IfNot("Knockdown"));
+            m.Exit(getUp, idle);
+        }
+
+        static ArenaAttackMove Move(float damage, int priority, float knockdown, bool heavy = false, bool finisher = false, bool area = false)
+        {
+            var move = ScriptableObject.CreateInstance<ArenaAttackMove>();
+            move.Damage = damage;
+            move.AttackPriority = priority;
+            move.KnockdownPower = knockdown;
+            move.HitEffectType = move.SoundEffectType = heavy ? BaseAttackMove.HitEffectTypes.HeavyEffect : BaseAttackMove.HitEffectTypes.LightEffect;
+            move.BreakBlock = heavy;   // heavy blows break a guard
+            move.Finisher = finisher;
+            move.AreaDamage = area;
+            return move;
+        }
+
+        // The clip's curve of a float parameter: `value` from `from` to `to` s, 0 elsewhere.
+        static void Curve(AnimatorState s, string parameter, float value, float from = 0, float to = float.MaxValue)
+        {
+            var keys = new List<Keyframe>();
+            if (from > 0) keys.Add(new Keyframe(0, 0, 0, float.PositiveInfinity));
+            keys.Add(new Keyframe(from, value, 0, float.PositiveInfinity));
+            if (to < float.MaxValue) keys.Add(new Keyframe(to, 0));
+            s.motion.SetCurve("", typeof(Animator), parameter, new AnimationCurve(keys.ToArray()));
+        }
+
+        static void Event(AnimatorState s, float time, string function, Object argument = null)
+        {
+            var list = new List<AnimationEvent>(s.motion.events)
+                { new AnimationEvent { time = time, functionName = function, objectReferenceParameter = argument } };
+            s.motion.events = list.ToArray();
+        }
+
+        static AnimatorCondition If(string p) => new AnimatorCondition { mode = AnimatorConditionMode.If, parameter = p };
+        static AnimatorCondition IfNot(string p) => new AnimatorCondition { mode = AnimatorConditionMode.IfNot, parameter = p };
+        static AnimatorCondition Eq(string p, float v) => new AnimatorCondition { mode = AnimatorConditionMode.Equals, parameter = p, threshold = v };
+        static AnimatorCondition Less(string p, float v) => new AnimatorCondition { mode = AnimatorConditionMode.Less, parameter = p, threshold = v };
+        static AnimatorCondition Greater(string p, float v) => new AnimatorCondition { mode = AnimatorConditionMode.Greater, parameter = p, threshold = v };
+
+        // One layer's state machine as the controller editor builds it. Any-state transitions wait
+        // while the fighter is dead; the death state is entered once.
+        sealed class Machine
+        {
+            public readonly AnimatorController Controller = new AnimatorController();
+            readonly AnimatorStateMachine layer = new AnimatorStateMachine();
+            public Machine() { Controller.layers.Add(layer); }
+
+            public AnimatorState State(string name, string tag, float length, StateMachineBehaviour behaviour, bool loop = false)
+            {
+                var s = new AnimatorState { name = name, tag = tag, motion = new AnimationClip { name = name, length = length, isLooping = loop } };
+                if (behaviour != null) s.behaviours.Add(behaviour);
+                layer.states.Add(s);
+                layer.defaultState ??= s;
+                return s;
+            }
+
+            public void To(AnimatorState from, AnimatorState to, params AnimatorCondition[] conditions)
+                => from.transitions.Add(new AnimatorStateTransition { destinationState = to, conditions = new List<AnimatorCondition>(conditions) });
+
+            public void Exit(AnimatorState from, AnimatorState to)
+                => from.transitions.Add(new AnimatorStateTransition { destinationState = to, hasExitTime = true });
+
+            public void Any(AnimatorState to, params AnimatorCondition[] conditions)
+            {
+                var t = new AnimatorStateTransition { destinationState = to, conditions = new List<AnimatorCondition>(conditions) };
+                t.conditions.Add(IfNot("Death"));
+                layer.anyStateTransitions.Add(t);
+            }
+
+            public void Die(AnimatorState death)
+                => layer.anyStateTransitions.Insert(0, new AnimatorStateTransition
+                    { destinationState = death, conditions = { If("Death") }, canTransitionToSelf = false });
+        }
+    }
+}
