@@ -17,6 +17,8 @@ namespace GameStart
             Resources.Register("MusicManager", MusicManagerPrefab());
             EngineHost.RegisterScene(Splash.Name, Splash.Build);
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
+            EngineHost.RegisterScene(Arena.Name, Arena.Build);
+            EngineHost.RegisterScene(Arena.DuelName, Arena.BuildDuel);
             EngineHost.RegisterScene(Narrative.Episode1, () => Narrative.Build(Narrative.Episode1));
             EngineHost.RegisterScene(Narrative.Adventure, () => Narrative.Build(Narrative.Adventure));
         }
