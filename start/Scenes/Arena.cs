@@ -94,6 +94,11 @@ namespace GameStart
                 enemy.GetComponent<BehaviourTreeOwner>().SetTasks(new MoveToOuterPosition(), new MoveToAttackPosition(), new Attack());
                 // Broader than her: a tap at her feet reaches one that stands at its attack range.
                 enemy.GetComponent<CapsuleCollider>().radius = 0.4f;
+                // Its hands at chest height, where what it throws leaves from, clear of the floor.
+                var hands = new GameObject("Hands").transform;
+                hands.SetParent(enemy.transform, false);
+                hands.localPosition = new Vector3(0, 1.1f, 0.3f);
+                enemy.LeftHandTrailPoint = enemy.RightHandTrailPoint = hands;
                 arena.Enemies.Add(enemy);
             }
             arena.Camera = CameraRig();
@@ -217,6 +222,8 @@ namespace GameStart
             stick.lockedInput = locked;
             stick.parentToToggle = stick.gameObject;
             stick.moveNRollObject = Ui.Node("Background", stick.transform);
+            // 200 wide: a radius of 200 * (1080 / 768) * 0.45 = 126.6 px on a 1080 px screen.
+            ((RectTransform)stick.moveNRollObject.transform).sizeDelta = new Vector2(200, 200);
             stick.moveNRollObject.AddComponent<CanvasGroup>();
             stick.joystickReticule = Ui.Image("Reticule", stick.moveNRollObject.transform);
             return stick;

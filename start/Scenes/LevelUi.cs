@@ -88,6 +88,14 @@ namespace GameStart
             hud.EnemyHealthBarRef.AddComponent<EnemyHealthBar>();
             hud.EnemyPowerImage = Ui.Image("EnemyPower", hud.transform);
             hud.EnemyPowerImage.gameObject.SetActive(false);
+            // The combo panel: a slot per step of the combos it knows, each with done and to-do marks.
+            var combo = Ui.Node("Combo", hud.transform).AddComponent<FeedbackComboUI>();
+            hud.FocusComboUIRef = combo.gameObject;
+            combo.combos = new[] { "LLHHH", "HLLHH" };
+            combo.canvasGroup = combo.gameObject.AddComponent<CanvasGroup>();
+            combo.comboImages = Enumerable.Range(0, 5).Select(i => Ui.Image("Step" + i, combo.transform)).ToArray();
+            combo.comboPerformedObjs = combo.comboImages.Select(i => Ui.Node("Done", i.transform)).ToArray();
+            combo.comboNotPerformedObjs = combo.comboImages.Select(i => Ui.Node("ToDo", i.transform)).ToArray();
 
             var ui = Ui.Node("FocusInterface", canvas).AddComponent<FocusInterfaceManager>();
             var t = ui.transform;

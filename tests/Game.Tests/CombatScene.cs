@@ -6,10 +6,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using static TestGame;
 
-// An arena scene built in code the way a scene file holds it: the managers, the HUD pieces that
-// Awake/Start read, Shuyan at the origin facing +z, one wave-0 enemy facing her with its AI, a
-// level FSM that loses the level when she dies, and a camera looking down on the enemy, so a tap
-// at the screen centre lands on it.
+// The start's arena (Arena.Fight) with one wave-0 enemy facing Shuyan at the origin, its AI idle
+// until a test gives it tasks; the level FSM loses the level when she dies, and the camera looks
+// down on the enemy, so a tap at the screen centre lands on it.
 public sealed class CombatScene
 {
     public const string Name = "arena";
@@ -73,16 +72,6 @@ public sealed class CombatScene
         game.Host.Frame();
     }
 
-    // A floor under the arena on the layer the tap input casts floor taps against (set before it
-    // starts, as the scene file holds it).
-    public void Floor()
-    {
-        var floor = new GameObject("Floor");
-        floor.AddComponent<BoxCollider>().size = new Vector3(50, 1, 50);
-        floor.transform.position = new Vector3(0, -0.5f, 0);
-        UnityEngine.Object.FindObjectOfType<ArenaTapInput>().floorLayer = 1 << floor.layer;
-    }
-
     // A level that opens in focus against the scene's enemy (GameManager's inspector values).
     public void OpensInFocus()
     {
@@ -108,57 +97,38 @@ public sealed class CombatScene
         return move;
     }
 
+    // The start's fight (Arena.Fight) against one thug at that distance, with the test's changes
+    // on top: the managers the splash would have left, no meter gain, no AI tasks until a test
+    // gives some, no win objective nor XP, and the camera straight above the thug, so a tap at the screen
+    // centre lands on it.
     void Build(float enemyDistance)
     {
-        // The managers that live across scenes (the splash scene makes them in the game).
         var sceneManager = new GameObject("ShuyanSceneManager").AddComponent<ShuyanSceneManager>();
         sceneManager.buildConfig = ScriptableObject.CreateInstance<BuildConfig>();
         new GameObject("MusicManager").AddComponent<MusicManager>();
 
-        LevelParts.Managers(sceneManager.buildConfig);
-        new GameObject("LevelObjectivesManager").AddComponent<LevelObjectivesManager>();
-
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 10, enemyDistance);
-        camera.transform.rotation = Quaternion.Euler(90, 0, 0);
-
-        // HUD and input; the tap input sits under the arena interface, which shows it by the options.
-        var health = new GameObject("ShuyanHealthBar");
-        ShuyanHealth = health.AddComponent<Slider>();
-        health.AddComponent<ShuyanHealthBar>();
-        health.AddComponent<Animator>();   // the healing glow
-        var stamina = new GameObject("StaminaBar").AddComponent<StaminaBar>();
-        stamina.StaminaBarSlider = ShuyanStamina = stamina.gameObject.AddComponent<Slider>();
-        new GameObject("ArenaInputManager").AddComponent<ArenaInputManager>();
-        var arenaUi = new GameObject("ArenaInterface").AddComponent<ArenaInterfaceManager>();
-        arenaUi.TapInput = Child("TapInput", arenaUi.transform);
-        arenaUi.TapInput.AddComponent<ArenaTapInput>();
-        var inGameUi = new GameObject("InGameUI").AddComponent<InGameUIInterfaceManager>();
-        var gameOver = Child("GameOver", inGameUi.transform);
-        gameOver.SetActive(false);
-        var gameOverUi = inGameUi.gameOverUIScript = gameOver.AddComponent<GameOverUI>();
-        gameOverUi.replayButton = Child("ReplayButton", gameOver.transform).AddComponent<Button>();
-        gameOverUi.mainMenuButton = Child("MainMenuButton", gameOver.transform).AddComponent<Button>();
-        gameOverUi.continueButton = Child("ContinueButton", gameOver.transform).AddComponent<Button>();
-
-        Shuyan = LevelParts.Fighter(new GameObject("Shuyan"), "Player", Vector3.zero, 0);
-        LevelParts.ShuyanParts(Shuyan);
+        var arena = Arena.Fight(("Thug", 0, new Vector3(0, 0, enemyDistance)));
+        Shuyan = arena.Shuyan;
         ShuyanCombat = Shuyan.GetComponent<ShuyanCombatController>();
         ShuyanAnimator = Shuyan.GetComponent<Animator>();
-
-        Enemy = LevelParts.Fighter(new GameObject("Thug"), "Enemies", new Vector3(0, 0, enemyDistance), 180);
-        EnemyBase = LevelParts.EnemyParts(Enemy, 0);
+        var hero = Shuyan.GetComponent<global::Shuyan>();
+        hero.FocusGain = hero.FrenzyGain = false;
+        ShuyanHealth = GameObject.Find("ShuyanHealthBar").GetComponent<Slider>();
+        ShuyanStamina = GameObject.Find("StaminaBar").GetComponent<Slider>();
+        EnemyBase = arena.Enemies[0];
+        Enemy = EnemyBase.gameObject;
         Tunables = Enemy.GetComponent<EnemyTunablesComponent>();
         EnemyCombat = Enemy.GetComponent<EnemyCombatController>();
         Tree = Enemy.GetComponent<BehaviourTreeOwner>();
         EnemyAnimator = Enemy.GetComponent<Animator>();
 
-        var level = new GameObject("LevelFSM").AddComponent<PlayMakerFSM>();
-        level.Fsm.AddState("Fight", new TriggerEventBasedWhenHealthAt
-        {
-            TargetEntity = Shuyan, HealthPercentage = 0, EventToTrigger = new FsmEvent("SHUYAN_DEAD")
-        }).AddTransition("SHUYAN_DEAD", "Lose");
-        level.Fsm.AddState("Lose", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Lose });
+        Tree.SetTasks();
+        arena.Objective.enemiesToKill = new EnemyBase[0];
+        UnityEngine.Object.FindObjectOfType<LevelSpecificParameters>().totalXPForLevel = 0;
+        // Not quite straight down (89°), so that looking at the thug keeps the view's yaw at 0.
+        var cam = arena.Camera;
+        (cam.lookAngle, cam.distanceFromTarget, cam.ArenaTargetOffset) = (89, 10, Enemy.transform.position);
+        cam.transform.rotation = Quaternion.Euler(89, 0, 0);
+        cam.transform.position = Enemy.transform.position - cam.transform.forward * 10;
     }
 }

@@ -71,7 +71,7 @@ public class CombatTests
     public void ARollAndABlockPlayOutAndReturnHerToIdle()
     {
         using var game = new TestGame(boot: false);
-        var scene = CombatScene.Load(game, 8f, s => s.Floor());
+        var scene = CombatScene.Load(game, 8f);
         Camera.main.transform.position = new Vector3(0, 10, -3);
         for (int i = 0; i < 2; i++) scene.Tap();
         Assert.True(TestGame.InState(scene.ShuyanAnimator, "CombatRoll"));

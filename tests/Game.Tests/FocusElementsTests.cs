@@ -58,15 +58,8 @@ public class FocusElementsTests
         return move;
     }
 
-    // The camera's Animator under CameraController, as the game camera carries them.
-    static Animator CameraRig()
-    {
-        var cam = Camera.main.gameObject;
-        var animator = cam.AddComponent<Animator>();
-        cam.GetComponent<FollowCamera>().AnimationController = cam.AddComponent<CameraController>();
-        new GameObject("CameraControlManager").AddComponent<CameraControlManager>();
-        return animator;
-    }
+    // The game camera's Animator, which its CameraController drives.
+    static Animator CameraRig() => Camera.main.GetComponent<Animator>();
 
     // Both fighters in their focus idle states (the states' behaviours on entry), Shuyan's clip
     // allowing attacks; the enemy starts its pattern.

@@ -1,11 +1,11 @@
+using GameStart;
 using UnityEngine;
 using UnityEngine.UI;
 using static TestGame;
 
-// The focus part of CombatScene (FocusTests, FocusElementsTests), as a level's scene file holds
-// it: the focus managers, the following camera, the focus HUD and interface (tap circle, swipe
-// arrow, full-screen input) and the resource meter, whose buttons the inspector wires to their
-// handlers. Both meters fill, Multi Punch is learnt, the enemy fights one volley.
+// The focus part of CombatScene (FocusTests, FocusElementsTests): the start's focus HUD and
+// interface (tap circle, swipe arrow, full-screen input) and the resource meter. Both meters
+// fill, Multi Punch is learnt, the enemy fights one volley.
 public sealed class Focus
 {
     public FocusModeBar Bar;
@@ -16,21 +16,8 @@ public sealed class Focus
 
     public Focus(CombatScene s)
     {
-        var (hud, ui) = Parts(s);
-        Ui = ui;
-        // The transitions' auras, prefabs the feedback manager spawns on Shuyan.
-        var feedback = Object.FindObjectOfType<FeedbackManager>();
-        feedback.FocusLoop = EngineHost.CreatePrefab("FocusLoop");
-        feedback.FrenzyLoop = EngineHost.CreatePrefab("FrenzyLoop");
-        hud.EnemyPowerImage = Child("EnemyPower", hud.transform, false).AddComponent<Image>();
-        ui.TapCircle = Child("TapCircle", ui.transform, false).AddComponent<FocusTapCircleUIElement>();
-        ui.TapCircle.UIRectTransform = ui.TapCircle.gameObject.AddComponent<RectTransform>();
-        ui.TapCircle.gameObject.AddComponent<Button>().onClick.AddListener(ui.TapCircleClicked);
-        ui.SwipeArrow = Child("SwipeArrow", ui.transform, false).AddComponent<FocusArrowUIElement>();
-        ui.SwipeArrow.HardArrowImage = Child("HardArrow", ui.SwipeArrow.transform).AddComponent<Image>();
-        ui.SwipeArrow.SoftArrowImage = Child("SoftArrow", ui.SwipeArrow.transform).AddComponent<Image>();
-
-        Bar = ui.FocusBar;
+        (_, Ui) = Parts(s);
+        Bar = Ui.FocusBar;
         Hero = s.Shuyan.GetComponent<Shuyan>();
         Hero.FocusGain = Hero.FrenzyGain = true;
         Shuyan = s.Shuyan.GetComponent<ShuyanFocusController>();
@@ -38,37 +25,12 @@ public sealed class Focus
         Enemy = s.Enemy.GetComponent<EnemyFocusController>();
     }
 
-    // What every focus scene holds (a training scene too): the focus managers, the following
-    // camera, the focus HUD with the enemy's health bar, the focus interface with its full-screen
-    // input and the meter (sliders, unlit glows, its button), which sits on the HUD in both modes.
-    // The enemy fights one volley.
+    // The focus HUD and interface of the start's fight (a training scene's too); the enemy fights
+    // one volley.
     public static (FocusHUDController, FocusInterfaceManager) Parts(CombatScene s)
     {
-        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
-        new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-        var cam = GameObject.Find("Main Camera");
-        var follow = cam.AddComponent<FollowCamera>();
-        var shake = follow.CameraShake = cam.AddComponent<CameraShake>();
-        shake.xCurve = shake.yCurve = new AnimationCurve[0];
-        // The arena view looks at the enemy, so a tap at the screen centre lands on it.
-        follow.ArenaTargetOffset = s.Enemy.transform.position;
-
-        var hud = new GameObject("FocusHUD").AddComponent<FocusHUDController>();
-        hud.EnemyHealthBarRef = Child("EnemyHealthBar", hud.transform);
-        hud.EnemyHealthBarRef.AddComponent<Slider>();
-        hud.EnemyHealthBarRef.AddComponent<EnemyHealthBar>();
-        new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
-        var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
-        ui.FocusInput = Child("FocusInput", ui.transform);
-        ui.FocusInput.AddComponent<FocusInput>();
-        var bar = ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
-        bar.FocusSlider = Child("FocusSlider", bar.transform).AddComponent<Slider>();
-        bar.FrenzySlider = Child("FrenzySlider", bar.transform).AddComponent<Slider>();
-        bar.ResourceButton = Button("FocusMeterUI", bar.transform, bar.ResourceButtonClicked);
-        bar.FocusMeterGlow = Child("FocusMeterGlow", bar.transform, false);
-        bar.FrenzyMeterGlow = Child("FrenzyMeterGlow", bar.transform, false);
         s.Enemy.GetComponent<EnemyFocusController>().Volley = 1;
-        return (hud, ui);
+        return (Arena.Current.FocusHud, Arena.Current.FocusUi);
     }
 
     // A move of a technique, as the technique clip's event names it: its UI element, its damage.

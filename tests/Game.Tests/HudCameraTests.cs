@@ -1,3 +1,4 @@
+using GameStart;
 using System.Linq;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -9,33 +10,12 @@ using static TestGame;
 // what the engine would call from Animator data at the point it names.
 public class HudCameraTests
 {
-    // The HUD as a scene file holds it: the HUD controller with its combo-count and feedback
-    // texts (each a FeedbackTextUI, whose scale curve the serializer leaves empty) and the damage
-    // flash over the screen.
-    static HUDController Hud(CombatScene s)
-    {
-        var hud = new GameObject("HUD").AddComponent<HUDController>();
-        hud.FocusComboHitRef = PopText("ComboHit", hud.transform);
-        hud.FocusFeedbackTextRef = PopText("FeedbackText", hud.transform);
-        hud.warningFeedbackTextColor = new Color32(255, 0, 0, 255);
-        Child("ScreenFlash", hud.transform).AddComponent<ScreenFlash>();
-        return hud;
-    }
-
-    static GameObject PopText(string name, Transform parent)
-    {
-        var go = Child(name, parent);
-        var text = go.AddComponent<FeedbackTextUI>();
-        text.canvasGroup = go.AddComponent<CanvasGroup>();
-        text.animatedTextObject = Child("Text", go.transform).AddComponent<Text>();
-        text.animatedTextObject.gameObject.AddComponent<Outline>();
-        text.animateScaleCurve = new AnimationCurve();
-        return go;
-    }
-
     // A level script beside the scene's own; its first state is the start.
     static Fsm Script() { return new GameObject("LevelScript").AddComponent<PlayMakerFSM>().Fsm; }
     static WaitForTick Ticks(int n) { return new WaitForTick { Ticks = n, eventToTrigger = new FsmEvent("DONE") }; }
+
+    // The start's HUD controller, with its combo-count and feedback texts and the damage flash.
+    static HUDController Hud(CombatScene s) => Object.FindObjectOfType<HUDController>();
 
     static (string, float) Shown(GameObject popText)
     {
@@ -61,31 +41,13 @@ public class HudCameraTests
         Assert.Equal(0f, Shown(hud.FocusComboHitRef).Item2);
     }
 
-    // The camera rig as a scene file holds it: FollowCamera on the rig, the game camera under it
-    // with its shake (curves serialized empty) and its Animator driven by CameraController.
+    // The start's camera rig (FollowCamera on the rig, the game camera under it with its shake and
+    // its Animator driven by CameraController), back to the arena's own view from above the thug.
     static FollowCamera Cameras(CombatScene s)
     {
-        var cam = GameObject.Find("Main Camera").transform;
-        var rig = new GameObject("CameraRig");
-        rig.transform.position = cam.position;
-        rig.transform.rotation = cam.rotation;
-        cam.SetParent(rig.transform, false);
-        cam.localPosition = Vector3.zero;
-        cam.localRotation = Quaternion.identity;
-        var follow = rig.AddComponent<FollowCamera>();
-        follow.Mode = FollowCamera.CameraFollowMode.Arena;
-        follow.CameraShake = Shake(cam.gameObject);
-        cam.gameObject.AddComponent<Animator>();
-        follow.AnimationController = cam.gameObject.AddComponent<CameraController>();
-        new GameObject("CameraControlManager").AddComponent<CameraControlManager>();
+        var follow = Arena.Current.Camera;
+        (follow.lookAngle, follow.distanceFromTarget, follow.ArenaTargetOffset) = (65, 7, Vector3.zero);
         return follow;
-    }
-
-    static CameraShake Shake(GameObject go)
-    {
-        var shake = go.AddComponent<CameraShake>();
-        shake.xCurve = shake.yCurve = new AnimationCurve[0];
-        return shake;
     }
 
     // A blow of 40 drops the health bar at once; its trail waits half a second, then drains to it;
@@ -98,9 +60,7 @@ public class HudCameraTests
         var scene = CombatScene.Load(game, 1.2f, s =>
         {
             Cameras(s);
-            var bar = s.ShuyanHealth.GetComponent<ShuyanHealthBar>();
-            bar.feedbackSlider = trail = Child("Trail", bar.transform).AddComponent<Slider>();
-            Shake(bar.gameObject);
+            trail = s.ShuyanHealth.GetComponent<ShuyanHealthBar>().feedbackSlider;
         });
         var rest = scene.ShuyanHealth.transform.localPosition;
         game.Host.Wait(1f);
@@ -125,7 +85,7 @@ public class HudCameraTests
         {
             hud = Hud(s);
             var bar = s.ShuyanStamina.GetComponent<StaminaBar>();
-            bar.StaminaBarBackground = background = Child("Background", bar.transform).AddComponent<Image>();
+            background = bar.StaminaBarBackground;
             background.color = Color.white;
             bar.StaminaBarBrokenBGColor = new Color32(128, 0, 0, 255);
         });
@@ -327,30 +287,12 @@ public class HudCameraTests
     }
 
     // Focus mode against the scene's enemy from the start (GameManager's inspector values), with
-    // the camera rig and the focus HUD's combo panel: five step slots, each with done and to-do marks.
+    // the camera rig and the focus HUD's combo panel.
     static FeedbackComboUI Focus(CombatScene s)
     {
         s.OpensInFocus();
-        new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
-        new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
-        var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
-        ui.FocusBar = new GameObject("FocusModeBar").AddComponent<FocusModeBar>();
-        ui.FocusInput = Child("FocusInput", ui.transform);
-        ui.FocusInput.AddComponent<FocusInput>();
         Cameras(s);
-        var hud = new GameObject("FocusHUD").AddComponent<FocusHUDController>();
-        hud.EnemyHealthBarRef = Child("EnemyHealthBar", hud.transform);
-        hud.FocusComboUIRef = Child("Combo", hud.transform);
-        var combo = hud.FocusComboUIRef.AddComponent<FeedbackComboUI>();
-        combo.combos = new[] { "LLHHH", "HLLHH" };
-        combo.canvasGroup = combo.gameObject.AddComponent<CanvasGroup>();
-        (combo.comboImages, combo.comboPerformedObjs, combo.comboNotPerformedObjs) = (new Image[5], new GameObject[5], new GameObject[5]);
-        for (int i = 0; i < 5; i++)
-        {
-            combo.comboImages[i] = Child("Step" + i, combo.transform).AddComponent<Image>();
-            combo.comboPerformedObjs[i] = Child("Done", combo.comboImages[i].transform);
-            combo.comboNotPerformedObjs[i] = Child("ToDo", combo.comboImages[i].transform);
-        }
+        var combo = Arena.Current.FocusHud.FocusComboUIRef.GetComponent<FeedbackComboUI>();
         return combo;
     }
 
@@ -457,8 +399,6 @@ public class HudCameraTests
         var scene = CombatScene.Load(game, 1.2f, s =>
         {
             hud = Hud(s);
-            hud.shuyanPowerImage = Child("PowerIcon", hud.transform).AddComponent<Image>();
-            hud.shuyanPowerTimerImage = Child("PowerTimer", hud.transform).AddComponent<Image>();
             Object.FindObjectOfType<FeedbackManager>().PowerIcons = icons;
         });
         var glow = scene.ShuyanHealth.GetComponent<Animator>();
@@ -479,7 +419,7 @@ public class HudCameraTests
     public void OverlappingShakesLeaveTheCameraAndTheBarAtRest()
     {
         using var game = new TestGame(boot: false);
-        var scene = CombatScene.Load(game, 1.2f, s => { Cameras(s); Shake(s.ShuyanHealth.gameObject); });
+        var scene = CombatScene.Load(game, 1.2f, s => Cameras(s));
         game.Host.Wait(1f);
         var rest = scene.ShuyanHealth.transform.localPosition;
         var move = CombatScene.Move(10);

@@ -27,28 +27,6 @@ public class InputAudioTests
         return go;
     }
 
-    // The arena's two sticks under JoystickInput, each with a 200-wide background, which makes a
-    // radius of 200 * (1080 / 768) * 0.45 = 126.6 px on this screen.
-    static void Joysticks(CombatScene s)
-    {
-        var ui = Object.FindObjectOfType<ArenaInterfaceManager>();
-        ui.JoystickInput = Node("JoystickInput", ui.transform);
-        ui.JoystickLockedInput = Stick("LockedJoystick", ui.JoystickInput.transform, true);
-        ui.JoystickFreeInput = Stick("FreeJoystick", ui.JoystickInput.transform, false);
-    }
-
-    static ArenaJoystickInput Stick(string name, Transform parent, bool locked)
-    {
-        var stick = Node(name, parent).AddComponent<ArenaJoystickInput>();
-        stick.lockedInput = locked;
-        stick.parentToToggle = stick.gameObject;
-        stick.moveNRollObject = Node("Background", stick.transform);
-        ((RectTransform)stick.moveNRollObject.transform).sizeDelta = new Vector2(200, 200);
-        stick.moveNRollObject.AddComponent<CanvasGroup>();
-        stick.joystickReticule = Node("Reticule", stick.moveNRollObject.transform).AddComponent<Image>();
-        return stick;
-    }
-
     // A level of the story entered as ShuyanSceneManager enters one: GameManager, what build adds,
     // and the level script.
     static void Level(TestGame game, string name, Action<Fsm> script, Action build = null)
@@ -74,7 +52,7 @@ public class InputAudioTests
         using var game = new TestGame(boot: false);
         PlayerPrefs.SetInt("TapInputEnabled", 0);
         PlayerPrefs.SetInt("LockJoystickToggle", 0);
-        var scene = CombatScene.Load(game, 4f, Joysticks);
+        var scene = CombatScene.Load(game, 4f);
         Assert.Null(Host.FindActive("LockedJoystick"));
         game.Host.Execute("press FreeJoystick");
         game.Host.Execute("drag FreeJoystick 63.28 0");   // half the radius, to the right
@@ -93,7 +71,7 @@ public class InputAudioTests
         using var game = new TestGame(boot: false);
         PlayerPrefs.SetInt("TapInputEnabled", 0);
         PlayerPrefs.SetInt("HideJoystickToggle", 1);
-        CombatScene.Load(game, 4f, Joysticks);
+        CombatScene.Load(game, 4f);
         Assert.Null(Host.FindActive("TapInput"));
         Assert.Null(Host.FindActive("FreeJoystick"));
         var stick = Host.FindActive("LockedJoystick").GetComponentInChildren<CanvasGroup>();
@@ -124,12 +102,7 @@ public class InputAudioTests
             {
                 var shuyan = s.Shuyan.GetComponent<Shuyan>();
                 shuyan.FocusGain = shuyan.InnerHealingPowerEnabled = true;
-                var bar = new GameObject("FocusBar").AddComponent<FocusModeBar>();
-                new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>().FocusBar = bar;
-                bar.FocusSlider = Node("FocusSlider", bar.transform).AddComponent<Slider>();
-                glow = bar.FocusMeterGlow = Node("FocusGlow", bar.transform);
-                glow.SetActive(false);
-                new GameObject("Keyboard").AddComponent<KeyboardInput>();
+                glow = Arena.Current.FocusUi.FocusBar.FocusMeterGlow;
             });
             scene.Shuyan.GetComponent<Shuyan>().AddToFocus(100);
             game.Host.Frame();
@@ -339,7 +312,7 @@ public class InputAudioTests
         PlayerPrefs.SetInt("TapInputEnabled", 0);
         PlayerPrefs.SetInt("LockJoystickToggle", 0);
         PlayerPrefs.SetInt("HideJoystickToggle", 1);
-        var scene = CombatScene.Load(game, 4f, Joysticks);
+        var scene = CombatScene.Load(game, 4f);
         game.Host.Execute("wait 1");
         Assert.Equal(0.3f, Host.FindActive("FreeJoystick").GetComponentInChildren<CanvasGroup>().alpha);
         game.Host.Execute("press FreeJoystick");

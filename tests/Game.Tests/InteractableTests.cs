@@ -334,6 +334,7 @@ public class InteractableTests
         game.Host.Wait(0.3f);   // her light blow's AttackHit event
         Assert.Equal(10, crate.GetCurrentHealth());
         game.Host.Wait(0.4f);   // back in idle, in reach now: the next tap strikes at once
+        Camera.main.transform.position = crate.transform.position + Vector3.up * 10;   // the camera rig has moved on
         scene.Tap();
         game.Host.Wait(0.3f);
         Assert.True(crate == null);

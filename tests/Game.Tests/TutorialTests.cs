@@ -197,7 +197,6 @@ public class TutorialTests
         using var game = new TestGame(boot: false);
         var (scene, fsm) = Lesson(game, (s, fsm) =>
         {
-            s.Floor();
             var mark = new GameObject("Mark");
             mark.transform.position = new Vector3(-3, 0, 0);
             fsm.AddState("Start", new WaitForTick { Ticks = 5, eventToTrigger = E("GO") }).AddTransition("GO", "Show");
@@ -235,12 +234,6 @@ public class TutorialTests
         PlayerPrefs.SetInt("TapInputEnabled", tapInput);
         var (_, fsm) = Lesson(game, (s, fsm) =>
         {
-            var ui = UnityEngine.Object.FindObjectOfType<ArenaInterfaceManager>();
-            ui.JoystickInput = Child("JoystickInput", ui.transform);
-            ui.JoystickInput.SetActive(false);
-            var stick = Child("MoveNRoll", ui.JoystickInput.transform);
-            stick.AddComponent<RectTransform>();
-            ui.JoystickInput.AddComponent<ArenaJoystickInput>().moveNRollObject = stick;
             fsm.AddState("Pick", new TriggerEventBasedOnActiveInput { TapInput = E("TAP"), Joystick = E("STICK") })
                 .AddTransition("TAP", "TapLesson").AddTransition("STICK", "StickLesson");
             fsm.AddState("TapLesson");

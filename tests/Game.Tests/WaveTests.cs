@@ -51,14 +51,10 @@ public class WaveTests
         {
             var prefab = Enemies.Prefab("Bandit", 1);
             bandits = new[] { Place(prefab, 1, 0.8f), Place(prefab, -1, 0.8f) };
-            // The level's win objective and the victory screen under the in-game UI.
+            // The level's win objective.
             var objective = new GameObject("KillEnemies").AddComponent<ObjectiveKillEnemiesAndDestroyObjects>();
             objective.enemiesToKill = new[] { s.EnemyBase, bandits[0], bandits[1] };
             GameObject.Find("LevelObjectivesManager").GetComponent<LevelObjectivesManager>().winObjectives = new ObjectiveBase[] { objective };
-            var ui = GameObject.Find("InGameUI");
-            var victory = new GameObject("Victory");
-            victory.transform.SetParent(ui.transform, false);
-            ui.GetComponent<InGameUIInterfaceManager>().victoryUIScript = victory.AddComponent<VictoryUI>();
             script = new GameObject("WaveScript").AddComponent<PlayMakerFSM>();
             script.Fsm.AddState("Wave0", new WaitUntilAWaveIsFinshed { waveNumber = 0 }).AddTransition("FINISHED", "Next");
             script.Fsm.AddState("Next", new EndWave { WaveNumber = 0 }, new SpawnWave { WaveNumber = 1 }).AddTransition("FINISHED", "Wave1");
