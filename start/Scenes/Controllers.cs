@@ -30,12 +30,15 @@ namespace GameStart
                 m.Exit(s, idle);
                 return s;
             }
+            // The light attacks (and the heavy ones) share one placeholder move.
             m.Any(Attack("Finisher", 1.2f, 0.5f, Move(40, 5, 50, heavy: true, finisher: true)), If("CombatFinisher"));
+            var light = Move(10, 2, 10);
             for (int i = 1; i <= 5; i++)
-                m.Any(Attack("LightAttack" + i, 0.6f, 0.25f, Move(10, 2, 10)), If("LightAttack"), Eq("RandomLightAttack", i));
+                m.Any(Attack("LightAttack" + i, 0.6f, 0.25f, light), If("LightAttack"), Eq("RandomLightAttack", i));
             m.Any(Attack("SweepKick", 1f, 0.5f, Move(20, 3, 30, heavy: true, area: true)), If("HeavyAttack"), Greater("AttackCount", 2));
+            var heavy = Move(20, 3, 25, heavy: true);
             for (int i = 1; i <= 3; i++)
-                m.Any(Attack("HeavyAttack" + i, 0.9f, 0.45f, Move(20, 3, 25, heavy: true)), If("HeavyAttack"), Eq("RandomHeavyAttack", i));
+                m.Any(Attack("HeavyAttack" + i, 0.9f, 0.45f, heavy), If("HeavyAttack"), Eq("RandomHeavyAttack", i));
 
             var roll = m.State("CombatRoll", "CombatRoll", 0.6f, new ShuyanAnimationBehavior());
             roll.velocity = new Vector3(0, 0, 4);

@@ -9,7 +9,7 @@ using static TestGame;
 // An arena scene built in code the way a scene file holds it: the managers, the HUD pieces that
 // Awake/Start read, Shuyan at the origin facing +z, one wave-0 enemy facing her with its AI, a
 // level FSM that loses the level when she dies, and a camera looking down on the enemy, so a tap
-// at the screen centre lands on it.
+// at the screen centre lands on it. The fighters' Animators play their controllers.
 public sealed class CombatScene
 {
     public const string Name = "arena";
@@ -36,19 +36,14 @@ public sealed class CombatScene
         var scene = new CombatScene(game);
         EngineHost.RegisterScene(Name, () => { scene.Build(enemyDistance); setup?.Invoke(scene); });
         EngineHost.LoadScene(Name);
-        scene.PlayIdle();
         game.Host.Frame();
         return scene;
     }
 
-    // What the Animator does on entering the idle states, which no controller data here provides:
-    // the idle clips' curves hold AllowInterruption (Shuyan) and AllowAttack (enemy) at 1, and the
-    // ArenaIdle state's ShuyanAnimationBehavior calls ArenaIdleStarted.
-    public void PlayIdle()
+    // Frames until Shuyan's Animator is back in her idle state (at most 3 s).
+    public void Idle()
     {
-        ShuyanAnimator.SetFloat("AllowInterruption", 1);
-        EnemyAnimator.SetFloat("AllowAttack", 1);
-        ShuyanCombat.ArenaIdleStarted();
+        for (int i = 0; i < 180 && !TestGame.InState(ShuyanAnimator, "ArenaIdle"); i++) game.Host.Frame();
     }
 
     // A tap on the screen centre, that is on the enemy, as the event system delivers it.
@@ -58,19 +53,41 @@ public sealed class CombatScene
         game.Host.Execute("release TapInput");
     }
 
-    // Shuyan's attack state: its ShuyanAnimationBehavior on entry, then the clip's AttackHit event.
-    public void ShuyanStrikes(ArenaAttackMove move)
+    // The move her light attack states carry, and the enemy's light wind-up: a test sets its
+    // values as the move asset's inspector would hold them.
+    public ArenaAttackMove ShuyanMove => ((ShuyanAnimationBehavior)State(ShuyanAnimator, "LightAttack1")).AttackMove;
+    public ArenaAttackMove EnemyMove => ((EnemyAnimationBehavior)State(EnemyAnimator, "LightAttackAntic")).AttackMove;
+
+    static StateMachineBehaviour State(Animator animator, string name)
+        => ((AnimatorController)animator.runtimeAnimatorController).layers[0].states.Find(s => s.name == name).behaviours[0];
+
+    // A tap on the enemy (or the target; the camera is put above it): her light attack state plays
+    // the move (of `damage`); frames run until its clip's AttackHit event (0.25 s in) has landed
+    // the blow.
+    public void ShuyanStrikes(float damage, Component target = null)
     {
-        ShuyanCombat.ArenaAttackStarted(move);
-        ShuyanCombat.AttackHit();
+        ShuyanMove.Damage = damage;
+        Camera.main.transform.position = (target ?? EnemyBase).transform.position + Vector3.up * 10;
+        Tap();
+        for (int i = 0; i < 30 && TestGame.InState(ShuyanAnimator, "Attack") && PlayedFor(ShuyanAnimator) <= 0.25f; i++) game.Host.Frame();
     }
 
-    // The enemy's attack clip events: the wind-up starts, the blow lands; then a frame runs.
-    public void EnemyStrikes(ArenaAttackMove move)
+    // Back in its idle state, the enemy's light attack as its AI starts it: the wind-up state
+    // carries the move (of `damage`); frames run until the swing's AttackHit event (0.2 s in) has
+    // landed the blow, and one more.
+    public void EnemyStrikes(float damage)
     {
-        EnemyCombat.AnticStarted(move);
-        EnemyCombat.AttackHit();
-        game.Host.Frame();
+        EnemyMove.Damage = damage;
+        for (int i = 0; i < 180 && !TestGame.InState(EnemyAnimator, "Idle"); i++) game.Host.Frame();
+        EnemyCombat.ArenaAttack(1, 0);
+        for (int i = 0; i < 120 && !(TestGame.InState(EnemyAnimator, "ArenaAttack") && PlayedFor(EnemyAnimator) > 0.2f); i++) game.Host.Frame();
+        game.Host.Frame();   // the HUD follows
+    }
+
+    static float PlayedFor(Animator animator)
+    {
+        var state = animator.GetCurrentAnimatorStateInfo(0);
+        return state.normalizedTime * state.length;
     }
 
     // A floor under the arena on the layer the tap input casts floor taps against (set before it
@@ -99,12 +116,11 @@ public sealed class CombatScene
         save.SaveActiveGame();
     }
 
-    public static ArenaAttackMove Move(float damage, bool finisher = false)
+    public static ArenaAttackMove Move(float damage)
     {
         var move = ScriptableObject.CreateInstance<ArenaAttackMove>();
         move.Damage = damage;
         move.AttackPriority = 1;
-        move.Finisher = finisher;
         return move;
     }
 

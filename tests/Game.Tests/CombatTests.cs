@@ -100,7 +100,7 @@ public class CombatTests
             s.Tunables.EasyTunables.DamageMultiplier = 0.5f;
             s.Tunables.HardTunables.DamageMultiplier = 2f;
         }, difficulty);
-        scene.EnemyStrikes(CombatScene.Move(40));
+        scene.EnemyStrikes(40);
         Assert.Equal(health, scene.ShuyanHealth.value);
     }
 
@@ -115,15 +115,16 @@ public class CombatTests
             Input.SetMouse(Vector3.zero, 1, true);
             game.Host.Execute("press TapInput");
             Assert.True(scene.ShuyanCombat.isBlocking());
-            var move = CombatScene.Move(40);
+            var move = scene.EnemyMove;
             move.StaminaDamage = 60;
-            scene.EnemyStrikes(move);
+            scene.EnemyStrikes(40);
             Assert.Equal((250f, 40f, 1), (scene.ShuyanHealth.value, scene.ShuyanStamina.value, blocks.Count));
             move.BreakBlock = true;
-            scene.EnemyStrikes(move);
+            scene.EnemyStrikes(40);
             Assert.Equal((210f, 0f, 1), (scene.ShuyanHealth.value, scene.ShuyanStamina.value, blocks.Count));
             move.BreakBlock = false;
-            scene.EnemyStrikes(move);
+            scene.Idle();   // her hit state over, she blocks again
+            scene.EnemyStrikes(40);
             Assert.Equal((170f, 1), (scene.ShuyanHealth.value, blocks.Count));
         });
     }
@@ -143,9 +144,9 @@ public class CombatTests
         // An Energy Strike enemy poisons Shuyan alike; a second blow restarts the 12 ticks rather
         // than adding a second debuff: 6 ticks have landed after 1.5 s, then 12 more.
         scene.EnemyBase.CastSpecialPower(EnemyBase.EnemySpecialPowers.EnergyStrike);
-        scene.EnemyStrikes(CombatScene.Move(40));
-        game.Host.Wait(1.5f);
-        scene.EnemyStrikes(CombatScene.Move(40));
+        scene.EnemyStrikes(40);
+        game.Host.Wait(0.7f);   // the second blow lands 1.5 s after the first
+        scene.EnemyStrikes(40);
         game.Host.Wait(3.5f);
         Assert.Equal(250 - 40 - 6 - 40 - 12, scene.ShuyanHealth.value);
     }

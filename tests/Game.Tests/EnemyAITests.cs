@@ -62,20 +62,14 @@ public class EnemyAITests
         return attacks;
     }
 
-    static ArenaAttackMove Hard(float damage, float knockdown = 0)
+    // Back in her idle state, Shuyan taps the enemy and her attack state lands a hard blow of that
+    // damage and knockdown power.
+    static void Blow(CombatScene scene, float damage, float knockdown = 0)
     {
-        var move = CombatScene.Move(damage);
-        move.TrailEffectType = BaseAttackMove.TrailEffectTypes.HardKungFu;
-        move.KnockdownPower = knockdown;
-        return move;
-    }
-
-    // Shuyan in her idle taps the enemy and her attack state lands the blow.
-    static void Blow(CombatScene scene, ArenaAttackMove move)
-    {
-        scene.PlayIdle();
-        scene.Tap();
-        scene.ShuyanStrikes(move);
+        scene.Idle();
+        scene.ShuyanMove.TrailEffectType = BaseAttackMove.TrailEffectTypes.HardKungFu;
+        scene.ShuyanMove.KnockdownPower = knockdown;
+        scene.ShuyanStrikes(damage);
     }
 
     // A level script hands an enemy behind a door its path (FollowPath); its AI (FollowPathTask, or
@@ -163,7 +157,7 @@ public class EnemyAITests
         Assert.InRange(c.transform.position.magnitude, 4f, 4.99f);
         Assert.InRange(d.transform.position.magnitude, 2f, 4f);
 
-        Blow(scene, CombatScene.Move(150));
+        Blow(scene, 150);
         game.Host.Wait(3f);
         Assert.Equal(AttackStatus.Attack, status(c));
         Assert.InRange(c.transform.position.magnitude, 1.2f, 1.6f);
@@ -385,7 +379,6 @@ public class EnemyAITests
     // restored (ModifyEnemyCurrentHealth, capped at its maximum), hard blows deal half
     // (ModifyEnemyPowerResistance) and its knockdown meter takes 200 and keeps it down 5 s
     // (ModifyEnemyKnockDownParameters). Its fall wins the fight (TriggerEventOnEnemyDefeat).
-    // GetUpFromKnockdown is the get-up state's behaviour on exit.
     [Fact]
     public void ABossScriptRestoresHardensAndSteadiesTheBossAtHalfHealth()
     {
@@ -403,17 +396,17 @@ public class EnemyAITests
             script.AddState("Last", new TriggerEventOnEnemyDefeat { Enemies = new[] { s.EnemyBase }, EventToTrigger = E("DOWN") }).AddTransition("DOWN", "Won");
             script.AddState("Won");
         });
-        Blow(scene, Hard(60));
+        Blow(scene, 60);
         game.Host.Frame();
         Assert.Equal(("Last", 100f), (script.ActiveStateName, scene.EnemyBase.GetCurrentHealth()));
-        Blow(scene, Hard(60, 150));
+        Blow(scene, 60, 150);
         Assert.Equal((70f, false), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
-        Blow(scene, Hard(60, 150));
+        Blow(scene, 60, 150);
         Assert.Equal((40f, true), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
         game.FlagTurns(scene.EnemyAnimator, "Knockdown", false, 4.9f);
-        scene.EnemyCombat.GetUpFromKnockdown();
-        Blow(scene, Hard(100));
-        game.Host.Frame();
+        game.Host.Wait(0.8f);   // its get-up state
+        Blow(scene, 100);
+        game.Host.Wait(2.1f);   // its death clip
         Assert.Equal("Won", script.ActiveStateName);
     }
 
@@ -515,8 +508,7 @@ public class EnemyAITests
         {
             new DefenseDecision { DefensePatterns = new[] { new PatternList { Patterns = new[] { DefenseAction.Block } } } }
         });
-        scene.Tap();
-        scene.ShuyanCombat.ArenaAttackStarted(CombatScene.Move(25));
+        scene.Tap();   // her attack state warns it
         Assert.True(scene.EnemyAnimator.GetBool("Block"));
     }
 }

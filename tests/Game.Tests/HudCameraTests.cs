@@ -53,8 +53,7 @@ public class HudCameraTests
         for (int hit = 1; hit <= 3; hit++)
         {
             Assert.Equal(0f, Shown(hud.FocusComboHitRef).Item2);
-            scene.Tap();
-            scene.ShuyanStrikes(CombatScene.Move(10));
+            scene.ShuyanStrikes(10);
         }
         Assert.Equal(("3", 1f), Shown(hud.FocusComboHitRef));
         game.Host.Wait(1.5f);
@@ -104,7 +103,7 @@ public class HudCameraTests
         });
         var rest = scene.ShuyanHealth.transform.localPosition;
         game.Host.Wait(1f);
-        scene.EnemyStrikes(CombatScene.Move(40));
+        scene.EnemyStrikes(40);
         game.Host.Wait(0.2f);
         Assert.Equal((210f, 250f), (scene.ShuyanHealth.value, trail.value));
         Assert.NotEqual(rest, scene.ShuyanHealth.transform.localPosition);
@@ -131,12 +130,10 @@ public class HudCameraTests
         });
         Input.SetMouse(Vector3.zero, 1, true);
         game.Host.Execute("press TapInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 1);
-        var move = CombatScene.Move(10);
-        move.StaminaDamage = 60;
-        scene.EnemyStrikes(move);
+        scene.EnemyMove.StaminaDamage = 60;
+        scene.EnemyStrikes(10);
         Assert.Equal(0f, Shown(hud.FocusFeedbackTextRef).Item2);
-        scene.EnemyStrikes(move);
+        scene.EnemyStrikes(10);
         Assert.Equal(("Stamina Depleted!", 1f), Shown(hud.FocusFeedbackTextRef));
         Assert.Equal(new Color(1, 0, 0, 1), hud.FocusFeedbackTextRef.GetComponentInChildren<Text>().color);
         Assert.Equal((Color)new Color32(128, 0, 0, 255), background.color);
@@ -157,11 +154,11 @@ public class HudCameraTests
         using var game = new TestGame(boot: false);
         Image flash = null;
         var scene = CombatScene.Load(game, 1.2f, s => flash = Hud(s).GetComponentInChildren<ScreenFlash>().GetComponent<Image>());
-        scene.EnemyStrikes(CombatScene.Move(100));
+        scene.EnemyStrikes(100);
         Assert.InRange(flash.color.a, 0.85f, 0.9f);
         game.Host.Wait(1f);
         Assert.Equal(0f, flash.color.a);
-        scene.EnemyStrikes(CombatScene.Move(100));   // 50 of 250 left
+        scene.EnemyStrikes(100);   // 50 of 250 left
         var seen = Enumerable.Range(0, 60).Select(i => { game.Host.Frame(); return flash.color.a; }).ToList();
         Assert.Equal(0.4, seen.Min(), 2);   // about the 0.5 that 50 of 250 health sets
         Assert.Equal(0.6, seen.Max(), 2);
@@ -174,9 +171,8 @@ public class HudCameraTests
         using var game = new TestGame(boot: false);
         var scene = CombatScene.Load(game, 1.2f, s => Cameras(s));
         var cam = Camera.main.transform;
-        var move = CombatScene.Move(10);
-        move.AttackForce = 10;
-        scene.EnemyStrikes(move);
+        scene.EnemyMove.AttackForce = 10;
+        scene.EnemyStrikes(10);
         game.Host.Wait(0.2f);
         Assert.NotEqual(Vector3.zero, cam.localPosition);
         game.Host.Wait(0.3f);
@@ -482,11 +478,10 @@ public class HudCameraTests
         var scene = CombatScene.Load(game, 1.2f, s => { Cameras(s); Shake(s.ShuyanHealth.gameObject); });
         game.Host.Wait(1f);
         var rest = scene.ShuyanHealth.transform.localPosition;
-        var move = CombatScene.Move(10);
-        move.AttackForce = 10;
-        scene.EnemyStrikes(move);
+        scene.EnemyMove.AttackForce = 10;
+        scene.EnemyStrikes(10);
         game.Host.Wait(0.2f);
-        scene.EnemyStrikes(move);
+        scene.EnemyStrikes(10);
         game.Host.Wait(1f);
         Assert.Equal((Vector3.zero, rest), (Camera.main.transform.localPosition, scene.ShuyanHealth.transform.localPosition));
     }

@@ -210,8 +210,7 @@ public class InputAudioTests
             s.Enemy.AddComponent<SFXAudioSource>().myVolume = 0.6f;
         });
         Assert.Equal(1f, Channels[1].volume);
-        scene.Tap();
-        scene.ShuyanStrikes(CombatScene.Move(25));
+        scene.ShuyanStrikes(25);
         Assert.Equal(0.5f, Channels[1].volume);
         Assert.Equal(0.3f, hum.volume);
     }

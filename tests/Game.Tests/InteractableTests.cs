@@ -137,7 +137,7 @@ public class InteractableTests
                 .AddTransition("PULLED", "Open");
             fsm.AddState("Open", new OpenOrCloseDoor { door = gate, status = OpenOrCloseDoor.DoorStatus.Open });
         });
-        scene.EnemyStrikes(CombatScene.Move(100));
+        scene.EnemyStrikes(100);
         Assert.Equal(150, scene.ShuyanHealth.value);
 
         Interact(game, scene, lever);
@@ -408,7 +408,7 @@ public class InteractableTests
         using var game = new TestGame(boot: false);
         CombatScene.SaveUpgrades(UpgradeSystem.UpgradesList.Guardian);
         var scene = CombatScene.Load(game, 1.2f);
-        scene.EnemyStrikes(CombatScene.Move(100));
+        scene.EnemyStrikes(100);
         Assert.Equal(300 - 90, scene.ShuyanHealth.value, 3);
     }
 
@@ -479,7 +479,7 @@ public class InteractableTests
         Interact(game, scene, bombs);
         Assert.True(icon.activeSelf);
         scene.Enemy.transform.position = scene.Shuyan.transform.position + Vector3.forward;
-        scene.EnemyStrikes(CombatScene.Move(10));
+        scene.EnemyStrikes(10);
         Assert.Equal(240, scene.ShuyanHealth.value);
         Assert.False(icon.activeSelf);
     }

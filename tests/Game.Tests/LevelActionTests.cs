@@ -85,11 +85,9 @@ public class LevelActionTests
         });
         Assert.False(bandit.gameObject.activeSelf);
 
-        var move = CombatScene.Move(150);
-        move.AreaDamage = true;
-        scene.ShuyanStrikes(move);
-        scene.EnemyBase.EnemyDiedFinished();   // the death clip's closing event
-        game.Host.Wait(0.1f);
+        scene.ShuyanMove.AreaDamage = true;
+        scene.ShuyanStrikes(150);
+        game.Host.Wait(2.1f);   // the death clip, closing with EnemyDiedFinished
         Assert.Equal("Wave1", script.ActiveStateName);
         Assert.True(bandit.gameObject.activeSelf);
 
@@ -100,11 +98,9 @@ public class LevelActionTests
         game.Host.Frame();
         Assert.All(wall, a => Assert.True(a.GetBool("FadeUp")));
 
-        bandit.GetComponent<Animator>().SetFloat("AllowAttack", 1);
-        scene.PlayIdle();
-        scene.ShuyanStrikes(move);
-        bandit.EnemyDiedFinished();
-        game.Host.Wait(0.1f);
+        scene.Idle();
+        scene.ShuyanStrikes(150, bandit);
+        game.Host.Wait(2.1f);
         Assert.Equal("Over", script.ActiveStateName);
     }
 

@@ -80,7 +80,6 @@ public class TutorialTests
                 new TriggerEventOnArenaAttack { EventToTrigger = E("TAPPED"), TappedOnTarget = 1 }).AddTransition("TAPPED", "Next");
             fsm.AddState("Next");
         });
-        scene.PlayIdle();
         scene.Tap();
         game.Host.Wait(0.5f);
         Assert.Equal(("Welcome", "Welcome"), (fsm.ActiveStateName, Shown("TutorialText")));
@@ -180,7 +179,6 @@ public class TutorialTests
         Assert.InRange(Vector3.Distance(shown.transform.position, new Vector3(960, 540, 0)), 1f, 1080 * 0.015f);
         Assert.NotNull(Host.FindActive("Overlay"));
 
-        scene.PlayIdle();
         game.Host.Execute("press TapInput");
         game.Host.Execute("drag TapInput 0 400");
         game.Host.Execute("release TapInput");

@@ -19,18 +19,18 @@ static class Enemies
 
 // Enemy waves driven by level scripts on CombatScene, whose enemy is wave 0. The other enemies are
 // prefab instances the scene file holds; EntityManager registers them at the start and hides the
-// waves after 0. Shuyan's sweep (an area attack) is her attack state's behaviour and the clip's
-// AttackHit event; EnemyDiedFinished is the death clip's closing event.
+// waves after 0. Shuyan's sweep is her light attack made an area attack; a fallen enemy's death
+// clip closes (2 s) with EnemyDiedFinished, which hands it to the EntityManager.
 public class WaveTests
 {
     static FsmEvent E(string name) { return new FsmEvent(name); }
 
-    static void Sweep(CombatScene scene)
+    // Back in her idle state, a tap on the target: her blow of 150 strikes every enemy in reach.
+    static void Sweep(CombatScene scene, Component target)
     {
-        var move = CombatScene.Move(150);
-        move.AreaDamage = true;
-        scene.PlayIdle();
-        scene.ShuyanStrikes(move);
+        scene.Idle();
+        scene.ShuyanMove.AreaDamage = true;
+        scene.ShuyanStrikes(150, target);
     }
 
     static EnemyBase Place(EnemyBase prefab, float x, float z)
@@ -67,14 +67,13 @@ public class WaveTests
         });
         Assert.All(bandits, b => Assert.False(b.gameObject.activeSelf));
 
-        Sweep(scene);
-        game.Host.Wait(0.1f);
+        Sweep(scene, scene.EnemyBase);
+        game.Host.Wait(2.1f);
         Assert.Equal("Wave1", script.ActiveStateName);
         Assert.All(bandits, b => Assert.True(b.gameObject.activeSelf));
 
-        foreach (var b in bandits) b.GetComponent<Animator>().SetFloat("AllowAttack", 1);   // their idle clip's curve
-        Sweep(scene);
-        game.Host.Wait(0.5f);
+        Sweep(scene, bandits[0]);
+        game.Host.Wait(2.5f);
         Assert.Equal("intro", SceneManager.GetActiveScene().name);
     }
 
@@ -104,8 +103,8 @@ public class WaveTests
         Assert.Equal(new Vector3(0, 0, 1), runners[1].transform.position);
 
         game.Host.Wait(1f);
-        Sweep(scene);
-        game.Host.Wait(4.1f);   // the death clip (its closing event at 2 s), then the fade
+        Sweep(scene, runners[0]);
+        game.Host.Wait(4.1f);   // the death clip, then the fade
         Assert.Equal("001", inFight());
         Assert.False(runners[0].gameObject.activeSelf || runners[1].gameObject.activeSelf);
         game.Host.Wait(3f);
@@ -129,7 +128,8 @@ public class WaveTests
             script.Fsm.AddState("Fight", new TriggerEventForEnemyDeathType { hardDeathTrigger = E("DOWN"), softDeathTrigger = E("DOWN") })
                 .AddTransition("DOWN", "Blast");
             script.Fsm.AddState("Blast", new DamageWave { WaveNumber = 0, Damage = 150 }).AddTransition("FINISHED", "Wait");
-            script.Fsm.AddState("Wait", new WaitUntilAWaveIsFinshed { waveNumber = 0 }).AddTransition("FINISHED", "End");
+            script.Fsm.AddState("Wait", new WaitUntilAWaveIsFinshed { waveNumber = 0 }).AddTransition("FINISHED", "Tick");
+            script.Fsm.AddState("Tick", new WaitForTick { Ticks = 1, eventToTrigger = E("GO") }).AddTransition("GO", "End");   // once the deaths' own calls are over
             script.Fsm.AddState("End", new EndWave { WaveNumber = 0 }).AddTransition("FINISHED", "Again");
             script.Fsm.AddState("Again", new RespawnWave { WaveNumber = 0 }).AddTransition("FINISHED", "Count");
             script.Fsm.AddState("Count", new CheckNumberOfEnemies { numEnemiesToCheck = 1, eventToTrigger = E("NONE") })   // fewer than 1
@@ -138,8 +138,8 @@ public class WaveTests
         });
         TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
         {
-            Sweep(scene);
-            game.Host.Wait(0.5f);
+            Sweep(scene, scene.EnemyBase);
+            game.Host.Wait(2.5f);
             Assert.Equal(2, deaths.Count);
             Assert.Equal("Count", script.ActiveStateName);
             Assert.Equal(2, EntityManager.Instance.GetActiveEnemies().FindAll(e => !e.isDead()).Count);
