@@ -17,6 +17,7 @@ namespace GameStart
             Resources.Register("MusicManager", MusicManagerPrefab());
             EngineHost.RegisterScene(Splash.Name, Splash.Build);
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
+            Tournament.Register();
         }
 
         // Resources/MusicManager: GameManager makes one from it when a scene starts without one.
