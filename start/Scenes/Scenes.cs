@@ -17,7 +17,12 @@ namespace GameStart
             Resources.Register("MusicManager", MusicManagerPrefab());
             EngineHost.RegisterScene(Splash.Name, Splash.Build);
             EngineHost.RegisterScene(Intro.Name, Intro.Build);
-            Tournament.Register();
+            EngineHost.RegisterScene(Arena.Name, Arena.Build);
+            EngineHost.RegisterScene(Arena.DuelName, Arena.BuildDuel);
+            EngineHost.RegisterScene(Narrative.Episode1, () => Narrative.Build(Narrative.Episode1));
+            EngineHost.RegisterScene(Narrative.Adventure, () => Narrative.Build(Narrative.Adventure));
+            EngineHost.RegisterScene(Tournament.Name, Tournament.Build);
+            EngineHost.RegisterScene(Tournament.ArenaName, Tournament.BuildArena);
         }
 
         // Resources/MusicManager: GameManager makes one from it when a scene starts without one.

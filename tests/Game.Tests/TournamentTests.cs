@@ -84,16 +84,16 @@ public class TournamentTests
             Assert.True(t.ShowsRound(round));
             Assert.Equal(Opponents[round - 1], TournamentModeManager.Instance.GetCurrentEnemy().name);
             Assert.True(t.Strike());
-            Assert.True(t.Shown("TournamentVictory"));
-            t.Host.Execute("click NextButton");
+            Assert.True(t.Shown("TournamentVictoryWindow"));
+            t.Host.Execute("click TournamentContinueButton");
             t.Host.Execute("wait 1");
-            Assert.Equal(GameStart.Tournament.Arena, SceneManager.GetActiveScene().name);
+            Assert.Equal(GameStart.Tournament.ArenaName, SceneManager.GetActiveScene().name);
         }
         Assert.Equal(Trophy.SILVER, ShuyanSceneManager.Instance.GetTrophy());
 
         Assert.True(t.ShowsRound(3));
         t.Struck();
-        Assert.False(t.Shown("TournamentVictory"));
+        Assert.False(t.Shown("TournamentVictoryWindow"));
         t.Host.Execute("click MainMenuButton");
         t.Host.Execute("wait 2");
         Assert.Equal("intro", SceneManager.GetActiveScene().name);
@@ -119,7 +119,7 @@ public class TournamentTests
         {
             if (round > 1) Assert.True(t.ShowsRound(round));
             Assert.True(t.Strike());
-            t.Host.Execute("click NextButton");
+            t.Host.Execute("click TournamentContinueButton");
             t.Host.Execute("wait 2");
         }
         Assert.Equal("intro", SceneManager.GetActiveScene().name);
