@@ -13,7 +13,8 @@ namespace UnityEngine
         FreezeAll = 126
     }
 
-    // Holds its values; nothing integrates velocity or gravity.
+    // Holds its values; a body that is not kinematic moves by its velocity each fixed step (no forces, no
+    // gravity: nothing would hold a body on a floor here).
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
@@ -230,6 +231,13 @@ namespace UnityEngine
         static partial void StepTriggers()
         {
             List<Collider> active = Active();
+            var moved = new HashSet<Rigidbody>();
+            foreach (Collider c in active)
+            {
+                Rigidbody body = c.attachedRigidbody;
+                if (body != null && !body.isKinematic && body.velocity != Vector3.zero && moved.Add(body))
+                    body.transform.position += body.velocity * Time.fixedDeltaTime;
+            }
             var now = new Dictionary<(Collider, Collider), bool>();
             for (int i = 0; i < active.Count; i++)
                 for (int j = i + 1; j < active.Count; j++)

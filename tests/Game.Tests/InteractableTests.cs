@@ -1,11 +1,12 @@
-using System.Reflection;
+using GameStart;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Interactables, traps and hazards on CombatScene (the enemy stands idle 8 m ahead). The player taps
+// Interactables, traps and hazards: the level pieces (LevelPieces) on CombatScene (the enemy stands
+// idle 8 m ahead), and a few of the tests' own. The player taps
 // an object and Shuyan runs at it; with no root motion here the test puts her where the run takes
 // her, and plays the interaction clip's event (InterractObject) as CombatTests play attack events.
 public class InteractableTests
@@ -47,103 +48,57 @@ public class InteractableTests
         scene.ShuyanCombat.InterractObject();
     }
 
-    static InteractableCarryItem Carry(string name, Vector3 position, Interactable.ActionTypes action, InventoryTracker inventory)
-    {
-        var item = Thing<InteractableCarryItem>(name, position);
-        item.ActionType = action;
-        item.Inventory = inventory;
-        return item;
-    }
-
     [Fact]
-    public void AFigurineCarriedToTheAltarIsDeliveredAndTheScriptOpensTheDoor()
+    public void BombsCarriedToTheAltarShowInTheItemsBarUntilDelivered()
     {
         using var game = new TestGame(boot: false);
-        InventoryTracker inventory = null;
-        InteractableCarryItem figurine = null, altar = null;
-        Animator door = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            inventory = new GameObject("Inventory").AddComponent<InventoryTracker>();
-            inventory.MaxPickUpCapacity = inventory.MaxDeliverCapacity = 1;
-            inventory.ItemsDeliveredCountText = new GameObject("Delivered").AddComponent<Text>();
-            figurine = Carry("Figurine", new Vector3(0, 0, 3), Interactable.ActionTypes.PickUp, inventory);
-            figurine.DestroyWhenPickedUp = true;
-            altar = Carry("Altar", new Vector3(3, 0, 3), Interactable.ActionTypes.DropOff, inventory);
-            altar.TriggerNumber = 2;
-            altar.DropObject = EngineHost.CreatePrefab("JadeFigurine");
-            altar.DropPositions = new[] { new GameObject("Plinth") };
-            altar.DropPositions[0].transform.position = new Vector3(3, 1, 3);
-            door = new GameObject("Door").AddComponent<Animator>();
-            var fsm = Script().Fsm;
-            fsm.AddState("Quest", new TriggerEventOnInteractableItem
-            {
-                interactableType = Interactable.ActionTypes.DropOff, interactableNumber = 2, eventToTrigger = E("DELIVERED")
-            }).AddTransition("DELIVERED", "Open");
-            fsm.AddState("Open", new OpenOrCloseDoor { door = door, status = OpenOrCloseDoor.DoorStatus.Open });
-        });
-        Interact(game, scene, figurine);
+        var scene = CombatScene.WithPieces(game);
+        var bombs = CombatScene.Piece<InteractableCarryItem>("Bombs");
+        var altar = CombatScene.Piece<InteractableCarryItem>("Altar");
+        Interact(game, scene, bombs);
         game.Host.Wait(0.3f);
-        Assert.True(figurine == null);
-        Assert.False(door.GetBool("Active"));
+        Assert.True(bombs == null);
+        Assert.NotNull(Host.FindActive("ItemIcon"));
 
         Interact(game, scene, altar);
-        Assert.Equal(("1", true), (inventory.ItemsDeliveredCountText.text, inventory.AreAllItemsDelivered()));
-        Assert.Equal(new Vector3(3, 1, 3), altar.transform.Find("JadeFigurine(Clone)").position);
-        Assert.True(door.GetBool("Active"));
+        Assert.Equal(("1", "/1"), (Text("ItemsDelivered"), Text("ItemsToDeliver")));
+        Assert.Null(Host.FindActive("ItemIcon"));
+        Assert.Equal(LevelPieces.Altar + Vector3.up, altar.transform.Find("DeliveredBombs(Clone)").position);
     }
 
+    static string Text(string name) { return Host.FindActive(name).GetComponent<Text>().text; }
+
+    // From the south the block slides 2 m north with her along; pushed again it stops at the
+    // blocking volume, its side at the volume's (1.5 m short of the block's start + 4).
     [Fact]
     public void APushedBlockSlidesOneStepAwayFromShuyanWithHerAlongAndAWallStopsIt()
     {
         using var game = new TestGame(boot: false);
-        InteractablePushItem block = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            block = Thing<InteractablePushItem>("Block", new Vector3(0, 0, 3));
-            block.ActionType = Interactable.ActionTypes.PushItem;
-            block.Z_PositiveDistance = block.X_PositiveDistance = 2;
-            block.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-            Thing<BoxCollider>("Wall", new Vector3(2.5f, 0, 5), "BlockingVolumes").isTrigger = true;
-        });
+        var scene = CombatScene.WithPieces(game);
+        var block = CombatScene.Piece<InteractablePushItem>("Block");
+        scene.Shuyan.transform.position = LevelPieces.Block + new Vector3(0, 0, -2);
         Interact(game, scene, block);
         Assert.Equal(block.transform, scene.Shuyan.transform.parent);
         game.Host.Wait(2.5f);
-        Assert.InRange(block.transform.position.z, 4.8f, 5f);
-        Assert.InRange(scene.Shuyan.transform.position.z, 3.8f, 4.2f);
+        Assert.InRange(block.transform.position.z - LevelPieces.Block.z, 1.8f, 2f);
+        Assert.InRange(scene.Shuyan.transform.position.z - LevelPieces.Block.z, 0.8f, 1.2f);
         Assert.Null(scene.Shuyan.transform.parent);
         Assert.True(scene.ShuyanAnimator.GetBool("InterractFinished"));
 
-        // From the side, toward the wall: the block stops where it meets it.
-        scene.Shuyan.transform.position = new Vector3(-2, 0, 5);
+        scene.Shuyan.transform.position = block.transform.position + new Vector3(0, 0, -2);
         Interact(game, scene, block);
         game.Host.Wait(2.5f);
-        Assert.InRange(block.transform.position.x, 1.45f, 1.6f);   // its side at the wall's, 2
+        Assert.InRange(block.transform.position.z - LevelPieces.Block.z, 2.45f, 2.6f);
         Assert.Null(scene.Shuyan.transform.parent);
     }
 
     [Fact]
-    public void TheSwitchOpensTheGateOnceAndThePoolBeyondHealsShuyan()
+    public void TheLeverOpensTheGateOnceAndThePoolHealsShuyan()
     {
         using var game = new TestGame(boot: false);
-        InteractablePressButton lever = null;
-        InteractableHealingPool pool = null;
-        Animator gate = null;
-        var scene = CombatScene.Load(game, 1.2f, s =>
-        {
-            lever = Thing<InteractablePressButton>("Lever", new Vector3(-3, 0, 0));
-            lever.ActionType = Interactable.ActionTypes.PressButton;
-            lever.ButtonCollider = lever.GetComponent<Collider>();
-            lever.ButtonAnimator = lever.gameObject.AddComponent<Animator>();
-            lever.SwitchNumber = 5;
-            pool = Thing<InteractableHealingPool>("Pool", new Vector3(-3, 0, -3));
-            pool.ActionType = Interactable.ActionTypes.HealingPool;
-            gate = new GameObject("Gate").AddComponent<Animator>();
-            var fsm = Script().Fsm;
-            fsm.AddState("Closed", new TriggerEventOnInteractableButtonPressed { switchNumber = 5, eventToTrigger = E("PULLED") })
-                .AddTransition("PULLED", "Open");
-            fsm.AddState("Open", new OpenOrCloseDoor { door = gate, status = OpenOrCloseDoor.DoorStatus.Open });
-        });
+        var scene = CombatScene.WithPieces(game, 1.2f);
+        var lever = CombatScene.Piece<InteractablePressButton>("Lever");
+        var gate = CombatScene.Piece<Animator>("Gate");
         scene.EnemyStrikes(CombatScene.Move(100));
         Assert.Equal(150, scene.ShuyanHealth.value);
 
@@ -152,111 +107,71 @@ public class InteractableTests
         Assert.True(gate.GetBool("Active"));
         Assert.False(lever.ButtonCollider.enabled);   // no second pull: the tap finds nothing there
 
-        Interact(game, scene, pool);
+        Interact(game, scene, CombatScene.Piece<Interactable>("HealingPool"));
         game.Host.Frame();
         Assert.Equal(250, scene.ShuyanHealth.value);
     }
 
-    // Three buttons; pressing the left one flips the middle one. The middle starts pressed, so
-    // right then left leaves it up, and only pressing it last has all three down.
+    // Two buttons; pressing A flips B. B then A leaves B up; only B again has both down.
     [Fact]
-    public void SolvingTheButtonPuzzleOpensItsDoorAndTellsTheScript()
+    public void SolvingTheButtonPuzzleOpensItsDoor()
     {
         using var game = new TestGame(boot: false);
-        var buttons = new InteractablePuzzleButton[3];
-        Animator door = null;
-        PlayMakerFSM script = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            door = new GameObject("Door").AddComponent<Animator>();
-            for (int i = 0; i < 3; i++)
-            {
-                var b = buttons[i] = Thing<InteractablePuzzleButton>("Button" + i, new Vector3(2 * i - 2, 0, 3));
-                b.ActionType = Interactable.ActionTypes.PressButton;
-                b.ButtonCollider = b.GetComponent<Collider>();
-                b.ButtonAnimator = b.gameObject.AddComponent<Animator>();
-                b.CheckPuzzleSolve = true;
-                b.CheckTargets = buttons;
-                b.TargetAnimator = door;
-                b.SwitchNumber = 7;
-            }
-            buttons[1].StartState = InteractablePuzzleButton.StartStates.Pressed;
-            buttons[0].InvertTargets = new[] { buttons[1] };
-            script = Script();
-            script.Fsm.AddState("Puzzle", new TriggerEventOnInteractableButtonPressed { switchNumber = 7, eventToTrigger = E("SOLVED") })
-                .AddTransition("SOLVED", "Solved");
-            script.Fsm.AddState("Solved");
-        });
-        Interact(game, scene, buttons[2]);
-        Interact(game, scene, buttons[0]);
-        Assert.False(buttons[1].ButtonAnimator.GetBool("Active"));
+        var scene = CombatScene.WithPieces(game);
+        var a = CombatScene.Piece<InteractablePuzzleButton>("ButtonA");
+        var b = CombatScene.Piece<InteractablePuzzleButton>("ButtonB");
+        var door = CombatScene.Piece<Animator>("PuzzleDoor");
+        Interact(game, scene, b);
+        Interact(game, scene, a);
+        Assert.False(b.ButtonAnimator.GetBool("Active"));
         Assert.False(door.GetBool("Active"));
-        Interact(game, scene, buttons[1]);
+        Interact(game, scene, b);
         Assert.True(door.GetBool("Active"));
-        Assert.Equal("Solved", script.ActiveStateName);
     }
 
-    // The door's trigger opens it for an enemy (not for Shuyan) and closes it 2 s after he leaves.
+    // The ghost's door trigger opens its door for an enemy (not for Shuyan) and closes it 2 s after
+    // he leaves.
     [Fact]
     public void TheDoorOpensForAnEnemyInItsTriggerAndClosesAfterHeLeaves()
     {
         using var game = new TestGame(boot: false);
-        Animator door = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            var trigger = Thing<OpenDoorTrigger>("DoorTrigger", new Vector3(0, 0, 3), "Default");
-            trigger.GetComponent<Collider>().isTrigger = true;
-            trigger.doorAnimator = door = new GameObject("Door").AddComponent<Animator>();
-            trigger.closeDoorAfterTime = 2;
-        });
-        scene.Shuyan.transform.position = new Vector3(0, 0, 3);
+        var scene = CombatScene.WithPieces(game);
+        var door = CombatScene.Piece<Animator>("GhostDoor");
+        scene.Shuyan.transform.position = LevelPieces.GhostDoor;
         game.Host.Wait(0.2f);
         Assert.False(door.GetBool("OpenDoorTrigger"));
         scene.Shuyan.transform.position = Vector3.zero;
-        scene.Enemy.transform.position = new Vector3(0, 0, 3);
+        scene.Enemy.transform.position = LevelPieces.GhostDoor;
         game.Host.Wait(0.2f);
         Assert.True(door.GetBool("OpenDoorTrigger"));
         scene.Enemy.transform.position = new Vector3(0, 0, 8);
         game.FlagTurns(door, "CloseDoorTrigger", true, 1.7f, 0.4f);
     }
 
+    // The spikes rise for 1 s every 3 s, from 2 s on; Shuyan steps on them while they are down and
+    // their blades wound her when they rise.
     [Fact]
-    public void SpikesRiseUnderShuyanAfterTheirDelayAndSinkASecondAfterSheLeaves()
+    public void TheSpikesRiseOnTheirCycleAndWoundShuyan()
     {
         using var game = new TestGame(boot: false);
-        Animator spikes = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            var trap = Thing<SpikeTrap>("Spikes", new Vector3(0, 0, 3), "Default");
-            trap.DelayTime = 0.5f;
-            trap.GetComponent<Collider>().isTrigger = true;
-            spikes = trap.gameObject.AddComponent<Animator>();
-        });
-        scene.Shuyan.transform.position = new Vector3(0, 0, 3);
-        game.FlagTurns(spikes, "Active", true, 0.4f);
-        scene.Shuyan.transform.position = Vector3.zero;
-        game.FlagTurns(spikes, "Active", false, 0.9f);
+        var scene = CombatScene.WithPieces(game);
+        var spikes = CombatScene.Piece<Animator>("SpikeTrap");
+        game.Host.Wait(4f);
+        scene.Shuyan.transform.position = LevelPieces.Spikes;
+        game.FlagTurns(spikes, "Active", true, 0.9f);
+        Assert.Equal(230, scene.ShuyanHealth.value);
+        game.FlagTurns(spikes, "Active", false, 0.7f, 0.3f);
     }
 
-    // The cloud is off for its first half second, then on. Inside, Shuyan is poisoned (3 a second,
-    // the ticks kept full while she stays); out, the last three ticks land and the indicator goes.
+    // The cloud is off for its first 2 s, then on. Inside, Shuyan is poisoned (3 a second, the ticks
+    // kept full while she stays); out, the last three ticks land and the indicator goes.
     [Fact]
     public void ThePoisonCloudPoisonsShuyanWhileSheStaysAndForItsDurationAfter()
     {
         using var game = new TestGame(boot: false);
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            GameObject.Find("FeedbackManager").GetComponent<FeedbackManager>().PoisonedIndicator = EngineHost.CreatePrefab("Poisoned");
-            var cloud = Thing<DamageOverTimeArea>("PoisonCloud", new Vector3(0, 0, 3), "Default");
-            cloud.AreaCollider = cloud.GetComponent<Collider>();
-            cloud.AreaCollider.isTrigger = true;
-            cloud.Type = Debuff.DebuffTypes.StatuePoision;
-            cloud.DisabledTimeDuration = 0.5f;
-            cloud.EnabledTimeDuration = 100;
-            (cloud.Duration, cloud.TickCount, cloud.TotalDamage) = (3, 3, 9);
-        });
-        scene.Shuyan.transform.position = new Vector3(0, 0, 3);
-        game.Host.Wait(0.4f);
+        var scene = CombatScene.WithPieces(game);
+        scene.Shuyan.transform.position = LevelPieces.Poison;
+        game.Host.Wait(1.9f);
         Assert.Equal(250, scene.ShuyanHealth.value);
         game.Host.Wait(1.6f);
         Assert.Equal(244, scene.ShuyanHealth.value);
@@ -269,44 +184,30 @@ public class InteractableTests
         Assert.Null(scene.Shuyan.transform.Find("Poisoned(Clone)"));
     }
 
-    // A knife trap at the muzzle's place and yaw, firing once after half a second; the knife flies
-    // (the test carries it along its velocity, nothing integrates it here) and strikes for 30.
-    static ProjectileThrowTrap KnifeTrap(Vector3 position, float yaw)
-    {
-        var trap = new GameObject("KnifeTrap").AddComponent<ProjectileThrowTrap>();
-        trap.transform.position = position;
-        trap.transform.rotation = Quaternion.Euler(0, yaw, 0);
-        trap.Muzzle = trap.transform;
-        trap.ProjectileShootType = ProjectileThrowTrap.ShootType.ShootAtTarget;
-        trap.StartDelay = 0.5f;
-        trap.AttackCooldown = 10;
-        var knife = EngineHost.CreatePrefab("Knife");
-        knife.AddComponent<Rigidbody>();
-        knife.AddComponent<SphereCollider>().isTrigger = true;
-        trap.ProjectilePrefab = knife.AddComponent<EnemyProjectile>();
-        trap.ProjectilePrefab.projectileType = EnemyProjectile.ProjectileType.Knife;
-        trap.ProjectilePrefab.RangedAttackMove = CombatScene.Move(30);
-        return trap;
-    }
-
     static Rigidbody Knife() { return GameObject.Find("Knife(Clone)").GetComponent<Rigidbody>(); }
 
+    // The trap aims at a scarecrow out of its reach until the script turns it on Shuyan, 3 m in front
+    // of it: its knife flies at her and strikes for 30.
     [Fact]
     public void TheScriptTurnsTheKnifeTrapOnShuyanAndItsKnifeWoundsHer()
     {
         using var game = new TestGame(boot: false);
-        var scene = CombatScene.Load(game, 8f, s =>
+        var scene = CombatScene.WithPieces(game, 8f, s =>
         {
-            var trap = KnifeTrap(new Vector3(0, 1, 6), 180);
+            var trap = CombatScene.Piece<ProjectileThrowTrap>("KnifeTrap");
             trap.Target = new GameObject("Scarecrow").transform;
-            trap.Target.position = new Vector3(3, 0, 3);
-            Script().Fsm.AddState("Ambush", new SetTargetForProjectileThrowTrap { throwTrap = trap, target = s.Shuyan.transform });
+            trap.Target.position = LevelPieces.KnifeTrap + new Vector3(10, 0, 0);
+            s.Shuyan.transform.position = LevelPieces.KnifeTrap + new Vector3(3, -1, 0);
+            var fsm = Script().Fsm;
+            fsm.AddState("Wait", new WaitForTick { Ticks = 30, eventToTrigger = E("AMBUSH") }).AddTransition("AMBUSH", "Ambush");
+            fsm.AddState("Ambush", new SetTargetForProjectileThrowTrap { throwTrap = trap, target = s.Shuyan.transform });
         });
-        game.Host.Wait(0.6f);
+        game.Host.Wait(0.4f);
+        Assert.Null(GameObject.Find("Knife(Clone)"));
+        game.Host.Wait(0.15f);
         Rigidbody knife = Knife();
-        Assert.True(Vector3.Angle(knife.velocity, new Vector3(0, 0, -1)) < 1 && Mathf.Abs(knife.velocity.magnitude - 12) < 0.01f);
-        knife.transform.position = new Vector3(0, 1, 0);
-        game.Host.Frame();
+        Assert.True(Vector3.Angle(knife.velocity, Vector3.right) < 1 && Mathf.Abs(knife.velocity.magnitude - 12) < 0.01f);
+        game.Host.Wait(0.3f);
         Assert.Equal(220, scene.ShuyanHealth.value);
         game.Host.Wait(2.1f);
         Assert.True(knife == null);
@@ -353,48 +254,16 @@ public class InteractableTests
         Assert.NotNull(GameObject.Find("GateDebris(Clone)"));
     }
 
-    // The room's lighting: a lamp at 1 and AmbientLightSwitch's serialized lists as the scene holds them.
-    static Light Lighting()
-    {
-        var lighting = new GameObject("Lighting").AddComponent<AmbientLightSwitch>();
-        lighting.AmbientIntensityInDark = 0.2f;
-        var lamp = lighting.gameObject.AddComponent<Light>();
-        foreach (var (field, value) in new (string, object)[] {
-            ("Lights", new[] { lamp }), ("lightIntensities", new[] { 1f }), ("objectsToToggle", new GameObject[0]) })
-            typeof(AmbientLightSwitch).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lighting, value);
-        return lamp;
-    }
-
-    // The torch's event: 0 when it goes out, 1 when it relights.
-    static FsmStateAction Torch(int number)
-    {
-        return new TriggerEventOnInteractableItem
-        {
-            interactableType = Interactable.ActionTypes.PushItem, interactableNumber = number, eventToTrigger = E("TORCH")
-        };
-    }
-
-    // Shuyan's blow puts the torch out; the script darkens the room until it relights by itself.
+    // Shuyan's blow puts the torch out; its script darkens the room until it relights by itself.
     [Fact]
     public void AStruckTorchGoesOutDarkeningTheRoomUntilItRelights()
     {
         using var game = new TestGame(boot: false);
         float ambient = RenderSettings.ambientIntensity;
         Color colour = RenderSettings.ambientLight;
-        RelightingTorch torch = null;
-        Light lamp = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            torch = Thing<RelightingTorch>("Torch", new Vector3(0, 0, 3), "Destructibles");
-            torch.Flames = new[] { torch.gameObject.AddComponent<ParticleSystem>() };
-            torch.RetriggerTime = 3;
-            lamp = Lighting();
-            var fsm = Script().Fsm;
-            fsm.AddState("Lit", Torch(0)).AddTransition("TORCH", "Dark");
-            fsm.AddState("Dark", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOff }, Torch(1))
-                .AddTransition("TORCH", "Relit");
-            fsm.AddState("Relit", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOn });
-        });
+        var scene = CombatScene.WithPieces(game);
+        var torch = CombatScene.Piece<RelightingTorch>("Torch");
+        var lamp = CombatScene.Piece<Light>("Lighting");
         Reach(game, scene, torch);
         scene.ShuyanStrikes(CombatScene.Move(10));
         Assert.False(torch.Flames[0].enableEmission);
@@ -428,8 +297,14 @@ public class InteractableTests
     public void AKnifeTrapFacingNorthAimsAtATargetJustWestOfNorth()
     {
         using var game = new TestGame(boot: false);
-        CombatScene.Load(game, 8f, s => KnifeTrap(new Vector3(1, 1, -5), 0));
-        game.Host.Wait(0.6f);
+        CombatScene.WithPieces(game, 8f, s =>
+        {
+            var trap = CombatScene.Piece<ProjectileThrowTrap>("KnifeTrap");
+            trap.transform.position = new Vector3(1, 1, -5);
+            trap.transform.rotation = Quaternion.identity;
+            trap.ShootingRange = 10;
+        });
+        game.Host.Wait(0.1f);
         Assert.True(Vector3.Angle(Knife().velocity, new Vector3(-1, 0, 5)) < 1);
     }
 
@@ -441,9 +316,8 @@ public class InteractableTests
         using var game = new TestGame(boot: false);
         Color colour = RenderSettings.ambientLight;
         GameObject bomb = null;
-        var scene = CombatScene.Load(game, 8f, s =>
+        var scene = CombatScene.WithPieces(game, 8f, s =>
         {
-            Lighting();
             bomb = EngineHost.CreatePrefab("BlindBomb");
             bomb.AddComponent<Rigidbody>();
             bomb.AddComponent<SphereCollider>().isTrigger = true;
@@ -469,21 +343,9 @@ public class InteractableTests
     public void ADroppedBombLeavesTheCarriedItemsBar()
     {
         using var game = new TestGame(boot: false);
-        InteractableCarryItem bombs = null;
-        GameObject icon = null;
-        var scene = CombatScene.Load(game, 8f, s =>
-        {
-            var inventory = new GameObject("Inventory").AddComponent<InventoryTracker>();
-            inventory.MaxPickUpCapacity = 1;
-            var slot = new GameObject("Slot").AddComponent<Animator>();
-            inventory.ItemsPickedUpAnimators = new[] { slot };
-            icon = new GameObject("Icon");
-            icon.transform.SetParent(slot.transform, false);
-            icon.AddComponent<Image>();
-            icon.SetActive(false);
-            bombs = Carry("Bombs", new Vector3(0, 0, 3), Interactable.ActionTypes.PickUp, inventory);
-            bombs.ItemType = InteractableCarryItem.CarryItemType.Bomb;
-        });
+        var scene = CombatScene.WithPieces(game);
+        var bombs = CombatScene.Piece<InteractableCarryItem>("Bombs");
+        var icon = GameObject.Find("ItemSlot").transform.GetChild(0).gameObject;
         Interact(game, scene, bombs);
         Assert.True(icon.activeSelf);
         scene.Enemy.transform.position = scene.Shuyan.transform.position + Vector3.forward;
