@@ -227,10 +227,9 @@ namespace GameStart
                 .AddTransition("LIT", "Lit");
         }
 
-        // The tutorial UI on the HUD (text box, info icon, dark overlay, drill timer) and the prompt its
-        // script shows when Shuyan comes to the dummy: swipe to greet, with the swipe hint from her to
-        // the dummy and the icon on it; her greet clears it.
-        static void Tutorial(GameObject shuyan, Transform hud)
+        // The tutorial UI on the HUD, which the tutorial actions find: text box, info icon, dark
+        // overlay, drill timer.
+        public static TutorialUIController TutorialCanvas(Transform hud)
         {
             var canvas = Ui.Node("TutorialCanvas", hud);
             var ui = canvas.AddComponent<TutorialUIController>();
@@ -240,7 +239,14 @@ namespace GameStart
             ui.tutorialBackground = Ui.Node("Overlay", canvas.transform);
             ui.TimerText = Ui.Label("TimerText", canvas.transform);
             ui.TimerText.gameObject.SetActive(false);
+            return ui;
+        }
 
+        // The prompt the tutorial script shows when Shuyan comes to the dummy: swipe to greet, with the
+        // swipe hint from her to the dummy and the icon on it; her greet clears it.
+        static void Tutorial(GameObject shuyan, Transform hud)
+        {
+            TutorialCanvas(hud);
             Thing<TriggerArea>("PromptArea", Prompt, "Default", new Vector3(2, 2, 2), true).TriggerNo = PromptArea;
             var hint = EngineHost.CreatePrefab("SwipeHint");
             hint.AddComponent<RectTransform>();
@@ -260,7 +266,7 @@ namespace GameStart
         }
 
         // The training dummy, sparring on its own: one hook after its opening pause, again after each
-        // 2-3 s cooldown.
+        // 3 s cooldown.
         static void TrainingDummy()
         {
             var go = new GameObject("TrainingDummy");
@@ -272,18 +278,17 @@ namespace GameStart
             decision.AttackPatterns.Add(pattern);
             go.AddComponent<EnemyTunablesComponent>().NormalTunables.FocusAttackDecisions = new[] { decision };
             var dummy = go.AddComponent<DummyFighterController>();
-            dummy.CooldownAfterPatternMin = 2;
-            dummy.CooldownAfterPatternMax = 3;
+            dummy.CooldownAfterPatternMin = dummy.CooldownAfterPatternMax = 3;
         }
 
-        // The ghost, an enemy of a wave the level never sends (it stands apart from the fight): it turns
+        // The ghost, an enemy kept out of the level's waves (it stands apart from the fight): it turns
         // ethereal for 1.5 s every 3 s, and after 4 s teleports into its door's trigger, which opens the
         // door for it. When Shuyan comes near, the spell script shows its
         // spell bar and drains it for 3 s.
         static void SpecialEnemy(Transform hud)
         {
             var body = LevelParts.Fighter(new GameObject("Ghost"), "Enemies", Ghost, 0);
-            LevelParts.EnemyParts(body, 9);
+            LevelParts.EnemyParts(body, 0).Type = EnemyType.NoRegister;
             var ghost = body.AddComponent<GhostGuer>();
             ghost.minChangeTime = ghost.maxChangeTime = 3;
             ghost.etherealWeight = 0.5f;

@@ -352,59 +352,48 @@ public class EnemyAITests
         Assert.Equal(("Gone", new Vector3(-5, 0, 5)), (script.ActiveStateName, scene.Enemy.transform.position));
     }
 
-    // GhostGuer turns ethereal (no collider, the ghost material) after its change time, solid again
-    // after the shorter ethereal time, and teleports to its points on its own timer.
+    // The ghost (LevelPieces) turns ethereal (no collider, the ghost material) after its change time,
+    // solid again after the shorter ethereal time, and teleports on its own timer into its door's
+    // trigger, which opens the door.
     [Fact]
     public void TheGhostTurnsEtherealAndSolidByTurnsAndTeleports()
     {
         using var game = new TestGame(boot: false);
-        var scene = CombatScene.Load(game, 1.2f, s =>
-        {
-            var ghost = s.Enemy.AddComponent<GhostGuer>();
-            ghost.minChangeTime = ghost.maxChangeTime = 1;
-            ghost.etherealWeight = 0.5f;
-            ghost.minTeleportTime = ghost.maxTeleportTime = 2;
-            ghost.Collider = s.Enemy.GetComponent<Collider>();
-            ghost.ghostMaterial = new Material(Shader.Find("Ghost"));
-            ghost.teleports = new List<GameObject> { Node("Shrine", 3, 3) };
-        });
-        var mesh = scene.Enemy.GetComponentInChildren<SkinnedMeshRenderer>();
-        var collider = scene.Enemy.GetComponent<Collider>();
-        game.Host.Wait(1.1f);
+        CombatScene.WithPieces(game);
+        var ghost = GameObject.Find("Ghost");
+        var mesh = ghost.GetComponentInChildren<SkinnedMeshRenderer>();
+        var collider = ghost.GetComponent<Collider>();
+        game.Host.Wait(3.1f);
         Assert.Equal((false, "Ghost"), (collider.enabled, mesh.material.shader.name));
-        game.Host.Wait(0.5f);
-        Assert.Equal((true, "Toon/Outline", new Vector3(0, 0, 1.2f)), (collider.enabled, mesh.material.shader.name, scene.Enemy.transform.position));
-        game.Host.Wait(0.5f);
-        Assert.Equal(new Vector3(3, 0, 3), scene.Enemy.transform.position);
+        game.Host.Wait(0.8f);
+        Assert.Equal(LevelPieces.Ghost, ghost.transform.position);
+        game.Host.Wait(0.2f);
+        Assert.Equal(LevelPieces.GhostDoor, ghost.transform.position);
+        game.Host.Wait(0.6f);
+        Assert.Equal((true, "Toon/Outline"), (collider.enabled, mesh.material.shader.name));
+        Assert.True(CombatScene.Piece<Animator>("GhostDoor").GetBool("OpenDoorTrigger"));
     }
 
-    // Ganbataar's spell: GanbataarSpellTimer shows the enemy's spell bar and drains 10 health a
-    // second from it until the script hides the bar, which stops the drain.
+    // Ganbataar's spell (LevelPieces): when Shuyan comes near the ghost, GanbataarSpellTimer shows its
+    // spell bar and drains 5 health a second from it until the script hides the bar 3 s later, which
+    // stops the drain.
     [Fact]
     public void TheSpellTimerDrainsTheEnemyUntilTheScriptHidesItsBar()
     {
         using var game = new TestGame(boot: false);
-        GameObject bar = null;
-        var scene = CombatScene.Load(game, 1.2f, s =>
-        {
-            bar = new GameObject("SpellBar");
-            var ui = bar.AddComponent<ObjectHealthBarUI>();
-            ui.objectToShowHealthFor = s.EnemyCombat;
-            bar.SetActive(false);
-            var script = Script();
-            script.AddState("Spell", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 10 })
-                .AddTransition("FINISHED", "Wait");
-            script.AddState("Wait", new WaitForTick { Ticks = 120, eventToTrigger = E("BROKEN") }).AddTransition("BROKEN", "Broken");
-            script.AddState("Broken", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Hide, healthBarToUse = ui });
-        });
+        var scene = CombatScene.WithPieces(game);
+        var ghost = CombatScene.Piece<EnemyBase>("Ghost");
+        game.Host.Wait(0.5f);
+        Assert.Null(Host.FindActive("SpellBar"));
+        scene.Shuyan.transform.position = LevelPieces.Spell;
         game.Host.Wait(1f);
-        Assert.True(bar.activeSelf);
-        Assert.InRange(scene.EnemyBase.GetCurrentHealth(), 89.5f, 90.5f);
+        Assert.NotNull(Host.FindActive("SpellBar"));
+        Assert.InRange(ghost.GetCurrentHealth(), 94.5f, 95.5f);
         game.Host.Wait(2f);
-        float health = scene.EnemyBase.GetCurrentHealth();
-        Assert.InRange(health, 79.5f, 80.5f);
+        float health = ghost.GetCurrentHealth();
+        Assert.InRange(health, 84.5f, 85.5f);
         game.Host.Wait(1f);
-        Assert.Equal((false, health), (bar.activeSelf, scene.EnemyBase.GetCurrentHealth()));
+        Assert.Equal((null, health), (Host.FindActive("SpellBar"), ghost.GetCurrentHealth()));
     }
 
     // A boss's level script: at half health (TriggerEventBasedWhenHealthAt) it rages: its health is

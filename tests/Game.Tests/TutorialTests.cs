@@ -21,15 +21,9 @@ public class TutorialTests
         Fsm fsm = null;
         var scene = CombatScene.Load(game, 1.2f, s =>
         {
-            var canvas = new GameObject("TutorialCanvas");
-            canvas.AddComponent<Canvas>();
-            var ui = canvas.AddComponent<TutorialUIController>();
-            ui.tutorialTextLayoutObj = Child("TutorialBox", canvas.transform);
-            ui.tutorialText = Child("TutorialText", ui.tutorialTextLayoutObj.transform).AddComponent<Text>();
-            ui.tutorialIconObj = Child("InfoIcon", ui.tutorialTextLayoutObj.transform);
-            ui.tutorialBackground = Child("Overlay", canvas.transform);
-            ui.TimerText = Child("TimerText", canvas.transform).AddComponent<Text>();
-            ui.TimerText.gameObject.SetActive(false);
+            var hud = new GameObject("HUD");
+            hud.AddComponent<Canvas>();
+            LevelPieces.TutorialCanvas(hud.transform);
             fsm = new GameObject("Tutorial").AddComponent<PlayMakerFSM>().Fsm;
             script(s, fsm);
         });
@@ -167,32 +161,32 @@ public class TutorialTests
         Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
     }
 
-    // The greet lesson: a swipe hint runs over the overlay from Shuyan to the dummy and rests
-    // there, until her swipe greets it.
+    // The prompt by the dummy (LevelPieces): when Shuyan comes into its area the tutorial script shows
+    // its text, the swipe hint over the dark overlay from her toward the dummy and the icon on the
+    // dummy, until her swipe greets.
     [Fact]
-    public void TheGreetLessonShowsTheSwipeHintUntilHerSwipe()
+    public void ThePromptByTheDummyShowsWhenShuyanComesAndGoesWithHerGreet()
     {
         using var game = new TestGame(boot: false);
-        var hint = EngineHost.CreatePrefab("SwipeHint");
-        hint.AddComponent<TutorialSwipeUI>();
-        var (scene, fsm) = Lesson(game, (s, fsm) =>
-        {
-            fsm.AddState("Greet", Only(greet: true), new ShowTutorialSwipe { tutorialPrefab = hint, swipeStartObject = s.Shuyan, swipeEndObject = s.Enemy },
-                new TriggerEventOnArenaAttack { EventToTrigger = E("GREETED"), Greets = 1 }).AddTransition("GREETED", "Done");
-            fsm.AddState("Done");
-        });
-        var shown = Host.FindActive("SwipeHint(Clone)");
-        Assert.InRange(shown.transform.position.y, 420f, 450f);   // Shuyan's screen point is at 428
+        var scene = CombatScene.WithPieces(game);
+        game.Host.Wait(0.5f);
+        Assert.Null(Host.FindActive("SwipeHint(Clone)"));
+        scene.Shuyan.transform.position = LevelPieces.Prompt;
+        game.Host.Wait(0.1f);
+        Assert.Equal("Swipe toward the dummy to greet it", Shown("TutorialText"));
+        var hint = Host.FindActive("SwipeHint(Clone)");
+        Assert.True(hint && Host.FindActive("GreetIcon(Clone)") && Host.FindActive("Overlay"));
+        Vector3 dummy = Camera.main.WorldToScreenPoint(LevelPieces.Dummy);
+        float from = Vector3.Distance(hint.transform.position, dummy);
         game.Host.Wait(1f);
-        Assert.InRange(Vector3.Distance(shown.transform.position, new Vector3(960, 540, 0)), 1f, 1080 * 0.015f);
-        Assert.NotNull(Host.FindActive("Overlay"));
+        Assert.True(Vector3.Distance(hint.transform.position, dummy) < from / 2);
 
         scene.PlayIdle();
         game.Host.Execute("press TapInput");
         game.Host.Execute("drag TapInput 0 400");
         game.Host.Execute("release TapInput");
         Assert.True(scene.ShuyanAnimator.GetBool("Greet"));
-        Assert.True(fsm.ActiveStateName == "Done" && shown == null && Host.FindActive("Overlay") == null);
+        Assert.True(hint == null && Shown("TutorialText") == null && Host.FindActive("GreetIcon(Clone)") == null && Host.FindActive("Overlay") == null);
     }
 
     // The roll lesson: the script rolls Shuyan once toward a mark to show the move and limits her
@@ -410,26 +404,15 @@ public class TutorialTests
         Assert.Equal("AA-BB-AA-BB-", seen);
     }
 
-    // The training dummy: after its opening pause it starts the move its pattern names; the blow's
-    // hit event starts its cooldown, through which it stands, and then it attacks again.
+    // The training dummy (LevelPieces): after its opening pause it starts the move its pattern names;
+    // the blow's hit event starts its cooldown, through which it stands, and then it attacks again.
     [Fact]
     public void TheTrainingDummyAttacksAgainOnlyWhenItsCooldownEnds()
     {
         using var game = new TestGame(boot: false);
-        DummyFighterController dummy = null;
-        Animator animator = null;
-        CombatScene.Load(game, 1.2f, s =>
-        {
-            var go = new GameObject("Dummy");
-            animator = go.AddComponent<Animator>();
-            var pattern = new FocusAttackPattern();
-            pattern.Attacks.Add(new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft });
-            var decision = new FocusAttackDecision();
-            decision.AttackPatterns.Add(pattern);
-            go.AddComponent<EnemyTunablesComponent>().NormalTunables.FocusAttackDecisions = new[] { decision };
-            dummy = go.AddComponent<DummyFighterController>();
-            dummy.CooldownAfterPatternMin = dummy.CooldownAfterPatternMax = 3;
-        });
+        CombatScene.WithPieces(game);
+        var dummy = CombatScene.Piece<DummyFighterController>("TrainingDummy");
+        var animator = dummy.GetComponent<Animator>();
         game.FlagTurns(animator, "FocusAttack", true, 1.9f);
         Assert.Equal((int)FocusAttackTypes.Thug_Hook_HeadLeft, animator.GetInteger("FocusAttackNo"));
         // The attack clip's events (start, hit), then the idle state's.
