@@ -39,7 +39,8 @@ namespace GameStart
             SpecialEnemy(hud);
         }
 
-        // An object with a box collider of that size, on a layer, where the scene file puts it.
+        // An object with a box collider of that size, on a layer, where the scene file puts it. Trigger
+        // volumes sit on Ignore Raycast, so a tap goes through them to the floor or a piece.
         static T Thing<T>(string name, Vector3 position, string layer, Vector3 size, bool trigger = false) where T : Component
         {
             var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
@@ -137,7 +138,7 @@ namespace GameStart
             }
             buttons[0].InvertTargets = new[] { buttons[1] };
 
-            var wall = Thing<Trigger_Wall>("PuzzleWallTrigger", PuzzleDoor, "Default", new Vector3(3, 2, 6), true);
+            var wall = Thing<Trigger_Wall>("PuzzleWallTrigger", PuzzleDoor, "Ignore Raycast", new Vector3(3, 2, 6), true);
             wall.WallFadeGrp = new GameObject("PuzzleWall");
             wall.WallFadeGrp.transform.position = PuzzleDoor + new Vector3(-2, 0, 0);
             var panel = new GameObject("WallPanel");
@@ -150,7 +151,7 @@ namespace GameStart
         // within 4 m in front of it.
         static void Traps()
         {
-            var spikes = Thing<SpikeTrap>("SpikeTrap", Spikes, "Default", new Vector3(2, 0.5f, 2), true);
+            var spikes = Thing<SpikeTrap>("SpikeTrap", Spikes, "Ignore Raycast", new Vector3(2, 0.5f, 2), true);
             spikes.gameObject.AddComponent<Animator>();
             spikes.ActionType = SpikeTrap.ActionTypes.TimeBased;
             spikes.TimeBased_IntroTime = spikes.TimeBased_DelayTime = 2;
@@ -182,7 +183,7 @@ namespace GameStart
 
         static DamageOverTimeArea Damage(string name, Vector3 position, Debuff.DebuffTypes type, float on, float off)
         {
-            var area = Thing<DamageOverTimeArea>(name, position, "Default", new Vector3(2, 1, 2), true);
+            var area = Thing<DamageOverTimeArea>(name, position, "Ignore Raycast", new Vector3(2, 1, 2), true);
             area.AreaCollider = area.GetComponent<Collider>();
             area.Type = type;
             area.EnabledTimeDuration = on;
@@ -247,7 +248,7 @@ namespace GameStart
         static void Tutorial(GameObject shuyan, Transform hud)
         {
             TutorialCanvas(hud);
-            Thing<TriggerArea>("PromptArea", Prompt, "Default", new Vector3(2, 2, 2), true).TriggerNo = PromptArea;
+            Thing<TriggerArea>("PromptArea", Prompt, "Ignore Raycast", new Vector3(2, 2, 2), true).TriggerNo = PromptArea;
             var hint = EngineHost.CreatePrefab("SwipeHint");
             hint.AddComponent<RectTransform>();
             hint.AddComponent<TutorialSwipeUI>();
@@ -298,7 +299,7 @@ namespace GameStart
             var point = new GameObject("GhostPoint");
             point.transform.position = GhostDoor;
             ghost.teleports = new List<GameObject> { point };
-            var trigger = Thing<OpenDoorTrigger>("GhostDoorTrigger", GhostDoor, "Default", new Vector3(2, 2, 2), true);
+            var trigger = Thing<OpenDoorTrigger>("GhostDoorTrigger", GhostDoor, "Ignore Raycast", new Vector3(2, 2, 2), true);
             trigger.doorAnimator = Door("GhostDoor", GhostDoor + new Vector3(2, 0, 0));
             trigger.closeDoorAfterTime = 2;
 
@@ -307,7 +308,7 @@ namespace GameStart
             ui.objectToShowHealthFor = body.GetComponent<EnemyCombatController>();
             ui.fillImage = Ui.Image("SpellFill", bar.transform);
             bar.SetActive(false);
-            Thing<TriggerArea>("SpellArea", Spell, "Default", new Vector3(2, 2, 2), true).TriggerNo = SpellArea;
+            Thing<TriggerArea>("SpellArea", Spell, "Ignore Raycast", new Vector3(2, 2, 2), true).TriggerNo = SpellArea;
             var fsm = Script("SpellScript");
             fsm.AddState("Wait", new TriggerEventOnTriggerAreaEntered { triggerNumber = SpellArea, eventToTrigger = E("NEAR") })
                 .AddTransition("NEAR", "Spell");
