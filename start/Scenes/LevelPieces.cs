@@ -18,9 +18,9 @@ namespace GameStart
         public static readonly Vector3 Bombs = new Vector3(-4, 0, -2), Altar = new Vector3(-4, 0, 2),
             Lever = new Vector3(-8, 0, -2), Gate = new Vector3(-8, 0, 0), Pool = new Vector3(-8, 0, 2),
             ButtonA = new Vector3(-12, 0, -2), ButtonB = new Vector3(-12, 0, 2), PuzzleDoor = new Vector3(-12, 0, 0),
-            Torch = new Vector3(-16, 0, 0), Spikes = new Vector3(-4, 0, -8), Poison = new Vector3(-10, 0, -8),
+            Torch = new Vector3(-16, 0, 4), Spikes = new Vector3(-4, 0, -8), Poison = new Vector3(-10, 0, -8),
             KnifeTrap = new Vector3(-16, 1, -8), Dummy = new Vector3(6, 0, -4), Prompt = new Vector3(6, 0, -2),
-            Block = new Vector3(-20, 0, -4), Ghost = new Vector3(6, 0, -10), GhostDoor = new Vector3(10, 0, -10), Spell = new Vector3(6, 0, -7);
+            Block = new Vector3(-16, 0, -4), Ghost = new Vector3(6, 0, -10), GhostDoor = new Vector3(10, 0, -10), Spell = new Vector3(6, 0, -7);
 
         // The lever's and the puzzle's switch numbers, the altar's trigger number, the areas' numbers.
         public const int LeverSwitch = 1, PuzzleSwitch = 2, AltarNumber = 1, PromptArea = 1, SpellArea = 2;
