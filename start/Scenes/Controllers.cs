@@ -8,7 +8,7 @@ using static UnityEngine.AnimatorConditionMode;
 
 namespace GameStart
 {
-    public static class Controllers
+    public static partial class Controllers
     {
         // Shuyan's arena states.
         public static AnimatorController Shuyan()

@@ -272,7 +272,7 @@ namespace GameStart
         {
             var go = new GameObject("TrainingDummy");
             go.transform.position = Dummy;
-            go.AddComponent<Animator>();
+            go.AddComponent<Animator>().runtimeAnimatorController = Controllers.Dummy();
             var pattern = new FocusAttackPattern();
             pattern.Attacks.Add(new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft });
             var decision = new FocusAttackDecision();

@@ -393,21 +393,21 @@ public class TutorialTests
     }
 
     // The training dummy (LevelPieces): after its opening pause it starts the move its pattern names;
-    // the blow's hit event starts its cooldown, through which it stands, and then it attacks again.
+    // its attack clip's blow ends the attack and starts its cooldown, through which it stands, and
+    // then it attacks again.
     [Fact]
     public void TheTrainingDummyAttacksAgainOnlyWhenItsCooldownEnds()
     {
         using var game = new TestGame(boot: false);
         CombatScene.WithPieces(game);
-        var dummy = CombatScene.Piece<DummyFighterController>("TrainingDummy");
-        var animator = dummy.GetComponent<Animator>();
+        var animator = CombatScene.Piece<Animator>("TrainingDummy");
         game.FlagTurns(animator, "FocusAttack", true, 1.9f);
         Assert.Equal((int)FocusAttackTypes.Thug_Hook_HeadLeft, animator.GetInteger("FocusAttackNo"));
-        // The attack clip's events (start, hit), then the idle state's.
-        dummy.FocusAttackStarted(ScriptableObject.CreateInstance<FocusAttackMove>());
-        dummy.FocusAttackHit();
-        dummy.ReturnedToIdle();
-        game.FlagTurns(animator, "FocusAttack", true, 2.9f);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsTag("FocusAttack"));
+        game.FlagTurns(animator, "FocusAttack", false, 0.2f, 0.3f);
+        game.Host.Wait(0.5f);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsTag("FocusIdle"));
+        game.FlagTurns(animator, "FocusAttack", true, 2f, 0.5f);
     }
 
     // A hint shown again after the game was paused during its first showing shows for its
