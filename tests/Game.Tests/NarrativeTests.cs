@@ -9,10 +9,11 @@ using Xunit;
 // scene's shipped table.
 public class NarrativeTests
 {
-    // A new game on episode 1 from the menu: its first scene is the narrative.
+    // A new game on episode 1 from the menu, on the narrative alone.
     static TestGame Enter()
     {
         var game = new TestGame();
+        ShuyanSceneManager.Instance.episodes[0].scenes.RemoveRange(0, 2);   // the story scene alone, without the fights
         game.Host.Execute("click Ep1PlayButton");
         game.Host.Execute("click ContinueButton");
         game.Host.Execute("wait 1.5");
