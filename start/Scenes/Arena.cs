@@ -31,10 +31,12 @@ namespace GameStart
         public FocusInterfaceManager FocusUi;
         public InGameUIInterfaceManager InGameUi;
 
-        // The arena: a thug ahead of Shuyan, then two bandits coming in at her sides.
+        // The arena: a thug ahead of Shuyan, then two bandits coming in at her sides; the level
+        // pieces beside the fight.
         public static void Build()
         {
-            Fight(("Thug", 0, new Vector3(0, 0, 1.2f)), ("Bandit", 1, new Vector3(0.8f, 0, 1.2f)), ("Bandit", 1, new Vector3(-0.8f, 0, 1.2f)));
+            var arena = Fight(("Thug", 0, new Vector3(0, 0, 1.2f)), ("Bandit", 1, new Vector3(0.8f, 0, 1.2f)), ("Bandit", 1, new Vector3(-0.8f, 0, 1.2f)));
+            LevelPieces.Add(arena.Shuyan, arena.Hud.transform);
         }
 
         // The duel: one thug, the focus opponent the level opens with (GameManager's inspector values).

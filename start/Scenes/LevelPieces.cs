@@ -165,12 +165,18 @@ namespace GameStart
             (cloud.Duration, cloud.TickCount, cloud.TotalDamage) = (3, 3, 9);
             Object.FindObjectOfType<FeedbackManager>().PoisonedIndicator = EngineHost.CreatePrefab("Poisoned");
 
+            KnifeThrower(KnifeTrap, 90).ShootingRange = 4;
+        }
+
+        // A knife trap at the muzzle's place and yaw, throwing at Shuyan (its target unless one is
+        // set) every 2 s while she is in its reach.
+        public static ProjectileThrowTrap KnifeThrower(Vector3 position, float yaw)
+        {
             var trap = new GameObject("KnifeTrap").AddComponent<ProjectileThrowTrap>();
-            trap.transform.position = KnifeTrap;
-            trap.transform.rotation = Quaternion.Euler(0, 90, 0);
+            trap.transform.position = position;
+            trap.transform.rotation = Quaternion.Euler(0, yaw, 0);
             trap.Muzzle = trap.transform;
             trap.ProjectileShootType = ProjectileThrowTrap.ShootType.ShootAtTarget;
-            trap.ShootingRange = 4;
             trap.AttackCooldown = 2;
             var knife = EngineHost.CreatePrefab("Knife");
             knife.AddComponent<Rigidbody>().useGravity = false;
@@ -179,6 +185,7 @@ namespace GameStart
             trap.ProjectilePrefab = knife.AddComponent<EnemyProjectile>();
             trap.ProjectilePrefab.projectileType = EnemyProjectile.ProjectileType.Knife;
             trap.ProjectilePrefab.RangedAttackMove = Move(30);
+            return trap;
         }
 
         static DamageOverTimeArea Damage(string name, Vector3 position, Debuff.DebuffTypes type, float on, float off)
@@ -266,8 +273,8 @@ namespace GameStart
             fsm.AddState("Done");
         }
 
-        // The training dummy, sparring on its own: one hook after its opening pause, again after each
-        // 3 s cooldown.
+        // The training dummy, sparring on its own at every difficulty: one hook after its opening pause,
+        // again after each 3 s cooldown.
         static void TrainingDummy()
         {
             var go = new GameObject("TrainingDummy");
@@ -277,7 +284,9 @@ namespace GameStart
             pattern.Attacks.Add(new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft });
             var decision = new FocusAttackDecision();
             decision.AttackPatterns.Add(pattern);
-            go.AddComponent<EnemyTunablesComponent>().NormalTunables.FocusAttackDecisions = new[] { decision };
+            var tunables = go.AddComponent<EnemyTunablesComponent>();
+            foreach (var t in new[] { tunables.EasyTunables, tunables.NormalTunables, tunables.HardTunables })
+                t.FocusAttackDecisions = new[] { decision };
             var dummy = go.AddComponent<DummyFighterController>();
             dummy.CooldownAfterPatternMin = dummy.CooldownAfterPatternMax = 3;
         }

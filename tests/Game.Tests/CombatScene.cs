@@ -41,20 +41,6 @@ public sealed class CombatScene
         return scene;
     }
 
-    // The scene with the level pieces beside the fight (LevelPieces), their HUD on a canvas of its own.
-    public static CombatScene WithPieces(TestGame game, float enemyDistance = 8f, Action<CombatScene> setup = null)
-    {
-        return Load(game, enemyDistance, s =>
-        {
-            var hud = new GameObject("HUD");
-            hud.AddComponent<Canvas>();
-            LevelPieces.Add(s.Shuyan, hud.transform);
-            setup?.Invoke(s);
-        });
-    }
-
-    public static T Piece<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
-
     // What the Animator does on entering the idle states, which no controller data here provides:
     // the idle clips' curves hold AllowInterruption (Shuyan) and AllowAttack (enemy) at 1, and the
     // ArenaIdle state's ShuyanAnimationBehavior calls ArenaIdleStarted.

@@ -332,8 +332,8 @@ public class EnemyAITests
     [Fact]
     public void TheGhostTurnsEtherealAndSolidByTurnsAndTeleports()
     {
-        using var game = new TestGame(boot: false);
-        CombatScene.WithPieces(game);
+        using var game = new TestGame();
+        new PiecesScene(game);
         var ghost = GameObject.Find("Ghost");
         var mesh = ghost.GetComponentInChildren<SkinnedMeshRenderer>();
         var collider = ghost.GetComponent<Collider>();
@@ -345,7 +345,7 @@ public class EnemyAITests
         Assert.Equal(LevelPieces.GhostDoor, ghost.transform.position);
         game.Host.Wait(0.6f);
         Assert.Equal((true, "Toon/Outline"), (collider.enabled, mesh.material.shader.name));
-        Assert.True(CombatScene.Piece<Animator>("GhostDoor").GetBool("OpenDoorTrigger"));
+        Assert.True(PiecesScene.Piece<Animator>("GhostDoor").GetBool("OpenDoorTrigger"));
     }
 
     // Ganbataar's spell (LevelPieces): when Shuyan comes near the ghost, GanbataarSpellTimer shows its
@@ -354,13 +354,11 @@ public class EnemyAITests
     [Fact]
     public void TheSpellTimerDrainsTheEnemyUntilTheScriptHidesItsBar()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var ghost = CombatScene.Piece<EnemyBase>("Ghost");
-        game.Host.Wait(0.5f);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var ghost = PiecesScene.Piece<EnemyBase>("Ghost");
         Assert.Null(Host.FindActive("SpellBar"));
-        scene.Shuyan.transform.position = LevelPieces.Spell;
-        game.Host.Wait(1f);
+        scene.Stand(LevelPieces.Spell);
         Assert.NotNull(Host.FindActive("SpellBar"));
         Assert.InRange(ghost.GetCurrentHealth(), 94.5f, 95.5f);
         game.Host.Wait(2f);

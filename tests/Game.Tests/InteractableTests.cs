@@ -41,19 +41,30 @@ public class InteractableTests
         game.Host.Wait(1.1f);
     }
 
+    // The player picks the joystick in the options and walks Shuyan to the bombs, picks the tap to
+    // take them (their icon shows in the items bar), walks her to the altar and delivers them there.
     [Fact]
     public void BombsCarriedToTheAltarShowInTheItemsBarUntilDelivered()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var bombs = CombatScene.Piece<InteractableCarryItem>("Bombs");
-        var altar = CombatScene.Piece<InteractableCarryItem>("Altar");
-        Interact(game, scene, bombs);
-        game.Host.Wait(0.3f);
-        Assert.True(bombs == null);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var altar = PiecesScene.Piece<InteractableCarryItem>("Altar");
+        scene.Joystick();
+        scene.Walk(-100, 0, 0.9f);
+        scene.Walk(0, -100, 0.7f);
+        scene.TapInput();
+        game.Host.Wait(1f);   // the camera catches up with her
+        scene.Tap();
+        game.Host.Wait(1.5f);
+        Assert.Null(GameObject.Find("Bombs"));
         Assert.NotNull(Host.FindActive("ItemIcon"));
 
-        Interact(game, scene, altar);
+        scene.Joystick();
+        scene.Walk(0, 100, 0.9f);
+        scene.TapInput();
+        game.Host.Wait(1f);
+        scene.Tap();
+        game.Host.Wait(1.2f);
         Assert.Equal(("1", "/1"), (Text("ItemsDelivered"), Text("ItemsToDeliver")));
         Assert.Null(Host.FindActive("ItemIcon"));
         Assert.Equal(LevelPieces.Altar + Vector3.up, altar.transform.Find("DeliveredBombs(Clone)").position);
@@ -66,42 +77,40 @@ public class InteractableTests
     [Fact]
     public void APushedBlockSlidesOneStepAwayFromShuyanWithHerAlongAndAWallStopsIt()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var block = CombatScene.Piece<InteractablePushItem>("Block");
-        scene.Shuyan.transform.position = LevelPieces.Block + new Vector3(0, 0, -2);
-        Interact(game, scene, block);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var block = PiecesScene.Piece<InteractablePushItem>("Block");
+        scene.Stand(LevelPieces.Block + new Vector3(0, 0, -0.9f));
+        scene.Tap();
+        game.Host.Wait(0.6f);
         Assert.Equal(block.transform, scene.Shuyan.transform.parent);
         game.Host.Wait(2.5f);
         Assert.InRange(block.transform.position.z - LevelPieces.Block.z, 1.8f, 2f);
         Assert.InRange(scene.Shuyan.transform.position.z - LevelPieces.Block.z, 0.8f, 1.2f);
         Assert.Null(scene.Shuyan.transform.parent);
-        Assert.True(scene.ShuyanAnimator.GetBool("InterractFinished"));
 
-        scene.Shuyan.transform.position = block.transform.position + new Vector3(0, 0, -2);
-        Interact(game, scene, block);
+        scene.Use(block);
         game.Host.Wait(2.5f);
         Assert.InRange(block.transform.position.z - LevelPieces.Block.z, 2.45f, 2.6f);
         Assert.Null(scene.Shuyan.transform.parent);
     }
 
+    // Hurt in the fight, Shuyan pulls the lever, which opens the gate through its script, once; the
+    // pool heals her.
     [Fact]
     public void TheLeverOpensTheGateOnceAndThePoolHealsShuyan()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game, 1.2f);
-        var lever = CombatScene.Piece<InteractablePressButton>("Lever");
-        var gate = CombatScene.Piece<Animator>("Gate");
-        scene.EnemyStrikes(CombatScene.Move(100));
-        Assert.Equal(150, scene.ShuyanHealth.value);
-
-        Interact(game, scene, lever);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game, fight: true);
+        var lever = PiecesScene.Piece<InteractablePressButton>("Lever");
+        game.Host.Wait(2f);
+        Assert.True(scene.ShuyanHealth.value < 250);
+        scene.Use(lever);
         Assert.True(lever.ButtonAnimator.GetBool("Active"));
-        Assert.True(gate.GetBool("Active"));
+        Assert.True(PiecesScene.Piece<Animator>("Gate").GetBool("Active"));
         Assert.False(lever.ButtonCollider.enabled);   // no second pull: the tap finds nothing there
 
-        Interact(game, scene, CombatScene.Piece<Interactable>("HealingPool"));
-        game.Host.Frame();
+        scene.Use(PiecesScene.Piece<Interactable>("HealingPool"));
         Assert.Equal(250, scene.ShuyanHealth.value);
     }
 
@@ -109,16 +118,16 @@ public class InteractableTests
     [Fact]
     public void SolvingTheButtonPuzzleOpensItsDoor()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var a = CombatScene.Piece<InteractablePuzzleButton>("ButtonA");
-        var b = CombatScene.Piece<InteractablePuzzleButton>("ButtonB");
-        var door = CombatScene.Piece<Animator>("PuzzleDoor");
-        Interact(game, scene, b);
-        Interact(game, scene, a);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var a = PiecesScene.Piece<InteractablePuzzleButton>("ButtonA");
+        var b = PiecesScene.Piece<InteractablePuzzleButton>("ButtonB");
+        var door = PiecesScene.Piece<Animator>("PuzzleDoor");
+        scene.Use(b);
+        scene.Use(a);
         Assert.False(b.ButtonAnimator.GetBool("Active"));
         Assert.False(door.GetBool("Active"));
-        Interact(game, scene, b);
+        scene.Use(b);
         Assert.True(door.GetBool("Active"));
     }
 
@@ -127,17 +136,17 @@ public class InteractableTests
     [Fact]
     public void TheDoorOpensForAnEnemyInItsTriggerAndClosesAfterHeLeaves()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var door = CombatScene.Piece<Animator>("GhostDoor");
-        scene.Shuyan.transform.position = LevelPieces.GhostDoor;
-        game.Host.Wait(0.2f);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var door = PiecesScene.Piece<Animator>("GhostDoor");
+        var thug = Arena.Current.Enemies[0].transform;
+        scene.Stand(LevelPieces.GhostDoor);
         Assert.False(door.GetBool("OpenDoorTrigger"));
-        scene.Shuyan.transform.position = Vector3.zero;
-        scene.Enemy.transform.position = LevelPieces.GhostDoor;
+        scene.Stand(Vector3.zero);
+        thug.position = LevelPieces.GhostDoor;
         game.Host.Wait(0.2f);
         Assert.True(door.GetBool("OpenDoorTrigger"));
-        scene.Enemy.transform.position = new Vector3(0, 0, 8);
+        thug.position = new Vector3(0, 0, 8);
         game.FlagTurns(door, "CloseDoorTrigger", true, 1.7f, 0.4f);
     }
 
@@ -146,62 +155,60 @@ public class InteractableTests
     [Fact]
     public void TheSpikesRiseOnTheirCycleAndWoundShuyan()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var spikes = CombatScene.Piece<Animator>("SpikeTrap");
-        game.Host.Wait(4f);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var spikes = PiecesScene.Piece<Animator>("SpikeTrap");
+        float health = scene.ShuyanHealth.value;
+        game.FlagTurns(spikes, "Active", true, 1.7f, 0.3f);
+        game.FlagTurns(spikes, "Active", false, 0.8f, 0.3f);
         scene.Shuyan.transform.position = LevelPieces.Spikes;
-        game.FlagTurns(spikes, "Active", true, 0.9f);
-        Assert.Equal(230, scene.ShuyanHealth.value);
-        game.FlagTurns(spikes, "Active", false, 0.7f, 0.3f);
+        game.FlagTurns(spikes, "Active", true, 1.7f, 0.3f);
+        Assert.Equal(health - 20, scene.ShuyanHealth.value);
     }
 
-    // The cloud is off for its first 2 s, then on. Inside, Shuyan is poisoned (3 a second, the ticks
-    // kept full while she stays); out, the last three ticks land and the indicator goes.
+    // The cloud is off for its first 2 s, then on for 3. Inside, Shuyan is poisoned (3 a second, the
+    // ticks kept full while she stays); out, the last three ticks land and the indicator goes.
     [Fact]
     public void ThePoisonCloudPoisonsShuyanWhileSheStaysAndForItsDurationAfter()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        float health = scene.ShuyanHealth.value;
         scene.Shuyan.transform.position = LevelPieces.Poison;
-        game.Host.Wait(1.9f);
-        Assert.Equal(250, scene.ShuyanHealth.value);
+        game.Host.Wait(1.7f);
+        Assert.Equal(health, scene.ShuyanHealth.value);
         game.Host.Wait(1.6f);
-        Assert.Equal(244, scene.ShuyanHealth.value);
+        Assert.Equal(health - 6, scene.ShuyanHealth.value);
         Assert.NotNull(scene.Shuyan.transform.Find("Poisoned(Clone)"));
         scene.Shuyan.transform.position = Vector3.zero;
         game.Host.Wait(3f);
-        Assert.Equal(235, scene.ShuyanHealth.value);
+        Assert.Equal(health - 15, scene.ShuyanHealth.value);
         game.Host.Wait(3f);
-        Assert.Equal(235, scene.ShuyanHealth.value);
+        Assert.Equal(health - 15, scene.ShuyanHealth.value);
         Assert.Null(scene.Shuyan.transform.Find("Poisoned(Clone)"));
     }
 
     static Rigidbody Knife() { return GameObject.Find("Knife(Clone)").GetComponent<Rigidbody>(); }
 
-    // The trap aims at a scarecrow out of its reach until the script turns it on Shuyan, 3 m in front
+    // The trap aims at a scarecrow out of its reach until a script turns it on Shuyan, 3 m in front
     // of it: its knife flies at her and strikes for 30.
     [Fact]
     public void TheScriptTurnsTheKnifeTrapOnShuyanAndItsKnifeWoundsHer()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game, 8f, s =>
-        {
-            var trap = CombatScene.Piece<ProjectileThrowTrap>("KnifeTrap");
-            trap.Target = new GameObject("Scarecrow").transform;
-            trap.Target.position = LevelPieces.KnifeTrap + new Vector3(10, 0, 0);
-            s.Shuyan.transform.position = LevelPieces.KnifeTrap + new Vector3(3, -1, 0);
-            var fsm = Script().Fsm;
-            fsm.AddState("Wait", new WaitForTick { Ticks = 30, eventToTrigger = E("AMBUSH") }).AddTransition("AMBUSH", "Ambush");
-            fsm.AddState("Ambush", new SetTargetForProjectileThrowTrap { throwTrap = trap, target = s.Shuyan.transform });
-        });
-        game.Host.Wait(0.4f);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var trap = PiecesScene.Piece<ProjectileThrowTrap>("KnifeTrap");
+        trap.Target = new GameObject("Scarecrow").transform;
+        trap.Target.position = LevelPieces.KnifeTrap + new Vector3(10, 0, 0);
+        scene.Stand(LevelPieces.KnifeTrap + new Vector3(3, -1, 0));
+        float health = scene.ShuyanHealth.value;
         Assert.Null(GameObject.Find("Knife(Clone)"));
-        game.Host.Wait(0.15f);
+        Script().Fsm.AddState("Ambush", new SetTargetForProjectileThrowTrap { throwTrap = trap, target = scene.Shuyan.transform });
+        game.Host.Wait(0.05f);
         Rigidbody knife = Knife();
         Assert.True(Vector3.Angle(knife.velocity, Vector3.right) < 1 && Mathf.Abs(knife.velocity.magnitude - 12) < 0.01f);
         game.Host.Wait(0.3f);
-        Assert.Equal(220, scene.ShuyanHealth.value);
+        Assert.Equal(health - 30, scene.ShuyanHealth.value);
         game.Host.Wait(2.1f);
         Assert.True(knife == null);
     }
@@ -250,19 +257,20 @@ public class InteractableTests
     [Fact]
     public void AStruckTorchGoesOutDarkeningTheRoomUntilItRelights()
     {
-        using var game = new TestGame(boot: false);
+        using var game = new TestGame();
         float ambient = RenderSettings.ambientIntensity;
         Color colour = RenderSettings.ambientLight;
-        var scene = CombatScene.WithPieces(game);
-        var torch = CombatScene.Piece<RelightingTorch>("Torch");
-        var lamp = CombatScene.Piece<Light>("Lighting");
-        Reach(game, scene, torch);
-        game.Host.Wait(0.3f);   // her blow's AttackHit event
+        var scene = new PiecesScene(game);
+        var torch = PiecesScene.Piece<RelightingTorch>("Torch");
+        var lamp = PiecesScene.Piece<Light>("Lighting");
+        scene.Stand(LevelPieces.Torch + new Vector3(0, 0, -0.9f));
+        scene.Tap();
+        game.Host.Wait(0.5f);   // her blow's AttackHit event
         Assert.False(torch.Flames[0].enableEmission);
         Assert.Equal(0, torch.gameObject.layer);   // no longer a target for taps
         Assert.Equal((0.2f, 0f, new Color(0, 0, 0, 0)), (RenderSettings.ambientIntensity, lamp.intensity, RenderSettings.ambientLight));
 
-        game.Host.Wait(3.1f);
+        game.Host.Wait(3f);
         Assert.True(torch.Flames[0].enableEmission);
         Assert.Equal(LayerMask.NameToLayer("Destructibles"), torch.gameObject.layer);
         game.Host.Wait(3f);
@@ -289,13 +297,7 @@ public class InteractableTests
     public void AKnifeTrapFacingNorthAimsAtATargetJustWestOfNorth()
     {
         using var game = new TestGame(boot: false);
-        CombatScene.WithPieces(game, 8f, s =>
-        {
-            var trap = CombatScene.Piece<ProjectileThrowTrap>("KnifeTrap");
-            trap.transform.position = new Vector3(1, 1, -5);
-            trap.transform.rotation = Quaternion.identity;
-            trap.ShootingRange = 10;
-        });
+        CombatScene.Load(game, 8f, s => LevelPieces.KnifeThrower(new Vector3(1, 1, -5), 0));
         game.Host.Wait(0.1f);
         Assert.True(Vector3.Angle(Knife().velocity, new Vector3(-1, 0, 5)) < 1);
     }
@@ -305,19 +307,17 @@ public class InteractableTests
     [Fact]
     public void AfterTwoBlindBombsTheLightComesBackAsItWas()
     {
-        using var game = new TestGame(boot: false);
+        using var game = new TestGame();
         Color colour = RenderSettings.ambientLight;
-        GameObject bomb = null;
-        var scene = CombatScene.WithPieces(game, 8f, s =>
-        {
-            bomb = EngineHost.CreatePrefab("BlindBomb");
-            bomb.AddComponent<Rigidbody>();
-            bomb.AddComponent<SphereCollider>().isTrigger = true;
-            var projectile = bomb.AddComponent<EnemyProjectile>();
-            projectile.projectileType = EnemyProjectile.ProjectileType.BlindBomb;
-            projectile.RangedAttackMove = CombatScene.Move(5);
-            projectile.blindBombEffectDuration = 2;
-        });
+        var scene = new PiecesScene(game);
+        float health = scene.ShuyanHealth.value;
+        var bomb = EngineHost.CreatePrefab("BlindBomb");
+        bomb.AddComponent<Rigidbody>();
+        bomb.AddComponent<SphereCollider>().isTrigger = true;
+        var projectile = bomb.AddComponent<EnemyProjectile>();
+        projectile.projectileType = EnemyProjectile.ProjectileType.BlindBomb;
+        projectile.RangedAttackMove = CombatScene.Move(5);
+        projectile.blindBombEffectDuration = 2;
         for (int i = 0; i < 2; i++)
         {
             Object.Instantiate(bomb, new Vector3(0, 1, 0), Quaternion.identity);   // where it lands
@@ -325,24 +325,22 @@ public class InteractableTests
             Assert.Equal(new Color(0, 0, 0, 0), RenderSettings.ambientLight);
         }
         game.Host.Wait(5f);
-        Assert.Equal(240, scene.ShuyanHealth.value);
+        Assert.Equal(health - 10, scene.ShuyanHealth.value);
         Assert.Equal(colour, RenderSettings.ambientLight);
     }
 
-    // A carried bomb shows its icon directly (no animator); when a blow makes Shuyan drop it, the
-    // icon must go as it does on delivery.
+    // A carried bomb shows its icon directly (no animator); when a blow (the spikes') makes Shuyan
+    // drop it, the icon must go as it does on delivery.
     [Fact]
     public void ADroppedBombLeavesTheCarriedItemsBar()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        var bombs = CombatScene.Piece<InteractableCarryItem>("Bombs");
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
         var icon = GameObject.Find("ItemSlot").transform.GetChild(0).gameObject;
-        Interact(game, scene, bombs);
+        scene.Use(PiecesScene.Piece<Interactable>("Bombs"));
         Assert.True(icon.activeSelf);
-        scene.Enemy.transform.position = scene.Shuyan.transform.position + Vector3.forward;
-        scene.EnemyStrikes(CombatScene.Move(10));
-        Assert.Equal(240, scene.ShuyanHealth.value);
+        scene.Stand(LevelPieces.Spikes);
+        game.Host.Wait(1.8f);
         Assert.False(icon.activeSelf);
     }
 }

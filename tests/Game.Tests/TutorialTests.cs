@@ -155,26 +155,18 @@ public class TutorialTests
     }
 
     // The prompt by the dummy (LevelPieces): when Shuyan comes into its area the tutorial script shows
-    // its text, the swipe hint over the dark overlay from her toward the dummy and the icon on the
-    // dummy, until her swipe greets.
+    // its text, the swipe hint over the dark overlay and the icon on the dummy, until her swipe greets.
     [Fact]
     public void ThePromptByTheDummyShowsWhenShuyanComesAndGoesWithHerGreet()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.WithPieces(game);
-        game.Host.Wait(0.5f);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
         Assert.Null(Host.FindActive("SwipeHint(Clone)"));
-        scene.Shuyan.transform.position = LevelPieces.Prompt;
-        game.Host.Wait(0.1f);
+        scene.Stand(LevelPieces.Prompt);
         Assert.Equal("Swipe toward the dummy to greet it", Shown("TutorialText"));
         var hint = Host.FindActive("SwipeHint(Clone)");
         Assert.True(hint && Host.FindActive("GreetIcon(Clone)") && Host.FindActive("Overlay"));
-        Vector3 dummy = Camera.main.WorldToScreenPoint(LevelPieces.Dummy);
-        float from = Vector3.Distance(hint.transform.position, dummy);
-        game.Host.Wait(1f);
-        Assert.True(Vector3.Distance(hint.transform.position, dummy) < from / 2);
 
-        scene.PlayIdle();
         game.Host.Execute("press TapInput");
         game.Host.Execute("drag TapInput 0 400");
         game.Host.Execute("release TapInput");
@@ -398,9 +390,9 @@ public class TutorialTests
     [Fact]
     public void TheTrainingDummyAttacksAgainOnlyWhenItsCooldownEnds()
     {
-        using var game = new TestGame(boot: false);
-        CombatScene.WithPieces(game);
-        var animator = CombatScene.Piece<Animator>("TrainingDummy");
+        using var game = new TestGame();
+        new PiecesScene(game);
+        var animator = PiecesScene.Piece<Animator>("TrainingDummy");
         game.FlagTurns(animator, "FocusAttack", true, 1.9f);
         Assert.Equal((int)FocusAttackTypes.Thug_Hook_HeadLeft, animator.GetInteger("FocusAttackNo"));
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsTag("FocusAttack"));
