@@ -36,7 +36,7 @@ namespace GameStart
         public static void Build()
         {
             var arena = Fight(("Thug", 0, new Vector3(0, 0, 1.2f)), ("Bandit", 1, new Vector3(0.8f, 0, 1.2f)), ("Bandit", 1, new Vector3(-0.8f, 0, 1.2f)));
-            LevelPieces.Add(arena.Shuyan, arena.Hud.transform);
+            LevelPieces.Add(arena);
         }
 
         // The duel: one thug, the focus opponent the level opens with (GameManager's inspector values).

@@ -13,30 +13,57 @@ namespace GameStart
 {
     public static class LevelPieces
     {
-        // Where the pieces stand (y 0 is the floor). Interactables are tapped where Shuyan stands, so
-        // their colliders reach round the spot she walks to.
-        public static readonly Vector3 Bombs = new Vector3(-4, 0, -2), Altar = new Vector3(-4, 0, 2),
-            Lever = new Vector3(-8, 0, -2), Gate = new Vector3(-8, 0, 0), Pool = new Vector3(-8, 0, 2),
-            ButtonA = new Vector3(-12, 0, -2), ButtonB = new Vector3(-12, 0, 2), PuzzleDoor = new Vector3(-12, 0, 0),
-            Torch = new Vector3(-16, 0, 4), Spikes = new Vector3(-4, 0, -8), Poison = new Vector3(-10, 0, -8),
-            KnifeTrap = new Vector3(-16, 1, -8), Dummy = new Vector3(6, 0, -4), Prompt = new Vector3(6, 0, -2),
-            Block = new Vector3(-16, 0, -4), Ghost = new Vector3(6, 0, -10), GhostDoor = new Vector3(10, 0, -10), Spell = new Vector3(6, 0, -7);
+        // Where the pieces stand (y 0 is the floor), round the fight's ring (4 m each way from Shuyan's
+        // start). Interactables are tapped where Shuyan stands, so their colliders reach round the spot
+        // she walks to.
+        public static readonly Vector3 Bombs = new Vector3(-6, 0, -2), Altar = new Vector3(-6, 0, 2),
+            Lever = new Vector3(-10, 0, -2), Gate = new Vector3(-10, 0, 0), Pool = new Vector3(-10, 0, 2),
+            ButtonA = new Vector3(-14, 0, -2), ButtonB = new Vector3(-14, 0, 2), PuzzleDoor = new Vector3(-14, 0, 0),
+            Torch = new Vector3(-18, 0, 4), Block = new Vector3(-18, 0, -4), Spikes = new Vector3(-6, 0, -8),
+            Poison = new Vector3(-12, 0, -8), KnifeTrap = new Vector3(-18, 1, -8), Dummy = new Vector3(8, 0, -4),
+            Prompt = new Vector3(8, 0, -2), Ghost = new Vector3(8, 0, -10), GhostDoor = new Vector3(12, 0, -10), Spell = new Vector3(8, 0, -7);
 
         // The lever's and the puzzle's switch numbers, the altar's trigger number, the areas' numbers.
-        public const int LeverSwitch = 1, PuzzleSwitch = 2, AltarNumber = 1, PromptArea = 1, SpellArea = 2;
+        public const int LeverSwitch = 1, PuzzleSwitch = 2, AltarNumber = 1, PromptArea = 1, SpellArea = 2, CourtArea = 3, RingArea = 4;
 
-        // shuyan: her body; hud: the HUD canvas, which gets the items bar, the tutorial UI and the spell bar.
-        public static void Add(GameObject shuyan, Transform hud)
+        // The arena gives Shuyan, the HUD (which gets the items bar, the tutorial UI and the spell bar)
+        // and the fight's enemies.
+        public static void Add(Arena arena)
         {
+            var hud = arena.Hud.transform;
             Items(hud);
             Doors();
             Thing<InteractableHealingPool>("HealingPool", Pool, "Interactables", new Vector3(1.6f, 0.4f, 1.6f)).ActionType = Interactable.ActionTypes.HealingPool;
             PushBlock();
             Traps();
             Lights();
-            Tutorial(shuyan, hud);
+            Tutorial(arena.Shuyan, hud);
             TrainingDummy();
             SpecialEnemy(hud);
+            Court(arena.Enemies.ToArray());
+        }
+
+        // The fight keeps to its ring: the court round it is four trigger areas, and the court's script
+        // holds the fight's enemies while Shuyan is out there and lets them go when she is back in the
+        // ring. The areas lie low on the floor, under a thrown knife's flight.
+        static void Court(EnemyBase[] fight)
+        {
+            Thing<TriggerArea>("Ring", Vector3.zero, "Ignore Raycast", new Vector3(8, 1, 8), true).UseOnceOnly = false;
+            foreach (var (name, at, size) in new[] {
+                ("CourtWest", new Vector3(-12, 0, 0), new Vector3(16, 1, 40)), ("CourtEast", new Vector3(12, 0, 0), new Vector3(16, 1, 40)),
+                ("CourtNorth", new Vector3(0, 0, 12), new Vector3(8, 1, 16)), ("CourtSouth", new Vector3(0, 0, -12), new Vector3(8, 1, 16)) })
+            {
+                var court = Thing<TriggerArea>(name, at, "Ignore Raycast", size, true);
+                court.TriggerNo = CourtArea;
+                court.UseOnceOnly = false;
+            }
+            GameObject.Find("Ring").GetComponent<TriggerArea>().TriggerNo = RingArea;
+            var fsm = Script("CourtScript");
+            FsmStateAction Entered(int area, string e) => new TriggerEventOnTriggerAreaEntered { triggerNumber = area, eventToTrigger = E(e) };
+            fsm.AddState("Fight", Entered(CourtArea, "AWAY")).AddTransition("AWAY", "Hold");
+            fsm.AddState("Hold", new ToggleEnemyArenaAI { enemies = fight }, Entered(RingArea, "BACK")).AddTransition("BACK", "Back");
+            fsm.AddState("Back", new ToggleEnemyArenaAI { enableAI = true, enableMovement = true, enemies = fight }, Entered(CourtArea, "AWAY"))
+                .AddTransition("AWAY", "Hold");
         }
 
         // An object with a box collider of that size, on a layer, where the scene file puts it. Trigger

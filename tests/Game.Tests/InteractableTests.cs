@@ -50,7 +50,7 @@ public class InteractableTests
         var scene = new PiecesScene(game);
         var altar = PiecesScene.Piece<InteractableCarryItem>("Altar");
         scene.Joystick();
-        scene.Walk(-100, 0, 0.9f);
+        scene.Walk(-100, 0, 1.35f);
         scene.Walk(0, -100, 0.7f);
         scene.TapInput();
         game.Host.Wait(1f);   // the camera catches up with her
@@ -180,7 +180,7 @@ public class InteractableTests
         game.Host.Wait(1.6f);
         Assert.Equal(health - 6, scene.ShuyanHealth.value);
         Assert.NotNull(scene.Shuyan.transform.Find("Poisoned(Clone)"));
-        scene.Shuyan.transform.position = Vector3.zero;
+        scene.Shuyan.transform.position = LevelPieces.Poison + new Vector3(0, 0, 4);
         game.Host.Wait(3f);
         Assert.Equal(health - 15, scene.ShuyanHealth.value);
         game.Host.Wait(3f);
