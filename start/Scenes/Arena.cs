@@ -35,24 +35,45 @@ namespace GameStart
         // pieces beside the fight.
         public static void Build()
         {
-            var arena = Fight(("Thug", 0, new Vector3(0, 0, 1.2f)), ("Bandit", 1, new Vector3(0.8f, 0, 1.2f)), ("Bandit", 1, new Vector3(-0.8f, 0, 1.2f)));
+            var arena = Fight(("Thug", 0, new Vector3(0, 0, 1.1f)), ("Bandit", 1, new Vector3(0.8f, 0, 0.8f)), ("Bandit", 1, new Vector3(-0.8f, 0, 0.8f)));
             LevelPieces.Add(arena);
         }
 
         // The duel: one thug, the focus opponent the level opens with (GameManager's inspector values).
         public static void BuildDuel()
         {
-            var duel = Fight(("Thug", 0, new Vector3(0, 0, 1.2f)));
+            var duel = Fight(("Thug", 0, new Vector3(0, 0, 1.1f)));
             duel.Game.GameMode = GameManager.GameModes.Focus;
             duel.Game.StartFocusWithThisEnemy = duel.Enemies[0];
+            // The thug's volley at every difficulty: a hook dodged at the tap circle, then a kick
+            // dodged along the swipe arrow.
+            var decision = new FocusAttackDecision();
+            decision.AttackPatterns.Add(new FocusAttackPattern { Attacks = {
+                new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft, UIElement = Dodge(FocusUIElementMove.UIElementTypes.TapCircle) },
+                new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_StraightKick_LowLeft, UIElement = Dodge(FocusUIElementMove.UIElementTypes.SwipeArrow) } } });
+            var tunables = duel.Enemies[0].GetComponent<EnemyTunablesComponent>();
+            foreach (var t in new[] { tunables.EasyTunables, tunables.NormalTunables, tunables.HardTunables })
+                t.FocusAttackDecisions = new[] { decision };
         }
 
-        // A fight against the enemies given (name, wave, position), facing Shuyan at the origin;
-        // the camera looks at the first, so a tap at the screen centre lands on it.
+        static FocusUIElementMove Dodge(FocusUIElementMove.UIElementTypes type)
+        {
+            var move = ScriptableObject.CreateInstance<FocusUIElementMove>();
+            move.UIElementType = type;
+            move.ActionType = FocusUIElementMove.ActionTypes.Dodge;
+            return move;
+        }
+
+        // A fight against the enemies given (name, wave, position), facing Shuyan at the origin.
         public static Arena Fight(params (string name, int wave, Vector3 position)[] enemies)
         {
             var arena = Current = new Arena();
-            arena.Game = LevelParts.Managers(Scenes.buildConfig);
+            // The build options the splash handed the scene manager, which lives on across scenes.
+            arena.Game = LevelParts.Managers(ShuyanSceneManager.Instance.buildConfig);
+            // The auras of the focus and frenzy runs, prefabs the feedback manager spawns on Shuyan.
+            var feedback = Object.FindObjectOfType<FeedbackManager>();
+            feedback.FocusLoop = EngineHost.CreatePrefab("FocusLoop");
+            feedback.FrenzyLoop = EngineHost.CreatePrefab("FrenzyLoop");
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
             var parameters = new GameObject("LevelSpecificParameters").AddComponent<LevelSpecificParameters>();
@@ -73,9 +94,11 @@ namespace GameStart
                 var yaw = Quaternion.LookRotation(-position).eulerAngles.y;
                 var enemy = LevelParts.EnemyParts(LevelParts.Fighter(new GameObject(name), "Enemies", position, yaw), wave);
                 enemy.GetComponent<BehaviourTreeOwner>().SetTasks(new MoveToOuterPosition(), new MoveToAttackPosition(), new Attack());
+                // Broader than her: a tap at her feet reaches one that stands at its attack range.
+                enemy.GetComponent<CapsuleCollider>().radius = 0.4f;
                 arena.Enemies.Add(enemy);
             }
-            arena.Camera = CameraRig(enemies.Length > 0 ? enemies[0].position : Vector3.zero);
+            arena.Camera = CameraRig();
             arena.Objectives();
             arena.Script();
             arena.Interface();
@@ -91,8 +114,10 @@ namespace GameStart
         }
 
         // The rig FollowCamera moves, the game camera under it with its shake (curves serialized
-        // empty) and the Animator its CameraController drives.
-        static FollowCamera CameraRig(Vector3 target)
+        // empty) and the Animator its CameraController drives. It looks at Shuyan's feet: a tap at
+        // the screen centre strikes the enemy at her side (ArenaInputManager.CheckEnemyNearTap), and
+        // one with none there does not move her.
+        static FollowCamera CameraRig()
         {
             var rig = new GameObject("CameraRig");
             var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -105,10 +130,9 @@ namespace GameStart
             follow.CameraShake = shake;
             follow.AnimationController = cam.AddComponent<CameraController>();
             follow.Mode = FollowCamera.CameraFollowMode.Arena;
-            follow.ArenaTargetOffset = target;
-            // Where the arena view stands at the start: above and behind the target, looking at it.
+            // Where the arena view stands at the start: above and behind her, looking at her.
             rig.transform.rotation = Quaternion.Euler(follow.lookAngle, 0, 0);
-            rig.transform.position = target - rig.transform.forward * follow.distanceFromTarget;
+            rig.transform.position = -rig.transform.forward * follow.distanceFromTarget;
             new GameObject("CameraControlManager").AddComponent<CameraControlManager>();
             return follow;
         }

@@ -51,7 +51,7 @@ public class InteractableTests
         var altar = PiecesScene.Piece<InteractableCarryItem>("Altar");
         scene.Joystick();
         scene.Walk(-100, 0, 1.35f);
-        scene.Walk(0, -100, 0.7f);
+        scene.Walk(0, -100, 0.6f);
         scene.TapInput();
         game.Host.Wait(1f);   // the camera catches up with her
         scene.Tap();
@@ -60,7 +60,7 @@ public class InteractableTests
         Assert.NotNull(Host.FindActive("ItemIcon"));
 
         scene.Joystick();
-        scene.Walk(0, 100, 0.9f);
+        scene.Walk(0, 100, 1.05f);
         scene.TapInput();
         game.Host.Wait(1f);
         scene.Tap();
@@ -80,7 +80,7 @@ public class InteractableTests
         using var game = new TestGame();
         var scene = new PiecesScene(game);
         var block = PiecesScene.Piece<InteractablePushItem>("Block");
-        scene.Stand(LevelPieces.Block + new Vector3(0, 0, -0.9f));
+        scene.Stand(LevelPieces.Block + new Vector3(0, 0, -0.4f));
         scene.Tap();
         game.Host.Wait(0.6f);
         Assert.Equal(block.transform, scene.Shuyan.transform.parent);
@@ -263,7 +263,7 @@ public class InteractableTests
         var scene = new PiecesScene(game);
         var torch = PiecesScene.Piece<RelightingTorch>("Torch");
         var lamp = PiecesScene.Piece<Light>("Lighting");
-        scene.Stand(LevelPieces.Torch + new Vector3(0, 0, -0.9f));
+        scene.Stand(LevelPieces.Torch + new Vector3(0, 0, -0.4f));
         scene.Tap();
         game.Host.Wait(0.5f);   // her blow's AttackHit event
         Assert.False(torch.Flames[0].enableEmission);
@@ -285,7 +285,7 @@ public class InteractableTests
         using var game = new TestGame(boot: false);
         CombatScene.SaveUpgrades(UpgradeSystem.UpgradesList.Guardian);
         var scene = CombatScene.Load(game, 1.2f);
-        scene.EnemyStrikes(CombatScene.Move(100));
+        scene.EnemyStrikes(100);
         Assert.Equal(300 - 90, scene.ShuyanHealth.value, 3);
     }
 

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 // The arena scene (ArenaMode_TestScene) as a new game on episode 1 enters it, with the level pieces
 // beside its fight (LevelPieces), for the pieces' tests. Unless the fight is wanted, a level script of
 // the test's holds it (its enemies' AI off), so only the pieces act on Shuyan. The test puts her where
-// a walk takes her; the camera follows her and a tap at the screen centre lands 1.2 m ahead of her.
+// a walk takes her; the camera follows her, looking at her feet, where a tap at the screen centre lands.
 public sealed class PiecesScene
 {
     readonly TestGame game;
@@ -40,10 +40,10 @@ public sealed class PiecesScene
         game.Host.Execute("wait 1");
     }
 
-    // She stands 0.9 m south of the piece, the player taps (on it), and her interaction or blow plays.
+    // She stands on the piece's south side, the player taps (on it), and her interaction or blow plays.
     public void Use(Component piece)
     {
-        Stand(piece.transform.position + new Vector3(0, 0, -0.9f));
+        Stand(piece.transform.position + new Vector3(0, 0, -0.4f));
         Tap();
         game.Host.Execute("wait 1.2");
     }

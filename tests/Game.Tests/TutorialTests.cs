@@ -74,7 +74,6 @@ public class TutorialTests
                 new TriggerEventOnArenaAttack { EventToTrigger = E("TAPPED"), TappedOnTarget = 1 }).AddTransition("TAPPED", "Next");
             fsm.AddState("Next");
         });
-        scene.PlayIdle();
         scene.Tap();
         game.Host.Wait(0.5f);
         Assert.Equal(("Welcome", "Welcome"), (fsm.ActiveStateName, Shown("TutorialText")));
