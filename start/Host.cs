@@ -170,7 +170,8 @@ namespace GameStart
             Frame();
         }
 
-        // The active objects of the loaded scenes as an indented tree, with what the UI shows.
+        // The active objects of the loaded scenes as an indented tree, with what the UI shows and what
+        // the bodies show: the state an Animator plays, the shader a renderer draws with.
         public void Show()
         {
             output.WriteLine("scene " + SceneManager.GetActiveScene().name);
@@ -188,6 +189,13 @@ namespace GameStart
                 else if (c is Toggle toggle) line += " toggle=" + (toggle.isOn ? "on" : "off");
                 else if (c is Dropdown dropdown)
                     line += " dropdown=" + dropdown.value + (dropdown.value < dropdown.options.Count ? " \"" + dropdown.options[dropdown.value].text + "\"" : "");
+                else if (c is Animator animator && animator.runtimeAnimatorController is AnimatorController controller)
+                {
+                    int state = animator.GetCurrentAnimatorStateInfo(0).shortNameHash;
+                    line += " state=" + controller.layers[0].states.Find(s => Animator.StringToHash(s.name) == state)?.name;
+                }
+                else if (c is Renderer renderer && renderer.sharedMaterial != null)
+                    line += " shader=" + renderer.sharedMaterial.shader.name;
             }
             output.WriteLine(line);
             foreach (Transform child in t)

@@ -128,6 +128,7 @@ namespace GameStart
         {
             var door = new GameObject(name).AddComponent<Animator>();
             door.transform.position = position;
+            door.runtimeAnimatorController = Controllers.TwoStates("Closed", "Open");
             return door;
         }
 
@@ -135,6 +136,7 @@ namespace GameStart
         {
             var button = Thing<T>(name, position, "Interactables", new Vector3(1.6f, 0.4f, 1.6f));
             button.ActionType = Interactable.ActionTypes.PressButton;
+            button.gameObject.AddComponent<Animator>().runtimeAnimatorController = Controllers.TwoStates("Up", "Pressed");
             return button;
         }
 
@@ -144,7 +146,7 @@ namespace GameStart
         {
             var lever = Button<InteractablePressButton>("Lever", Lever);
             lever.ButtonCollider = lever.GetComponent<Collider>();
-            lever.ButtonAnimator = lever.gameObject.AddComponent<Animator>();
+            lever.ButtonAnimator = lever.GetComponent<Animator>();
             lever.SwitchNumber = LeverSwitch;
             var gate = Door("Gate", Gate);
             var fsm = Script("GateScript");
@@ -157,7 +159,7 @@ namespace GameStart
             foreach (var b in buttons)
             {
                 b.ButtonCollider = b.GetComponent<Collider>();
-                b.ButtonAnimator = b.gameObject.AddComponent<Animator>();
+                b.ButtonAnimator = b.GetComponent<Animator>();
                 b.CheckPuzzleSolve = true;
                 b.CheckTargets = buttons;
                 b.TargetAnimator = door;
@@ -170,7 +172,7 @@ namespace GameStart
             wall.WallFadeGrp.transform.position = PuzzleDoor + new Vector3(-2, 0, 0);
             var panel = new GameObject("WallPanel");
             panel.transform.SetParent(wall.WallFadeGrp.transform, false);
-            panel.AddComponent<Animator>();
+            panel.AddComponent<Animator>().runtimeAnimatorController = Controllers.Triggered("Solid", "Faded", "FadeDown", "FadeUp");
         }
 
         // The spikes rise and sink on their cycle (1 s up, 2 s down), their blades hurting on the same
@@ -179,7 +181,7 @@ namespace GameStart
         static void Traps()
         {
             var spikes = Thing<SpikeTrap>("SpikeTrap", Spikes, "Ignore Raycast", new Vector3(2, 0.5f, 2), true);
-            spikes.gameObject.AddComponent<Animator>();
+            spikes.gameObject.AddComponent<Animator>().runtimeAnimatorController = Controllers.TwoStates("Down", "Up");
             spikes.ActionType = SpikeTrap.ActionTypes.TimeBased;
             spikes.TimeBased_IntroTime = spikes.TimeBased_DelayTime = 2;
             spikes.TimeBased_ActiveTime = 1;
@@ -337,6 +339,7 @@ namespace GameStart
             ghost.teleports = new List<GameObject> { point };
             var trigger = Thing<OpenDoorTrigger>("GhostDoorTrigger", GhostDoor, "Ignore Raycast", new Vector3(2, 2, 2), true);
             trigger.doorAnimator = Door("GhostDoor", GhostDoor + new Vector3(2, 0, 0));
+            trigger.doorAnimator.runtimeAnimatorController = Controllers.Triggered("Closed", "Open", "OpenDoorTrigger", "CloseDoorTrigger");
             trigger.closeDoorAfterTime = 2;
 
             var bar = Ui.Node("SpellBar", hud);

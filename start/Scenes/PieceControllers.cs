@@ -22,5 +22,28 @@ namespace GameStart
             m.Exit(attack, idle);
             return m.Controller;
         }
+
+        // A door's, a button's or the spikes': the second state while the bool holds.
+        public static AnimatorController TwoStates(string off, string on, string parameter = "Active")
+        {
+            var m = new Machine();
+            var a = m.State(off, off, 1f, null, loop: true);
+            var b = m.State(on, on, 1f, null, loop: true);
+            m.To(a, b, If(parameter));
+            m.To(b, a, IfNot(parameter));
+            return m.Controller;
+        }
+
+        // A door opened and closed by triggers (OpenDoorTrigger's), or a wall faded and restored
+        // (Trigger_Wall's).
+        public static AnimatorController Triggered(string off, string on, string toOn, string toOff)
+        {
+            var m = new Machine();
+            var a = m.State(off, off, 1f, null, loop: true);
+            var b = m.State(on, on, 1f, null, loop: true);
+            m.To(a, b, If(toOn));
+            m.To(b, a, If(toOff));
+            return m.Controller;
+        }
     }
 }

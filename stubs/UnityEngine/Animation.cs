@@ -240,6 +240,7 @@ namespace UnityEngine
         }
 
         public float normalizedTime => normalized;
+        public int shortNameHash => shortHash;
         public float length => len;
         public float speed => 1f;
         // A state played without a controller carries no tag.

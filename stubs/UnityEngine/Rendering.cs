@@ -83,6 +83,8 @@ namespace UnityEngine
             set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; owned = false; }
         }
 
+        public Material sharedMaterial => mats.Length > 0 ? mats[0] : null;
+
         public Material[] materials
         {
             get { Own(); return (Material[])mats.Clone(); }

@@ -339,7 +339,7 @@ public class EnemyAITests
         Assert.Equal(LevelPieces.GhostDoor, ghost.transform.position);
         game.Host.Wait(0.6f);
         Assert.Equal((true, "Toon/Outline"), (collider.enabled, mesh.material.shader.name));
-        Assert.True(PiecesScene.Piece<Animator>("GhostDoor").GetBool("OpenDoorTrigger"));
+        Assert.True(PiecesScene.Piece<Animator>("GhostDoor").GetCurrentAnimatorStateInfo(0).IsTag("Open"));
     }
 
     // Ganbataar's spell (LevelPieces): when Shuyan comes near the ghost, GanbataarSpellTimer shows its

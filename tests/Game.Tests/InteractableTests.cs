@@ -140,15 +140,21 @@ public class InteractableTests
         var scene = new PiecesScene(game);
         var door = PiecesScene.Piece<Animator>("GhostDoor");
         var thug = Arena.Current.Enemies[0].transform;
-        scene.Stand(LevelPieces.GhostDoor);
-        Assert.False(door.GetBool("OpenDoorTrigger"));
-        scene.Stand(Vector3.zero);
+        scene.Shuyan.transform.position = LevelPieces.GhostDoor;
+        game.Host.Wait(0.2f);
+        Assert.True(Is(door, "Closed"));
+        scene.Shuyan.transform.position = LevelPieces.GhostDoor + new Vector3(0, 0, 4);
         thug.position = LevelPieces.GhostDoor;
         game.Host.Wait(0.2f);
-        Assert.True(door.GetBool("OpenDoorTrigger"));
+        Assert.True(Is(door, "Open"));
         thug.position = new Vector3(0, 0, 8);
-        game.FlagTurns(door, "CloseDoorTrigger", true, 1.7f, 0.4f);
+        game.Host.Wait(1.7f);
+        Assert.True(Is(door, "Open"));
+        game.Host.Wait(0.4f);
+        Assert.True(Is(door, "Closed"));
     }
+
+    static bool Is(Animator animator, string state) { return animator.GetCurrentAnimatorStateInfo(0).IsTag(state); }
 
     // The spikes rise for 1 s every 3 s, from 2 s on; Shuyan steps on them while they are down and
     // their blades wound her when they rise.
