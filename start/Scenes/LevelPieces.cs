@@ -23,8 +23,10 @@ namespace GameStart
             Poison = new Vector3(-12, 0, -8), KnifeTrap = new Vector3(-18, 1, -8), Dummy = new Vector3(8, 0, -4),
             Prompt = new Vector3(8, 0, -2), Ghost = new Vector3(8, 0, -10), GhostDoor = new Vector3(12, 0, -10), Spell = new Vector3(8, 0, -7);
 
-        // The lever's and the puzzle's switch numbers, the altar's trigger number, the areas' numbers.
-        public const int LeverSwitch = 1, PuzzleSwitch = 2, AltarNumber = 1, PromptArea = 1, SpellArea = 2, CourtArea = 3, RingArea = 4;
+        // The numbers the pieces send with their events, each its own: a script waiting for a switch
+        // hears any piece's event of its number, and the torch sends 0 (out) and 1 (lit). The areas'.
+        public const int LeverSwitch = 11, PuzzleSwitch = 12, AltarNumber = 13, BlockNumber = 14, BombsNumber = 15,
+            PromptArea = 1, SpellArea = 2, CourtArea = 3, RingArea = 4;
 
         // The arena gives Shuyan, the HUD (which gets the items bar, the tutorial UI and the spell bar)
         // and the fight's enemies.
@@ -102,6 +104,7 @@ namespace GameStart
             bombs.ItemType = InteractableCarryItem.CarryItemType.Bomb;
             bombs.Inventory = inventory;
             bombs.DestroyWhenPickedUp = true;
+            bombs.TriggerNumber = BombsNumber;
             var altar = Thing<InteractableCarryItem>("Altar", Altar, "Interactables", new Vector3(1.6f, 1, 1.6f));
             altar.ActionType = Interactable.ActionTypes.DropOff;
             altar.Inventory = inventory;
@@ -118,6 +121,7 @@ namespace GameStart
         {
             var block = Thing<InteractablePushItem>("Block", Block, "Interactables", Vector3.one);
             block.ActionType = Interactable.ActionTypes.PushItem;
+            block.TriggerNumber = BlockNumber;
             block.Z_PositiveDistance = block.Z_NegativeeDistance = block.X_PositiveDistance = block.X_NegativeDistance = 2;
             block.gameObject.AddComponent<Rigidbody>().isKinematic = true;
             Thing<BoxCollider>("BlockStop", Block + new Vector3(0, 0, 3.5f), "BlockingVolumes", new Vector3(4, 1, 1), true);
@@ -245,6 +249,10 @@ namespace GameStart
 
             var lighting = new GameObject("Lighting").AddComponent<AmbientLightSwitch>();
             lighting.AmbientIntensityInDark = 0.2f;
+            // The lamp's glow shows in the light, the gloom in the dark.
+            lighting.EffectsInLight = new[] { new GameObject("Lamplight") };
+            lighting.EffectsInDark = new[] { new GameObject("Gloom") };
+            lighting.EffectsInDark[0].SetActive(false);
             var lamp = lighting.gameObject.AddComponent<Light>();
             // AmbientLightSwitch's serialized private lists, as the scene holds them.
             foreach (var (field, value) in new (string, object)[] {
