@@ -176,7 +176,7 @@ namespace GameStart
             wall.WallFadeGrp.transform.position = PuzzleDoor + new Vector3(-2, 0, 0);
             var panel = new GameObject("WallPanel");
             panel.transform.SetParent(wall.WallFadeGrp.transform, false);
-            panel.AddComponent<Animator>().runtimeAnimatorController = Controllers.Triggered("Solid", "Faded", "FadeDown", "FadeUp");
+            panel.AddComponent<Animator>().runtimeAnimatorController = Controllers.TwoStates("Solid", "Faded", "FadeDown", "FadeUp");
         }
 
         // The spikes rise and sink on their cycle (1 s up, 2 s down), their blades hurting on the same
@@ -211,14 +211,22 @@ namespace GameStart
             trap.Muzzle = trap.transform;
             trap.ProjectileShootType = ProjectileThrowTrap.ShootType.ShootAtTarget;
             trap.AttackCooldown = 2;
-            var knife = EngineHost.CreatePrefab("Knife");
-            knife.AddComponent<Rigidbody>().useGravity = false;
-            knife.AddComponent<SphereCollider>().isTrigger = true;
-            knife.GetComponent<SphereCollider>().radius = 0.2f;
-            trap.ProjectilePrefab = knife.AddComponent<EnemyProjectile>();
-            trap.ProjectilePrefab.projectileType = EnemyProjectile.ProjectileType.Knife;
-            trap.ProjectilePrefab.RangedAttackMove = Move(30);
+            trap.ProjectilePrefab = Projectile("Knife", EnemyProjectile.ProjectileType.Knife, 30);
+            trap.ProjectilePrefab.GetComponent<Rigidbody>().useGravity = false;
+            trap.ProjectilePrefab.GetComponent<SphereCollider>().radius = 0.2f;
             return trap;
+        }
+
+        // A projectile's prefab as a trap or a thrower holds it: a trigger sphere on a body, and its blow.
+        public static EnemyProjectile Projectile(string name, EnemyProjectile.ProjectileType type, float damage)
+        {
+            var prefab = EngineHost.CreatePrefab(name);
+            prefab.AddComponent<Rigidbody>();
+            prefab.AddComponent<SphereCollider>().isTrigger = true;
+            var projectile = prefab.AddComponent<EnemyProjectile>();
+            projectile.projectileType = type;
+            projectile.RangedAttackMove = Move(damage);
+            return projectile;
         }
 
         static DamageOverTimeArea Damage(string name, Vector3 position, Debuff.DebuffTypes type, float on, float off)
@@ -347,7 +355,7 @@ namespace GameStart
             ghost.teleports = new List<GameObject> { point };
             var trigger = Thing<OpenDoorTrigger>("GhostDoorTrigger", GhostDoor, "Ignore Raycast", new Vector3(2, 2, 2), true);
             trigger.doorAnimator = Door("GhostDoor", GhostDoor + new Vector3(2, 0, 0));
-            trigger.doorAnimator.runtimeAnimatorController = Controllers.Triggered("Closed", "Open", "OpenDoorTrigger", "CloseDoorTrigger");
+            trigger.doorAnimator.runtimeAnimatorController = Controllers.TwoStates("Closed", "Open", "OpenDoorTrigger", "CloseDoorTrigger");
             trigger.closeDoorAfterTime = 2;
 
             var bar = Ui.Node("SpellBar", hud);

@@ -23,26 +23,15 @@ namespace GameStart
             return m.Controller;
         }
 
-        // A door's, a button's or the spikes': the second state while the bool holds.
-        public static AnimatorController TwoStates(string off, string on, string parameter = "Active")
+        // A door's, a button's, the spikes' or a fading wall's: the second state while the bool `on`
+        // holds, or, given triggers, from the trigger `on` until the trigger `off`.
+        public static AnimatorController TwoStates(string first, string second, string on = "Active", string off = null)
         {
             var m = new Machine();
-            var a = m.State(off, off, 1f, null, loop: true);
-            var b = m.State(on, on, 1f, null, loop: true);
-            m.To(a, b, If(parameter));
-            m.To(b, a, IfNot(parameter));
-            return m.Controller;
-        }
-
-        // A door opened and closed by triggers (OpenDoorTrigger's), or a wall faded and restored
-        // (Trigger_Wall's).
-        public static AnimatorController Triggered(string off, string on, string toOn, string toOff)
-        {
-            var m = new Machine();
-            var a = m.State(off, off, 1f, null, loop: true);
-            var b = m.State(on, on, 1f, null, loop: true);
-            m.To(a, b, If(toOn));
-            m.To(b, a, If(toOff));
+            var a = m.State(first, first, 1f, null, loop: true);
+            var b = m.State(second, second, 1f, null, loop: true);
+            m.To(a, b, If(on));
+            m.To(b, a, off == null ? IfNot(on) : If(off));
             return m.Controller;
         }
     }

@@ -258,8 +258,8 @@ public class EnemyAITests
     }
 
     // An enemy whose pattern is a ranged attack throws (the Animator takes RangeAttack); the throw
-    // clip's event releases the knife prefab at its hand along its facing; the physics engine (not
-    // here: the test moves it along its velocity) carries it into Shuyan, who takes its damage.
+    // clip's event releases the knife prefab at its hand along its facing; its velocity carries it
+    // into Shuyan, who takes its damage.
     [Fact]
     public void ARangedEnemyThrowsAKnifeThatWoundsShuyan()
     {
@@ -267,12 +267,7 @@ public class EnemyAITests
         var scene = CombatScene.Load(game, 3f, s =>
         {
             s.Tunables.NormalTunables.AttackDecisions = new[] { Decision("Knives", 1, AttackTypes.RangedAttack) };
-            var prefab = EngineHost.CreatePrefab("Knife");
-            prefab.AddComponent<Rigidbody>();
-            prefab.AddComponent<SphereCollider>().isTrigger = true;
-            var knife = prefab.AddComponent<EnemyProjectile>();
-            knife.projectileType = EnemyProjectile.ProjectileType.Knife;
-            knife.RangedAttackMove = CombatScene.Move(30);
+            var knife = LevelPieces.Projectile("Knife", EnemyProjectile.ProjectileType.Knife, 30);
             knife.RangedAttackMove.RangeAttack = true;
             s.Enemy.GetComponent<EnemyAI>().ProjectilePrefab = knife;
             Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
@@ -281,11 +276,7 @@ public class EnemyAITests
         Assert.True(scene.EnemyAnimator.GetBool("RangeAttack"));
         scene.EnemyCombat.ProjectileFired();
         var thrown = Object.FindObjectOfType<EnemyProjectile>();
-        for (int i = 0; i < 40; i++)
-        {
-            game.Host.Frame();
-            thrown.transform.position += thrown.GetComponent<Rigidbody>().velocity * Host.FrameTime;
-        }
+        game.Host.Wait(0.7f);
         Assert.Equal(220f, scene.ShuyanHealth.value);
         Assert.False(thrown.GetComponent<Collider>().enabled);
     }

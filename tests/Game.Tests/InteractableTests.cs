@@ -5,10 +5,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Interactables, traps and hazards: the level pieces (LevelPieces) on CombatScene (the enemy stands
-// idle 8 m ahead), and a few of the tests' own. The player taps an object and Shuyan runs at it
-// (her locomotion's root motion); in reach, her Animator plays the interaction, whose clip's event
-// (InterractObject) acts on it, or her blow.
+// Interactables, traps and hazards: the level pieces beside the arena's fight (PiecesScene), and a
+// few of the tests' own on CombatScene (the enemy stands idle 8 m ahead). The player taps an object
+// and Shuyan runs at it (her locomotion's root motion); in reach, her Animator plays the
+// interaction, whose clip's event (InterractObject) acts on it, or her blow.
 public class InteractableTests
 {
     static FsmEvent E(string name) { return new FsmEvent(name); }
@@ -317,13 +317,8 @@ public class InteractableTests
         Color colour = RenderSettings.ambientLight;
         var scene = new PiecesScene(game);
         float health = scene.ShuyanHealth.value;
-        var bomb = EngineHost.CreatePrefab("BlindBomb");
-        bomb.AddComponent<Rigidbody>();
-        bomb.AddComponent<SphereCollider>().isTrigger = true;
-        var projectile = bomb.AddComponent<EnemyProjectile>();
-        projectile.projectileType = EnemyProjectile.ProjectileType.BlindBomb;
-        projectile.RangedAttackMove = CombatScene.Move(5);
-        projectile.blindBombEffectDuration = 2;
+        var bomb = LevelPieces.Projectile("BlindBomb", EnemyProjectile.ProjectileType.BlindBomb, 5);
+        bomb.blindBombEffectDuration = 2;
         for (int i = 0; i < 2; i++)
         {
             Object.Instantiate(bomb, new Vector3(0, 1, 0), Quaternion.identity);   // where it lands
