@@ -31,10 +31,12 @@ namespace GameStart
         public FocusInterfaceManager FocusUi;
         public InGameUIInterfaceManager InGameUi;
 
-        // The arena: a thug ahead of Shuyan, then two bandits coming in at her sides.
+        // The arena: a thug ahead of Shuyan, then two bandits coming in at her sides; the level
+        // pieces beside the fight.
         public static void Build()
         {
-            Fight(("Thug", 0, new Vector3(0, 0, 1.1f)), ("Bandit", 1, new Vector3(0.8f, 0, 0.8f)), ("Bandit", 1, new Vector3(-0.8f, 0, 0.8f)));
+            var arena = Fight(("Thug", 0, new Vector3(0, 0, 1.1f)), ("Bandit", 1, new Vector3(0.8f, 0, 0.8f)), ("Bandit", 1, new Vector3(-0.8f, 0, 0.8f)));
+            LevelPieces.Add(arena);
         }
 
         // The duel: one thug, the focus opponent the level opens with (GameManager's inspector values).
@@ -222,8 +224,6 @@ namespace GameStart
             stick.lockedInput = locked;
             stick.parentToToggle = stick.gameObject;
             stick.moveNRollObject = Ui.Node("Background", stick.transform);
-            // 200 wide: a radius of 200 * (1080 / 768) * 0.45 = 126.6 px on a 1080 px screen.
-            ((RectTransform)stick.moveNRollObject.transform).sizeDelta = new Vector2(200, 200);
             stick.moveNRollObject.AddComponent<CanvasGroup>();
             stick.joystickReticule = Ui.Image("Reticule", stick.moveNRollObject.transform);
             return stick;

@@ -62,20 +62,14 @@ public class EnemyAITests
         return attacks;
     }
 
-    static ArenaAttackMove Hard(float damage, float knockdown = 0)
+    // Back in her idle state, Shuyan taps the enemy and her attack state lands a hard blow of that
+    // damage and knockdown power.
+    static void Blow(CombatScene scene, float damage, float knockdown = 0)
     {
-        var move = CombatScene.Move(damage);
-        move.TrailEffectType = BaseAttackMove.TrailEffectTypes.HardKungFu;
-        move.KnockdownPower = knockdown;
-        return move;
-    }
-
-    // Shuyan in her idle taps the enemy and her attack state lands the blow.
-    static void Blow(CombatScene scene, ArenaAttackMove move)
-    {
-        scene.PlayIdle();
-        scene.Tap();
-        scene.ShuyanStrikes(move);
+        scene.Idle();
+        scene.ShuyanMove.TrailEffectType = BaseAttackMove.TrailEffectTypes.HardKungFu;
+        scene.ShuyanMove.KnockdownPower = knockdown;
+        scene.ShuyanStrikes(damage);
     }
 
     // A level script hands an enemy behind a door its path (FollowPath); its AI (FollowPathTask, or
@@ -163,7 +157,7 @@ public class EnemyAITests
         Assert.InRange(c.transform.position.magnitude, 4f, 4.99f);
         Assert.InRange(d.transform.position.magnitude, 2f, 4f);
 
-        Blow(scene, CombatScene.Move(150));
+        Blow(scene, 150);
         game.Host.Wait(3f);
         Assert.Equal(AttackStatus.Attack, status(c));
         Assert.InRange(c.transform.position.magnitude, 1.2f, 1.6f);
@@ -264,8 +258,8 @@ public class EnemyAITests
     }
 
     // An enemy whose pattern is a ranged attack throws (the Animator takes RangeAttack); the throw
-    // clip's event releases the knife prefab at its hand along its facing; the physics engine (not
-    // here: the test moves it along its velocity) carries it into Shuyan, who takes its damage.
+    // clip's event releases the knife prefab at its hand along its facing; its velocity carries it
+    // into Shuyan, who takes its damage.
     [Fact]
     public void ARangedEnemyThrowsAKnifeThatWoundsShuyan()
     {
@@ -273,12 +267,7 @@ public class EnemyAITests
         var scene = CombatScene.Load(game, 3f, s =>
         {
             s.Tunables.NormalTunables.AttackDecisions = new[] { Decision("Knives", 1, AttackTypes.RangedAttack) };
-            var prefab = EngineHost.CreatePrefab("Knife");
-            prefab.AddComponent<Rigidbody>();
-            prefab.AddComponent<SphereCollider>().isTrigger = true;
-            var knife = prefab.AddComponent<EnemyProjectile>();
-            knife.projectileType = EnemyProjectile.ProjectileType.Knife;
-            knife.RangedAttackMove = CombatScene.Move(30);
+            var knife = LevelPieces.Projectile("Knife", EnemyProjectile.ProjectileType.Knife, 30);
             knife.RangedAttackMove.RangeAttack = true;
             s.Enemy.GetComponent<EnemyAI>().ProjectilePrefab = knife;
             Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
@@ -287,11 +276,7 @@ public class EnemyAITests
         Assert.True(scene.EnemyAnimator.GetBool("RangeAttack"));
         scene.EnemyCombat.ProjectileFired();
         var thrown = Object.FindObjectOfType<EnemyProjectile>();
-        for (int i = 0; i < 40; i++)
-        {
-            game.Host.Frame();
-            thrown.transform.position += thrown.GetComponent<Rigidbody>().velocity * Host.FrameTime;
-        }
+        game.Host.Wait(0.7f);
         Assert.Equal(220f, scene.ShuyanHealth.value);
         Assert.False(thrown.GetComponent<Collider>().enabled);
     }
@@ -326,66 +311,52 @@ public class EnemyAITests
         Assert.Equal(("Gone", new Vector3(-5, 0, 5)), (script.ActiveStateName, scene.Enemy.transform.position));
     }
 
-    // GhostGuer turns ethereal (no collider, the ghost material) after its change time, solid again
-    // after the shorter ethereal time, and teleports to its points on its own timer.
+    // The ghost (LevelPieces) turns ethereal (no collider, the ghost material) after its change time,
+    // solid again after the shorter ethereal time, and teleports on its own timer into its door's
+    // trigger, which opens the door.
     [Fact]
     public void TheGhostTurnsEtherealAndSolidByTurnsAndTeleports()
     {
-        using var game = new TestGame(boot: false);
-        var scene = CombatScene.Load(game, 1.2f, s =>
-        {
-            var ghost = s.Enemy.AddComponent<GhostGuer>();
-            ghost.minChangeTime = ghost.maxChangeTime = 1;
-            ghost.etherealWeight = 0.5f;
-            ghost.minTeleportTime = ghost.maxTeleportTime = 2;
-            ghost.Collider = s.Enemy.GetComponent<Collider>();
-            ghost.ghostMaterial = new Material(Shader.Find("Ghost"));
-            ghost.teleports = new List<GameObject> { Node("Shrine", 3, 3) };
-        });
-        var mesh = scene.Enemy.GetComponentInChildren<SkinnedMeshRenderer>();
-        var collider = scene.Enemy.GetComponent<Collider>();
-        game.Host.Wait(1.1f);
+        using var game = new TestGame();
+        new PiecesScene(game);
+        var ghost = GameObject.Find("Ghost");
+        var mesh = ghost.GetComponentInChildren<SkinnedMeshRenderer>();
+        var collider = ghost.GetComponent<Collider>();
+        game.Host.Wait(3.1f);
         Assert.Equal((false, "Ghost"), (collider.enabled, mesh.material.shader.name));
-        game.Host.Wait(0.5f);
-        Assert.Equal((true, "Toon/Outline", new Vector3(0, 0, 1.2f)), (collider.enabled, mesh.material.shader.name, scene.Enemy.transform.position));
-        game.Host.Wait(0.5f);
-        Assert.Equal(new Vector3(3, 0, 3), scene.Enemy.transform.position);
+        game.Host.Wait(0.8f);
+        Assert.Equal(LevelPieces.Ghost, ghost.transform.position);
+        game.Host.Wait(0.2f);
+        Assert.Equal(LevelPieces.GhostDoor, ghost.transform.position);
+        game.Host.Wait(0.6f);
+        Assert.Equal((true, "Toon/Outline"), (collider.enabled, mesh.material.shader.name));
+        Assert.True(PiecesScene.Piece<Animator>("GhostDoor").GetCurrentAnimatorStateInfo(0).IsTag("Open"));
     }
 
-    // Ganbataar's spell: GanbataarSpellTimer shows the enemy's spell bar and drains 10 health a
-    // second from it until the script hides the bar, which stops the drain.
+    // Ganbataar's spell (LevelPieces): when Shuyan comes near the ghost, GanbataarSpellTimer shows its
+    // spell bar and drains 5 health a second from it until the script hides the bar 3 s later, which
+    // stops the drain.
     [Fact]
     public void TheSpellTimerDrainsTheEnemyUntilTheScriptHidesItsBar()
     {
-        using var game = new TestGame(boot: false);
-        GameObject bar = null;
-        var scene = CombatScene.Load(game, 1.2f, s =>
-        {
-            bar = new GameObject("SpellBar");
-            var ui = bar.AddComponent<ObjectHealthBarUI>();
-            ui.objectToShowHealthFor = s.EnemyCombat;
-            bar.SetActive(false);
-            var script = Script();
-            script.AddState("Spell", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 10 })
-                .AddTransition("FINISHED", "Wait");
-            script.AddState("Wait", new WaitForTick { Ticks = 120, eventToTrigger = E("BROKEN") }).AddTransition("BROKEN", "Broken");
-            script.AddState("Broken", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Hide, healthBarToUse = ui });
-        });
-        game.Host.Wait(1f);
-        Assert.True(bar.activeSelf);
-        Assert.InRange(scene.EnemyBase.GetCurrentHealth(), 89.5f, 90.5f);
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        var ghost = PiecesScene.Piece<EnemyBase>("Ghost");
+        Assert.Null(Host.FindActive("SpellBar"));
+        scene.Stand(LevelPieces.Spell);
+        Assert.NotNull(Host.FindActive("SpellBar"));
+        Assert.InRange(ghost.GetCurrentHealth(), 94.5f, 95.5f);
         game.Host.Wait(2f);
-        float health = scene.EnemyBase.GetCurrentHealth();
-        Assert.InRange(health, 79.5f, 80.5f);
+        float health = ghost.GetCurrentHealth();
+        Assert.InRange(health, 84.5f, 85.5f);
         game.Host.Wait(1f);
-        Assert.Equal((false, health), (bar.activeSelf, scene.EnemyBase.GetCurrentHealth()));
+        Assert.Equal((null, health), (Host.FindActive("SpellBar"), ghost.GetCurrentHealth()));
     }
 
     // A boss's level script: at half health (TriggerEventBasedWhenHealthAt) it rages: its health is
     // restored (ModifyEnemyCurrentHealth, capped at its maximum), hard blows deal half
     // (ModifyEnemyPowerResistance) and its knockdown meter takes 200 and keeps it down 5 s
     // (ModifyEnemyKnockDownParameters). Its fall wins the fight (TriggerEventOnEnemyDefeat).
-    // GetUpFromKnockdown is the get-up state's behaviour on exit.
     [Fact]
     public void ABossScriptRestoresHardensAndSteadiesTheBossAtHalfHealth()
     {
@@ -403,17 +374,17 @@ public class EnemyAITests
             script.AddState("Last", new TriggerEventOnEnemyDefeat { Enemies = new[] { s.EnemyBase }, EventToTrigger = E("DOWN") }).AddTransition("DOWN", "Won");
             script.AddState("Won");
         });
-        Blow(scene, Hard(60));
+        Blow(scene, 60);
         game.Host.Frame();
         Assert.Equal(("Last", 100f), (script.ActiveStateName, scene.EnemyBase.GetCurrentHealth()));
-        Blow(scene, Hard(60, 150));
+        Blow(scene, 60, 150);
         Assert.Equal((70f, false), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
-        Blow(scene, Hard(60, 150));
+        Blow(scene, 60, 150);
         Assert.Equal((40f, true), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyBase.isKnockedDown()));
         game.FlagTurns(scene.EnemyAnimator, "Knockdown", false, 4.9f);
-        scene.EnemyCombat.GetUpFromKnockdown();
-        Blow(scene, Hard(100));
-        game.Host.Frame();
+        game.Host.Wait(0.8f);   // its get-up state
+        Blow(scene, 100);
+        game.Host.Wait(2.1f);   // its death clip
         Assert.Equal("Won", script.ActiveStateName);
     }
 
@@ -515,8 +486,7 @@ public class EnemyAITests
         {
             new DefenseDecision { DefensePatterns = new[] { new PatternList { Patterns = new[] { DefenseAction.Block } } } }
         });
-        scene.Tap();
-        scene.ShuyanCombat.ArenaAttackStarted(CombatScene.Move(25));
+        scene.Tap();   // her attack state warns it
         Assert.True(scene.EnemyAnimator.GetBool("Block"));
     }
 }

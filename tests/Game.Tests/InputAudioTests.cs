@@ -55,7 +55,7 @@ public class InputAudioTests
         var scene = CombatScene.Load(game, 4f);
         Assert.Null(Host.FindActive("LockedJoystick"));
         game.Host.Execute("press FreeJoystick");
-        game.Host.Execute("drag FreeJoystick 63.28 0");   // half the radius, to the right
+        game.Host.Execute("drag FreeJoystick 31.64 0");   // half the radius (100 * (1080 / 768) * 0.45 px), to the right
         game.Host.Execute("wait 0.3");                    // past the roll window: a run
         Assert.InRange(scene.ShuyanAnimator.GetFloat("SpeedZ"), 2.05f, 2.15f);
         Assert.Equal(90f, scene.Shuyan.transform.eulerAngles.y, 1);
@@ -183,8 +183,7 @@ public class InputAudioTests
             s.Enemy.AddComponent<SFXAudioSource>().myVolume = 0.6f;
         });
         Assert.Equal(1f, Channels[1].volume);
-        scene.Tap();
-        scene.ShuyanStrikes(CombatScene.Move(25));
+        scene.ShuyanStrikes(25);
         Assert.Equal(0.5f, Channels[1].volume);
         Assert.Equal(0.3f, hum.volume);
     }
