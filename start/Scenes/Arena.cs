@@ -79,8 +79,8 @@ namespace GameStart
             feedback.FrenzyLoop = EngineHost.CreatePrefab("FrenzyLoop");
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
-            var parameters = new GameObject("LevelSpecificParameters").AddComponent<LevelSpecificParameters>();
-            parameters.totalXPForLevel = 2000;
+            // The XP a won fight is worth, split by how she fought: enough for the first upgrade.
+            new GameObject("LevelSpecificParameters").AddComponent<LevelSpecificParameters>().totalXPForLevel = 2000;
             Floor();
 
             arena.Shuyan = LevelParts.Fighter(new GameObject("Shuyan"), "Player", Vector3.zero, 0);
