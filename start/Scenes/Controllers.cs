@@ -86,6 +86,60 @@ namespace GameStart
             var death = m.State("Death", "Death", 2f, null);
             Event(death, 2f, "ShuyanDied");
             m.Die(death);
+
+            // Focus mode: her focus idle allows attacks; a tap's high or low attack (or the heavy
+            // one) lands at its clip's FocusAttackHit event; block, dodge and hit reactions.
+            var focusIdle = m.State("FocusIdle", "FocusIdle", 1f, new ShuyanFocusBehaviour(), loop: true);
+            Curve(focusIdle, "AllowAttack", 1);
+            Curve(focusIdle, "AllowInterruption", 1);
+            m.To(idle, focusIdle, If("FocusMode"));
+            m.To(focusIdle, idle, IfNot("FocusMode"));
+            AnimatorState FocusAttack(string name, float length, float hit, FocusAttackMove move)
+            {
+                var s = m.State(name, "FocusAttack", length, new ShuyanFocusBehaviour { AttackMove = move });
+                Event(s, hit, "FocusAttackHit");
+                Curve(s, "AllowAttack", 1, hit + 0.05f);
+                m.Exit(s, focusIdle);
+                return s;
+            }
+            var focusLight = FocusMove(10);
+            m.Any(FocusAttack("FocusAttackHigh", 0.6f, 0.25f, focusLight), If("FocusAttack"), Eq("FocusAttackType", 0), If("FocusMode"));
+            m.Any(FocusAttack("FocusAttackLow", 0.6f, 0.25f, focusLight), If("FocusAttack"), Eq("FocusAttackType", 1), If("FocusMode"));
+            m.Any(FocusAttack("FocusHeavyAttack", 0.9f, 0.45f, FocusMove(20)), If("FocusHeavyAttack"), If("FocusMode"));
+            var focusBlock = m.State("FocusBlock", "FocusBlock", 1f, null, loop: true);
+            Curve(focusBlock, "Blocking", 1);
+            Curve(focusBlock, "AllowInterruption", 1);
+            m.To(focusIdle, focusBlock, If("Block"));
+            m.To(focusBlock, focusIdle, IfNot("Block"));
+            var focusBlocked = m.State("FocusBlockSuccess", "BlockSuccess", 0.4f, new ShuyanFocusBehaviour());
+            Curve(focusBlocked, "Blocking", 1);
+            m.Any(focusBlocked, If("FocusBlockSuccess"), If("FocusMode"));
+            m.To(focusBlocked, focusIdle, IfNot("Block"));   // let go: her turn
+            m.Exit(focusBlocked, focusBlock);
+            var dodge = m.State("FocusDodge", "FocusDodge", 0.7f, null);
+            Curve(dodge, "Dodging", 1, 0, 0.5f);
+            m.Any(dodge, If("FocusDodge"), If("FocusMode"));
+            m.Exit(dodge, focusIdle);
+            var focusHit = m.State("FocusTakeHit", "TakeHit", 0.5f, new ShuyanFocusBehaviour());
+            m.Any(focusHit, If("TakeHit"), If("FocusMode"));
+            m.Exit(focusHit, focusIdle);
+            // A greet turns the blow aside (the clip's GreetDodgeTiming rises through it); a counter
+            // from it strikes, and its clip's GreetFollowUpCheck may lead into a technique.
+            var greetDodge = m.State("FocusGreetDodge", "FocusGreetDodge", 1.2f, new ShuyanFocusBehaviour());
+            greetDodge.motion.SetCurve("", typeof(Animator), "GreetDodgeTiming", AnimationCurve.Linear(0, 0, 1.2f, 6));
+            m.Any(greetDodge, If("FocusGreet"), If("FocusMode"));
+            m.Exit(greetDodge, focusIdle);
+            var counter = m.State("FocusGreetCounter", "FocusGreetCounter", 0.8f, new ShuyanFocusBehaviour { AttackMove = FocusMove(15) });
+            Event(counter, 0.3f, "FocusAttackHit");
+            Event(counter, 0.5f, "GreetFollowUpCheck");
+            m.To(greetDodge, counter, If("FocusGreetCounter"));
+            m.Exit(counter, focusIdle);
+            Technique(m, focusIdle, false);
+            // The frenzy run's special attack: its clip's event starts the run's clock.
+            var special = m.State("FocusSpecialAttack", "FocusSpecialAttack", 1f, null);
+            Event(special, 0.3f, "StartExposureRun");
+            m.Any(special, If("FocusSpecialAttack"), If("FocusMode"));
+            m.Exit(special, focusIdle);
             return m.Controller;
         }
 
@@ -153,7 +207,51 @@ namespace GameStart
             var death = m.State("Death", "Death", 2f, null);
             Event(death, 2f, "EnemyDiedFinished");
             m.Die(death);
+
+            // Focus mode: its focus idle; while the FocusAttack bool holds, the attacks of its
+            // pattern one after another: the wind-up ends at FocusAttackWarmed (in the greet
+            // window), the blow lands at FocusAttackHit. Its guard and hit reactions.
+            var focusIdle = m.State("FocusIdle", "Idle", 1f, new EnemyFocusBehaviour(), loop: true);
+            Curve(focusIdle, "AllowFocusBlock", 1);
+            m.To(idle, focusIdle, If("FocusMode"));
+            m.To(focusIdle, idle, IfNot("FocusMode"));
+            var attack = m.State("FocusAttack", "FocusAttack", 0.8f, new EnemyFocusBehaviour { AttackMove = FocusMove(10) });
+            attack.speedParameter = "AnimationSpeed";
+            Curve(attack, "FocusGreetable", 0.8f, 0.3f, 0.6f);
+            Event(attack, 0.5f, "FocusAttackWarmed");
+            Event(attack, 0.7f, "FocusAttackHit");
+            m.To(focusIdle, attack, If("FocusAttack"));
+            m.To(attack, focusIdle, IfNot("FocusAttack"));
+            attack.transitions.Add(new AnimatorStateTransition { destinationState = attack, hasExitTime = true, conditions = { If("FocusAttack") } });
+            m.Exit(attack, focusIdle);
+            var focusBlock = m.State("FocusBlock", "Block", 1f, null, loop: true);
+            Curve(focusBlock, "Blocking", 1);
+            m.Any(focusBlock, If("BlockTrigger"), If("FocusMode"));
+            m.To(focusBlock, focusIdle, IfNot("Block"));
+            var focusBlocked = m.State("FocusBlockSuccess", "BlockSuccess", 0.4f, null);
+            Curve(focusBlocked, "Blocking", 1);
+            m.Any(focusBlocked, If("BlockSuccess"), If("FocusMode"));
+            m.Exit(focusBlocked, focusIdle);
+            var focusHit = m.State("FocusTakeHit", "TakeHit", 0.5f, new EnemyFocusBehaviour());
+            m.Any(focusHit, If("TakeHit"), If("FocusMode"));
+            m.Exit(focusHit, focusIdle);
+            Technique(m, focusIdle, true);
             return m.Controller;
+        }
+
+        // A technique (her moves and the enemy's answers): its clip plays until interrupted or
+        // collapsed; its finisher, whose clip closes with the enemy's death (EnemyDiedFinished).
+        static void Technique(Machine m, AnimatorState focusIdle, bool enemy)
+        {
+            var technique = m.State("Technique", "Technique", 4f, null);
+            m.Any(technique, If("SeqTechStart"), If("FocusMode"));
+            m.To(technique, focusIdle, If("SeqTechInterrupt"));
+            m.To(technique, focusIdle, If("SeqTechCollapse"));
+            m.Exit(technique, focusIdle);
+            var finisher = m.State("TechniqueFinisher", "TechniqueFinisher", 2f, null);
+            m.Any(finisher, If("SeqFinisher"), If("FocusMode"));
+            if (enemy) Event(finisher, 2f, "EnemyDiedFinished");
+            else m.Exit(finisher, focusIdle);
         }
 
         // Knocked down while the Knockdown bool holds, then the get-up clip.
@@ -164,6 +262,15 @@ namespace GameStart
             m.Any(knockdown, If("KnockdownTrigger"));
             m.To(knockdown, getUp, IfNot("Knockdown"));
             m.Exit(getUp, idle);
+        }
+
+        // A focus move: its time scale (1) is set when its blow lands, not as it starts.
+        static FocusAttackMove FocusMove(float damage)
+        {
+            var move = ScriptableObject.CreateInstance<FocusAttackMove>();
+            move.Damage = damage;
+            move.SlowTimeMode = FocusAttackMove.SlowTimeModeTypes.AttackHit;
+            return move;
         }
 
         static ArenaAttackMove Move(float damage, int priority, float knockdown, bool heavy = false, bool finisher = false, bool area = false)
@@ -203,7 +310,8 @@ namespace GameStart
         static AnimatorCondition Greater(string p, float v) => new AnimatorCondition { mode = AnimatorConditionMode.Greater, parameter = p, threshold = v };
 
         // One layer's state machine as the controller editor builds it. Any-state transitions wait
-        // while the fighter is dead; the death state is entered once.
+        // while the fighter is dead, and belong to the arena unless they ask for focus mode; the
+        // death state is entered once.
         sealed class Machine
         {
             public readonly AnimatorController Controller = new AnimatorController();
@@ -229,6 +337,7 @@ namespace GameStart
             {
                 var t = new AnimatorStateTransition { destinationState = to, conditions = new List<AnimatorCondition>(conditions) };
                 t.conditions.Add(IfNot("Death"));
+                if (!t.conditions.Exists(c => c.parameter == "FocusMode")) t.conditions.Add(IfNot("FocusMode"));
                 layer.anyStateTransitions.Add(t);
             }
 

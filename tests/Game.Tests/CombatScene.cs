@@ -55,11 +55,12 @@ public sealed class CombatScene
 
     // The move her light attack states carry, and the enemy's light wind-up: a test sets its
     // values as the move asset's inspector would hold them.
-    public ArenaAttackMove ShuyanMove => ((ShuyanAnimationBehavior)State(ShuyanAnimator, "LightAttack1")).AttackMove;
-    public ArenaAttackMove EnemyMove => ((EnemyAnimationBehavior)State(EnemyAnimator, "LightAttackAntic")).AttackMove;
+    public ArenaAttackMove ShuyanMove => ((ShuyanAnimationBehavior)Behaviour(ShuyanAnimator, "LightAttack1")).AttackMove;
+    public ArenaAttackMove EnemyMove => ((EnemyAnimationBehavior)Behaviour(EnemyAnimator, "LightAttackAntic")).AttackMove;
 
-    static StateMachineBehaviour State(Animator animator, string name)
-        => ((AnimatorController)animator.runtimeAnimatorController).layers[0].states.Find(s => s.name == name).behaviours[0];
+    // The behaviour on a state of the animator's controller.
+    public static StateMachineBehaviour Behaviour(Animator animator, string state)
+        => ((AnimatorController)animator.runtimeAnimatorController).layers[0].states.Find(s => s.name == state).behaviours[0];
 
     // A tap on the enemy (or the target; the camera is put above it): her light attack state plays
     // the move (of `damage`); frames run until its clip's AttackHit event (0.25 s in) has landed
@@ -69,7 +70,7 @@ public sealed class CombatScene
         ShuyanMove.Damage = damage;
         Camera.main.transform.position = (target ?? EnemyBase).transform.position + Vector3.up * 10;
         Tap();
-        for (int i = 0; i < 30 && TestGame.InState(ShuyanAnimator, "Attack") && PlayedFor(ShuyanAnimator) <= 0.25f; i++) game.Host.Frame();
+        for (int i = 0; i < 30 && TestGame.InState(ShuyanAnimator, "Attack") && TestGame.PlayedFor(ShuyanAnimator) <= 0.25f; i++) game.Host.Frame();
     }
 
     // Back in its idle state, the enemy's light attack as its AI starts it: the wind-up state
@@ -80,15 +81,10 @@ public sealed class CombatScene
         EnemyMove.Damage = damage;
         for (int i = 0; i < 180 && !TestGame.InState(EnemyAnimator, "Idle"); i++) game.Host.Frame();
         EnemyCombat.ArenaAttack(1, 0);
-        for (int i = 0; i < 120 && !(TestGame.InState(EnemyAnimator, "ArenaAttack") && PlayedFor(EnemyAnimator) > 0.2f); i++) game.Host.Frame();
+        for (int i = 0; i < 120 && !(TestGame.InState(EnemyAnimator, "ArenaAttack") && TestGame.PlayedFor(EnemyAnimator) > 0.2f); i++) game.Host.Frame();
         game.Host.Frame();   // the HUD follows
     }
 
-    static float PlayedFor(Animator animator)
-    {
-        var state = animator.GetCurrentAnimatorStateInfo(0);
-        return state.normalizedTime * state.length;
-    }
 
     // A floor under the arena on the layer the tap input casts floor taps against (set before it
     // starts, as the scene file holds it).

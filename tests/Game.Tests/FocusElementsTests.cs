@@ -8,8 +8,8 @@ using Object = UnityEngine.Object;
 
 // The focus pieces FocusTests leaves out: the multi-tap circle, the multi-circle, the offensive
 // moves, the technique and input level actions, the state machine's focus state, greets and
-// blocks. As in FocusTests, a test plays what the engine would call from clip data (a state's
-// behaviour, a clip's event or curve) at the point it names.
+// blocks, played by the fighters' Animator controllers. As in FocusTests, a technique's clip
+// events, which name its moves, are played by the test.
 public class FocusElementsTests
 {
     // A level that opens in focus against the scene's enemy, with the focus part of the scene, the
@@ -70,13 +70,7 @@ public class FocusElementsTests
 
     // Both fighters in their focus idle states (the states' behaviours on entry), Shuyan's clip
     // allowing attacks; the enemy starts its pattern.
-    static void BothIdle(TestGame game, CombatScene scene, Focus f)
-    {
-        f.Enemy.ReturnedToIdle();
-        f.Shuyan.FocusIdleStarted();
-        scene.ShuyanAnimator.SetFloat("AllowAttack", 1);
-        game.Host.Wait(0.1f);
-    }
+    static void BothIdle(TestGame game) => game.Host.Wait(0.1f);
 
     // A technique's clip events (TechniqueAttackStart) bring the multi-tap circle onto the enemy's
     // head. Each tap plays the technique forward for a while, idle it rewinds; fifteen taps land
@@ -134,7 +128,7 @@ public class FocusElementsTests
         game.Host.Execute("click Circle0");
         game.Host.Wait(2.5f);
         Assert.Null(Host.FindActive("MultiCircle"));
-        Assert.True(scene.ShuyanAnimator.GetBool("SeqTechInterrupt") && !f.Bar.isFocusRunActive());
+        Assert.True(InState(scene.ShuyanAnimator, "FocusIdle") && !f.Bar.isFocusRunActive());   // the technique interrupted
         Assert.Equal(70f, scene.EnemyBase.GetCurrentHealth());
     }
 
@@ -217,20 +211,19 @@ public class FocusElementsTests
                 .AddTransition("ON", "On");
             script.AddState("On", new ToggleFocusInput());
         });
-        BothIdle(game, scene, f);
+        BothIdle(game);
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
-        Assert.False(scene.ShuyanAnimator.GetBool("FocusAttack"));
+        Assert.False(InState(scene.ShuyanAnimator, "FocusAttack"));
         game.Host.Wait(0.5f);
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
-        Assert.Equal((true, 1), (scene.ShuyanAnimator.GetBool("FocusAttack"), scene.ShuyanAnimator.GetInteger("FocusAttackType")));
+        Assert.Equal((true, 1), (InState(scene.ShuyanAnimator, "FocusAttack"), scene.ShuyanAnimator.GetInteger("FocusAttackType")));
     }
 
     // On the enemy state machine (useStateMachine) LaunchFocusMode puts both enemies in their
     // focus state: the chosen one walks in and launches its focus attack within reach, the camera
-    // flies in and focus starts; the onlooker keeps to the outer circle. The locomotion clips'
-    // root motion carries each body at the speeds its motor sets on the Animator.
+    // flies in and focus starts; the onlooker keeps to the outer circle.
     [Fact]
     public void TheStateMachinesFocusStateBringsTheChosenEnemyInAndKeepsTheOtherOut()
     {
@@ -247,17 +240,9 @@ public class FocusElementsTests
             script.AddState("Launch", new LaunchFocusMode { Enemy = s.EnemyBase, EventToTrigger = E("FOCUS") }).AddTransition("FOCUS", "InFocus");
             script.AddState("InFocus");
         });
-        for (int i = 0; i < 180; i++)
-        {
-            game.Host.Frame();
-            foreach (var body in new[] { scene.Enemy, onlooker })
-            {
-                var a = body.GetComponent<Animator>();
-                body.transform.position += body.transform.TransformDirection(new Vector3(a.GetFloat("SpeedX"), 0, a.GetFloat("SpeedZ"))) * Host.FrameTime;
-            }
-        }
+        for (int i = 0; i < 180 && GameManager.Instance.GameMode != GameManager.GameModes.Focus; i++) game.Host.Frame();
         Assert.Equal((GameManager.GameModes.Focus, "InFocus"), (GameManager.Instance.GameMode, script.ActiveStateName));
-        Assert.InRange(onlooker.transform.position.magnitude, 3.9f, 4.85f);
+        Assert.InRange(onlooker.transform.position.magnitude, 3.9f, 5f);   // on its way to the outer circle or on it
     }
 
     // A greet: swiping left in the greet window of the enemy's blow turns it aside in slow motion;
@@ -269,15 +254,20 @@ public class FocusElementsTests
     {
         using var game = new TestGame(boot: false);
         Focus f = null;
-        var scene = CombatScene.Load(game, 1.2f, s => { f = InFocus(s); Pattern(s, 1); f.Enemy.DisableFocusAI = false; });
-        BothIdle(game, scene, f);
-        f.Enemy.FocusAttackStarted(Blow(30, FocusAttackMove.GreetTypes.BongSaoRight));
-        scene.EnemyAnimator.SetFloat("FocusGreetable", 0.8f);   // the attack clip's greet window
+        var scene = CombatScene.Load(game, 1.2f, s =>
+        {
+            f = InFocus(s);
+            Pattern(s, 1);
+            // No cooldown after the pattern, and so no guessed block to meet her counter.
+            s.Tunables.NormalTunables.FocusAttackDecisions[0].CooldownMin = s.Tunables.NormalTunables.FocusAttackDecisions[0].CooldownMax = 0;
+            (f.Enemy.DisableFocusAI, f.Enemy.Volley) = (false, 3);
+        });
+        (f.EnemyMove.Damage, f.EnemyMove.GreetType) = (30, FocusAttackMove.GreetTypes.BongSaoRight);
+        f.EnemyAttackPasses(game, 0.33f);   // in the attack clip's greet window
         game.Host.Execute("press FocusInput");
         game.Host.Execute("drag FocusInput -400 0");
-        Assert.Equal((true, 1, 0.3f), (scene.ShuyanAnimator.GetBool("FocusGreet"), scene.ShuyanAnimator.GetInteger("FocusGreetPosition"), Time.timeScale));
-        f.Shuyan.FocusGreetDodgeStarted();
-        f.Enemy.FocusAttackHit();
+        Assert.Equal((true, 1, 0.3f), (InState(scene.ShuyanAnimator, "FocusGreetDodge"), scene.ShuyanAnimator.GetInteger("FocusGreetPosition"), Time.timeScale));
+        f.EnemyAttackPasses(game, 0.7f);
         game.Host.Frame();
         Assert.Equal(250f, scene.ShuyanHealth.value);
         Assert.Equal(23 + 15 * 0.54f, f.Bar.FocusSlider.value, 3);
@@ -286,7 +276,7 @@ public class FocusElementsTests
         game.Host.Execute("press FocusInput");
         game.Host.Execute("drag FocusInput 400 0");
         Assert.True(scene.ShuyanAnimator.GetBool("FocusGreetCounter"));
-        f.Shuyan.GreetFollowUpCheck();
+        game.Host.Wait(0.6f);   // the counter clip's GreetFollowUpCheck
         Assert.True(f.Hero.isInSequence());
         Assert.Equal(1, scene.ShuyanAnimator.GetInteger("SeqTechNo"));
     }
@@ -300,29 +290,28 @@ public class FocusElementsTests
         using var game = new TestGame(boot: false);
         Focus f = null;
         var scene = CombatScene.Load(game, 1.2f, s => { f = InFocus(s); Pattern(s, 2); f.Enemy.DisableFocusAI = false; });
-        BothIdle(game, scene, f);
+        BothIdle(game);
+        (f.EnemyMove.Damage, f.EnemyMove.StaminaDamage) = (20, 10);
+        // Her block (the right button held on the focus screen: her block state, its clip's curve).
         Input.SetMouse(Vector3.zero, 1, true);
         game.Host.Execute("press FocusInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 1);
-        game.Host.Wait(0.2f);
-        f.Enemy.FocusAttackStarted(Blow(20));
-        f.Enemy.FocusAttackHit();
+        f.EnemyAttackPasses(game, 0.7f);
         game.Host.Frame();
         Assert.Equal((250f, 1f), (scene.ShuyanHealth.value, Time.timeScale));
         Assert.True(scene.ShuyanStamina.value < scene.ShuyanStamina.maxValue);
 
         Input.SetMouse(Vector3.zero, 1, false);
         game.Host.Execute("release FocusInput");
+        f.EnemyAttackPasses(game, 0.65f);
         Input.SetMouse(Vector3.zero, 1, true);
         game.Host.Execute("press FocusInput");
-        f.Enemy.FocusAttackStarted(Blow(20));
-        f.Enemy.FocusAttackHit();
+        f.EnemyAttackPasses(game, 0.7f);
         Assert.Equal(0.45f, Time.timeScale);
         Input.SetMouse(Vector3.zero, 1, false);
         game.Host.Execute("release FocusInput");
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
-        Assert.Equal((1f, true), (Time.timeScale, scene.ShuyanAnimator.GetBool("FocusAttack")));
+        Assert.Equal((1f, true), (Time.timeScale, InState(scene.ShuyanAnimator, "FocusAttack")));
     }
 
     // Faults in the rules under them.
@@ -339,13 +328,12 @@ public class FocusElementsTests
         var greet = ScriptableObject.CreateInstance<FocusUIElementMove>();
         (greet.UIElementType, greet.ActionType) = (FocusUIElementMove.UIElementTypes.TapCircle, FocusUIElementMove.ActionTypes.Greet);
         var scene = CombatScene.Load(game, 1.2f, s => { f = InFocus(s); camera = CameraRig(); Pattern(s, 1, greet); f.Enemy.DisableFocusAI = false; });
-        BothIdle(game, scene, f);
-        f.Enemy.FocusAttackStarted(Blow(30, FocusAttackMove.GreetTypes.BongSaoLeft));
+        (f.EnemyMove.Damage, f.EnemyMove.GreetType) = (30, FocusAttackMove.GreetTypes.BongSaoLeft);
+        BothIdle(game);
         Assert.Equal((1, true), (camera.GetInteger("MidFocusNo"), camera.GetBool("MidFocusTrigger")));
-        scene.EnemyAnimator.SetFloat("FocusGreetable", 0.8f);
-        f.Enemy.FocusAttackWarmed();
+        f.EnemyAttackPasses(game, 0.5f);   // its wind-up's end, in the greet window
         game.Host.Execute("click TapCircle");
-        Assert.Equal((true, 3), (scene.ShuyanAnimator.GetBool("FocusGreet"), scene.ShuyanAnimator.GetInteger("FocusGreetPosition")));
+        Assert.Equal((true, 3), (InState(scene.ShuyanAnimator, "FocusGreetDodge"), scene.ShuyanAnimator.GetInteger("FocusGreetPosition")));
     }
 
     // A perfect defence (a block just in time for the pattern's last blow) gives Shuyan her turn
@@ -363,23 +351,21 @@ public class FocusElementsTests
             s.Tunables.NormalTunables.FocusAttackDecisions[0].CooldownMin = s.Tunables.NormalTunables.FocusAttackDecisions[0].CooldownMax = 0;
             (f.Enemy.DisableFocusAI, f.Enemy.Volley) = (false, 3);
         });
-        BothIdle(game, scene, f);
+        f.EnemyMove.Damage = 20;
+        BothIdle(game);
+        f.EnemyAttackPasses(game, 0.65f);
         Input.SetMouse(Vector3.zero, 1, true);
-        game.Host.Execute("press FocusInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 1);
-        f.Enemy.FocusAttackStarted(Blow(20));
-        f.Enemy.FocusAttackHit();
+        game.Host.Execute("press FocusInput");   // her block just in time
+        f.EnemyAttackPasses(game, 0.7f);
         Assert.Equal(0.15f, Time.timeScale);
-        // She lets go (the block clip's curve falls); the enemy's idle state's behaviour.
+        // She lets go; the enemy back in its idle state starts its next pattern.
         Input.SetMouse(Vector3.zero, 1, false);
         game.Host.Execute("release FocusInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 0);
-        f.Enemy.ReturnedToIdle();
-        game.Host.Frame();
+        for (int i = 0; i < 120 && !InState(scene.EnemyAnimator, "FocusAttack"); i++) game.Host.Frame();
         Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
         Assert.Equal((1f, false), (Time.timeScale, scene.EnemyAnimator.GetBool("FocusAttack")));
-        game.FlagTurns(scene.EnemyAnimator, "FocusAttack", true, 0.4f);
+        game.FlagTurns(scene.EnemyAnimator, "FocusAttack", true, 0.4f, 1f);   // after her blow's hit reaction
     }
 }

@@ -81,6 +81,26 @@ public sealed class Focus
         return move;
     }
 
+    // The moves her focus attack states and the enemy's focus attack state carry: a test sets their
+    // values as the move asset's inspector would hold them.
+    public FocusAttackMove ShuyanMove => ((ShuyanFocusBehaviour)CombatScene.Behaviour(Shuyan.GetComponent<Animator>(), "FocusAttackLow")).AttackMove;
+    public FocusAttackMove EnemyMove => ((EnemyFocusBehaviour)CombatScene.Behaviour(Enemy.GetComponent<Animator>(), "FocusAttack")).AttackMove;
+
+    // Frames until the enemy's focus attack clip has played past `time` s (its wind-up ends at 0.5
+    // with FocusAttackWarmed, its blow lands at 0.7 with FocusAttackHit) or the attack state, once
+    // entered, is left; if it already has, the next attack's.
+    public void EnemyAttackPasses(TestGame game, float time)
+    {
+        var animator = Enemy.GetComponent<Animator>();
+        for (int i = 0; i < 600 && InState(animator, "FocusAttack") && PlayedFor(animator) > time; i++) game.Host.Frame();
+        for (bool was = false; ; game.Host.Frame())
+        {
+            bool attacking = InState(animator, "FocusAttack");
+            if (attacking && PlayedFor(animator) > time || was && !attacking || Time.frameCount > 100000) return;
+            was = attacking;
+        }
+    }
+
     // The focus meter fills and lights; its button starts the technique (Multi Punch).
     public void Technique(TestGame game)
     {

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // Focus mode on CombatScene: entering and leaving it, the enemy's focus attacks with their UI
-// elements, Shuyan's techniques, the resource meter. As in CombatTests, with no Animator controller
-// or clip data here a test plays what the engine would call from that data at the point it names.
+// elements, Shuyan's techniques, the resource meter, played by the fighters' Animator controllers.
+// A technique's clip events, which name its moves, are played by the test.
 public class FocusTests
 {
     // A level that opens in focus against the scene's enemy (GameManager's inspector values).
@@ -46,16 +46,15 @@ public class FocusTests
     }
 
     // A tap on the focus screen's lower half in her focus idle (whose clip's curve allows
-    // attacks), then the low attack's state behaviour and hit event.
+    // attacks): her low attack state, its move of that damage, lands at its clip's FocusAttackHit.
     static void TapAttack(TestGame game, CombatScene scene, Focus f, float damage)
     {
-        f.Shuyan.FocusIdleStarted();
-        scene.ShuyanAnimator.SetFloat("AllowAttack", 1);
+        for (int i = 0; i < 180 && !TestGame.InState(scene.ShuyanAnimator, "FocusIdle"); i++) game.Host.Frame();
+        f.ShuyanMove.Damage = damage;
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
-        Assert.Equal((1, true), (scene.ShuyanAnimator.GetInteger("FocusAttackType"), scene.ShuyanAnimator.GetBool("FocusAttack")));
-        f.Shuyan.FocusAttackStarted(Blow(damage));
-        f.Shuyan.FocusAttackHit();
+        Assert.Equal((1, true), (scene.ShuyanAnimator.GetInteger("FocusAttackType"), TestGame.InState(scene.ShuyanAnimator, "FocusAttack")));
+        for (int i = 0; i < 60 && TestGame.InState(scene.ShuyanAnimator, "FocusAttack") && TestGame.PlayedFor(scene.ShuyanAnimator) <= 0.25f; i++) game.Host.Frame();
     }
 
     [Fact]
@@ -75,16 +74,14 @@ public class FocusTests
             level.Fsm.AddState("InFocus");
         });
         // The enemy's FocusMode task starts its focus attack; the camera flies in, then focus starts.
-        game.Host.Wait(1.5f);
+        for (int i = 0; i < 120 && GameManager.Instance.GameMode != GameManager.GameModes.Focus; i++) game.Host.Frame();
         Assert.Equal((GameManager.GameModes.Focus, "InFocus"), (GameManager.Instance.GameMode, level.Fsm.ActiveStateName));
         Assert.True(f.Shuyan.enabled && f.Enemy.enabled && !scene.ShuyanCombat.enabled && !scene.EnemyCombat.enabled);
         Assert.True(Host.FindActive("EnemyHealthBar") && Host.FindActive("FocusInput") && !Host.FindActive("TapInput"));
 
         // With no volleys to fight, once both are in their focus idle states (the states'
         // behaviours on entry) the duel ends.
-        f.Enemy.ReturnedToIdle();
-        f.Shuyan.FocusIdleStarted();
-        game.Host.Wait(0.1f);
+        game.Host.Wait(0.2f);
         Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
         Assert.True(!f.Shuyan.enabled && !f.Enemy.enabled && scene.ShuyanCombat.enabled && scene.EnemyCombat.enabled);
         Assert.True(!Host.FindActive("EnemyHealthBar") && !Host.FindActive("FocusInput") && Host.FindActive("TapInput"));
@@ -101,31 +98,27 @@ public class FocusTests
             Pattern(s, Dodge(FocusUIElementMove.UIElementTypes.TapCircle), Dodge(FocusUIElementMove.UIElementTypes.SwipeArrow));
         });
         // Both in their focus idle states (the states' behaviours on entry): the enemy attacks.
-        f.Enemy.ReturnedToIdle();
-        f.Shuyan.FocusIdleStarted();
+        f.EnemyMove.Damage = 30;
         game.Host.Wait(0.1f);
         Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
 
         // The attack state's behaviour, then the clip's wind-up event: the tap circle shows on its
         // hand with the game nearly still. Its button is wired to the interface's handler.
-        f.Enemy.FocusAttackStarted(Blow(30));
-        f.Enemy.FocusAttackWarmed();
+        f.EnemyAttackPasses(game, 0.5f);
         Assert.Equal((true, 0.01f), (Host.FindActive("TapCircle") != null, Time.timeScale));
         game.Host.Execute("click TapCircle");
         Assert.Null(Host.FindActive("TapCircle"));
         // A jump, in slow motion for 0.7 s; the jump clip's curve marks the dodge, and the enemy
         // clip's hit event misses her.
         Assert.Equal((2, 0.4f), (scene.ShuyanAnimator.GetInteger("FocusDodgeType"), Time.timeScale));
-        scene.ShuyanAnimator.SetFloat("Dodging", 1);
-        f.Enemy.FocusAttackHit();
+        f.EnemyAttackPasses(game, 0.7f);
+        Assert.True(TestGame.InState(scene.ShuyanAnimator, "FocusDodge"));
         game.Host.Wait(0.7f);
         Assert.Equal((250f, 1f), (scene.ShuyanHealth.value, Time.timeScale));
 
         // The next blow brings the swipe arrow; a swipe the wrong way (down, not up) and the time
         // running out let it land.
-        scene.ShuyanAnimator.SetFloat("Dodging", 0);
-        f.Enemy.FocusAttackStarted(Blow(30));
-        f.Enemy.FocusAttackWarmed();
+        f.EnemyAttackPasses(game, 0.5f);
         Assert.Equal((true, 0.005f), (Host.FindActive("SwipeArrow") != null, Time.timeScale));
         game.Host.Execute("press SwipeArrow");
         game.Host.Execute("drag SwipeArrow 0 -400");
@@ -133,7 +126,7 @@ public class FocusTests
         Assert.NotNull(Host.FindActive("SwipeArrow"));
         game.Host.Wait(1.3f);
         Assert.Equal((false, 1f), (Host.FindActive("SwipeArrow") != null, Time.timeScale));
-        f.Enemy.FocusAttackHit();
+        f.EnemyAttackPasses(game, 0.7f);
         game.Host.Frame();
         Assert.Equal(220f, scene.ShuyanHealth.value);
     }
@@ -172,11 +165,11 @@ public class FocusTests
             game.Host.Execute("press SwipeArrow");
             game.Host.Execute("drag SwipeArrow -400 0");
             Assert.True(f.Enemy.isDead() && scene.EnemyBase.GetCurrentHealth() == 0 && !f.Bar.isFocusRunActive());
-            Assert.True(scene.EnemyAnimator.GetBool("SeqFinisher"));
+            Assert.True(TestGame.InState(scene.EnemyAnimator, "TechniqueFinisher"));
             Assert.Equal(new[] { true }, deaths.ConvertAll(e => e.SoftDeathType));
 
-            // The death clip's closing event ends the duel.
-            scene.EnemyBase.EnemyDiedFinished();
+            // The finisher clip's closing event ends the duel.
+            game.Host.Wait(2.1f);
             Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
         });
     }
@@ -226,10 +219,9 @@ public class FocusTests
         game.Host.Execute("click FocusMeterUI");
         scene.Tap();
         Assert.Equal(GameManager.GameModes.Focus, GameManager.Instance.GameMode);
-        Assert.True(scene.ShuyanAnimator.GetBool("FocusSpecialAttack") && f.Bar.isFrenzyRunActive());
+        Assert.True(TestGame.InState(scene.ShuyanAnimator, "FocusSpecialAttack") && f.Bar.isFrenzyRunActive());
         // The special attack clip's event starts the run's clock; her blows land on the exposed
         // enemy meanwhile, and its end returns to the arena.
-        f.Shuyan.StartExposureRun();
         TapAttack(game, scene, f, 20);
         Assert.Equal((80f, 1f), (scene.EnemyBase.GetCurrentHealth(), scene.EnemyAnimator.GetFloat("ExposureActive")));
         game.Host.Wait(3f);
@@ -248,18 +240,16 @@ public class FocusTests
             f = StartInFocus(s);
             Pattern(s, null, null).Attacks[0].AttakType = FocusAttackTypes.Spell_KiFist;
             Object.FindObjectOfType<FeedbackManager>().PowerIcons = icons;
+            f.Enemy.Volley = 5;   // the duel goes on
         });
-        game.Host.Wait(0.1f);
+        f.EnemyMove.Damage = 20;
         // The spell's attack state and its clip's events, then the blow's.
-        f.Enemy.FocusAttackStarted(Blow(0));
-        f.Enemy.FocusAttackHit();
-        f.Enemy.FocusAttackFinished();
+        f.EnemyAttackPasses(game, 0.7f);
         Assert.Same(icons[(int)EnemyBase.EnemySpecialPowers.KiFist - 1], Host.FindActive("EnemyPower").GetComponent<Image>().sprite);
-        f.Enemy.FocusAttackStarted(Blow(20));
-        f.Enemy.FocusAttackWarmed();
-        f.Enemy.FocusAttackHit();
+        f.EnemyAttackPasses(game, 0.7f);
         game.Host.Frame();
         Assert.Equal(220f, scene.ShuyanHealth.value);
+        f.Enemy.DisableFocusAI = true;   // no second spell
         game.Host.Wait(20f);
         Assert.Null(Host.FindActive("EnemyPower"));
     }

@@ -322,11 +322,13 @@ public class HudCameraTests
         Assert.InRange(View(follow, scene.Shuyan).distance, 6.95f, 7.05f);
     }
 
-    // Focus mode against the scene's enemy from the start (GameManager's inspector values), with
-    // the camera rig and the focus HUD's combo panel: five step slots, each with done and to-do marks.
+    // Focus mode against the scene's enemy (still, its focus AI off, a volley to fight) from the
+    // start (GameManager's inspector values), with the camera rig and the focus HUD's combo panel:
+    // five step slots, each with done and to-do marks.
     static FeedbackComboUI Focus(CombatScene s)
     {
         s.OpensInFocus();
+        (s.Enemy.GetComponent<EnemyFocusController>().DisableFocusAI, s.Enemy.GetComponent<EnemyFocusController>().Volley) = (true, 1);
         new GameObject("FocusModeManager").AddComponent<FocusModeManager>();
         new GameObject("FocusInputManager").AddComponent<FocusInputManager>();
         var ui = new GameObject("FocusInterface").AddComponent<FocusInterfaceManager>();
@@ -350,8 +352,9 @@ public class HudCameraTests
         return combo;
     }
 
-    // Shuyan's focus attack state: its behaviour on entry with the state's move (the combo step
-    // it is, high or low), then the clip's hit event.
+    // Shuyan's focus combo step (the combo attack states are not in her controller here): its
+    // state's behaviour on entry with the state's move (the step it is, high or low), then the
+    // clip's hit event.
     static void FocusStrike(CombatScene s, int comboNo, bool high)
     {
         var move = ScriptableObject.CreateInstance<FocusAttackMove>();

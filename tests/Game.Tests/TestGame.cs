@@ -67,6 +67,13 @@ public sealed class TestGame : IDisposable
     // The animator's current state (layer 0) carries the tag.
     public static bool InState(Animator animator, string tag) => animator.GetCurrentAnimatorStateInfo(0).IsTag(tag);
 
+    // The seconds of its clip the animator's current state has played.
+    public static float PlayedFor(Animator animator)
+    {
+        var state = animator.GetCurrentAnimatorStateInfo(0);
+        return state.normalizedTime * state.length;
+    }
+
     // The animator's flag is not yet `to` after the first wait, and is after the second.
     public void FlagTurns(Animator animator, string flag, bool to, float before, float after = 0.2f)
     {

@@ -15,9 +15,8 @@ using Trophy = TournamentModeManager.eTrophyColor;
 // would hold. Each is a focus-mode arena (GameManager with GameMode Focus and tournament set)
 // whose level script gives the player control once the ladder menu is done, wins on the
 // kill-enemies objective and loses on Shuyan's death; the intro scene also holds the
-// TournamentModeManager with the ladder menu, which lives on through the rounds. With no
-// Animator controller here, a test plays the state behaviours and clip events the engine would
-// call from that data at the point it names.
+// TournamentModeManager with the ladder menu, which lives on through the rounds. The fighters'
+// Animator controllers play their focus states.
 sealed class Tournament : IDisposable
 {
     public const string Intro = "COM_TournamentIntro", Arena = "COM_TournamentArena";
@@ -31,7 +30,12 @@ sealed class Tournament : IDisposable
         // Wave 0: EntityManager.Start registers the opponent GameManager.Start made with the first wave.
         var enemies = new List<TournamentModeManager.EnemyInfo>();
         for (int i = 0; i < trophies.Length; i++)
-            enemies.Add(new TournamentModeManager.EnemyInfo { enemyPrefab = Enemies.Prefab("Fighter" + i, 0), enemyName = "FIGHTER_" + i, trophy = trophies[i] });
+        {
+            var prefab = Enemies.Prefab("Fighter" + i, 0);
+            // Still until a test lets it fight, then to the end.
+            (prefab.GetComponent<EnemyFocusController>().DisableFocusAI, prefab.GetComponent<EnemyFocusController>().Volley) = (true, 99);
+            enemies.Add(new TournamentModeManager.EnemyInfo { enemyPrefab = prefab, enemyName = "FIGHTER_" + i, trophy = trophies[i] });
+        }
         BuildConfig config = ShuyanSceneManager.Instance.buildConfig;
         EngineHost.RegisterScene(Intro, () => { BuildArena(config); BuildManager(enemies); });
         EngineHost.RegisterScene(Arena, () => BuildArena(config));
@@ -49,32 +53,28 @@ sealed class Tournament : IDisposable
             .GetComponent<Animator>().GetBool("Open");
     }
 
-    // A tap on the focus input; when it starts an attack (the Animator takes the trigger), the
-    // attack state's ShuyanFocusBehaviour and the clip's hit event: a fatal blow.
+    // A tap on the focus input in her focus idle: whether it starts her attack state, whose move
+    // (made fatal here) lands at its clip's hit event.
     public bool Strike()
     {
-        var shuyan = GameObject.Find("Shuyan");
-        shuyan.GetComponent<Animator>().SetFloat("AllowAttack", 1);   // the focus idle clip's curve
+        var shuyan = GameObject.Find("Shuyan").GetComponent<Animator>();
+        var move = ((ShuyanFocusBehaviour)CombatScene.Behaviour(shuyan, "FocusAttackLow")).AttackMove;
+        (move.Damage, move.FinisherType) = (1000, FocusAttackMove.FinisherTypes.Regular);
         Host.Execute("press FocusTapInput");
         Host.Execute("release FocusTapInput");
-        if (!shuyan.GetComponent<Animator>().GetBool("FocusAttack")) return false;
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
-        move.Damage = 1000;
-        move.FinisherType = FocusAttackMove.FinisherTypes.Regular;
-        shuyan.GetComponent<ShuyanFocusController>().FocusAttackStarted(move);
-        shuyan.GetComponent<ShuyanFocusController>().FocusAttackHit();
-        Host.Execute("wait 1");
+        if (!TestGame.InState(shuyan, "FocusAttack")) return false;
+        Host.Execute("wait 2");   // the blow, the enemy's collapse
         return true;
     }
 
-    // The opponent's attack state (its EnemyFocusBehaviour) and the clip's hit event: a fatal blow.
+    // The opponent fights: its first focus attack, its move made fatal here, lands at its clip's
+    // hit event.
     public void Struck()
     {
-        var enemy = TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<EnemyFocusController>();
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
-        move.Damage = 1000;
-        enemy.FocusAttackStarted(move);
-        enemy.FocusAttackHit();
+        var enemy = TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<Animator>();
+        ((EnemyFocusBehaviour)CombatScene.Behaviour(enemy, "FocusAttack")).AttackMove.Damage = 1000;
+        enemy.GetComponent<EnemyFocusController>().DisableFocusAI = false;
+        for (int i = 0; i < 600 && !GameManager.Instance.Shuyan.isDead(); i++) Host.Frame();
         Host.Execute("wait 1");
     }
 

@@ -314,18 +314,13 @@ public class TutorialTests
             fsm.AddState("Block", new HideFocusInputTutorialUI(), new ToggleEnemyFocusAI { enableAI = true, enemies = enemies },
                 new ShowFocusInputTutorialUI { TutorialText = "Hold to block" });
         });
-        var focus = scene.Shuyan.GetComponent<ShuyanFocusController>();
-        // Both in their focus idle states (the states' behaviours on entry); her idle clip's curve
-        // allows attacks.
-        scene.Enemy.GetComponent<EnemyFocusController>().ReturnedToIdle();
-        focus.FocusIdleStarted();
-        scene.ShuyanAnimator.SetFloat("AllowAttack", 1);
+        // Both in their focus idle states; her idle clip's curve allows attacks.
         game.Host.Wait(0.5f);
         Assert.Equal(("Tap low", false), (Shown("AttackLowUI"), scene.EnemyAnimator.GetBool("FocusAttack")));
         Assert.Equal(50f, Host.FindActive("FrenzySlider").GetComponent<Slider>().value);
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
-        Assert.True(scene.ShuyanAnimator.GetBool("FocusAttack") && scene.ShuyanAnimator.GetBool("Combo_LLHHH"));
+        Assert.True(InState(scene.ShuyanAnimator, "FocusAttack") && scene.ShuyanAnimator.GetBool("Combo_LLHHH"));
         Assert.False(scene.ShuyanAnimator.GetBool("Combo_HHLLH"));
 
         game.Host.Wait(0.6f);
@@ -335,7 +330,8 @@ public class TutorialTests
 
         game.Host.Wait(0.5f);
         Assert.Equal(("Block", null, "Hold to block"), (fsm.ActiveStateName, Shown("AttackLowUI"), Shown("BlockUI")));
-        focus.FocusIdleStarted();
+        // Her technique's clip over, back in her focus idle: the woken dummy attacks.
+        for (int i = 0; i < 300 && !InState(scene.ShuyanAnimator, "FocusIdle"); i++) game.Host.Frame();
         game.Host.Wait(0.1f);
         Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
     }
