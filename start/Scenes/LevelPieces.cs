@@ -39,6 +39,7 @@ namespace GameStart
             PushBlock();
             Traps();
             Lights();
+            InputPrompts(arena.FocusHud);
             Tutorial(arena.Shuyan, hud);
             TrainingDummy();
             SpecialEnemy(hud);
@@ -295,8 +296,19 @@ namespace GameStart
             return ui;
         }
 
-        // The prompt the tutorial script shows when Shuyan comes to the dummy: swipe to greet, with the
-        // swipe hint from her to the dummy and the icon on it; her greet clears it.
+        // The focus HUD's input prompts, hidden until ShowFocusInputTutorialUI lights one with its text:
+        // block, strike high, strike low.
+        public static void InputPrompts(FocusHUDController hud)
+        {
+            hud.BlockUI = (hud.BlockUIText = Ui.Label("BlockUI", hud.transform)).gameObject;
+            hud.AttackHighUI = (hud.AttackHighUIText = Ui.Label("AttackHighUI", hud.transform)).gameObject;
+            hud.AttackLowUI = (hud.AttackLowUIText = Ui.Label("AttackLowUI", hud.transform)).gameObject;
+            foreach (var prompt in new[] { hud.BlockUI, hud.AttackHighUI, hud.AttackLowUI }) prompt.SetActive(false);
+        }
+
+        // The prompts the tutorial script shows when Shuyan comes to the dummy: swipe to greet, with the
+        // swipe hint from her to the dummy and the icon on it, until she greets; then the focus HUD's
+        // block prompt, until she blocks.
         static void Tutorial(GameObject shuyan, Transform hud)
         {
             TutorialCanvas(hud);
@@ -314,8 +326,10 @@ namespace GameStart
             fsm.AddState("Greet", new ShowTutorialText { Text = "Swipe toward the dummy to greet it" },
                 new ShowTutorialSwipe { tutorialPrefab = hint, swipeStartObject = shuyan, swipeEndObject = dummy },
                 new ShowTutorialIcon { TutorialIconPrefab = icon, TargetObject = dummy, showDarkOverlay = false },
-                new TriggerEventOnArenaAttack { EventToTrigger = E("GREETED"), Greets = 1 }).AddTransition("GREETED", "Done");
-            fsm.AddState("Done");
+                new TriggerEventOnArenaAttack { EventToTrigger = E("GREETED"), Greets = 1 }).AddTransition("GREETED", "Block");
+            fsm.AddState("Block", new ShowFocusInputTutorialUI { Action = ShowFocusInputTutorialUI.ActionType.Block, TutorialText = "Hold to block" },
+                new TriggerEventOnArenaAttack { EventToTrigger = E("BLOCKED"), Blocks = 1 }).AddTransition("BLOCKED", "Done");
+            fsm.AddState("Done", new HideFocusInputTutorialUI());
         }
 
         // The training dummy, sparring on its own at every difficulty: one hook after its opening pause,

@@ -153,10 +153,11 @@ public class TutorialTests
         Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
     }
 
-    // The prompt by the dummy (LevelPieces): when Shuyan comes into its area the tutorial script shows
-    // its text, the swipe hint over the dark overlay and the icon on the dummy, until her swipe greets.
+    // The prompts by the dummy (LevelPieces): when Shuyan comes into its area the tutorial script shows
+    // its text, the swipe hint over the dark overlay and the icon on the dummy, until her swipe greets;
+    // then the block prompt, until she blocks (the joystick's block button).
     [Fact]
-    public void ThePromptByTheDummyShowsWhenShuyanComesAndGoesWithHerGreet()
+    public void ThePromptsByTheDummyShowWhenShuyanComesAndGoWithHerGreetAndBlock()
     {
         using var game = new TestGame();
         var scene = new PiecesScene(game);
@@ -171,6 +172,12 @@ public class TutorialTests
         game.Host.Execute("release TapInput");
         Assert.True(scene.ShuyanAnimator.GetBool("Greet"));
         Assert.True(hint == null && Shown("TutorialText") == null && Host.FindActive("GreetIcon(Clone)") == null && Host.FindActive("Overlay") == null);
+
+        Assert.Equal("Hold to block", Shown("BlockUI"));
+        scene.Joystick();
+        game.Host.Execute("press BlockButton");
+        game.Host.Execute("release BlockButton");
+        Assert.Null(Shown("BlockUI"));
     }
 
     // The roll lesson: the script rolls Shuyan once toward a mark to show the move (the roll's root
@@ -239,10 +246,7 @@ public class TutorialTests
     static FocusModeBar FocusHud(CombatScene s)
     {
         var (hud, ui) = Focus.Parts(s);
-        hud.BlockUIText = Child("BlockUI", hud.transform).AddComponent<Text>();
-        hud.AttackLowUIText = Child("AttackLowUI", hud.transform).AddComponent<Text>();
-        (hud.BlockUI = hud.BlockUIText.gameObject).SetActive(false);
-        (hud.AttackLowUI = hud.AttackLowUIText.gameObject).SetActive(false);
+        LevelPieces.InputPrompts(hud);
         var bar = ui.FocusBar;
         bar.FocusSlider.maxValue = bar.FrenzySlider.maxValue = 100;
         bar.InnerHealingButton = Button("InnerHealingButton", bar.transform, bar.InnerHealingButtonClicked, false).gameObject;
