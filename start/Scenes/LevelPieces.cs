@@ -1,8 +1,8 @@
-// The level pieces a story level's scene file holds beside its fight, one of each, on a court west and
-// south of Shuyan's start: the carried item and its altar with the items bar, a block to push, a lever and a button
-// puzzle with their doors, the healing pool, the spike and knife traps and a poison cloud, the torch
-// and the room's light, the trigger areas and the fading wall, the tutorial prompt the pieces' script
-// shows, the training dummy and the ghost with its spell bar. Each piece's script is an FSM of its own.
+// The level pieces a story level's scene file holds beside its fight, one of each, in a court round
+// the arena's ring: the bombs to carry to the altar with the items bar, a block to push, a lever and
+// a button puzzle with their doors, the healing pool, the spike and knife traps and a poison cloud,
+// the torch and the room's light, the trigger areas and the fading wall, the tutorial prompts, the
+// training dummy and the ghost with its spell bar. Each piece's script is an FSM of its own.
 using System.Collections.Generic;
 using System.Reflection;
 using HutongGames.PlayMaker;
@@ -35,7 +35,8 @@ namespace GameStart
             var hud = arena.Hud.transform;
             Items(hud);
             Doors();
-            Thing<InteractableHealingPool>("HealingPool", Pool, "Interactables", new Vector3(1.6f, 0.4f, 1.6f)).ActionType = Interactable.ActionTypes.HealingPool;
+            Thing<InteractableHealingPool>("HealingPool", Pool, "Interactables", new Vector3(1.6f, 0.4f, 1.6f)).ActionType =
+                Interactable.ActionTypes.HealingPool;
             PushBlock();
             Traps();
             Lights();
@@ -277,7 +278,8 @@ namespace GameStart
             fsm.AddState("Lit", Flame(0)).AddTransition("TORCH", "Dark");
             fsm.AddState("Dark", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOff }, Flame(1))
                 .AddTransition("TORCH", "Relit");
-            fsm.AddState("Relit", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOn }, new WaitForTick { Ticks = 1, eventToTrigger = E("LIT") })
+            fsm.AddState("Relit", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOn },
+                new WaitForTick { Ticks = 1, eventToTrigger = E("LIT") })
                 .AddTransition("LIT", "Lit");
         }
 
@@ -352,8 +354,7 @@ namespace GameStart
 
         // The ghost, an enemy kept out of the level's waves (it stands apart from the fight): it turns
         // ethereal for 1.5 s every 3 s, and after 4 s teleports into its door's trigger, which opens the
-        // door for it. When Shuyan comes near, the spell script shows its
-        // spell bar and drains it for 3 s.
+        // door for it. When Shuyan comes near, the spell script shows its spell bar and drains it for 3 s.
         static void SpecialEnemy(Transform hud)
         {
             var body = LevelParts.Fighter(new GameObject("Ghost"), "Enemies", Ghost, 0);
@@ -381,7 +382,8 @@ namespace GameStart
             var fsm = Script("SpellScript");
             fsm.AddState("Wait", new TriggerEventOnTriggerAreaEntered { triggerNumber = SpellArea, eventToTrigger = E("NEAR") })
                 .AddTransition("NEAR", "Spell");
-            fsm.AddState("Spell", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 5 })
+            fsm.AddState("Spell", new GanbataarSpellTimer
+                { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 5 })
                 .AddTransition("FINISHED", "Drain");
             fsm.AddState("Drain", new WaitForTick { Ticks = 180, eventToTrigger = E("BROKEN") }).AddTransition("BROKEN", "Broken");
             fsm.AddState("Broken", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Hide, healthBarToUse = ui });

@@ -26,7 +26,8 @@ public sealed class PiecesScene
         ShuyanAnimator = Shuyan.GetComponent<Animator>();
         ShuyanHealth = GameObject.Find("ShuyanHealthBar").GetComponent<Slider>();
         if (!fight)
-            new GameObject("Truce").AddComponent<PlayMakerFSM>().Fsm.AddState("Truce", new ToggleEnemyArenaAI { enemies = Arena.Current.Enemies.ToArray() });
+            new GameObject("Truce").AddComponent<PlayMakerFSM>().Fsm
+                .AddState("Truce", new ToggleEnemyArenaAI { enemies = Arena.Current.Enemies.ToArray() });
         game.Host.Execute("wait 0.1");
     }
 
