@@ -32,13 +32,16 @@ public class MenuTests
         GameManager.Difficulty = GameManager.GameDifficulty.Easy;
         var host = new Host(game.Output);
         host.Boot();
+        // The story scenes alone: the fights before them have their own tests.
+        ShuyanSceneManager.Instance.episodes[0].scenes.RemoveRange(0, 2);
         ShuyanSceneManager.Instance.episodes[0].scenes.Add(new ShuyanSceneManager.SceneEntry { sceneName = NextScene });
         host.Execute("wait 5");
         return host;
     }
 
-    // The story scenes load empty (no builder): the level's end is put in as a level has it, its
-    // FSM's FinishLevel (Win) through the objectives manager, GameManager and the victory screen.
+    // Each story scene is won at once (the second loads empty, having no builder): the level's end
+    // is put in as a level has it, its FSM's FinishLevel (Win) through the objectives manager,
+    // GameManager and the victory screen.
     static void WinLevel(Host host)
     {
         new GameObject("GameManager").AddComponent<GameManager>().buildConfig = ShuyanSceneManager.Instance.buildConfig;
@@ -88,14 +91,14 @@ public class MenuTests
     {
         using var game = new TestGame();
         game.Host.Execute("click OptionsButton");
-        Host.FindActive("MusicSlider").GetComponent<Slider>().value = 0.25f;   // a drag (the stand-in slider takes none)
+        game.Host.Execute("drag MusicSlider -60 0");   // from its middle to 20 of its 160 width
         game.Host.Execute("click SubtitlesToggle");
         game.Host.Execute("click CloseButton");
 
         var host = Boot(game);
         host.Execute("click OptionsButton");
         host.Execute("show");
-        Assert.Contains("MusicSlider slider=0.25", game.Output.ToString());
+        Assert.Contains("MusicSlider slider=0.125", game.Output.ToString());
         Assert.Contains("SubtitlesToggle toggle=off", game.Output.ToString());
     }
 
