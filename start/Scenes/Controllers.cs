@@ -113,6 +113,7 @@ namespace GameStart
             m.To(focusBlock, focusIdle, IfNot("Block"));
             var focusBlocked = m.State("FocusBlockSuccess", "BlockSuccess", 0.4f, new ShuyanFocusBehaviour());
             Curve(focusBlocked, "Blocking", 1);
+            Event(focusBlocked, 0.2f, "ShowOffensiveUIMove");   // the offensive move the block earned, if any
             m.Any(focusBlocked, If("FocusBlockSuccess"), If("FocusMode"));
             m.To(focusBlocked, focusIdle, IfNot("Block"));   // let go: her turn
             m.Exit(focusBlocked, focusBlock);

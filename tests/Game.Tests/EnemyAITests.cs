@@ -214,9 +214,7 @@ public class EnemyAITests
 
     // A level that opens in a focus duel against an enemy of one volley, whose Hooks decision is
     // off (volleys -1): its script gives the duel three volleys (SetVolleyCount) and swaps the
-    // decisions (SetAttackDecisionVolleys). The enemy throws three hooks, then the duel ends. Each
-    // focus attack plays its state's behaviour and the clip's hit event, then both fighters' idle
-    // states' behaviours.
+    // decisions (SetAttackDecisionVolleys). The enemy throws three hooks, then the duel ends.
     [Fact]
     public void ALevelScriptSetsTheFocusDuelsVolleysAndTheEnemysDecisions()
     {
@@ -237,20 +235,16 @@ public class EnemyAITests
             Script().AddState("Duel", new SetVolleyCount { volleyCount = 3 }, new SetAttackDecisionVolleys { DecisionName = "Jabs", VolleyCount = -1 },
                 new SetAttackDecisionVolleys { DecisionName = "Hooks", VolleyCount = 1 });
         });
-        var enemy = scene.Enemy.GetComponent<EnemyFocusController>();
-        var shuyan = scene.Shuyan.GetComponent<ShuyanFocusController>();
         var attacks = new List<int>();
-        enemy.ReturnedToIdle();
-        shuyan.FocusIdleStarted();
-        for (int i = 0; i < 120; i++)
+        float played = 0;
+        for (int i = 0; i < 600; i++)
         {
+            bool was = TestGame.InState(scene.EnemyAnimator, "FocusAttack");
             game.Host.Frame();
-            if (!scene.EnemyAnimator.GetBool("FocusAttack")) continue;
-            attacks.Add(scene.EnemyAnimator.GetInteger("FocusAttackNo"));
-            enemy.FocusAttackStarted(ScriptableObject.CreateInstance<FocusAttackMove>());
-            enemy.FocusAttackHit();
-            enemy.ReturnedToIdle();
-            shuyan.FocusIdleStarted();
+            // Each focus attack state entered (after another, its clip starts over).
+            if (TestGame.InState(scene.EnemyAnimator, "FocusAttack") && (!was || TestGame.PlayedFor(scene.EnemyAnimator) < played))
+                attacks.Add(scene.EnemyAnimator.GetInteger("FocusAttackNo"));
+            played = TestGame.PlayedFor(scene.EnemyAnimator);
         }
         int hook = (int)FocusAttackTypes.Thug_Hook_HeadLeft;
         Assert.Equal(new[] { hook, hook, hook }, attacks);

@@ -51,13 +51,6 @@ public class FocusElementsTests
         s.Tunables.NormalTunables.FocusAttackDecisions = new[] { decision };
     }
 
-    static FocusAttackMove Blow(float damage, FocusAttackMove.GreetTypes greet = 0)
-    {
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
-        (move.Damage, move.StaminaDamage, move.GreetType) = (damage, 10, greet);
-        return move;
-    }
-
     // The camera's Animator under CameraController, as the game camera carries them.
     static Animator CameraRig()
     {
@@ -133,8 +126,8 @@ public class FocusElementsTests
     }
 
     // A level script makes the offensive moves certain: Shuyan's next block swings the camera
-    // into the offensive mid-fight shot, and the animation event ShowOffensiveUIMove (no caller
-    // in src) brings up the move's hard arrow; swiping it plays the move and fills the frenzy.
+    // into the offensive mid-fight shot, and her block success clip's event ShowOffensiveUIMove (no
+    // caller in src) brings up the move's hard arrow; swiping it plays the move and fills the frenzy.
     [Fact]
     public void ALevelCertainOfOffensiveMovesTurnsABlockIntoAnOffensiveArrow()
     {
@@ -150,20 +143,19 @@ public class FocusElementsTests
             move.ArrowAngleMin = move.ArrowAngleMax = 180;
             f.Shuyan.OffensiveUIElementMoves = new[] { move };
             Script().AddState("Fight", new ModifyShuyanOffensiveUIMoves { offensiveUIMovesChance = 100 });
+            Pattern(s, 1);
+            f.Enemy.DisableFocusAI = false;
         });
         // Her block (the right button held on the focus screen, the block clip's curve), held
         // past the perfect window when the blow lands.
         Input.SetMouse(Vector3.zero, 1, true);
         game.Host.Execute("press FocusInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 1);
-        game.Host.Wait(0.2f);
-        f.Enemy.FocusAttackStarted(Blow(10));
-        f.Enemy.FocusAttackHit();
+        f.EnemyAttackPasses(game, 0.7f);
         Assert.Equal((2, true, 250f), (camera.GetInteger("MidFocusNo"), camera.GetBool("MidFocusTrigger"), scene.ShuyanHealth.value));
 
+        game.Host.Wait(0.25f);
         Input.SetMouse(Vector3.zero, 1, false);
         game.Host.Execute("release FocusInput");
-        f.Shuyan.ShowOffensiveUIMove();
         Assert.NotNull(Host.FindActive("HardArrow"));
         game.Host.Execute("press SwipeArrow");
         game.Host.Execute("drag SwipeArrow 400 0");

@@ -89,9 +89,10 @@ public sealed class Focus
     // Frames until the enemy's focus attack clip has played past `time` s (its wind-up ends at 0.5
     // with FocusAttackWarmed, its blow lands at 0.7 with FocusAttackHit) or the attack state, once
     // entered, is left; if it already has, the next attack's.
-    public void EnemyAttackPasses(TestGame game, float time)
+    public void EnemyAttackPasses(TestGame game, float time) => EnemyAttackPasses(game, Enemy.GetComponent<Animator>(), time);
+
+    public static void EnemyAttackPasses(TestGame game, Animator animator, float time)
     {
-        var animator = Enemy.GetComponent<Animator>();
         for (int i = 0; i < 600 && InState(animator, "FocusAttack") && PlayedFor(animator) > time; i++) game.Host.Frame();
         for (bool was = false; ; game.Host.Frame())
         {

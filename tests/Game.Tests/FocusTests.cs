@@ -17,14 +17,6 @@ public class FocusTests
         return new Focus(s);
     }
 
-    // A low blow (a jump dodges it) of the given damage.
-    static FocusAttackMove Blow(float damage)
-    {
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
-        move.Damage = damage;
-        return move;
-    }
-
     static FocusUIElementMove Dodge(FocusUIElementMove.UIElementTypes type)
     {
         var ui = ScriptableObject.CreateInstance<FocusUIElementMove>();

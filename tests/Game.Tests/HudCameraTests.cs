@@ -434,14 +434,11 @@ public class HudCameraTests
         using var game = new TestGame(boot: false);
         HUDController hud = null;
         var scene = CombatScene.Load(game, 1.2f, s => { hud = Hud(s); Focus(s); });
+        scene.Enemy.GetComponent<EnemyFocusController>().DisableFocusAI = false;
+        global::Focus.EnemyAttackPasses(game, scene.EnemyAnimator, 0.65f);
         Input.SetMouse(Vector3.zero, 1, true);
-        game.Host.Execute("press FocusInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 1);   // the block clip's curve
-        var enemy = scene.Enemy.GetComponent<EnemyFocusController>();
-        var blow = ScriptableObject.CreateInstance<FocusAttackMove>();
-        blow.Damage = 10;
-        enemy.FocusAttackStarted(blow);
-        enemy.FocusAttackHit();
+        game.Host.Execute("press FocusInput");   // her block state (its clip's curve), just in time
+        global::Focus.EnemyAttackPasses(game, scene.EnemyAnimator, 0.7f);
         Assert.Equal(("Perfect Defense", 1f), Shown(hud.FocusFeedbackTextRef));
     }
 
