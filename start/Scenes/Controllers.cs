@@ -176,6 +176,11 @@ namespace GameStart
             m.Any(Attack("HeavyAttack", 0.9f, 0.6f, 0.25f, Move(20, 2, 25, heavy: true)), If("ArenaAttack"), Less("ArenaAttackNo", 11));
             m.Any(Attack("TornadoKick", 1f, 0.8f, 0.35f, Move(30, 3, 40, heavy: true)), If("ArenaAttack"));
             m.Any(light, If("Counter"));
+            // A throw: its clip's event releases the projectile.
+            var ranged = m.State("RangeAttack", "RangeAttack", 0.8f, null);
+            Event(ranged, 0.3f, "ProjectileFired");
+            m.Any(ranged, If("RangeAttack"));
+            m.Exit(ranged, idle);
 
             var block = m.State("Block", "Block", 1f, null, loop: true);
             Curve(block, "Blocking", 1);

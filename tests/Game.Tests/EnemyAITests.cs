@@ -251,9 +251,9 @@ public class EnemyAITests
         Assert.Equal(GameManager.GameModes.Arena, GameManager.Instance.GameMode);
     }
 
-    // An enemy whose pattern is a ranged attack throws (the Animator takes RangeAttack); the throw
-    // clip's event releases the knife prefab at its hand along its facing; its velocity carries it
-    // into Shuyan, who takes its damage.
+    // An enemy whose pattern is a ranged attack throws (its throw state); the throw clip's event
+    // releases the knife prefab at its hand along its facing; its velocity carries it into Shuyan,
+    // who takes its damage.
     [Fact]
     public void ARangedEnemyThrowsAKnifeThatWoundsShuyan()
     {
@@ -267,9 +267,9 @@ public class EnemyAITests
             Use(s.Enemy, false, new MoveToAttackPosition(), new Attack());
         });
         game.Host.Wait(0.2f);
-        Assert.True(scene.EnemyAnimator.GetBool("RangeAttack"));
-        scene.EnemyCombat.ProjectileFired();
-        var thrown = Object.FindObjectOfType<EnemyProjectile>();
+        Assert.True(TestGame.InState(scene.EnemyAnimator, "RangeAttack"));
+        EnemyProjectile thrown = null;
+        for (int i = 0; i < 60 && thrown == null; i++) { game.Host.Frame(); thrown = Object.FindObjectOfType<EnemyProjectile>(); }
         game.Host.Wait(0.7f);
         Assert.Equal(220f, scene.ShuyanHealth.value);
         Assert.False(thrown.GetComponent<Collider>().enabled);
