@@ -43,7 +43,7 @@ public sealed class CombatScene
     // Frames until Shuyan's Animator is back in her idle state (at most 3 s).
     public void Idle()
     {
-        for (int i = 0; i < 180 && !TestGame.InState(ShuyanAnimator, "ArenaIdle"); i++) game.Host.Frame();
+        for (int i = 0; i < 180 && !InState(ShuyanAnimator, "ArenaIdle"); i++) game.Host.Frame();
     }
 
     // A tap on the screen centre, that is on the enemy, as the event system delivers it.
@@ -70,7 +70,7 @@ public sealed class CombatScene
         ShuyanMove.Damage = damage;
         Camera.main.transform.position = (target ?? EnemyBase).transform.position + Vector3.up * 10;
         Tap();
-        for (int i = 0; i < 30 && TestGame.InState(ShuyanAnimator, "Attack") && TestGame.PlayedFor(ShuyanAnimator) <= 0.25f; i++) game.Host.Frame();
+        for (int i = 0; i < 30 && InState(ShuyanAnimator, "Attack") && PlayedFor(ShuyanAnimator) <= 0.25f; i++) game.Host.Frame();
     }
 
     // Back in its idle state, the enemy's light attack as its AI starts it: the wind-up state
@@ -79,12 +79,11 @@ public sealed class CombatScene
     public void EnemyStrikes(float damage)
     {
         EnemyMove.Damage = damage;
-        for (int i = 0; i < 180 && !TestGame.InState(EnemyAnimator, "Idle"); i++) game.Host.Frame();
+        for (int i = 0; i < 180 && !InState(EnemyAnimator, "Idle"); i++) game.Host.Frame();
         EnemyCombat.ArenaAttack(1, 0);
-        for (int i = 0; i < 120 && !(TestGame.InState(EnemyAnimator, "ArenaAttack") && TestGame.PlayedFor(EnemyAnimator) > 0.2f); i++) game.Host.Frame();
+        for (int i = 0; i < 120 && !(InState(EnemyAnimator, "ArenaAttack") && PlayedFor(EnemyAnimator) > 0.2f); i++) game.Host.Frame();
         game.Host.Frame();   // the HUD follows
     }
-
 
     // A floor under the arena on the layer the tap input casts floor taps against (set before it
     // starts, as the scene file holds it).
@@ -110,14 +109,6 @@ public sealed class CombatScene
         var save = new PlayerDataManager("SAVE_GAME_SLOT_{0}");
         save.GetEpisode(1).ShuyanSaveParameters.upgradeLevel = (int)upgrade;
         save.SaveActiveGame();
-    }
-
-    public static ArenaAttackMove Move(float damage)
-    {
-        var move = ScriptableObject.CreateInstance<ArenaAttackMove>();
-        move.Damage = damage;
-        move.AttackPriority = 1;
-        return move;
     }
 
     void Build(float enemyDistance)
