@@ -10,7 +10,7 @@ namespace GameStart
 {
     public static partial class Controllers
     {
-        // Shuyan's arena states.
+        // Shuyan's states: the arena's, then focus mode's.
         public static AnimatorController Shuyan()
         {
             var m = new Machine();
@@ -144,7 +144,7 @@ namespace GameStart
             return m.Controller;
         }
 
-        // An enemy's arena states.
+        // An enemy's states: the arena's, then focus mode's.
         public static AnimatorController Enemy()
         {
             var m = new Machine();
