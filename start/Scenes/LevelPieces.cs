@@ -1,8 +1,8 @@
-// The level pieces a story level's scene file holds beside its fight, one of each, on a court west and
-// south of Shuyan's start: the carried item and its altar with the items bar, a block to push, a lever and a button
-// puzzle with their doors, the healing pool, the spike and knife traps and a poison cloud, the torch
-// and the room's light, the trigger areas and the fading wall, the tutorial prompt the pieces' script
-// shows, the training dummy and the ghost with its spell bar. Each piece's script is an FSM of its own.
+// The level pieces a story level's scene file holds beside its fight, one of each, in a court round
+// the arena's ring: the bombs to carry to the altar with the items bar, a block to push, a lever and
+// a button puzzle with their doors, the healing pool, the spike and knife traps and a poison cloud,
+// the torch and the room's light, the trigger areas and the fading wall, the tutorial prompts, the
+// training dummy and the ghost with its spell bar. Each piece's script is an FSM of its own.
 using System.Collections.Generic;
 using System.Reflection;
 using HutongGames.PlayMaker;
@@ -35,10 +35,12 @@ namespace GameStart
             var hud = arena.Hud.transform;
             Items(hud);
             Doors();
-            Thing<InteractableHealingPool>("HealingPool", Pool, "Interactables", new Vector3(1.6f, 0.4f, 1.6f)).ActionType = Interactable.ActionTypes.HealingPool;
+            Thing<InteractableHealingPool>("HealingPool", Pool, "Interactables", new Vector3(1.6f, 0.4f, 1.6f)).ActionType =
+                Interactable.ActionTypes.HealingPool;
             PushBlock();
             Traps();
             Lights();
+            InputPrompts(arena.FocusHud);
             Tutorial(arena.Shuyan, hud);
             TrainingDummy();
             SpecialEnemy(hud);
@@ -276,7 +278,8 @@ namespace GameStart
             fsm.AddState("Lit", Flame(0)).AddTransition("TORCH", "Dark");
             fsm.AddState("Dark", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOff }, Flame(1))
                 .AddTransition("TORCH", "Relit");
-            fsm.AddState("Relit", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOn }, new WaitForTick { Ticks = 1, eventToTrigger = E("LIT") })
+            fsm.AddState("Relit", new ToggleAmbientLight { lightStatus = ToggleAmbientLight.LightStatus.SwitchOn },
+                new WaitForTick { Ticks = 1, eventToTrigger = E("LIT") })
                 .AddTransition("LIT", "Lit");
         }
 
@@ -295,8 +298,19 @@ namespace GameStart
             return ui;
         }
 
-        // The prompt the tutorial script shows when Shuyan comes to the dummy: swipe to greet, with the
-        // swipe hint from her to the dummy and the icon on it; her greet clears it.
+        // The focus HUD's input prompts, hidden until ShowFocusInputTutorialUI lights one with its text:
+        // block, strike high, strike low.
+        public static void InputPrompts(FocusHUDController hud)
+        {
+            hud.BlockUI = (hud.BlockUIText = Ui.Label("BlockUI", hud.transform)).gameObject;
+            hud.AttackHighUI = (hud.AttackHighUIText = Ui.Label("AttackHighUI", hud.transform)).gameObject;
+            hud.AttackLowUI = (hud.AttackLowUIText = Ui.Label("AttackLowUI", hud.transform)).gameObject;
+            foreach (var prompt in new[] { hud.BlockUI, hud.AttackHighUI, hud.AttackLowUI }) prompt.SetActive(false);
+        }
+
+        // The prompts the tutorial script shows when Shuyan comes to the dummy: swipe to greet, with the
+        // swipe hint from her to the dummy and the icon on it, until she greets; then the focus HUD's
+        // block prompt, until she blocks.
         static void Tutorial(GameObject shuyan, Transform hud)
         {
             TutorialCanvas(hud);
@@ -314,8 +328,10 @@ namespace GameStart
             fsm.AddState("Greet", new ShowTutorialText { Text = "Swipe toward the dummy to greet it" },
                 new ShowTutorialSwipe { tutorialPrefab = hint, swipeStartObject = shuyan, swipeEndObject = dummy },
                 new ShowTutorialIcon { TutorialIconPrefab = icon, TargetObject = dummy, showDarkOverlay = false },
-                new TriggerEventOnArenaAttack { EventToTrigger = E("GREETED"), Greets = 1 }).AddTransition("GREETED", "Done");
-            fsm.AddState("Done");
+                new TriggerEventOnArenaAttack { EventToTrigger = E("GREETED"), Greets = 1 }).AddTransition("GREETED", "Block");
+            fsm.AddState("Block", new ShowFocusInputTutorialUI { Action = ShowFocusInputTutorialUI.ActionType.Block, TutorialText = "Hold to block" },
+                new TriggerEventOnArenaAttack { EventToTrigger = E("BLOCKED"), Blocks = 1 }).AddTransition("BLOCKED", "Done");
+            fsm.AddState("Done", new HideFocusInputTutorialUI());
         }
 
         // The training dummy, sparring on its own at every difficulty: one hook after its opening pause,
@@ -338,8 +354,7 @@ namespace GameStart
 
         // The ghost, an enemy kept out of the level's waves (it stands apart from the fight): it turns
         // ethereal for 1.5 s every 3 s, and after 4 s teleports into its door's trigger, which opens the
-        // door for it. When Shuyan comes near, the spell script shows its
-        // spell bar and drains it for 3 s.
+        // door for it. When Shuyan comes near, the spell script shows its spell bar and drains it for 3 s.
         static void SpecialEnemy(Transform hud)
         {
             var body = LevelParts.Fighter(new GameObject("Ghost"), "Enemies", Ghost, 0);
@@ -367,7 +382,8 @@ namespace GameStart
             var fsm = Script("SpellScript");
             fsm.AddState("Wait", new TriggerEventOnTriggerAreaEntered { triggerNumber = SpellArea, eventToTrigger = E("NEAR") })
                 .AddTransition("NEAR", "Spell");
-            fsm.AddState("Spell", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 5 })
+            fsm.AddState("Spell", new GanbataarSpellTimer
+                { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Start, healthBarToUse = ui, damagePerSecond = 5 })
                 .AddTransition("FINISHED", "Drain");
             fsm.AddState("Drain", new WaitForTick { Ticks = 180, eventToTrigger = E("BROKEN") }).AddTransition("BROKEN", "Broken");
             fsm.AddState("Broken", new GanbataarSpellTimer { spellTimerAction = GanbataarSpellTimer.SpellTimerAction.Hide, healthBarToUse = ui });

@@ -70,11 +70,14 @@ namespace GameStart
             menu.ladder.ProfilePrefab = profile;
         }
 
-        // An opponent's prefab: a fighter of wave 0, the one GameManager's focus start registers.
+        // An opponent's prefab: a fighter of wave 0, the one GameManager's focus start registers;
+        // its volleys outlast the duel, which ends when one falls.
         static TournamentModeManager.EnemyInfo Opponent(string prefab, string name, Trophy trophy)
         {
             var body = LevelParts.Fighter(EngineHost.CreatePrefab(prefab), "Enemies", Vector3.zero, 180);
-            return new TournamentModeManager.EnemyInfo { enemyPrefab = LevelParts.EnemyParts(body, 0), enemyName = name, trophy = trophy };
+            var enemy = LevelParts.EnemyParts(body, 0);
+            body.GetComponent<EnemyFocusController>().Volley = 99;
+            return new TournamentModeManager.EnemyInfo { enemyPrefab = enemy, enemyName = name, trophy = trophy };
         }
     }
 }

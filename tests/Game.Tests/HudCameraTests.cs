@@ -282,18 +282,20 @@ public class HudCameraTests
         Assert.InRange(View(follow, scene.Shuyan).distance, 6.95f, 7.05f);
     }
 
-    // Focus mode against the scene's enemy from the start (GameManager's inspector values), with
-    // the camera rig and the focus HUD's combo panel.
+    // Focus mode against the scene's enemy (still, its focus AI off, a volley to fight) from the
+    // start (GameManager's inspector values), with the camera rig and the focus HUD's combo panel.
     static FeedbackComboUI Focus(CombatScene s)
     {
         s.OpensInFocus();
+        (s.Enemy.GetComponent<EnemyFocusController>().DisableFocusAI, s.Enemy.GetComponent<EnemyFocusController>().Volley) = (true, 1);
         Cameras(s);
         var combo = Arena.Current.FocusHud.FocusComboUIRef.GetComponent<FeedbackComboUI>();
         return combo;
     }
 
-    // Shuyan's focus attack state: its behaviour on entry with the state's move (the combo step
-    // it is, high or low), then the clip's hit event.
+    // Shuyan's focus combo step (the combo attack states are not in her controller here): its
+    // state's behaviour on entry with the state's move (the step it is, high or low), then the
+    // clip's hit event.
     static void FocusStrike(CombatScene s, int comboNo, bool high)
     {
         var move = ScriptableObject.CreateInstance<FocusAttackMove>();
@@ -373,14 +375,11 @@ public class HudCameraTests
         using var game = new TestGame(boot: false);
         HUDController hud = null;
         var scene = CombatScene.Load(game, 1.2f, s => { hud = Hud(s); Focus(s); });
+        scene.Enemy.GetComponent<EnemyFocusController>().DisableFocusAI = false;
+        global::Focus.EnemyAttackPasses(game, scene.EnemyAnimator, 0.65f);
         Input.SetMouse(Vector3.zero, 1, true);
-        game.Host.Execute("press FocusInput");
-        scene.ShuyanAnimator.SetFloat("Blocking", 1);   // the block clip's curve
-        var enemy = scene.Enemy.GetComponent<EnemyFocusController>();
-        var blow = ScriptableObject.CreateInstance<FocusAttackMove>();
-        blow.Damage = 10;
-        enemy.FocusAttackStarted(blow);
-        enemy.FocusAttackHit();
+        game.Host.Execute("press FocusInput");   // her block state (its clip's curve), just in time
+        global::Focus.EnemyAttackPasses(game, scene.EnemyAnimator, 0.7f);
         Assert.Equal(("Perfect Defense", 1f), Shown(hud.FocusFeedbackTextRef));
     }
 

@@ -8,9 +8,8 @@ using Xunit;
 using Trophy = TournamentModeManager.eTrophyColor;
 
 // Tournament mode entered from the main menu once the first story scene is won (through Level),
-// in the start's tournament scenes: three opponents (bronze, silver, gold), one a round.
-// With no Animator controller here, a test plays the state behaviours and clip events the engine
-// would call from that data at the point it names.
+// in the start's tournament scenes: three opponents (bronze, silver, gold), one a round. The
+// fighters' Animator controllers play their focus states.
 sealed class Tournament : IDisposable
 {
     public readonly Level Level = new Level(fsm => fsm.AddState("Won", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win }));
@@ -37,32 +36,32 @@ sealed class Tournament : IDisposable
             .GetComponent<Animator>().GetBool("Open");
     }
 
-    // A tap on the focus input; when it starts an attack (the Animator takes the trigger), the
-    // attack state's ShuyanFocusBehaviour and the clip's hit event: a fatal blow.
+    // The opponent held (its focus AI off, as a level script's ToggleEnemyFocusAI does), a tap on
+    // the focus input once she is in her focus idle: whether it starts her attack state, whose move
+    // (made fatal and unblockable here) lands at its clip's hit event.
     public bool Strike()
     {
-        var shuyan = GameObject.Find("Shuyan");
-        shuyan.GetComponent<Animator>().SetFloat("AllowAttack", 1);   // the focus idle clip's curve
+        TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<EnemyFocusController>().SetDisableFocusAI(true);
+        var shuyan = GameObject.Find("Shuyan").GetComponent<Animator>();
+        for (int i = 0; i < 180 && !TestGame.InState(shuyan, "FocusIdle"); i++) Host.Frame();
+        var move = ((ShuyanFocusBehaviour)CombatScene.Behaviour(shuyan, "FocusAttackLow")).AttackMove;
+        (move.Damage, move.FinisherType, move.HitsAlways) = (1000, FocusAttackMove.FinisherTypes.Regular, true);
         Host.Execute("press FocusInput");
         Host.Execute("release FocusInput");
-        if (!shuyan.GetComponent<Animator>().GetBool("FocusAttack")) return false;
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
-        move.Damage = 1000;
-        move.FinisherType = FocusAttackMove.FinisherTypes.Regular;
-        shuyan.GetComponent<ShuyanFocusController>().FocusAttackStarted(move);
-        shuyan.GetComponent<ShuyanFocusController>().FocusAttackHit();
-        Host.Execute("wait 1");
+        if (!TestGame.InState(shuyan, "FocusAttack")) return false;
+        Host.Execute("wait 2");   // the blow, the enemy's collapse
         return true;
     }
 
-    // The opponent's attack state (its EnemyFocusBehaviour) and the clip's hit event: a fatal blow.
+    // The opponent's next focus attack, its move made fatal here, lands at its clip's hit event.
     public void Struck()
     {
-        var enemy = TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<EnemyFocusController>();
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
+        var enemy = TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<Animator>();
+        var move = ((EnemyFocusBehaviour)CombatScene.Behaviour(enemy, "FocusAttack")).AttackMove;   // the prefab's, kept
+        float damage = move.Damage;
         move.Damage = 1000;
-        enemy.FocusAttackStarted(move);
-        enemy.FocusAttackHit();
+        for (int i = 0; i < 600 && !GameManager.Instance.Shuyan.isDead(); i++) Host.Frame();
+        move.Damage = damage;
         Host.Execute("wait 1");
     }
 }

@@ -153,10 +153,11 @@ public class TutorialTests
         Assert.True(scene.EnemyAnimator.GetBool("Knockdown"));
     }
 
-    // The prompt by the dummy (LevelPieces): when Shuyan comes into its area the tutorial script shows
-    // its text, the swipe hint over the dark overlay and the icon on the dummy, until her swipe greets.
+    // The prompts by the dummy (LevelPieces): when Shuyan comes into its area the tutorial script shows
+    // its text, the swipe hint over the dark overlay and the icon on the dummy, until her swipe greets;
+    // then the block prompt, until she blocks (the joystick's block button).
     [Fact]
-    public void ThePromptByTheDummyShowsWhenShuyanComesAndGoesWithHerGreet()
+    public void ThePromptsByTheDummyShowWhenShuyanComesAndGoWithHerGreetAndBlock()
     {
         using var game = new TestGame();
         var scene = new PiecesScene(game);
@@ -171,6 +172,12 @@ public class TutorialTests
         game.Host.Execute("release TapInput");
         Assert.True(scene.ShuyanAnimator.GetBool("Greet"));
         Assert.True(hint == null && Shown("TutorialText") == null && Host.FindActive("GreetIcon(Clone)") == null && Host.FindActive("Overlay") == null);
+
+        Assert.Equal("Hold to block", Shown("BlockUI"));
+        scene.Joystick();
+        game.Host.Execute("press BlockButton");
+        game.Host.Execute("release BlockButton");
+        Assert.Null(Shown("BlockUI"));
     }
 
     // The roll lesson: the script rolls Shuyan once toward a mark to show the move (the roll's root
@@ -232,10 +239,7 @@ public class TutorialTests
     static FocusModeBar FocusHud(CombatScene s)
     {
         var (hud, ui) = Focus.Parts(s);
-        hud.BlockUIText = Child("BlockUI", hud.transform).AddComponent<Text>();
-        hud.AttackLowUIText = Child("AttackLowUI", hud.transform).AddComponent<Text>();
-        (hud.BlockUI = hud.BlockUIText.gameObject).SetActive(false);
-        (hud.AttackLowUI = hud.AttackLowUIText.gameObject).SetActive(false);
+        LevelPieces.InputPrompts(hud);
         var bar = ui.FocusBar;
         bar.FocusSlider.maxValue = bar.FrenzySlider.maxValue = 100;
         bar.InnerHealingButton = Button("InnerHealingButton", bar.transform, bar.InnerHealingButtonClicked, false).gameObject;
@@ -294,18 +298,13 @@ public class TutorialTests
             fsm.AddState("Block", new HideFocusInputTutorialUI(), new ToggleEnemyFocusAI { enableAI = true, enemies = enemies },
                 new ShowFocusInputTutorialUI { TutorialText = "Hold to block" });
         });
-        var focus = scene.Shuyan.GetComponent<ShuyanFocusController>();
-        // Both in their focus idle states (the states' behaviours on entry); her idle clip's curve
-        // allows attacks.
-        scene.Enemy.GetComponent<EnemyFocusController>().ReturnedToIdle();
-        focus.FocusIdleStarted();
-        scene.ShuyanAnimator.SetFloat("AllowAttack", 1);
+        // Both in their focus idle states; her idle clip's curve allows attacks.
         game.Host.Wait(0.5f);
         Assert.Equal(("Tap low", false), (Shown("AttackLowUI"), scene.EnemyAnimator.GetBool("FocusAttack")));
         Assert.Equal(50f, Host.FindActive("FrenzySlider").GetComponent<Slider>().value);
         game.Host.Execute("press FocusInput");
         game.Host.Execute("release FocusInput");
-        Assert.True(scene.ShuyanAnimator.GetBool("FocusAttack") && scene.ShuyanAnimator.GetBool("Combo_LLHHH"));
+        Assert.True(InState(scene.ShuyanAnimator, "FocusAttack") && scene.ShuyanAnimator.GetBool("Combo_LLHHH"));
         Assert.False(scene.ShuyanAnimator.GetBool("Combo_HHLLH"));
 
         game.Host.Wait(0.6f);
@@ -315,7 +314,8 @@ public class TutorialTests
 
         game.Host.Wait(0.5f);
         Assert.Equal(("Block", null, "Hold to block"), (fsm.ActiveStateName, Shown("AttackLowUI"), Shown("BlockUI")));
-        focus.FocusIdleStarted();
+        // Her technique's clip over, back in her focus idle: the woken dummy attacks.
+        for (int i = 0; i < 300 && !InState(scene.ShuyanAnimator, "FocusIdle"); i++) game.Host.Frame();
         game.Host.Wait(0.1f);
         Assert.True(scene.EnemyAnimator.GetBool("FocusAttack"));
     }
