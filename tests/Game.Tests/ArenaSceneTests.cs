@@ -22,18 +22,21 @@ public class ArenaSceneTests
         return game;
     }
 
-    // Taps at the screen centre, that is at Shuyan's feet, until the victory's pop-up shows.
+    // Taps at the screen centre (at Shuyan's feet, or on the focus screen when the lit meter's key
+    // has taken her into focus) until the victory's pop-up shows.
     static void TapUntilWon(TestGame game, float seconds)
     {
         for (float t = 0; t < seconds && Host.FindActive("UnlockedUpgrades") == null; t += 0.5f)
         {
-            game.Host.Execute("press TapInput");
-            game.Host.Execute("release TapInput");
+            if (Host.FindActive("FocusMeterGlow") ?? Host.FindActive("FrenzyMeterGlow")) game.Host.Execute("key Q");
+            string input = Host.FindActive("TapInput") ? "TapInput" : "FocusInput";
+            game.Host.Execute("press " + input);
+            game.Host.Execute("release " + input);
             game.Host.Execute("wait 0.5");
         }
     }
 
-    // Both waves tapped down: the victory pops up the upgrade the XP bought and moves on to the
+    // Both waves tapped down, the lit meter's key fired: the victory pops up the upgrade the XP bought and moves on to the
     // duel; the save slot is used, its XP on Shuyan's screen, and the menu's Continue comes back
     // to the duel.
     [Fact]
@@ -58,6 +61,33 @@ public class ArenaSceneTests
         game.Host.Execute("click Ep1PlayButton");
         game.Host.Execute("wait 2");
         Assert.Equal(Arena.DuelName, Scene);
+    }
+
+    // The duel (the main menu's LoadSpecificScene 3) opens in focus; the thug's blows are dodged
+    // at the tap circle and along the swipe arrow, her taps go low and (dragged up) high round its
+    // guard, and once its health bar is empty it collapses: the level is won and the story goes on.
+    [Fact]
+    public void TheDuelIsFoughtWithTheFocusControlsToTheStory()
+    {
+        using var game = new TestGame();
+        ShuyanSceneManager.Instance.LoadCustomScene(Arena.DuelName);
+        game.Host.Execute("wait 2");
+        Assert.Equal(GameManager.GameModes.Focus, GameManager.Instance.GameMode);
+        var health = Host.FindActive("EnemyHealthBar").GetComponent<Slider>();
+        bool high = false;
+        for (int i = 0; i < 200 && Scene == Arena.DuelName; i++)
+        {
+            if (Host.FindActive("TapCircle") != null) game.Host.Execute("click TapCircle");
+            else if (Host.FindActive("SwipeArrow") != null) game.Host.Execute("drag SwipeArrow 0 400");
+            else if (Host.FindActive("FocusInput") != null && health.value > 0)
+            {
+                game.Host.Execute("press FocusInput");
+                if (high = !high) game.Host.Execute("drag FocusInput 0 20");
+                game.Host.Execute("release FocusInput");
+            }
+            game.Host.Execute("wait 0.5");
+        }
+        Assert.Equal(Narrative.Episode1, Scene);
     }
 
     // The pause button stops the fight and Resume goes on; left alone, Shuyan falls to the
