@@ -45,11 +45,11 @@ namespace GameStart
             var duel = Fight(("Thug", 0, new Vector3(0, 0, 1.1f)));
             duel.Game.GameMode = GameManager.GameModes.Focus;
             duel.Game.StartFocusWithThisEnemy = duel.Enemies[0];
-            // The thug fights five volleys in focus before the duel turns back to the arena; each,
+            // The thug fights fifteen volleys in focus before the duel turns back to the arena; each,
             // at every difficulty, a hook dodged at the tap circle, then a kick dodged along the
             // swipe arrow. Between them it guards where her last two blows went, and takes three
             // blows on its guard before it strikes back.
-            duel.Enemies[0].GetComponent<EnemyFocusController>().Volley = 5;
+            duel.Enemies[0].GetComponent<EnemyFocusController>().Volley = 15;
             var decision = new FocusAttackDecision { MaxBlockCount = 3 };
             decision.AttackPatterns.Add(new FocusAttackPattern { Attacks = {
                 new FocusAttackPatternElement { AttakType = FocusAttackTypes.Thug_Hook_HeadLeft, UIElement = Dodge(FocusUIElementMove.UIElementTypes.TapCircle) },
