@@ -36,9 +36,9 @@ public class ArenaSceneTests
         }
     }
 
-    // Both waves tapped down, the lit meter's key fired: the victory pops up the upgrade the XP bought and moves on to the
-    // duel; the save slot is used, its XP on Shuyan's screen, and the menu's Continue comes back
-    // to the duel.
+    // Both waves tapped down, the lit meter's key fired: the victory pops up the upgrade the XP
+    // bought and moves on to the duel; the save slot is used, its XP on Shuyan's screen, and the
+    // menu's Continue comes back to the duel.
     [Fact]
     public void TapsWinTheArenaWhoseXPIsSavedAndContinueLeadsToTheDuel()
     {
