@@ -44,15 +44,6 @@ sealed class Level : IDisposable
         script(Script.Fsm);
     }
 
-    // The game-over screen, hidden, with its buttons wired to its handlers; it shows those it offers.
-    public static void GameOver(InGameUIInterfaceManager ui)
-    {
-        var over = ui.gameOverUIScript = Child("GameOver", ui.transform, false).AddComponent<GameOverUI>();
-        over.replayButton = Button("ReplayButton", over.transform, over.ReplayGame, false);
-        over.mainMenuButton = Button("MainMenuButton", over.transform, over.GoToMainMenu, false);
-        over.continueButton = Button("ContinueButton", over.transform, over.ContinueGame, false);
-    }
-
     public string State => Script.ActiveStateName;
 
     // The states the script passes through in the next frames, each with its number of frames.

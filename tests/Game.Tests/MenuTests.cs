@@ -46,10 +46,7 @@ public class MenuTests
     {
         new GameObject("GameManager").AddComponent<GameManager>().buildConfig = ShuyanSceneManager.Instance.buildConfig;
         new GameObject("LevelObjectives").AddComponent<LevelObjectivesManager>();
-        var ui = new GameObject("InGameUI").AddComponent<InGameUIInterfaceManager>();
-        var victory = new GameObject("Victory");
-        victory.transform.SetParent(ui.transform, false);
-        ui.victoryUIScript = victory.AddComponent<VictoryUI>();
+        LevelUi.InGame(new GameObject("InGameUI"));
         new GameObject("Level").AddComponent<PlayMakerFSM>().Fsm.AddState("End", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win });
         host.Execute("wait 2");
     }
