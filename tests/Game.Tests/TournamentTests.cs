@@ -70,6 +70,28 @@ public class TournamentTests
 {
     static readonly string[] Opponents = { "Brawler(Clone)", "Duelist(Clone)", "Champion(Clone)" };
 
+    // As a player does it once episode 1's last scene is viewed (marked in the save here): the
+    // Tournament button enters the first round, whose ladder menu hands over to the duel; ten
+    // taps on the focus input (a tenth of the opponent's health each) win it.
+    [Fact]
+    public void TheTournamentButtonEntersTheFirstRoundWhichTapsWin()
+    {
+        using var game = new TestGame();
+        var unlock = Host.FindActive("TournamentButton").GetComponent<LockUntil>();
+        ShuyanSceneManager.Instance.PlayerData.GetScene(unlock.unlockEpisode, unlock.unlockScene).Result = SceneResult.Completed;
+        game.Host.Execute("click TournamentButton");
+        game.Host.Execute("wait 8");
+        Assert.Equal(GameStart.Tournament.Name, SceneManager.GetActiveScene().name);
+        for (int tap = 0; tap < 10; tap++)
+        {
+            Assert.Null(Host.FindActive("TournamentVictoryWindow"));
+            game.Host.Execute("press FocusInput");
+            game.Host.Execute("release FocusInput");
+            game.Host.Execute("wait 1");
+        }
+        Assert.NotNull(Host.FindActive("TournamentVictoryWindow"));
+    }
+
     // Rounds in the enemy list's order, each won by Shuyan's blow: the ladder moves up to the next
     // opponent in the next arena, the trophy is saved as the rounds are won; a loss ends the run
     // at the main menu, which shows the trophy.
