@@ -71,8 +71,8 @@ public class TournamentTests
     static readonly string[] Opponents = { "Brawler(Clone)", "Duelist(Clone)", "Champion(Clone)" };
 
     // As a player does it once episode 1's last scene is viewed (marked in the save here): the
-    // Tournament button enters the first round, whose ladder menu hands over to the duel; ten
-    // taps on the focus input (a tenth of the opponent's health each) win it.
+    // Tournament button enters the first round, whose ladder menu hands over to the duel; taps on
+    // the focus input win it (a tenth of the opponent's health each, when not blocked).
     [Fact]
     public void TheTournamentButtonEntersTheFirstRoundWhichTapsWin()
     {
@@ -82,9 +82,8 @@ public class TournamentTests
         game.Host.Execute("click TournamentButton");
         game.Host.Execute("wait 8");
         Assert.Equal(GameStart.Tournament.Name, SceneManager.GetActiveScene().name);
-        for (int tap = 0; tap < 10; tap++)
+        for (int tap = 0; tap < 30 && Host.FindActive("TournamentVictoryWindow") == null; tap++)
         {
-            Assert.Null(Host.FindActive("TournamentVictoryWindow"));
             game.Host.Execute("press FocusInput");
             game.Host.Execute("release FocusInput");
             game.Host.Execute("wait 1");
