@@ -72,7 +72,7 @@ public class TournamentTests
 
     // As a player does it once episode 1's last scene is viewed (marked in the save here): the
     // Tournament button enters the first round, whose ladder menu hands over to the duel; taps on
-    // the focus input win it (a tenth of the opponent's health each, when not blocked).
+    // the focus input win it (a tenth of the opponent's health each that lands).
     [Fact]
     public void TheTournamentButtonEntersTheFirstRoundWhichTapsWin()
     {
