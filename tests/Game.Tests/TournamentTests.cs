@@ -8,8 +8,8 @@ using Xunit;
 using Trophy = TournamentModeManager.eTrophyColor;
 
 // Tournament mode entered from the main menu once the first story scene is won (through Level),
-// in the start's tournament scenes: three opponents (bronze, silver, gold), one a round. The
-// fighters' Animator controllers play their focus states.
+// in the start's tournament scenes: three opponents (bronze, silver, gold), one a round, fought
+// with taps on the focus input.
 sealed class Tournament : IDisposable
 {
     public readonly Level Level = new Level(fsm => fsm.AddState("Won", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win }));
@@ -36,33 +36,24 @@ sealed class Tournament : IDisposable
             .GetComponent<Animator>().GetBool("Open");
     }
 
-    // The opponent held (its focus AI off, as a level script's ToggleEnemyFocusAI does), a tap on
-    // the focus input once she is in her focus idle: whether it starts her attack state, whose move
-    // (made fatal and unblockable here) lands at its clip's hit event.
-    public bool Strike()
+    // Taps on the focus input until the round's victory window shows (a tenth of the opponent's
+    // health each that lands): whether it does.
+    public static bool Win(Host host)
     {
-        TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<EnemyFocusController>().SetDisableFocusAI(true);
-        var shuyan = GameObject.Find("Shuyan").GetComponent<Animator>();
-        for (int i = 0; i < 180 && !TestGame.InState(shuyan, "FocusIdle"); i++) Host.Frame();
-        var move = ((ShuyanFocusBehaviour)CombatScene.Behaviour(shuyan, "FocusAttackLow")).AttackMove;
-        (move.Damage, move.FinisherType, move.HitsAlways) = (1000, FocusAttackMove.FinisherTypes.Regular, true);
-        Host.Execute("press FocusInput");
-        Host.Execute("release FocusInput");
-        if (!TestGame.InState(shuyan, "FocusAttack")) return false;
-        Host.Execute("wait 2");   // the blow, the enemy's collapse
-        return true;
+        for (int tap = 0; tap < 30 && GameStart.Host.FindActive("TournamentVictoryWindow") == null; tap++)
+        {
+            host.Execute("press FocusInput");
+            host.Execute("release FocusInput");
+            host.Execute("wait 1");
+        }
+        return GameStart.Host.FindActive("TournamentVictoryWindow") != null;
     }
 
-    // The opponent's next focus attack, its move made fatal here, lands at its clip's hit event.
-    public void Struck()
+    // No defence: the opponent's blows wear Shuyan down until the game-over screen shows.
+    public bool Lose()
     {
-        var enemy = TournamentModeManager.Instance.GetCurrentEnemy().GetComponent<Animator>();
-        var move = ((EnemyFocusBehaviour)CombatScene.Behaviour(enemy, "FocusAttack")).AttackMove;   // the prefab's, kept
-        float damage = move.Damage;
-        move.Damage = 1000;
-        for (int i = 0; i < 600 && !GameManager.Instance.Shuyan.isDead(); i++) Host.Frame();
-        move.Damage = damage;
-        Host.Execute("wait 1");
+        Host.Execute("wait 90");
+        return Shown("GameOver");
     }
 }
 
@@ -82,13 +73,7 @@ public class TournamentTests
         game.Host.Execute("click TournamentButton");
         game.Host.Execute("wait 8");
         Assert.Equal(GameStart.Tournament.Name, SceneManager.GetActiveScene().name);
-        for (int tap = 0; tap < 30 && Host.FindActive("TournamentVictoryWindow") == null; tap++)
-        {
-            game.Host.Execute("press FocusInput");
-            game.Host.Execute("release FocusInput");
-            game.Host.Execute("wait 1");
-        }
-        Assert.NotNull(Host.FindActive("TournamentVictoryWindow"));
+        Assert.True(Tournament.Win(game.Host));
     }
 
     // Rounds in the enemy list's order, each won by Shuyan's blow: the ladder moves up to the next
@@ -103,8 +88,7 @@ public class TournamentTests
         {
             Assert.True(t.ShowsRound(round));
             Assert.Equal(Opponents[round - 1], TournamentModeManager.Instance.GetCurrentEnemy().name);
-            Assert.True(t.Strike());
-            Assert.True(t.Shown("TournamentVictoryWindow"));
+            Assert.True(Tournament.Win(t.Host));
             t.Host.Execute("click TournamentContinueButton");
             t.Host.Execute("wait 1");
             Assert.Equal(GameStart.Tournament.ArenaName, SceneManager.GetActiveScene().name);
@@ -112,7 +96,7 @@ public class TournamentTests
         Assert.Equal(Trophy.SILVER, ShuyanSceneManager.Instance.GetTrophy());
 
         Assert.True(t.ShowsRound(3));
-        t.Struck();
+        Assert.True(t.Lose());
         Assert.False(t.Shown("TournamentVictoryWindow"));
         t.Host.Execute("click MainMenuButton");
         t.Host.Execute("wait 2");
@@ -128,7 +112,7 @@ public class TournamentTests
     {
         using var t = new Tournament();
         Assert.True(t.ShowsRound(1));
-        t.Struck();
+        Assert.True(t.Lose());
         t.Host.Execute("click ReplayButton");
         t.Host.Execute("wait 1");
         Assert.Equal(GameStart.Tournament.Name, SceneManager.GetActiveScene().name);
@@ -138,7 +122,7 @@ public class TournamentTests
         for (int round = 1; round <= 3; round++)
         {
             if (round > 1) Assert.True(t.ShowsRound(round));
-            Assert.True(t.Strike());
+            Assert.True(Tournament.Win(t.Host));
             t.Host.Execute("click TournamentContinueButton");
             t.Host.Execute("wait 2");
         }
