@@ -135,6 +135,13 @@ namespace GameStart
             Event(counter, 0.5f, "GreetFollowUpCheck");
             m.To(greetDodge, counter, If("FocusGreetCounter"));
             m.Exit(counter, focusIdle);
+            // Her technique (Multi Punch, the one she learns first) plays at the speed the technique
+            // sets (a multi-tap circle rewinds it until tapped); its clip's events name each move.
+            var technique = TechniqueState(m, focusIdle, "MultiPunch", Eq("SeqTechNo", 1));
+            technique.speedParameter = "AnimationSpeed";
+            Event(technique, 0.5f, "TechniqueAttackStart", TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 20));
+            Event(technique, 1.5f, "TechniqueAttackStart", TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
+            Event(technique, 3f, "TechniqueAttackStart", TechniqueMove(FocusTechniqueAttack.VisualTypes.SwipeArrow, 30, last: true));
             Technique(m, focusIdle, false);
             // The frenzy run's special attack: its clip's event starts the run's clock.
             var special = m.State("FocusSpecialAttack", "FocusSpecialAttack", 1f, null);
@@ -249,15 +256,22 @@ namespace GameStart
         // collapsed; its finisher, whose clip closes with the enemy's death (EnemyDiedFinished).
         static void Technique(Machine m, AnimatorState focusIdle, bool enemy)
         {
-            var technique = m.State("Technique", "Technique", 4f, null);
-            m.Any(technique, If("SeqTechStart"), If("FocusMode"));
-            m.To(technique, focusIdle, If("SeqTechInterrupt"));
-            m.To(technique, focusIdle, If("SeqTechCollapse"));
-            m.Exit(technique, focusIdle);
+            TechniqueState(m, focusIdle, "Technique");
             var finisher = m.State("TechniqueFinisher", "TechniqueFinisher", 2f, null);
             m.Any(finisher, If("SeqFinisher"), If("FocusMode"));
             if (enemy) Event(finisher, 2f, "EnemyDiedFinished");
             else m.Exit(finisher, focusIdle);
+        }
+
+        // A technique's state, started by SeqTechStart (and the conditions given).
+        static AnimatorState TechniqueState(Machine m, AnimatorState focusIdle, string name, params AnimatorCondition[] conditions)
+        {
+            var technique = m.State(name, "Technique", 4f, null);
+            m.Any(technique, new List<AnimatorCondition>(conditions) { If("SeqTechStart"), If("FocusMode") }.ToArray());
+            m.To(technique, focusIdle, If("SeqTechInterrupt"));
+            m.To(technique, focusIdle, If("SeqTechCollapse"));
+            m.Exit(technique, focusIdle);
+            return technique;
         }
 
         // Knocked down while the Knockdown bool holds, then the get-up clip.
@@ -276,6 +290,16 @@ namespace GameStart
             var move = ScriptableObject.CreateInstance<FocusAttackMove>();
             move.Damage = damage;
             move.SlowTimeMode = FocusAttackMove.SlowTimeModeTypes.AttackHit;
+            return move;
+        }
+
+        // A move of a technique, as its clip's event names it: its UI element, its damage.
+        public static FocusTechniqueAttack TechniqueMove(FocusTechniqueAttack.VisualTypes visual, float damage, bool last = false)
+        {
+            var move = ScriptableObject.CreateInstance<FocusTechniqueAttack>();
+            move.VisualType = visual;
+            move.Damage = damage;
+            move.LastAttack = last;
             return move;
         }
 

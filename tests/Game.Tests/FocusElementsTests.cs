@@ -58,7 +58,7 @@ public class FocusElementsTests
     // allowing attacks; the enemy starts its pattern.
     static void BothIdle(TestGame game) => game.Host.Wait(0.1f);
 
-    // A technique's clip events (TechniqueAttackStart) bring the multi-tap circle onto the enemy's
+    // Her technique's clip events (TechniqueAttackStart) bring the multi-tap circle onto the enemy's
     // head. Each tap plays the technique forward for a while, idle it rewinds; fifteen taps land
     // the move, fourteen in four seconds let the time run out and interrupt the technique.
     [Fact]
@@ -67,8 +67,9 @@ public class FocusElementsTests
         using var game = new TestGame(boot: false);
         Focus f = null;
         var scene = CombatScene.Load(game, 1.2f, s => f = InFocus(s));
+        f.TechniqueMoves(Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30), Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 0), Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
         f.Technique(game);
-        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
+        Focus.Shows(game, "MultiTapCircle");
         game.Host.Wait(0.2f);
         Assert.Equal(-0.35f, scene.ShuyanAnimator.GetFloat("AnimationSpeed"));
         for (int i = 0; i < 14; i++)
@@ -81,12 +82,12 @@ public class FocusElementsTests
         Assert.Equal((null, 70f), (Host.FindActive("MultiTapCircle"), scene.EnemyBase.GetCurrentHealth()));
 
         // A tap-circle move between, then the next multi-tap.
-        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 0));
+        Focus.Shows(game, "TapCircle");
         game.Host.Execute("click TapCircle");
-        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiTap, 30));
+        Focus.Shows(game, "MultiTapCircle");
         for (int i = 0; i < 14; i++) game.Host.Execute("click MultiTapCircle");
         game.Host.Wait(4f);
-        Assert.Equal((null, true, 70f), (Host.FindActive("MultiTapCircle"), scene.ShuyanAnimator.GetBool("SeqTechInterrupt"), scene.EnemyBase.GetCurrentHealth()));
+        Assert.Equal((null, true, 70f), (Host.FindActive("MultiTapCircle"), InState(scene.ShuyanAnimator, "FocusIdle"), scene.EnemyBase.GetCurrentHealth()));
     }
 
     // A technique's multi-circle move: its circles come one at a time, a tap bringing the next
@@ -97,8 +98,9 @@ public class FocusElementsTests
         using var game = new TestGame(boot: false);
         Focus f = null;
         var scene = CombatScene.Load(game, 1.2f, s => f = InFocus(s));
+        f.TechniqueMoves(Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiCircle, 30), Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
         f.Technique(game);
-        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
+        Focus.Shows(game, "MultiCircle");
         Assert.Equal((true, false, 0.01f), (Host.FindActive("Circle0") != null, Host.FindActive("Circle1") != null, Time.timeScale));
         game.Host.Execute("click Circle0");
         Assert.NotNull(Host.FindActive("Circle1"));
@@ -110,7 +112,7 @@ public class FocusElementsTests
         game.Host.Execute("click Circle3");
         Assert.Equal((null, 1f, 70f), (Host.FindActive("MultiCircle"), Time.timeScale, scene.EnemyBase.GetCurrentHealth()));
 
-        f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.MultiCircle, 30));
+        Focus.Shows(game, "MultiCircle");
         game.Host.Execute("click Circle0");
         game.Host.Wait(2.5f);
         Assert.Null(Host.FindActive("MultiCircle"));

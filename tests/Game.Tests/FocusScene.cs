@@ -33,14 +33,19 @@ public sealed class Focus
         return (Arena.Current.FocusHud, Arena.Current.FocusUi);
     }
 
-    // A move of a technique, as the technique clip's event names it: its UI element, its damage.
-    public static FocusTechniqueAttack TechniqueMove(FocusTechniqueAttack.VisualTypes visual, float damage, bool last = false)
+    // Her Multi Punch clip's moves (the move assets a test needs), one every 0.5 s from 0.5 s, in
+    // place of the controller's.
+    public void TechniqueMoves(params FocusTechniqueAttack[] moves)
     {
-        var move = ScriptableObject.CreateInstance<FocusTechniqueAttack>();
-        move.VisualType = visual;
-        move.Damage = damage;
-        move.LastAttack = last;
-        return move;
+        var clip = ((AnimatorController)Shuyan.GetComponent<Animator>().runtimeAnimatorController).layers[0].states.Find(st => st.name == "MultiPunch").motion;
+        clip.events = System.Array.ConvertAll(moves, m => new AnimationEvent
+            { time = 0.5f * (System.Array.IndexOf(moves, m) + 1), functionName = "TechniqueAttackStart", objectReferenceParameter = m });
+    }
+
+    // Frames (at most 600) while the technique clip plays on to the move that shows `element`.
+    public static void Shows(TestGame game, string element)
+    {
+        for (int i = 0; i < 600 && Host.FindActive(element) == null; i++) game.Host.Frame();
     }
 
     // The moves her focus attack states and the enemy's focus attack state carry: a test sets their

@@ -7,7 +7,6 @@ using Xunit;
 
 // Focus mode on CombatScene: entering and leaving it, the enemy's focus attacks with their UI
 // elements, Shuyan's techniques, the resource meter, played by the fighters' Animator controllers.
-// A technique's clip events, which name its moves, are played by the test.
 public class FocusTests
 {
     // A level that opens in focus against the scene's enemy (GameManager's inspector values).
@@ -131,6 +130,7 @@ public class FocusTests
         var scene = CombatScene.Load(game, 1.2f, s =>
         {
             f = new Focus(s);
+            f.TechniqueMoves(Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 30), Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.SwipeArrow, 70, last: true));
             s.EnemyBase.EnemyDeathType = EnemyBase.EnemyDeathTypes.Finisher;
         });
         TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
@@ -150,10 +150,10 @@ public class FocusTests
 
             // The technique clip's events name each move: a tap circle on the head, then the last
             // move behind a swipe arrow pointing left. The focus HUD's bar follows the health.
-            f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 30));
+            Focus.Shows(game, "TapCircle");
             game.Host.Execute("click TapCircle");
             Assert.Equal(70f, Host.FindActive("EnemyHealthBar").GetComponent<Slider>().value);
-            f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.SwipeArrow, 70, last: true));
+            Focus.Shows(game, "SwipeArrow");
             game.Host.Execute("press SwipeArrow");
             game.Host.Execute("drag SwipeArrow -400 0");
             Assert.True(f.Enemy.isDead() && scene.EnemyBase.GetCurrentHealth() == 0 && !f.Bar.isFocusRunActive());
@@ -175,6 +175,7 @@ public class FocusTests
         {
             f = StartInFocus(s);
             f.Enemy.DisableFocusAI = true;
+            f.TechniqueMoves(Controllers.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 100, last: true));
         });
         TestGame.Listening<EnemyDeathTypeEvent>(deaths =>
         {
@@ -182,8 +183,8 @@ public class FocusTests
             // would kill interrupts it instead: no element, no damage, the run over.
             f.Technique(game);
             Assert.True(f.Hero.isInSequence());
-            f.Shuyan.TechniqueAttackStart(Focus.TechniqueMove(FocusTechniqueAttack.VisualTypes.TapCircle, 100, last: true));
-            Assert.True(!Host.FindActive("TapCircle") && scene.ShuyanAnimator.GetBool("SeqTechInterrupt"));
+            game.Host.Wait(0.6f);
+            Assert.True(!Host.FindActive("TapCircle") && TestGame.InState(scene.ShuyanAnimator, "FocusIdle"));
             Assert.Equal((100f, false), (scene.EnemyBase.GetCurrentHealth(), f.Bar.isFocusRunActive()));
 
             // A fatal tap attack: the enemy is exposed and collapses 0.7 s later.
