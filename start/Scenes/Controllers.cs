@@ -102,9 +102,28 @@ namespace GameStart
                 m.Exit(s, focusIdle);
                 return s;
             }
-            var focusLight = FocusMove(10);
-            m.Any(FocusAttack("FocusAttackHigh", 0.6f, 0.25f, focusLight), If("FocusAttack"), Eq("FocusAttackType", 0), If("FocusMode"));
-            m.Any(FocusAttack("FocusAttackLow", 0.6f, 0.25f, focusLight), If("FocusAttack"), Eq("FocusAttackType", 1), If("FocusMode"));
+            // A tap from her focus idle, or after an attack's blow, plays her high or low attack, or
+            // the first step of an enabled combo (the Combo_ bools) that starts that way; a tap the
+            // way the combo goes on plays its next step. A step's move carries its number (ComboNo).
+            var high = FocusAttack("FocusAttackHigh", 0.6f, 0.25f, FocusMove(10, high: true));
+            var low = FocusAttack("FocusAttackLow", 0.6f, 0.25f, FocusMove(10));
+            var steps = new Dictionary<string, AnimatorState>();
+            var combos = new[] { "HHLLH", "HLLHH", "LHHLL", "LLHHH" };
+            foreach (var combo in combos)
+                for (int n = 1; n <= 5; n++)
+                {
+                    string name = "FocusCombo" + combo.Substring(0, n);
+                    bool up = combo[n - 1] == 'H';
+                    if (!steps.ContainsKey(name)) steps[name] = FocusAttack(name, 0.6f, 0.25f, FocusMove(10, n, up));
+                    if (n > 1) m.To(steps["FocusCombo" + combo.Substring(0, n - 1)], steps[name], If("FocusAttack"), Eq("FocusAttackType", up ? 0 : 1), If("Combo_" + combo));
+                }
+            foreach (var from in new List<AnimatorState>(steps.Values) { focusIdle, high, low })
+            {
+                foreach (var combo in combos)
+                    m.To(from, steps["FocusCombo" + combo[0]], If("FocusAttack"), Eq("FocusAttackType", combo[0] == 'H' ? 0 : 1), If("Combo_" + combo));
+                m.To(from, high, If("FocusAttack"), Eq("FocusAttackType", 0));
+                m.To(from, low, If("FocusAttack"), Eq("FocusAttackType", 1));
+            }
             m.Any(FocusAttack("FocusHeavyAttack", 0.9f, 0.45f, FocusMove(20)), If("FocusHeavyAttack"), If("FocusMode"));
             var focusBlock = m.State("FocusBlock", "FocusBlock", 1f, null, loop: true);
             Curve(focusBlock, "Blocking", 1);
@@ -284,11 +303,13 @@ namespace GameStart
             m.Exit(getUp, idle);
         }
 
-        // A focus move: its time scale (1) is set when its blow lands, not as it starts.
-        static FocusAttackMove FocusMove(float damage)
+        // A focus move: its time scale (1) is set when its blow lands, not as it starts; its combo
+        // step and height.
+        static FocusAttackMove FocusMove(float damage, int comboNo = 0, bool high = false)
         {
             var move = ScriptableObject.CreateInstance<FocusAttackMove>();
             move.Damage = damage;
+            (move.ComboNo, move.TargetPosition) = (comboNo, high ? BaseAttackMove.TargetPositionTypes.HeadLeft : BaseAttackMove.TargetPositionTypes.LowLeft);
             move.SlowTimeMode = FocusAttackMove.SlowTimeModeTypes.AttackHit;
             return move;
         }

@@ -289,21 +289,24 @@ public class HudCameraTests
         s.OpensInFocus();
         (s.Enemy.GetComponent<EnemyFocusController>().DisableFocusAI, s.Enemy.GetComponent<EnemyFocusController>().Volley) = (true, 1);
         Cameras(s);
+        var focus = s.Shuyan.GetComponent<ShuyanFocusController>();
+        (focus.Combo_HHLLH_Enabled, focus.Combo_HLLHH_Enabled) = (true, true);   // the combos she knows
         var combo = Arena.Current.FocusHud.FocusComboUIRef.GetComponent<FeedbackComboUI>();
         return combo;
     }
 
-    // Shuyan's focus combo step (the combo attack states are not in her controller here): its
-    // state's behaviour on entry with the state's move (the step it is, high or low), then the
-    // clip's hit event.
-    static void FocusStrike(CombatScene s, int comboNo, bool high)
+    // A tap high or low on the focus screen once her clip allows attacks (her focus idle, or a
+    // combo step's blow landed): her controller plays the next step of the combo it follows;
+    // frames run until the step's clip's FocusAttackHit event (0.25 s in) has landed the blow.
+    static void FocusStrike(TestGame game, CombatScene s, bool high)
     {
-        var move = ScriptableObject.CreateInstance<FocusAttackMove>();
-        (move.ComboNo, move.Damage) = (comboNo, 1);
-        move.TargetPosition = high ? BaseAttackMove.TargetPositionTypes.HeadLeft : BaseAttackMove.TargetPositionTypes.LowLeft;
-        var focus = s.Shuyan.GetComponent<ShuyanFocusController>();
-        focus.FocusAttackStarted(move);
-        focus.FocusAttackHit();
+        var animator = s.ShuyanAnimator;
+        for (int i = 0; i < 60 && animator.GetFloat("AllowAttack") < 1; i++) game.Host.Frame();
+        game.Host.Execute("press FocusInput");
+        if (high) game.Host.Execute("drag FocusInput 0 20");
+        game.Host.Execute("release FocusInput");
+        for (int i = 0; i < 60 && animator.GetFloat("AllowAttack") >= 1; i++) game.Host.Frame();
+        for (int i = 0; i < 60 && TestGame.PlayedFor(animator) <= 0.25f; i++) game.Host.Frame();
     }
 
     // High, low, low: from the third step the panel shows the combo it matches, the steps done
@@ -314,10 +317,10 @@ public class HudCameraTests
         using var game = new TestGame(boot: false);
         FeedbackComboUI combo = null;
         var scene = CombatScene.Load(game, 1.2f, s => combo = Focus(s));
-        FocusStrike(scene, 1, true);
-        FocusStrike(scene, 2, false);
+        FocusStrike(game, scene, true);
+        FocusStrike(game, scene, false);
         Assert.Equal(0f, combo.canvasGroup.alpha);
-        FocusStrike(scene, 3, false);
+        FocusStrike(game, scene, false);
         Assert.Equal(1f, combo.canvasGroup.alpha);
         Assert.Equal(new[] { 180f, 0, 0, 180, 180 }, combo.comboImages.Select(i => Mathf.Round(i.transform.eulerAngles.z)).ToArray());
         Assert.Equal(new[] { true, true, true, false, false }, combo.comboPerformedObjs.Select(o => o.activeSelf).ToArray());
@@ -327,17 +330,17 @@ public class HudCameraTests
         Assert.DoesNotContain(combo.comboImages, i => i.gameObject.activeSelf);
     }
 
-    // From a focus combo's third step the camera's Animator swings right, holds, and comes back.
+    // From a focus combo's third step (high, high, low) the camera's Animator swings right, holds, and comes back.
     [Fact]
     public void AFocusComboSwingsTheCameraRightAndBack()
     {
         using var game = new TestGame(boot: false);
         var scene = CombatScene.Load(game, 1.2f, s => Focus(s));
         var camera = Camera.main.GetComponent<Animator>();
-        FocusStrike(scene, 1, true);
-        FocusStrike(scene, 2, true);
+        FocusStrike(game, scene, true);
+        FocusStrike(game, scene, true);
         Assert.Equal(0f, camera.GetFloat("IdleBlendNo"));
-        FocusStrike(scene, 3, true);
+        FocusStrike(game, scene, false);
         game.Host.Wait(0.5f);
         Assert.InRange(camera.GetFloat("IdleBlendNo"), 0.9f, 1f);
         game.Host.Wait(1.5f);
