@@ -14,7 +14,7 @@ namespace GameStart
     public class Host
     {
         public const float FrameTime = 1f / 60f;
-        public const string Commands = "wait S | key K | click NAME | press NAME | release NAME | drag NAME DX DY | show | quit";
+        public const string Commands = "wait S | key K [K ...] | click NAME | press NAME | release NAME | drag NAME DX DY | show | quit";
 
         readonly TextWriter output;
 
@@ -42,7 +42,7 @@ namespace GameStart
                 switch (words[0])
                 {
                     case "wait": Wait(Number(words[1])); break;
-                    case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+                    case "key": Key(words.Skip(1).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray()); break;
                     case "click": Send<IPointerClickHandler>(words[1], (h, e) => h.OnPointerClick(e)); break;
                     case "press": Send<IPointerDownHandler>(words[1], (h, e) => h.OnPointerDown(e)); break;
                     case "release": Send<IPointerUpHandler>(words[1], (h, e) => h.OnPointerUp(e)); break;
@@ -75,12 +75,13 @@ namespace GameStart
             for (int i = 0; i < frames && !Finished; i++) Frame();
         }
 
-        // Held for one frame: GetKey and GetKeyDown are true in it.
-        void Key(KeyCode key)
+        // Held together for one frame: GetKey and GetKeyDown are true in it.
+        void Key(KeyCode[] keys)
         {
-            Input.SetKey(key, true);
+            if (keys.Length == 0) throw new ArgumentException("no key");
+            foreach (var key in keys) Input.SetKey(key, true);
             Frame();
-            Input.SetKey(key, false);
+            foreach (var key in keys) Input.SetKey(key, false);
         }
 
         // The first active object of that name in the loaded scenes, depth first.
@@ -171,7 +172,8 @@ namespace GameStart
         }
 
         // The active objects of the loaded scenes as an indented tree, with what the UI shows and what
-        // the bodies show: the state an Animator plays, the shader a renderer draws with.
+        // the bodies show: the state an Animator plays, the shader a renderer draws with, and where a
+        // body (a collider or an Animator outside the UI) stands on the ground, in world metres.
         public void Show()
         {
             output.WriteLine("scene " + SceneManager.GetActiveScene().name);
@@ -197,6 +199,8 @@ namespace GameStart
                 else if (c is Renderer renderer && renderer.sharedMaterial != null)
                     line += " shader=" + renderer.sharedMaterial.shader.name;
             }
+            if (!(t is RectTransform) && (t.GetComponent<Collider>() != null || t.GetComponent<Animator>() != null))
+                line += FormattableString.Invariant($" at={t.position.x:0.0},{t.position.z:0.0}");
             output.WriteLine(line);
             foreach (Transform child in t)
                 if (child.gameObject.activeSelf) Show(child, depth + 1);

@@ -23,6 +23,7 @@ namespace GameStart
         public readonly List<EnemyBase> Enemies = new List<EnemyBase>();
         public ObjectiveKillEnemiesAndDestroyObjects Objective;
         public PlayMakerFSM Level;
+        public Transform Scripts;
         public FollowCamera Camera;
         public GameObject Canvas;
         public CanvasGroup Hud;
@@ -108,6 +109,7 @@ namespace GameStart
             }
             arena.Camera = CameraRig();
             arena.Objectives();
+            arena.Scripts = new GameObject("Playmaker Scripts").transform;
             arena.Script();
             arena.Interface();
             return arena;
@@ -164,7 +166,7 @@ namespace GameStart
         // the won objective wins the level, and Shuyan's death loses it from any fighting state.
         void Script()
         {
-            Level = new GameObject("LevelFSM").AddComponent<PlayMakerFSM>();
+            Level = AddScript("LevelFSM");
             var fsm = Level.Fsm;
             int last = 0;
             foreach (var enemy in Enemies) last = Mathf.Max(last, enemy.WaveNumber);
@@ -178,6 +180,15 @@ namespace GameStart
             Fighting(fsm, "Wave" + last, new TriggerEventOnObjectiveWon { EventToTrigger = new FsmEvent("WON") }).AddTransition("WON", "Won");
             fsm.AddState("Won", new ShowVictoryScreenUI(), new FinishLevel { finishStatus = FinishLevel.FinishStatus.Win });
             fsm.AddState("Lost", new FinishLevel { finishStatus = FinishLevel.FinishStatus.Lose });
+        }
+
+        // A level script, under "Playmaker Scripts" with the others (where DebugManager's C key reads
+        // their texts).
+        public PlayMakerFSM AddScript(string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(Scripts, false);
+            return go.AddComponent<PlayMakerFSM>();
         }
 
         FsmState Fighting(Fsm fsm, string name, FsmStateAction action)

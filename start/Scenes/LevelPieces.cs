@@ -82,7 +82,7 @@ namespace GameStart
             return box as T ?? go.AddComponent<T>();
         }
 
-        static Fsm Script(string name) { return new GameObject(name).AddComponent<PlayMakerFSM>().Fsm; }
+        static Fsm Script(string name) { return Arena.Current.AddScript(name).Fsm; }
 
         static FsmEvent E(string name) { return new FsmEvent(name); }
 

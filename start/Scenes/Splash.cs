@@ -26,6 +26,8 @@ namespace GameStart
             music.bFromIntro = true;
 
             BuildLoadingScreen();
+            // The debug keys (DebugManager's Update), alive in every scene after this one.
+            new GameObject("DebugManager").AddComponent<DebugManager>();
 
             new GameObject("EventSystem").AddComponent<EventSystem>();
 

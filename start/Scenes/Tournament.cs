@@ -34,7 +34,7 @@ namespace GameStart
             arena.Game.tournament = true;
             arena.Objective.enemiesToKill = new EnemyBase[1];
             Ui.Node("TournamentCamRoot", new GameObject("TournamentPackage").transform);
-            var script = new GameObject("TournamentFSM").AddComponent<PlayMakerFSM>().Fsm;
+            var script = arena.AddScript("TournamentFSM").Fsm;
             script.AddState("Menu", new WaitForEvent { eventToListen = "MenuComplete", eventToTrigger = new FsmEvent("GO") })
                 .AddTransition("GO", "Controls");
             script.AddState("Controls", new EnablePlayerInput { enable = true });

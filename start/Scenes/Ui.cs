@@ -76,6 +76,12 @@ namespace GameStart
             var dropdown = go.AddComponent<Dropdown>();
             dropdown.captionText = Label("Label", go.transform);
             dropdown.onValueChanged.AddListener(onChanged);
+            // The editor's template, hidden: the list a click opens copies it, an item per option.
+            var template = Node("Template", go.transform, false);
+            var content = Node("Content", Node("Viewport", template.transform).transform);
+            Toggle("Item", content.transform, null, null);
+            Label("Item Label", content.transform.GetChild(0));
+            dropdown.template = (RectTransform)template.transform;
             return dropdown;
         }
     }

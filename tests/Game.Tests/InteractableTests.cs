@@ -1,3 +1,4 @@
+using System.Linq;
 using GameStart;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -71,6 +72,25 @@ public class InteractableTests
     }
 
     static string Text(string name) { return Host.FindActive(name).GetComponent<Text>().text; }
+
+    // `show` says where the bodies stand on the ground (those with a collider or an Animator, not the
+    // UI's): Shuyan where a walk has taken her, and the pieces, so that a player can plan the next walk.
+    [Fact]
+    public void ShowSaysWhereShuyanAndThePiecesStand()
+    {
+        using var game = new TestGame();
+        var scene = new PiecesScene(game);
+        scene.Joystick();
+        scene.Walk(-100, 0, 1.35f);
+        game.Output.GetStringBuilder().Clear();
+        game.Host.Execute("show");
+        var lines = game.Output.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+        var at = scene.Shuyan.transform.position;
+        Assert.InRange(at.x, -6f, -5f);
+        Assert.Contains(System.FormattableString.Invariant($"Shuyan state=ArenaIdle at={at.x:0.0},{at.z:0.0}"), lines);
+        Assert.Contains("Bombs at=-6.0,-2.0", lines);
+        Assert.Contains(lines, l => l.StartsWith("ShuyanHealthBar slider=") && !l.Contains("at="));
+    }
 
     // From the south the block slides 2 m north with her along; pushed again it stops at the
     // blocking volume, its side at the volume's (1.5 m short of the block's start + 4).

@@ -9,7 +9,7 @@ using Xunit;
 // intro scene) and the debug scene list the pause shows once debug options are on (P, Z and Y held
 // together). Not run: BusyUI shows only while a purchase runs, and the stand-in store is offline,
 // so no buy button is enabled; nothing in the game holds InformationUI, BackUI, EpisodesUI,
-// SceneSelectUI, PauseMenu, DebugManager or DropDownSceneList, and nothing reads the Escape key.
+// SceneSelectUI, PauseMenu or DropDownSceneList, and nothing reads the Escape key.
 public class MenuExtrasTests
 {
     // The credits wait a second, then drift down at 0.1 of their length a second; Back closes them.
@@ -61,15 +61,15 @@ public class MenuExtrasTests
         Assert.False(level.Shown("DebugScenes"));
         InGameUIInterfaceManager.Instance.ResumeGameHandler();
 
-        foreach (var key in new[] { KeyCode.P, KeyCode.Z, KeyCode.Y }) Input.SetKey(key, true);
-        level.Game.Host.Frame();
-        foreach (var key in new[] { KeyCode.P, KeyCode.Z, KeyCode.Y }) Input.SetKey(key, false);
+        level.Game.Host.Execute("key P Z Y");
         InGameUIInterfaceManager.Instance.PauseMenuHandler();
         level.Wait(0.1f);
         var scenes = Host.FindActive("SceneDropdown").GetComponent<Dropdown>();
         Assert.Equal(new[] { "0 . ArenaMode_TestScene", "1 . FocusMode_TestScene", "2 . NAR_EP01_SEQ07c" }, scenes.options.ConvertAll(o => o.text));
         Assert.Equal(2, scenes.value);
-        scenes.value = 0;   // the player's pick
+        level.Game.Host.Execute("click SceneDropdown");
+        level.Game.Host.Execute("click Item0");
+        Assert.Null(Host.FindActive("Dropdown List"));
         level.Game.Host.Execute("click LoadSceneButton");
         Assert.Equal("ArenaMode_TestScene", SceneManager.GetActiveScene().name);
     }

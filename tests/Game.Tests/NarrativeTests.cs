@@ -1,3 +1,4 @@
+using System.IO;
 using GameStart;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -82,6 +83,19 @@ public class NarrativeTests
         game.Host.Execute("wait 1.5");
         Assert.Equal(line, Box);
         Assert.Equal(saved, Decision);
+    }
+
+    // DebugManager's D key (the splash's) writes the panels' lines and the decision's labels to a
+    // table in the streaming assets' export folder.
+    [Fact]
+    public void TheDebugKeyDExportsTheScenesLinesAndChoices()
+    {
+        using var game = Enter();
+        string path = Path.Combine(Application.streamingAssetsPath, "Localization", "export", Narrative.Episode1 + ".txt");
+        File.Delete(path);
+        game.Host.Execute("key D");
+        Assert.Equal(new[] { "Panel2:=Placeholder line of episode 1, sequence 7c.", "Decider-0:=Left", "Decider-1:=Right",
+            "Consequence0:=Placeholder: she went left.", "Consequence1:=Placeholder: she went right." }, File.ReadAllLines(path));
     }
 
     [Fact]

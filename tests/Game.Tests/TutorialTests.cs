@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using GameStart;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -178,6 +179,19 @@ public class TutorialTests
         game.Host.Execute("press BlockButton");
         game.Host.Execute("release BlockButton");
         Assert.Null(Shown("BlockUI"));
+    }
+
+    // DebugManager's C key (the splash's) writes the texts of the level's scripts, found under
+    // "Playmaker Scripts", to a table in the streaming assets' export folder.
+    [Fact]
+    public void TheDebugKeyCExportsTheLevelScriptsTutorialTexts()
+    {
+        using var game = new TestGame();
+        new PiecesScene(game);
+        string path = Path.Combine(Application.streamingAssetsPath, "Localization", "export", Arena.Name + ".txt");
+        File.Delete(path);
+        game.Host.Execute("key C");
+        Assert.Equal(new[] { "Greet_ShowTutorialText:=Swipe toward the dummy to greet it" }, File.ReadAllLines(path));
     }
 
     // The roll lesson: the script rolls Shuyan once toward a mark to show the move (the roll's root

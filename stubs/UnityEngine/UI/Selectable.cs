@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.UI's controls: Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, Dropdown keep state and fire their events (no rendering here).
+// A click on a Dropdown opens its list from its template; a click on an item picks it.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -171,7 +172,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         public class OptionData
         {
@@ -203,6 +204,45 @@ namespace UnityEngine.UI
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
+
+        GameObject m_List;
+
+        public virtual void OnPointerClick(PointerEventData eventData) { if (Pressable(eventData)) Show(); }
+
+        // A copy of the template beside it, "Dropdown List", holds one copy of the template's Toggle
+        // per option, named Item0, Item1, ..., with the option's text, on for the chosen one.
+        public void Show()
+        {
+            if (m_List != null) return;
+            var itemTemplate = template != null ? template.GetComponentInChildren<Toggle>(true) : null;
+            if (itemTemplate == null) { Debug.LogError("The dropdown template is not valid: it needs a child with a Toggle as the item."); return; }
+            m_List = Instantiate(template.gameObject);
+            m_List.name = "Dropdown List";
+            m_List.transform.SetParent(template.parent, false);
+            m_List.SetActive(true);
+            var listItem = m_List.GetComponentInChildren<Toggle>(true);
+            for (int i = 0; i < options.Count; i++)
+            {
+                var item = Instantiate(listItem);
+                item.name = "Item" + i;
+                item.transform.SetParent(listItem.transform.parent, false);
+                item.gameObject.SetActive(true);
+                var label = item.GetComponentInChildren<Text>(true);
+                if (label != null) label.text = options[i].text;
+                item.isOn = i == m_Value;
+                int index = i;
+                item.onValueChanged.AddListener(on => { value = index; Hide(); });
+            }
+            listItem.gameObject.SetActive(false);
+        }
+
+        public void Hide()
+        {
+            if (m_List == null) return;
+            Destroy(m_List);
+            m_List = null;
+            Select();
+        }
 
         // Shows the chosen option's text on the caption.
         public void RefreshShownValue()
