@@ -129,6 +129,10 @@ public class AmbientLightSwitch : MonoBehaviour
             FadeCoroutine = FadeOutBlockingQuad();
             StartCoroutine(FadeCoroutine);
         }
+        else
+        {
+            SetEnabledLightmapAndProbeData(true);
+        }
 
         if (GameManager.Instance && GameManager.Instance.Shuyan)
         {

@@ -287,6 +287,7 @@ public class InteractableTests
         using var game = new TestGame();
         float ambient = RenderSettings.ambientIntensity;
         Color colour = RenderSettings.ambientLight;
+        var baked = LightmapSettings.lightmaps;
         var scene = new PiecesScene(game);
         var torch = PiecesScene.Piece<RelightingTorch>("Torch");
         var lamp = PiecesScene.Piece<Light>("Lighting");
@@ -302,6 +303,7 @@ public class InteractableTests
         Assert.Equal(LayerMask.NameToLayer("Destructibles"), torch.gameObject.layer);
         game.Host.Wait(3f);
         Assert.Equal((ambient, 1f, colour), (RenderSettings.ambientIntensity, lamp.intensity, RenderSettings.ambientLight));
+        Assert.Same(baked, LightmapSettings.lightmaps);   // the bake is back, with no blocking quad to fade
     }
 
     // Guardian, saved with the upgrades before it (Tranquil Body's +50 health among them), is loaded
