@@ -97,6 +97,11 @@ public class ArenaJoystickActions : MonoBehaviour, IPointerDownHandler, IPointer
                 }
             }
         }
+        else if (actionToPerform == ActionToPerform.Blocks)
+        {
+            // A hold already fired its action, but the block begun on press still ends on release.
+            ArenaInterfaceManager.Instance.BlockButtonUp();
+        }
         // Reset on every release so the next press times from zero.
         tap = false;
         holdTimer = 0;

@@ -63,6 +63,21 @@ public class InputAudioTests
         Assert.Equal(0f, scene.ShuyanAnimator.GetFloat("SpeedZ"));
     }
 
+    // Held past a tap's length the block button greets; letting go still ends the block its press
+    // began.
+    [Fact]
+    public void ReleasingAHeldBlockButtonEndsTheBlock()
+    {
+        using var game = new TestGame(boot: false);
+        PlayerPrefs.SetInt("TapInputEnabled", 0);
+        var scene = CombatScene.Load(game, 4f);
+        game.Host.Execute("press BlockButton");
+        game.Host.Execute("wait 0.3");   // past the 0.2 s hold
+        Assert.True(scene.ShuyanAnimator.GetBool("Block"));
+        game.Host.Execute("release BlockButton");
+        Assert.False(scene.ShuyanAnimator.GetBool("Block"));
+    }
+
     // Joystick on, stick locked in place and hidden: only the locked stick is there, shown while
     // pressed and faded back on release.
     [Fact]
