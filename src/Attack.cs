@@ -60,6 +60,12 @@ public class Attack : ActionTask {
         {
             ShuyanIsTargetOnUpdate(enemy);
         }
+        else
+        {
+            blackboard.SetValue("_performCombo", false);
+            blackboard.SetValue("_waitForIdle", false);
+            EndAction(true);
+        }
 	}
 
     /// <summary>
