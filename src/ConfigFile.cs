@@ -88,10 +88,10 @@ public class ConfigFile : Singleton<ConfigFile> {
 					string[] configPair = configLine.Split(new char[]{'='});
 					if (configPair.Length == 2){
 						//Parse this right into the dictionary
-						myConfig.Add (configPair[0],configPair[1]);
+						myConfig[configPair[0]] = configPair[1];
 					} else {
 						//Invalid option, but might be empty so we add it anyway to preserve the way the person edited it.
-						myConfig.Add("#" + myKeyValue.ToString(), configPair[0]);
+						myConfig.Add("#" + myKeyValue.ToString(), configLine);
 						myKeyValue++;
 					}
 				}

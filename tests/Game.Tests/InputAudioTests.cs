@@ -98,14 +98,15 @@ public class InputAudioTests
         Assert.Equal(0.3f, stick.alpha);
     }
 
-    // Config.ini beside the data folder rebinds the magic key to E; a key that is no letter goes
-    // back to its default. The key then uses the focus bar as its button does.
+    // Config.ini beside the data folder rebinds the magic key to E (a key named twice, as a hand
+    // edit may leave it, takes its last line); a key that is no letter goes back to its default.
+    // The key then uses the focus bar as its button does.
     [Fact]
     public void TheKeysConfigFileNamesWorkTheFocusBar()
     {
         using var game = new TestGame(boot: false);
         string dataPath = Application.dataPath, config = Path.Combine(Application.persistentDataPath, "Config.ini");
-        File.WriteAllText(config, "ActivateMagic=e\nActivateMeter=5\n");
+        File.WriteAllText(config, "ActivateMagic=w\nActivateMagic=e\nActivateMeter=5\n");
         Application.dataPath = game.SaveFolder + "/Game_Data";
         int magic = 0;
         EventManager.EventListenerDelegate<MagicPressedEvent> onMagic = e => magic++;
