@@ -120,7 +120,7 @@ public class CutsceneViewer : MonoBehaviour
             {
                 isDevamp = true;
             }
-            else if (!(next is CutsceneDecider))
+            else if (next != null && !(next is CutsceneDecider))
             {
                 if (next.HasNarrativeLine())
                 {
