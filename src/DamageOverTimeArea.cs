@@ -46,7 +46,11 @@ public class DamageOverTimeArea : MonoBehaviour
 
         if (PoisonEffect)
         {
-            TooglePoison(false);
+            PoisonEffect.Stop(true);
+            if (myAudioSource)
+            {
+                myAudioSource.Stop();
+            }
         }
     }
 
