@@ -133,9 +133,12 @@ public class DummyFighterController : MonoBehaviour
 			StartFocusAttack();
 		}
 		else if (NextBlockDecideTime <= Time.timeSinceLevelLoad
-			&& BlockAllowed() 
-			&& UnityEngine.Random.Range(0, 100) >= 15 + TempBlockChangeIncrease)
+			&& BlockAllowed())
 		{
+			if (UnityEngine.Random.Range(0, 100) < 15 + TempBlockChangeIncrease)
+			{
+				FocusBlock(true);
+			}
 			StartBlockDecideCooldown();
 		}
 	}
@@ -177,7 +180,7 @@ public class DummyFighterController : MonoBehaviour
 		// Guards against re-picking the move while the FocusAttack bool is still set.
 		if (!EnemyAnimator.GetBool(FocusAttackId))
 		{
-			// The dummy just attacked, so the hit-based penalty on the block roll starts over.
+			// The dummy just attacked, so the hit-based bonus on the block roll starts over.
 			TempBlockChangeIncrease = 0;
 
 			SelectAttackType();
@@ -231,8 +234,7 @@ public class DummyFighterController : MonoBehaviour
 	{
 		StopBlock();
 
-		// Each hit taken adds 25 to the block-roll threshold. It is cleared only when an attack
-		// starts.
+		// Each hit taken adds 25 to the block chance. It is cleared only when an attack starts.
 		TempBlockChangeIncrease += 25;
 
 		// The hit ends any attack in progress, so AttackAllowed no longer waits on it.
