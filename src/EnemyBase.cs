@@ -1417,6 +1417,9 @@ public class EnemyBase : MonoBehaviour
     {
         Transform AttackTransform = GetBodyPartTransform(AttackMove);
 
+        if (AttackTransform == null)
+            return;
+
         FeedbackManager.Instance.ShowAttackMissedEffect(AttackTransform.position, AttackTransform.rotation);
     }
 
