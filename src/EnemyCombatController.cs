@@ -489,13 +489,16 @@ public class EnemyCombatController : Attackable {
                     else if (CurrentAttack == null || HitAttack.AreaDamage || HitAttack.Finisher || CurrentAttack.AttackPriority < HitAttack.AttackPriority
                     || isInterruptable())
                     {                        
-                        // Single-target hits also need the enemy within 30 degrees of Shuyan's
-                        // facing.
-                        if (HitAttack.AreaDamage || GetAngleWithShuyan() < 30)                        
+                        // Single-target hits from Shuyan also need the enemy within 30 degrees of
+                        // Shuyan's facing.
+                        if (HitAttack.AreaDamage || !FromShuyan || GetAngleWithShuyan() < 30)                        
                         {                                                        
                             TakeDamage(HitAttack, FromShuyan);
                             ShowFlashShader();
-                            GameManager.Instance.Shuyan.CombatController.AttackHitSuccesfull(HitAttack);
+                            if (FromShuyan)
+                            {
+                                GameManager.Instance.Shuyan.CombatController.AttackHitSuccesfull(HitAttack);
+                            }
                             // An enemy closer than AttackRange is pushed out to exactly
                             // AttackRange from Shuyan.
                             if (FromShuyan && Vector3.Distance (GameManager.Instance.Shuyan.ShuyanTransform.position, EnemyTransform.position) < AttackRange)
