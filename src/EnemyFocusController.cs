@@ -234,10 +234,9 @@ public class EnemyFocusController : MonoBehaviour
 				SpecialPowerEndTime = 0f;
 				Enemy.RemoveSpecialPower();
 			}
-			// The bar fraction is 1 minus (end time minus the last healing tick time) divided by
-			// the 20 second power length. The healing tick is only refreshed for InnerHealing, so
-			// for the other powers the bar is measured against whenever that tick last ran.
-			Singleton<FeedbackManager>.Instance.UpdateEnemySpecialPowerTimer(1f - (SpecialPowerEndTime - InnerHealingUpdateTime) / 20f);
+			// The bar fraction is 1 minus (end time minus the current time) divided by the 20
+			// second power length, so it shows how much of the power has elapsed.
+			Singleton<FeedbackManager>.Instance.UpdateEnemySpecialPowerTimer(1f - (SpecialPowerEndTime - Time.timeSinceLevelLoad) / 20f);
 		}
 	}
 
