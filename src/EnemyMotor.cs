@@ -112,6 +112,7 @@ public class EnemyMotor : MonoBehaviour
         
         // cap velocity
         Velocity = Vector3.ClampMagnitude(Velocity, maxSpeed);
+        AddPreviousVelocity(Velocity);
         
 		UpdateLookTarget(deltaTime);
 
