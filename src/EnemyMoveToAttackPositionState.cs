@@ -139,9 +139,10 @@ public class EnemyMoveToAttackPositionState : State <EnemyStateMachine>
     public override void OnExit(EnemyStateMachine owner)
     {
         owner.enemyAI.Motor.ForceStop();
-        // Assumes steering was set in OnEnter or OnUpdate; the early return on a null steering in
-        // OnEnter leaves it null.
-        steering.ResetEnabledBehaviours();
+        // Steering may be null here; the early return on a null steering in OnEnter leaves it
+        // null.
+        if (steering != null)
+            steering.ResetEnabledBehaviours();
         elapsedTime = 0;
     }
 
