@@ -133,8 +133,11 @@ public class FeedbackComboUI : MonoBehaviour
 
 	private void GetPotentialCombo ()
 	{
-		// Safe because this runs only when currentAttackNo > 2, so currentCombo holds at least
-		// three letters.
+		// currentCombo can hold fewer than three letters when the UI was reset mid-sequence; no
+		// match is made then.
+		if (currentCombo.Length < 3) {
+			return;
+		}
 		string tempCurrentCombo = currentCombo.Substring (0, 3);
 		if (combos != null) {
 			// The first combo whose first three letters match wins, which is why combos must be
@@ -185,18 +188,18 @@ public class FeedbackComboUI : MonoBehaviour
 						uiVisible = true;
 						// add time for combo images to display
 						timer = Time.time + 1.0f;
-						// analytics
-						if (comboNames != null && currentAttackNo > 4 && potentialComboIndex >= 0 && potentialComboIndex < comboNames.Length &&
-							(comboNames [potentialComboIndex] != null && Singleton<FeedbackManager>.Instance != null)) {
-							Dictionary<string, object> values = new Dictionary<string, object> ();
-							values.Add ("name", comboNames [potentialComboIndex]);
-							Singleton<AnalyticsManager>.Instance.LogEvent ("Combo", values);
-							Singleton<FeedbackManager>.Instance.ShowComboName (comboNames [potentialComboIndex]);
-						}
 					} else {
 						comboImages [count].gameObject.SetActive (false);
 					}
 				}
+			}
+			// analytics
+			if (comboNames != null && currentAttackNo > 4 && potentialComboIndex >= 0 && potentialComboIndex < comboNames.Length &&
+				(comboNames [potentialComboIndex] != null && Singleton<FeedbackManager>.Instance != null)) {
+				Dictionary<string, object> values = new Dictionary<string, object> ();
+				values.Add ("name", comboNames [potentialComboIndex]);
+				Singleton<AnalyticsManager>.Instance.LogEvent ("Combo", values);
+				Singleton<FeedbackManager>.Instance.ShowComboName (comboNames [potentialComboIndex]);
 			}
 		}
 	}
@@ -282,9 +285,8 @@ public class FeedbackComboUI : MonoBehaviour
 	private void FetchLocalizedComboNames ()
 	{
 		if (combos != null && combos.Length > 0) {
-			// The array has four slots while it is indexed by combo position, so at most four
-			// combos can get a name.
-			comboNames = new string[4];
+			// The array has one slot per combo and is indexed by combo position.
+			comboNames = new string[combos.Length];
 			for (int i = 0; i < combos.Length; i++) {
 				int triggerNameIndex = -1;
 				// Only these four exact strings get a name; any other combo keeps a null name and
