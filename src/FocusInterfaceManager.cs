@@ -121,9 +121,8 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         SwipeArrow.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        // Both checks test the focus run, so a frenzy run does not stop the resource bar from
-        // coming back.
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFocusRunActive())
+        // The resource bar comes back only when neither a focus run nor a frenzy run is active.
+        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
         {
             ShowResourceBar();
         }
@@ -154,7 +153,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         TapCircle.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFocusRunActive())
+        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
         {
             ShowResourceBar();
         }
@@ -183,7 +182,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         MultiTapCircle.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFocusRunActive())
+        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
         {
             ShowResourceBar();
         }
@@ -218,7 +217,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         MultiCircle.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFocusRunActive())
+        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
         {
             ShowResourceBar();
         }
@@ -231,10 +230,12 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
 
     public void DisableActiveFocusElement()
     {
+        Singleton<TimeManager>.Instance.ResetTimeScale();
+
         if (ActiveFocusElement) { ActiveFocusElement.SetActive(false); }
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFocusRunActive())
+        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
         {
             ShowResourceBar();
         }
