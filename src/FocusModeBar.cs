@@ -67,6 +67,7 @@ public class FocusModeBar : MonoBehaviour
         ResetSliders();
         ResourceFullEvent = new ResourceFullEvent();
         ResourceExecuteEvent = new ResourceExecuteEvent();
+        ResourcePressedEvent = new ResourcePressedEvent();
     }
 
     //Reset the value of the sliders to the value obtained from the GameManager
