@@ -28,8 +28,8 @@ public class FocusMultiCircleUIElement : MonoBehaviour
 		// While paused both deadlines move forward by the frame time, so paused time does not
 		// count.
 		if (GameManager.IsPaused) {
-			totalDurationTimer += Time.unscaledDeltaTime;
-			circleDurationTimer += Time.unscaledDeltaTime;
+			if (totalDurationTimer > 0) totalDurationTimer += Time.unscaledDeltaTime;
+			if (circleDurationTimer > 0) circleDurationTimer += Time.unscaledDeltaTime;
 		}
 		
 		// The deadline is cleared before reporting, so failure is reported once.
