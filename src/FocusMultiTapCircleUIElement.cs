@@ -21,7 +21,7 @@ public class FocusMultiTapCircleUIElement : MonoBehaviour {
 	{
 		if (GameManager.IsPaused) {
 			// Pausing pushes the deadline back and freezes the circle in place.
-			CircleDisappearTime += Time.unscaledDeltaTime; 
+			if (CircleDisappearTime > 0) CircleDisappearTime += Time.unscaledDeltaTime; 
 		} else {
 			UpdatePosition();
 		}
