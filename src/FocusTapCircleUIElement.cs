@@ -15,7 +15,8 @@ public class FocusTapCircleUIElement : MonoBehaviour {
 	void Update () 
 	{
 		if (GameManager.IsPaused) {
-			CircleDisappearTime += Time.unscaledDeltaTime; 
+			if (CircleDisappearTime > 0)
+				CircleDisappearTime += Time.unscaledDeltaTime; 
 		} else {
 			UpdatePosition();
 		}
