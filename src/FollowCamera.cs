@@ -225,7 +225,7 @@ public class FollowCamera : MonoBehaviour
 
 			// Reached target
 			if(Vector3.Distance(CameraTransform.position, TargetPosition) < 0.1f
-			&& Vector3.Distance(CameraTransform.eulerAngles, TargetRotation.eulerAngles) < 0.1f)
+			&& Quaternion.Angle(CameraTransform.rotation, TargetRotation) < 0.1f)
 			{
 				// Focus mode is a one way ticket until the player cancels the focus. The switch that
 				// PrepareSwitchToFocus set up (FocusModeTriggered) is carried out on arrival.
@@ -312,7 +312,7 @@ public class FollowCamera : MonoBehaviour
 		}
 		RunAddValue_Distance						= Mathf.Clamp(RunAddValue_Distance, 0.0f, ShuyanRunDistanceAddValue);
 
-		if(zoomType == ZoomType.ZoomInOut && coolDown == 0)
+		if(zoomType == ZoomType.ZoomInOut && coolDown == 0 && !SlowMotionZoomActive)
 		{
 			CameraZoomInOut();
 		}

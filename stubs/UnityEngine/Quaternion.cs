@@ -34,6 +34,10 @@ namespace UnityEngine
         public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
+        // The angle in degrees between two rotations: twice the half-angle whose cosine is |a . b|.
+        public static float Angle(Quaternion a, Quaternion b) =>
+            (float)(2.0 * Math.Acos(Math.Min(Math.Abs((double)Dot(a, b)), 1.0)) * (180.0 / Math.PI));
+
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             axis = axis.normalized;
