@@ -294,9 +294,10 @@ public class GameManager : Singleton<GameManager> {
             SetupDemoBuild();
         }
 
-        // This call assumes both LocalizationManager and ShuyanSceneManager exist; Awake creates
-        // the former but not the latter.
-        Singleton<LocalizationManager>.Instance.LoadLevel(Singleton<ShuyanSceneManager>.Instance.GetCurrentSceneName());
+        // This call needs both LocalizationManager and ShuyanSceneManager; Awake creates
+        // the former but not the latter, so it is skipped when no scene manager exists.
+        if (Singleton<ShuyanSceneManager>.Instance)
+            Singleton<LocalizationManager>.Instance.LoadLevel(Singleton<ShuyanSceneManager>.Instance.GetCurrentSceneName());
 
         levelSpecificParameters = GameObject.FindObjectOfType<LevelSpecificParameters>();
 
