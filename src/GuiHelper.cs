@@ -15,12 +15,15 @@ public static class GuiHelper
 
     public static void DrawLine(Vector2 lineStart, Vector2 lineEnd, Color color, int thickness)
     {
-        // The cached 1x1 texture is rebuilt whenever the colour changes, so alternating colours
-        // create a new texture on each call.
+        // The cached 1x1 texture is repainted whenever the colour changes, so alternating colours
+        // rewrite its pixel on each call.
         if (_coloredLineTexture == null || _coloredLineColor != color)
         {
             _coloredLineColor = color;
-            _coloredLineTexture = new Texture2D(1, 1);
+            if (_coloredLineTexture == null)
+            {
+                _coloredLineTexture = new Texture2D(1, 1);
+            }
             _coloredLineTexture.SetPixel(0, 0, _coloredLineColor);
             _coloredLineTexture.wrapMode = TextureWrapMode.Repeat;
             _coloredLineTexture.Apply();
@@ -33,6 +36,10 @@ public static class GuiHelper
         Vector2 lineDifference = (lineEnd - lineStart);
         // Atan gives -90 to 90 degrees; adding 180 for leftward lines covers the full circle.
         float rotAngle = Mathf.Rad2Deg * Mathf.Atan(lineDifference.y / lineDifference.x);
+        if (float.IsNaN(rotAngle))
+        {
+            rotAngle = 0;
+        }
         if (lineDifference.x < 0)
         {
             rotAngle += 180;
@@ -61,6 +68,10 @@ public static class GuiHelper
 
         Vector2 lineDifference = (lineEnd - lineStart);
         float rotAngle = Mathf.Rad2Deg * Mathf.Atan(lineDifference.y / lineDifference.x);
+        if (float.IsNaN(rotAngle))
+        {
+            rotAngle = 0;
+        }
         if (lineDifference.x < 0)
         {
             rotAngle += 180;
