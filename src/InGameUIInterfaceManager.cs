@@ -307,7 +307,7 @@ public class InGameUIInterfaceManager : Singleton<InGameUIInterfaceManager>
                     // Music fades over 2 seconds only for a full victory with a clip assigned.
                     MusicManager.Instance.StopAllMusic(2.0f);
                 }
-                if (tournament)
+                if (victorySound != null)
                 {
                     // The victory clip follows the saved music volume times the inspector volume,
                     // e.g. 0.8 music volume and 0.5 gives 0.4; with no options data it uses 1.0 as
