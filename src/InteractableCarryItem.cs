@@ -57,6 +57,7 @@ public class InteractableCarryItem : Interactable
 									InteractableType = ActionTypes.DropOff,
 									InteractableNumber = TriggerNumber
 								});
+								flag = true;
 							}
 							GameObject gameObject = Object.Instantiate(DropObject, DropPositions[DropPositionIndex].transform.position, DropPositions[DropPositionIndex].transform.rotation);
 							gameObject.transform.parent = base.transform;
