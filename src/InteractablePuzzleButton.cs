@@ -107,7 +107,10 @@ public class InteractablePuzzleButton : Interactable
         else
         {
             ButtonCollider.enabled = false;
-            ButtonAnimator.SetBool(ActiveId, true);
+            if (ButtonAnimator)
+            {
+                ButtonAnimator.SetBool(ActiveId, true);
+            }
         }
     }
 
