@@ -128,6 +128,7 @@ public class LocalizationManager : Singleton<LocalizationManager>
     public void SetLanguage(LocalizationManager.LANGUAGE lang)
     {
         myCurrentLanguage = lang;
+        myCurrentSceneName = null;
         // Every language change is written back to the saved options straight away.
         ShuyanSceneManager.Instance.optionsSerializeData.language = (int)lang;
         ShuyanSceneManager.Instance.optionsSerializeData.SaveOptions();
@@ -174,8 +175,8 @@ public class LocalizationManager : Singleton<LocalizationManager>
     // Handle Level Related Data
 	public void LoadLevel(string scenename)
     {
-        // Loading the same scene again does nothing, so the level table is kept rather than
-        // reloaded.
+        // Loading the same scene again without a language change in between does nothing, so the
+        // level table is kept rather than reloaded.
         if (scenename == myCurrentSceneName)
             return;
         myCurrentSceneName = scenename;
