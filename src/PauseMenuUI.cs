@@ -124,8 +124,8 @@ public class PauseMenuUI : BaseGameUI
 		// Set isShowing before base.Show so Update can follow volume changes from the first frame.
 		base.Show();
 
-		// Unlike Start, this does not check the scene manager or skipButton for null.
-		if (Singleton<ShuyanSceneManager>.Instance.IsLastSceneInEpisode())
+		// As in Start, the scene manager and skipButton are checked for null.
+		if (skipButton && Singleton<ShuyanSceneManager>.Instance && Singleton<ShuyanSceneManager>.Instance.IsLastSceneInEpisode())
 		{
 			skipButton.active = false;
 		}
