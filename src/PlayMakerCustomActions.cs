@@ -849,13 +849,14 @@ using TooltipAttribute = HutongGames.PlayMaker.TooltipAttribute;
 		[Tooltip("Number of times shuyan should get hit to trigger the event")]
 		public int numOfHits = 1;
 		/// <summary>
-		/// Unlike the block counters, this one is never reset in OnEnter, so hits from earlier
-		/// visits to this state count toward the total.
+		/// Like the block counters, this one is reset in OnEnter, so hits from earlier
+		/// visits to this state do not count toward the total.
 		/// </summary>
 		private int hits;
 
 		public override void OnEnter()
 		{
+			hits = 0;
 			if (EventManager.Instance != null)
 			{
 				EventManager.Instance.AddListener<ShuyanReceivedDamage>(OnShuyanReceivedDamageEvent);
