@@ -63,7 +63,7 @@ public class PopUpUI : BaseGameUI
 	/// </summary>
 	public void ShowPopUp(string title, string popUpStr, Sprite newIcon, UnityAction yesHandler, UnityAction noHandler) 
 	{
-		if (title != string.Empty)
+		if (!string.IsNullOrEmpty(title))
 		{
 			// A one-character title gives an empty remainder, which Substring(1) allows.
 			string firstChar = title[0].ToString();
