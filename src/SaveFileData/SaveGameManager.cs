@@ -203,14 +203,17 @@ namespace SaveFileData
 		/// <param name="episode">Episode Number to delete to. Inclusive</param>
 		public void DeleteEpisodeData(int episode)
 		{
-			if (episode < 0 || episode > 4)
+			if (episode < 1 || episode > 4)
 			{
 				UnityEngine.Debug.LogError(String.Format("Attempted to delete invalid episode {0}", episode));
 				return;
 			}
 
 			int episodeIndex = episode - 1;
-			this.ActiveSaveGame.Episodes.RemoveRange(episodeIndex, this.ActiveSaveGame.Episodes.Count - episodeIndex);
+			if (episodeIndex < this.ActiveSaveGame.Episodes.Count)
+			{
+				this.ActiveSaveGame.Episodes.RemoveRange(episodeIndex, this.ActiveSaveGame.Episodes.Count - episodeIndex);
+			}
 			this.SaveActiveFile();
 		}
 
