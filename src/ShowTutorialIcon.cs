@@ -20,13 +20,14 @@ public class ShowTutorialIcon : FsmStateAction
 
     public override void OnEnter()
     {
-        // The icon is parented before uiController is checked, so a scene without a
-        // TutorialUIController fails here.
+        // A scene may have no TutorialUIController; the icon is only parented when one is
+        // found.
         uiController = UnityEngine.Object.FindObjectOfType<TutorialUIController>();
 
         // instantiate the icon at pos 0,0 and child it to the uiController
         iconObject = UnityEngine.Object.Instantiate(TutorialIconPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-        iconObject.transform.SetParent(uiController.transform);
+        if (uiController)
+            iconObject.transform.SetParent(uiController.transform);
         iconObject.transform.localScale = Vector3.one;
 
         if (uiController && showDarkOverlay)
