@@ -28,9 +28,10 @@ public class ShowTutorialSwipe : FsmStateAction
 
         if (tutorialPrefabInstance != null)
         {
-            // Parenting assumes a TutorialUIController exists, but the overlay call below checks
-            // for one.
-            tutorialPrefabInstance.transform.SetParent(tutorialUI.transform);
+            // Parenting only happens when a TutorialUIController exists, as with the overlay call
+            // below.
+            if (tutorialUI)
+                tutorialPrefabInstance.transform.SetParent(tutorialUI.transform);
             // Parenting can change the scale, so it is reset to one.
             tutorialPrefabInstance.transform.localScale = Vector3.one;
 
