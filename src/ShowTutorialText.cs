@@ -89,7 +89,7 @@ public class ShowTutorialText : FsmStateAction
 
     public override void OnUpdate()
     {
-        if (TargetObject != null)
+        if (TargetObject != null && tutorialUI != null && !string.IsNullOrEmpty(Text))
         {
             CenterAroundTargetObject();
         }
