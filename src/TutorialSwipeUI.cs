@@ -114,7 +114,7 @@ public class TutorialSwipeUI : MonoBehaviour
     {
         if (swipeStartObj == null || swipeEndObj == null)
         {
-            yield return null;
+            yield break;
         }
      
         swipeEndPos = Camera.main.WorldToScreenPoint(swipeEndObj.transform.position);
