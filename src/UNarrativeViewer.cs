@@ -491,15 +491,22 @@ public class UNarrativeViewer : Singleton<UNarrativeViewer>, IPointerDownHandler
 
             if (DialogGroups[index].DialogText)
             {
-                // The text is cleared in this overload and the image argument is never applied, so
-                // only the box is shown.
-                DialogGroups[index].DialogText.text = string.Empty;
+                // The text is shown together with the image argument.
+                DialogGroups[index].DialogText.text = text;
             }
 
             if (DialogGroups[index].DialogImageSprite != null)
             {
-                DialogGroups[index].DialogImageSprite.sprite = null;
-                DialogGroups[index].DialogImageSprite.gameObject.SetActive(false);
+                if (image != null)
+                {
+                    DialogGroups[index].DialogImageSprite.sprite = Sprite.Create(image, new Rect(0f, 0f, image.width, image.height), new Vector2(0.5f, 0.5f));
+                    DialogGroups[index].DialogImageSprite.gameObject.SetActive(true);
+                }
+                else
+                {
+                    DialogGroups[index].DialogImageSprite.sprite = null;
+                    DialogGroups[index].DialogImageSprite.gameObject.SetActive(false);
+                }
 
             }
         }
@@ -851,14 +858,9 @@ public class UNarrativeViewer : Singleton<UNarrativeViewer>, IPointerDownHandler
     /// <param name="decisionDictionary">the dictonary containing the decision that represent each button</param>
     public void ShowDecisionButton(Dictionary<int, string> decisionDictionary)
     {
-        if (showDecisionDictionary.Count > 0)
-        {
-            showDecisionDictionary.Clear();
-        }
-
-        // The caller's dictionary is kept by reference, not copied. The Clear above empties the
-        // previous caller's dictionary if it is still shared.
-        showDecisionDictionary = decisionDictionary;
+        // The caller's dictionary is copied, not cleared or shared, so the caller's data and any
+        // running enumeration stay untouched.
+        showDecisionDictionary = decisionDictionary != null ? new Dictionary<int, string>(decisionDictionary) : null;
         StartCoroutine(ShowDecisionButtonsCoroutine());
     }
 

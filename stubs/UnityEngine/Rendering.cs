@@ -186,7 +186,13 @@ namespace UnityEngine
         public void Apply() { }
     }
 
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        // Cuts the rect out of the texture in Unity; here the sprite only holds its texture.
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+    }
 
     public class Font : Object { }
 
