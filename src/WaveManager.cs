@@ -137,6 +137,10 @@ public class WaveManager
     {
         for (int i = 0; i < enemies.Count; i++)
         {
+            if (enemies[i] == null)
+            {
+                continue;
+            }
             enemies[i].gameObject.SetActive(true);
             if (useReset)
             {
