@@ -51,7 +51,8 @@ public class FocusArrowUIElement : MonoBehaviour, IPointerDownHandler, IPointerU
 			if (GameManager.IsPaused) {
 				// While paused the deadline moves forward by the paused time, so pausing does not
 				// use up the window.
-				ArrowDisappearTime += Time.unscaledDeltaTime;
+				if (ArrowDisappearTime > 0f)
+					ArrowDisappearTime += Time.unscaledDeltaTime;
 			} else {
 				// The fade speeds up by 2.5% every frame.
 				FadeOutSpeed = FadeOutSpeed * 1.025f;
