@@ -63,6 +63,21 @@ public class InputAudioTests
         Assert.Equal(0f, scene.ShuyanAnimator.GetFloat("SpeedZ"));
     }
 
+    // Held past a tap's length the block button greets; letting go still ends the block its press
+    // began.
+    [Fact]
+    public void ReleasingAHeldBlockButtonEndsTheBlock()
+    {
+        using var game = new TestGame(boot: false);
+        PlayerPrefs.SetInt("TapInputEnabled", 0);
+        var scene = CombatScene.Load(game, 4f);
+        game.Host.Execute("press BlockButton");
+        game.Host.Execute("wait 0.3");   // past the 0.2 s hold
+        Assert.True(scene.ShuyanAnimator.GetBool("Block"));
+        game.Host.Execute("release BlockButton");
+        Assert.False(scene.ShuyanAnimator.GetBool("Block"));
+    }
+
     // Joystick on, stick locked in place and hidden: only the locked stick is there, shown while
     // pressed and faded back on release.
     [Fact]
@@ -83,14 +98,15 @@ public class InputAudioTests
         Assert.Equal(0.3f, stick.alpha);
     }
 
-    // Config.ini beside the data folder rebinds the magic key to E; a key that is no letter goes
-    // back to its default. The key then uses the focus bar as its button does.
+    // Config.ini beside the data folder rebinds the magic key to E (a key named twice, as a hand
+    // edit may leave it, takes its last line); a key that is no letter goes back to its default.
+    // The key then uses the focus bar as its button does.
     [Fact]
     public void TheKeysConfigFileNamesWorkTheFocusBar()
     {
         using var game = new TestGame(boot: false);
         string dataPath = Application.dataPath, config = Path.Combine(Application.persistentDataPath, "Config.ini");
-        File.WriteAllText(config, "ActivateMagic=e\nActivateMeter=5\n");
+        File.WriteAllText(config, "ActivateMagic=w\nActivateMagic=e\nActivateMeter=5\n");
         Application.dataPath = game.SaveFolder + "/Game_Data";
         int magic = 0;
         EventManager.EventListenerDelegate<MagicPressedEvent> onMagic = e => magic++;
