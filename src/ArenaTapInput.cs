@@ -100,7 +100,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	private void OnEnable()
 	{
 		// OnEnable can run before Start on first activation, when the controller is still unset.
-		if ((bool)shuyanCombatController)
+		if (shuyanCombatController)
 		{
 			shuyanCombatController.AimBlockAngle = 360;
 		}
@@ -109,7 +109,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	private void OnDisable()
 	{
-		if ((bool)shuyanCombatController)
+		if (shuyanCombatController)
 		{
 			shuyanCombatController.AimBlockAngle = originalBlockAngle;
 		}
@@ -142,7 +142,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 				return;
 			}
 			RaycastHit hitInfo = default(RaycastHit);
-			if ((bool)Camera.main && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(currentPointerPos.x, currentPointerPos.y, 0f)), out hitInfo, 1000f, floorLayer))
+			if (Camera.main && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(currentPointerPos.x, currentPointerPos.y, 0f)), out hitInfo, 1000f, floorLayer))
 			{
 				TapPoint = hitInfo.point;
 				TapPoint.y = 0f;
@@ -227,10 +227,10 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	private bool IsAttackable(GameObject Object)
 	{
-		if ((bool)Object)
+		if (Object)
 		{
 			Attackable component = Object.GetComponent<Attackable>();
-			if ((bool)component)
+			if (component)
 			{
 				return component.AllowShuyanAttack;
 			}
@@ -247,11 +247,11 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 			return;
 		}
 		// Enemies-layer hits are treated as attackable even if AllowShuyanAttack is false.
-		if ((bool)hitInfo.transform && (hitInfo.transform.gameObject.layer == EnemyLayer || IsAttackable(hitInfo.transform.gameObject)))
+		if (hitInfo.transform && (hitInfo.transform.gameObject.layer == EnemyLayer || IsAttackable(hitInfo.transform.gameObject)))
 		{
 			TappedOnAttackable(hitInfo.transform, hitInfo.point, eventDataPressPos);
 		}
-		else if ((bool)hitInfo.transform && hitInfo.transform.gameObject.layer == InteractablesLayer)
+		else if (hitInfo.transform && hitInfo.transform.gameObject.layer == InteractablesLayer)
 		{
 			TappedOnInteractable(hitInfo.transform, hitInfo.point, eventDataPressPos);
 		}
@@ -260,7 +260,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 			// A miss on enemies still snaps to an enemy near the tapped point before falling back
 			// to floor.
 			Transform transform = Singleton<ArenaInterfaceManager>.Instance.CheckEnemyNearTap(hitInfo.point);
-			if ((bool)transform)
+			if (transform)
 			{
 				TappedOnAttackable(transform, hitInfo.point, eventDataPressPos);
 			}
@@ -328,7 +328,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	{
 		Vector3 result = Vector3.zero;
 		RaycastHit hitInfo = default(RaycastHit);
-		if ((bool)Camera.main && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(eventDataPressPos.x, eventDataPressPos.y, 0f)), out hitInfo, 1000f, raycastLayerMask))
+		if (Camera.main && Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(eventDataPressPos.x, eventDataPressPos.y, 0f)), out hitInfo, 1000f, raycastLayerMask))
 		{
 			result = hitInfo.point;
 			result.y = 0f;
@@ -391,7 +391,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		}
 		// A release while ScreenTaped is still set means no heavy attack or swipe fired, so it is
 		// a light attack or interaction.
-		if (ScreenTaped && (bool)TargetObject)
+		if (ScreenTaped && TargetObject)
 		{
 			if (TargetObject is Attackable)
 			{

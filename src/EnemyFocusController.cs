@@ -300,11 +300,11 @@ public class EnemyFocusController : MonoBehaviour
 	{
 		EnemyAnimator.SetBool(FocusAttackId, false);
 		BlockNextAttack = false;
-		if ((bool)Enemy)
+		if (Enemy)
 		{
 			Enemy.ShowTelegraph(false, false);
 		}
-		if ((bool)Singleton<FocusModeManager>.Instance.GetUIDeffensiveMove())
+		if (Singleton<FocusModeManager>.Instance.GetUIDeffensiveMove())
 		{
 			Singleton<FocusModeManager>.Instance.ResetUIMove();
 		}
@@ -331,7 +331,7 @@ public class EnemyFocusController : MonoBehaviour
 	public bool TakeHit(FocusAttackMove HitAttack)
 	{
 		bool result = false;
-		if ((bool)HitAttack && !Enemy.isDead() && !Singleton<GameManager>.Instance.Shuyan.isDead() && !CastingSpell && !Singleton<GameManager>.Instance.Shuyan.FocusController.InSequence && !Singleton<GameManager>.Instance.Shuyan.FocusController.isBlocking())
+		if (HitAttack && !Enemy.isDead() && !Singleton<GameManager>.Instance.Shuyan.isDead() && !CastingSpell && !Singleton<GameManager>.Instance.Shuyan.FocusController.InSequence && !Singleton<GameManager>.Instance.Shuyan.FocusController.isBlocking())
 		{
 			// The last two hit heights are kept here so that FocusBlock can guess the block height
 			// when a block is not accurate.
@@ -398,11 +398,11 @@ public class EnemyFocusController : MonoBehaviour
 		float num = HitAttack.Damage;
 		// ComboNo 5 is the last hit of a combo and gets the scene's combo multiplier. An
 		// always-hitting soft move with ComboNo 0 gets the greet multiplier instead.
-		if (HitAttack.ComboNo == 5 && (bool)Singleton<ShuyanSceneManager>.Instance)
+		if (HitAttack.ComboNo == 5 && Singleton<ShuyanSceneManager>.Instance)
 		{
 			num *= Singleton<ShuyanSceneManager>.Instance.GetLastComboDamageMultiplier();
 		}
-		if (HitAttack.ComboNo == 0 && HitAttack.HitEffectType == BaseAttackMove.HitEffectTypes.SoftEffect && HitAttack.HitsAlways && (bool)Singleton<ShuyanSceneManager>.Instance)
+		if (HitAttack.ComboNo == 0 && HitAttack.HitEffectType == BaseAttackMove.HitEffectTypes.SoftEffect && HitAttack.HitsAlways && Singleton<ShuyanSceneManager>.Instance)
 		{
 			num *= Singleton<ShuyanSceneManager>.Instance.GetGreetDamageMultiplier();
 		}
@@ -468,7 +468,7 @@ public class EnemyFocusController : MonoBehaviour
 				StartDeathAnimation(HitAttack, 0);
 				break;
 			case FocusAttackMove.FinisherTypes.HHLLH:
-				if ((bool)Singleton<CameraControlManager>.Instance)
+				if (Singleton<CameraControlManager>.Instance)
 				{
 					Singleton<CameraControlManager>.Instance.StartHardComboFinisher(7);
 				}
@@ -480,7 +480,7 @@ public class EnemyFocusController : MonoBehaviour
 				AudioManager.PlaySfx(SfxType.DeathBlow);
 				break;
 			case FocusAttackMove.FinisherTypes.LLHHH:
-				if ((bool)Singleton<CameraControlManager>.Instance)
+				if (Singleton<CameraControlManager>.Instance)
 				{
 					Singleton<CameraControlManager>.Instance.StartHardComboFinisher(9);
 				}
@@ -528,7 +528,7 @@ public class EnemyFocusController : MonoBehaviour
 			{
 				EnemyAnimator.SetInteger(DeathNoId, DeathNo);
 			}
-			else if ((bool)HitAttack && BaseAttackMove.isHighAttack(HitAttack))
+			else if (HitAttack && BaseAttackMove.isHighAttack(HitAttack))
 			{
 				EnemyAnimator.SetInteger(DeathNoId, UnityEngine.Random.Range(3, 5));
 			}
@@ -659,7 +659,7 @@ public class EnemyFocusController : MonoBehaviour
 	public void FocusAttackWarmed()
 	{
 		ResetAnimationSpeed();
-		if ((bool)CurrentAttack && (bool)Singleton<GameManager>.Instance.Shuyan.FocusController)
+		if (CurrentAttack && Singleton<GameManager>.Instance.Shuyan.FocusController)
 		{
 			startedAttackEvent.FocusAttack = (FocusAttackTypes)EnemyAnimator.GetInteger(FocusAttackNoId);
 			Events.EventManager.Instance.SendEvent(startedAttackEvent);
@@ -731,7 +731,7 @@ public class EnemyFocusController : MonoBehaviour
 		{
 			StartAttackCooldown(0.15f);
 			// Spell and cue numbers deal no hit, but they still move the pattern forward.
-			if ((bool)CurrentAttack && (bool)Enemy.AttackTarget && Singleton<GameManager>.Instance.Shuyan.FocusController.TakeHit(CurrentAttack) && CurrentAttack.SlowTimeMode == FocusAttackMove.SlowTimeModeTypes.AttackHit)
+			if (CurrentAttack && Enemy.AttackTarget && Singleton<GameManager>.Instance.Shuyan.FocusController.TakeHit(CurrentAttack) && CurrentAttack.SlowTimeMode == FocusAttackMove.SlowTimeModeTypes.AttackHit)
 			{
 				Singleton<TimeManager>.Instance.SlowTime(CurrentAttack.TimeScaleValue, CurrentAttack.SlowTimeDuration);
 			}
@@ -746,7 +746,7 @@ public class EnemyFocusController : MonoBehaviour
 		{
 			focusAttackMove = (FocusAttackMove)Obj;
 		}
-		if ((bool)focusAttackMove)
+		if (focusAttackMove)
 		{
 			StartAttackCooldown(0.15f);
 			Singleton<GameManager>.Instance.Shuyan.FocusController.TakeHit(focusAttackMove);
@@ -824,7 +824,7 @@ public class EnemyFocusController : MonoBehaviour
 			{
 				FasterCounter = true;
 				FocusAttackMove currentAttack = Singleton<GameManager>.Instance.Shuyan.FocusController.CurrentAttack;
-				if ((bool)currentAttack)
+				if (currentAttack)
 				{
 					num = ((!BaseAttackMove.isHighAttack(currentAttack)) ? 2 : 1);
 				}
@@ -862,7 +862,7 @@ public class EnemyFocusController : MonoBehaviour
 		}
 		if (!isAttacking())
 		{
-			if ((bool)Singleton<CameraControlManager>.Instance)
+			if (Singleton<CameraControlManager>.Instance)
 			{
 				Singleton<CameraControlManager>.Instance.DisableMidFightFocusCamera();
 			}

@@ -124,7 +124,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		// The explicit bool cast uses Unity's object check, which is also false for a camera that
 		// has been destroyed but whose reference is still held.
-		if((bool)Singleton<GameManager>.Instance.gameCamera)
+		if(Singleton<GameManager>.Instance.gameCamera)
 		{
 			// The duration is fixed at 0.4 seconds; callers control only the intensity.
 			Singleton<GameManager>.Instance.gameCamera.CameraShake.Shake(intensity, .4f);
@@ -133,7 +133,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void TransitionCameraZoom(bool Enable)
 	{
-		if((bool)Singleton<GameManager>.Instance.gameCamera)
+		if(Singleton<GameManager>.Instance.gameCamera)
 		{
 			Singleton<GameManager>.Instance.gameCamera.ResourceTransitionCamera(Enable);
 		}
@@ -141,7 +141,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowSwipeTrail(bool Active)
 	{
-		if((bool)Singleton<GameManager>.Instance.gameCamera)
+		if(Singleton<GameManager>.Instance.gameCamera)
 		{
 			Singleton<GameManager>.Instance.gameCamera.ShowSwipeTrail(Active);
 		}
@@ -149,7 +149,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 			
 	public void ScreenTakeDamageFlash()
 	{
-		if((bool)ScreenFlashObj)
+		if(ScreenFlashObj)
 		{
 			ScreenFlashObj.ShowFlash(ScreenFlash.FlashIntensity.HeavyFlash);
 		}
@@ -161,7 +161,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 		// ground surface and flicker against it.
 		Position.y += 0.02f;
 		
-		if((bool)TappedOnGround)
+		if(TappedOnGround)
 		{
 			GameObject obj = Instantiate(TappedOnGround, Position, Quaternion.identity) as GameObject;
 		}
@@ -169,7 +169,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowSimpleFallDust(Vector3 Position)
 	{
-		if((bool)SimpleFallDust)
+		if(SimpleFallDust)
 		{
 			// The 90 degree X rotation lays the effect flat on the ground whatever its prefab
 			// rotation is.
@@ -179,7 +179,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowLightHitImpact(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)LightHitImpact)
+		if(LightHitImpact)
 		{
 			GameObject obj = Instantiate(LightHitImpact, Position, Rotation) as GameObject;
 		}
@@ -187,7 +187,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowHeavyHitImpact(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)HeavyHitImpact)
+		if(HeavyHitImpact)
 		{
 			GameObject obj = Instantiate(HeavyHitImpact, Position, Rotation) as GameObject;
 		}
@@ -195,7 +195,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowSoftHitImpact(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)SoftHitImpact)
+		if(SoftHitImpact)
 		{
 			GameObject obj = Instantiate(SoftHitImpact, Position, Rotation) as GameObject;
 		}
@@ -203,7 +203,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowAttackMissedEffect(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)AttackMissed)
+		if(AttackMissed)
 		{
 			GameObject obj = Instantiate(AttackMissed, Position, Rotation) as GameObject;
 		}
@@ -211,7 +211,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowBlockImpact(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)Block)
+		if(Block)
 		{
 			GameObject obj = Instantiate(Block, Position, Rotation) as GameObject;
 		}
@@ -219,7 +219,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowPerfectBlockImpact(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)PerfectBlock)
+		if(PerfectBlock)
 		{
 			GameObject obj = Instantiate(PerfectBlock, Position, Rotation) as GameObject;
 		}
@@ -227,7 +227,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowPerfectDefenseImpact(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)PerfectDefense)
+		if(PerfectDefense)
 		{
 			GameObject obj = Instantiate(PerfectDefense, Position, Rotation) as GameObject;
 		}
@@ -242,7 +242,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)EnemyAttackTrail)
+		if(EnemyAttackTrail)
 		{
 			obj = Instantiate(EnemyAttackTrail, Position, Rotation) as GameObject;
 		}
@@ -254,7 +254,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)SwipeTrail)
+		if(SwipeTrail)
 		{
 			// Spawned at the prefab's own position and rotation; the caller is expected to place
 			// it.
@@ -268,7 +268,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)EnemyArenaLightAttackIndicator)
+		if(EnemyArenaLightAttackIndicator)
 		{
 			obj = Instantiate(EnemyArenaLightAttackIndicator, Position, Rotation) as GameObject;
 		}
@@ -280,7 +280,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)EnemyArenaHeavyAttackIndicator)
+		if(EnemyArenaHeavyAttackIndicator)
 		{
 			obj = Instantiate(EnemyArenaHeavyAttackIndicator, Position, Rotation) as GameObject;
 		}
@@ -292,7 +292,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)EnemyFocusLightAttackIndicator)
+		if(EnemyFocusLightAttackIndicator)
 		{
 			obj = Instantiate(EnemyFocusLightAttackIndicator, Position, Rotation) as GameObject;
 		}
@@ -304,7 +304,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)EnemyFocusHeavyAttackIndicator)
+		if(EnemyFocusHeavyAttackIndicator)
 		{
 			obj = Instantiate(EnemyFocusHeavyAttackIndicator, Position, Rotation) as GameObject;
 		}
@@ -316,7 +316,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)ShuyanHardTrail)
+		if(ShuyanHardTrail)
 		{
 			obj = Instantiate(ShuyanHardTrail, Position, Rotation) as GameObject;
 		}
@@ -328,7 +328,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)ShuyanSoftTrail)
+		if(ShuyanSoftTrail)
 		{
 			obj = Instantiate(ShuyanSoftTrail, Position, Rotation) as GameObject;
 		}
@@ -340,7 +340,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)ShuyanRollDust)
+		if(ShuyanRollDust)
 		{
 			// Uses the prefab's own rotation instead of taking one from the caller, so the dust
 			// keeps the orientation authored in the prefab.
@@ -354,7 +354,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)ShuyanRunDust)
+		if(ShuyanRunDust)
 		{
 			obj = Instantiate(ShuyanRunDust, Position, ShuyanRunDust.transform.rotation) as GameObject;
 		}
@@ -366,7 +366,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)BottomIndicator)
+		if(BottomIndicator)
 		{
 			obj = Instantiate(BottomIndicator, Position, BottomIndicator.transform.rotation) as GameObject;
 		}
@@ -376,7 +376,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowComboHit(int ComboCount)
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowHitCombo(ComboCount);
 		}
@@ -384,7 +384,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowGreetSuccess()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowGreetSuccess();
 		}
@@ -392,7 +392,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowGreetEarly()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowGreetEarly();
 		}
@@ -400,7 +400,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowPerfectBlock()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowPerfectBlock();
 		}
@@ -408,7 +408,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowKiStun()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowKiStun();
 		}
@@ -416,7 +416,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowBullrush()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowBullrush();
 		}
@@ -424,7 +424,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowPerfectDefense()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowPerfectDefense();
 		}
@@ -432,7 +432,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowPerfectGreet()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowPerfectGreet();
 		}
@@ -440,7 +440,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowPerfectGreetCounter()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowPerfectGreetCounter();
 		}
@@ -448,7 +448,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowInputTutorialUI(bool IsBlock, bool IsHigh, string TutorialText)
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.ShowInputTutorialUI(IsBlock, IsHigh, TutorialText);
 		}
@@ -456,7 +456,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void HideInputTutorialUI()
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.HideInputTutorialUI();
 		}
@@ -464,7 +464,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowFocusTapResponse(bool High)
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.ShowFocusTapResponse(High);
 		}
@@ -472,7 +472,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowFocusBlockResponse()
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.ShowFocusBlockResponse();
 		}
@@ -480,7 +480,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void HideFocusBlockResponse()
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.HideFocusBlockResponse();
 		}
@@ -488,7 +488,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowComboUI(FocusAttackMove CurrentAttack)
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.ShowComboUI(CurrentAttack);
 		}
@@ -496,7 +496,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowComboName(string ComboName)
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowComboName(ComboName);
 		}
@@ -504,7 +504,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowBlockBroken()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowBlockBroken();
 		}
@@ -518,7 +518,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		string TechName = GetTechniqueName(TechNo);
 		
-		if(!string.IsNullOrEmpty(TechName) && (bool)HudControllerScript)
+		if(!string.IsNullOrEmpty(TechName) && HudControllerScript)
 		{
 			HudControllerScript.ShowTechniqueName(TechName);
 		}
@@ -558,7 +558,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 		}
 		
 		//Fetch the name from the localization dictionary if one exists
-		if(!string.IsNullOrEmpty(id) && (bool)LocalizationManager.Instance)
+		if(!string.IsNullOrEmpty(id) && LocalizationManager.Instance)
 		{
 			string localizedName = LocalizationManager.Instance.GetValue(id);
 			
@@ -573,7 +573,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowCrackGround(Vector3 Position, Quaternion Rotation)
 	{
-		if((bool)CrackGround)
+		if(CrackGround)
 		{
 			GameObject obj = Instantiate(CrackGround, Position, Rotation) as GameObject;
 		}
@@ -583,7 +583,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)ChargeSonic)
+		if(ChargeSonic)
 		{
 			obj = Instantiate(ChargeSonic, Position, Rotation) as GameObject;
 		}
@@ -595,7 +595,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)ChargeTail)
+		if(ChargeTail)
 		{
 			obj = Instantiate(ChargeTail, Position, Rotation) as GameObject;
 		}
@@ -607,7 +607,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)PoisonedIndicator)
+		if(PoisonedIndicator)
 		{
 			obj = Instantiate(PoisonedIndicator, Position, PoisonedIndicator.transform.rotation) as GameObject;
 		}
@@ -628,7 +628,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowGanbataarHealingEffect(Vector3 Position)
 	{
-		if((bool)GanbataarHealingActivate)
+		if(GanbataarHealingActivate)
 		{
 			//Clone the pos and TWEAK it's Y height to match the height of the effect prefab.
 			Vector3 TempPosition = Position;
@@ -649,7 +649,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{	
 		GameObject obj = null;
 		
-		if((bool)InnerHealingLoop)
+		if(InnerHealingLoop)
 		{
 			obj = Instantiate(InnerHealingLoop, Position, InnerHealingLoop.transform.rotation) as GameObject;
 		}
@@ -659,7 +659,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	void ShowInnerHealingActivate(Vector3 Position)
 	{
-		if((bool)InnerHealingActivate)
+		if(InnerHealingActivate)
 		{
 			//Clone the pos and TWEAK it's Y height to match the height of the effect prefab.
 			Vector3 TempPosition = Position;
@@ -673,7 +673,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)SpiritShieldLoop)
+		if(SpiritShieldLoop)
 		{
 			obj = Instantiate(SpiritShieldLoop, Position, SpiritShieldLoop.transform.rotation) as GameObject;
 		}
@@ -683,7 +683,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	void ShowSpiritShieldActivate(Vector3 Position)
 	{	
-		if((bool)SpiritShieldActivate)
+		if(SpiritShieldActivate)
 		{
 			//Clone the pos and TWEAK it's Y height to match the height of the effect prefab.
 			Vector3 TempPosition = Position;
@@ -697,7 +697,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)KiFistLoop)
+		if(KiFistLoop)
 		{
 			obj = Instantiate(KiFistLoop, Position, KiFistLoop.transform.rotation) as GameObject;
 		}
@@ -707,7 +707,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	void ShowKiFistActivate(Vector3 Position)
 	{	
-		if((bool)KiFistActivate)
+		if(KiFistActivate)
 		{
 			//Clone the pos and TWEAK it's Y height to match the height of the effect prefab.
 			Vector3 TempPosition = Position;
@@ -723,7 +723,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
     	GameObject obj = null;
 		
-		if((bool)FocusLoop)
+		if(FocusLoop)
 		{
 			obj = Instantiate(FocusLoop, Position, FocusLoop.transform.rotation) as GameObject;
 		}
@@ -733,7 +733,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	void ShowFocusActivate(Vector3 Position)
 	{	
-		if((bool)FocusActivate)
+		if(FocusActivate)
 		{
 			//Clone the pos and TWEAK it's Y height to match the height of the effect prefab.
 			Vector3 TempPosition = Position;
@@ -747,7 +747,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	{
 		GameObject obj = null;
 		
-		if((bool)FrenzyLoop)
+		if(FrenzyLoop)
 		{
 			obj = Instantiate(FrenzyLoop, Position, FrenzyLoop.transform.rotation) as GameObject;
 		}
@@ -757,7 +757,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	void ShowFrenzyActivate(Vector3 Position)
 	{	
-		if((bool)FrenzyActivate)
+		if(FrenzyActivate)
 		{
 			//Clone the pos and TWEAK it's Y height to match the height of the effect prefab.
 			Vector3 TempPosition = Position;
@@ -776,7 +776,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	/// </summary>
 	public GameObject ShowShuyanSpecialPower(Shuyan.ShuyanSpecialPowers ShuyanPower)
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.ShowShuyanPower(ShuyanPower);
 		}
@@ -839,7 +839,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void UpdateShuyanSpecialPowerTimer(float FillAmount)
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.UpdateShuyanPowerTimer(FillAmount);
 		}
@@ -847,7 +847,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void HideShuyanSpecialPower()
 	{
-		if((bool)HudControllerScript)
+		if(HudControllerScript)
 		{
 			HudControllerScript.HideShuyanPower();
 		}
@@ -855,7 +855,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowEnemySpecialPower(EnemyBase.EnemySpecialPowers EnemyPower)
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.ShowEnemyPower(EnemyPower);
 		}
@@ -863,7 +863,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void UpdateEnemySpecialPowerTimer(float FillAmount)
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.UpdateEnemyPowerTimer(FillAmount);
 		}
@@ -871,7 +871,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void HideEnemySpecialPower()
 	{
-		if((bool)FocusHudControllerScript)
+		if(FocusHudControllerScript)
 		{
 			FocusHudControllerScript.HideEnemyPower();
 		}
@@ -889,7 +889,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowTeleportOutEffect(Vector3 Position)
 	{
-		if((bool)EnemyTeleportOut)
+		if(EnemyTeleportOut)
 		{
 			GameObject obj = Instantiate(EnemyTeleportOut, Position, EnemyTeleportOut.transform.rotation) as GameObject;
 		}
@@ -897,7 +897,7 @@ public class FeedbackManager : Singleton<FeedbackManager>
 	
 	public void ShowTeleportInEffect(Vector3 Position)
 	{
-		if((bool)EnemyTeleportIn)
+		if(EnemyTeleportIn)
 		{
 			GameObject obj = Instantiate(EnemyTeleportIn, Position, EnemyTeleportIn.transform.rotation) as GameObject;
 		}

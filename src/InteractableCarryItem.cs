@@ -36,7 +36,7 @@ public class InteractableCarryItem : Interactable
 		bool flag = false;
 		if (ActionType == ActionTypes.DropOff)
 		{
-			if ((bool)Inventory)
+			if (Inventory)
 			{
 				if (DropObject != null && DropPositions != null && DropPositions.Length > 0)
 				{
@@ -69,7 +69,7 @@ public class InteractableCarryItem : Interactable
 						}
 					}
 				}
-				if ((bool)SoundClip && Inventory.CurrentItemCount > 0)
+				if (SoundClip && Inventory.CurrentItemCount > 0)
 				{
 					Singleton<AudioManager>.Instance.PlaySfx(SoundClip, 1f);
 				}
@@ -83,10 +83,10 @@ public class InteractableCarryItem : Interactable
 			{
 				return;
 			}
-			if ((bool)Inventory)
+			if (Inventory)
 			{
 				Inventory.PickUpItems(PickUpCount, ItemType);
-				if ((bool)SoundClip && Inventory.CurrentItemCount > 0)
+				if (SoundClip && Inventory.CurrentItemCount > 0)
 				{
 					Singleton<AudioManager>.Instance.PlaySfx(SoundClip, 1f);
 				}

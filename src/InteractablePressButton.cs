@@ -16,7 +16,7 @@ public class InteractablePressButton : Interactable
 	{
 		// ButtonCollider must be assigned; disabling it makes the switch single use.
 		ButtonCollider.enabled = false;
-		if ((bool)ButtonAnimator)
+		if (ButtonAnimator)
 		{
 			ButtonAnimator.SetBool(ActiveId, true);
 		}
@@ -32,7 +32,7 @@ public class InteractablePressButton : Interactable
 	/// </summary>
 	public void ButtonPressedAnimationEvent()
 	{
-		if ((bool)TargetAnimator)
+		if (TargetAnimator)
 		{
 			TargetAnimator.SetBool(ActiveId, !TargetAnimator.GetBool(ActiveId));
 		}
