@@ -335,15 +335,15 @@ public class EnemyFocusController : MonoBehaviour
 		{
 			// The last two hit heights are kept here so that FocusBlock can guess the block height
 			// when a block is not accurate.
-			bool num = BaseAttackMove.isHighAttack(HitAttack);
+			bool bIsHighAttack = BaseAttackMove.isHighAttack(HitAttack);
 			PreviousTargetAttackisHigh = LastTargetAttackisHigh;
-			LastTargetAttackisHigh = num;
+			LastTargetAttackisHigh = bIsHighAttack;
 			if (HitAttack.HitsAlways)
 			{
 				TakeDamage(HitAttack);
 				result = true;
 			}
-			else if ((isHighBlocking() && num) || (isLowBlocking() && !num))
+			else if ((isHighBlocking() && bIsHighAttack) || (isLowBlocking() && !bIsHighAttack))
 			{
 				AudioManager.PlaySfx(SfxType.Block);
 				EnemyAnimator.SetTrigger(BlockSuccessId);
@@ -395,26 +395,26 @@ public class EnemyFocusController : MonoBehaviour
 		{
 			return;
 		}
-		float num = HitAttack.Damage;
+		float damage = HitAttack.Damage;
 		// ComboNo 5 is the last hit of a combo and gets the scene's combo multiplier. An
 		// always-hitting soft move with ComboNo 0 gets the greet multiplier instead.
 		if (HitAttack.ComboNo == 5 && Singleton<ShuyanSceneManager>.Instance)
 		{
-			num *= Singleton<ShuyanSceneManager>.Instance.GetLastComboDamageMultiplier();
+			damage *= Singleton<ShuyanSceneManager>.Instance.GetLastComboDamageMultiplier();
 		}
 		if (HitAttack.ComboNo == 0 && HitAttack.HitEffectType == BaseAttackMove.HitEffectTypes.SoftEffect && HitAttack.HitsAlways && Singleton<ShuyanSceneManager>.Instance)
 		{
-			num *= Singleton<ShuyanSceneManager>.Instance.GetGreetDamageMultiplier();
+			damage *= Singleton<ShuyanSceneManager>.Instance.GetGreetDamageMultiplier();
 		}
 		Enemy.PlayAttackHitSound(HitAttack);
-		bool flag = false;
+		bool finisherPlayed = false;
 		// A finisher animation replaces the normal hit reaction. When no finisher plays, the hit
 		// reaction, pain sound, slowdown and camera shake are used.
 		if (IsFatalDamage(HitAttack) || isDead())
 		{
-			flag = CheckFinisher(HitAttack);
+			finisherPlayed = CheckFinisher(HitAttack);
 		}
-		if (!flag)
+		if (!finisherPlayed)
 		{
 			StartTakeHitAnimation(HitAttack);
 			Enemy.PlayPainSound((int)HitAttack.HitEffectType);
@@ -434,7 +434,7 @@ public class EnemyFocusController : MonoBehaviour
 		Quaternion rotation = Singleton<GameManager>.Instance.Shuyan.FocusController.transform.rotation;
 		Quaternion impactDirection = Quaternion.Euler(HitAttack.HitImpactXAngle + rotation.eulerAngles.x, rotation.eulerAngles.y, 0f);
 		Enemy.ShowTakeHitParticle(HitAttack, impactDirection);
-		TakeDamage(num, HitAttack.TrailEffectType);
+		TakeDamage(damage, HitAttack.TrailEffectType);
 	}
 
 	private void TakeDamage(float Damage, BaseAttackMove.TrailEffectTypes AttackType)
@@ -712,8 +712,8 @@ public class EnemyFocusController : MonoBehaviour
 			// The effective speed is the enemy multiplier times the move speed times the pattern
 			// speed. For example, 1.2 × 1.5 × 1 gives 1.8, which Update resets once the duration
 			// runs out.
-			float num = Enemy.FocusAttackSpeedMultiplier * CurrentAttack.AnimationSpeed * CurrentAttackAnimationSpeed;
-			EnemyAnimator.SetFloat(AnimationSpeedId, num);
+			float animationSpeed = Enemy.FocusAttackSpeedMultiplier * CurrentAttack.AnimationSpeed * CurrentAttackAnimationSpeed;
+			EnemyAnimator.SetFloat(AnimationSpeedId, animationSpeed);
 			AnimationSpeedModifyEndTime = Time.timeSinceLevelLoad + AttackMove.AnimationSpeedDuration;
 		}
 	}
@@ -791,23 +791,23 @@ public class EnemyFocusController : MonoBehaviour
 			{
 				CurrentAttackAnimationSpeed = 1f;
 			}
-			int num = (int)focusAttackPatternElement.AttakType;
+			int attackNumber = (int)focusAttackPatternElement.AttakType;
 			// Attack type 0 picks a random attack number from 1 to 28, since the int upper bound
 			// is excluded.
-			if (num == 0)
+			if (attackNumber == 0)
 			{
-				num = UnityEngine.Random.Range(1, 29);
+				attackNumber = UnityEngine.Random.Range(1, 29);
 			}
-			FocusUIElementMove uIElement = focusAttackPatternElement.UIElement;
-			if (uIElement != null)
+			FocusUIElementMove uiElement = focusAttackPatternElement.UIElement;
+			if (uiElement != null)
 			{
-				Singleton<FocusModeManager>.Instance.RegisterUIDeffensiveMove(uIElement);
+				Singleton<FocusModeManager>.Instance.RegisterUIDeffensiveMove(uiElement);
 			}
 			else
 			{
 				Singleton<FocusModeManager>.Instance.CheckTriggerMidfightArrow();
 			}
-			EnemyAnimator.SetInteger(FocusAttackNoId, num);
+			EnemyAnimator.SetInteger(FocusAttackNoId, attackNumber);
 		}
 	}
 
@@ -819,29 +819,29 @@ public class EnemyFocusController : MonoBehaviour
 			// Block position 1 is high and 2 is low. An accurate block matches the player's
 			// current attack. Otherwise, two hits at the same height in a row pick that height,
 			// and a mixed pair picks a random one.
-			int num = 1;
+			int blockPosition = 1;
 			if (Accurate)
 			{
 				FasterCounter = true;
 				FocusAttackMove currentAttack = Singleton<GameManager>.Instance.Shuyan.FocusController.CurrentAttack;
 				if (currentAttack)
 				{
-					num = ((!BaseAttackMove.isHighAttack(currentAttack)) ? 2 : 1);
+					blockPosition = ((!BaseAttackMove.isHighAttack(currentAttack)) ? 2 : 1);
 				}
 			}
 			else if (PreviousTargetAttackisHigh && LastTargetAttackisHigh)
 			{
-				num = 1;
+				blockPosition = 1;
 			}
 			else if (!PreviousTargetAttackisHigh && !LastTargetAttackisHigh)
 			{
-				num = 2;
+				blockPosition = 2;
 			}
 			else
 			{
-				num = UnityEngine.Random.Range(1, 3);
+				blockPosition = UnityEngine.Random.Range(1, 3);
 			}
-			EnemyAnimator.SetInteger(FocusBlockPositionId, num);
+			EnemyAnimator.SetInteger(FocusBlockPositionId, blockPosition);
 			EnemyAnimator.SetTrigger(BlockTriggerId);
 			EnemyAnimator.SetBool(BlockId, true);
 			BlockEndTime = Time.timeSinceLevelLoad + Duration;
