@@ -193,19 +193,19 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	private float GetLookingAngle(Vector3 lookPoint)
 	{
-		Vector3 vector = lookPoint - shuyanTransform.position;
+		Vector3 direction = lookPoint - shuyanTransform.position;
 		// Angle is measured clockwise from world +Z: a point straight ahead on +Z gives 90 - 90 =
 		// 0, one on +X gives 90.
-		float num = Mathf.Atan2(vector.z, vector.x) * 57.29578f;
-		return (0f - num) + 90f;
+		float angle = Mathf.Atan2(direction.z, direction.x) * Mathf.Rad2Deg;
+		return (0f - angle) + 90f;
 	}
 
 	private float GetGreetAngle(Vector2 FirstPosition, Vector2 TargetPosition)
 	{
-		Vector2 vector = TargetPosition - FirstPosition;
+		Vector2 direction = TargetPosition - FirstPosition;
 		// Same convention in screen space: an upward swipe gives 0, a rightward swipe gives 90.
-		float num = Mathf.Atan2(vector.y, vector.x) * 57.29578f;
-		return (0f - num) + 90f;
+		float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+		return (0f - angle) + 90f;
 	}
 
 	private void SuccessfulDoubleTap(Vector3 lookPoint)
@@ -229,10 +229,10 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	{
 		if (Object)
 		{
-			Attackable component = Object.GetComponent<Attackable>();
-			if (component)
+			Attackable attackable = Object.GetComponent<Attackable>();
+			if (attackable)
 			{
-				return component.AllowShuyanAttack;
+				return attackable.AllowShuyanAttack;
 			}
 		}
 		return false;
@@ -273,29 +273,29 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	private void TappedOnAttackable(Transform TappedObject, Vector3 TapPosition, Vector2 eventDataPressPos)
 	{
-		bool flag = false;
+		bool isDoubleTap = false;
 		if (doubleTapTimer > 0f)
 		{
-			flag = IsDoubleTap(eventDataPressPos);
+			isDoubleTap = IsDoubleTap(eventDataPressPos);
 		}
 		doubleTapTimer = Time.timeSinceLevelLoad;
 		TargetObject = TappedObject.GetComponent<Attackable>();
 		// TapPoint still holds the previous tap here, so the distance is from the player to the
 		// last tap.
-		float num = Vector3.Distance(shuyanTransform.position, TapPoint);
-		if (flag && num > 2.5f)
+		float tapDistance = Vector3.Distance(shuyanTransform.position, TapPoint);
+		if (isDoubleTap && tapDistance > 2.5f)
 		{
 			SuccessfulDoubleTap(TapPoint);
 		}
 		else if (TargetObject is EnemyCombatController)
 		{
 			EnemyCombatController enemyCombatController = (EnemyCombatController)TargetObject;
-			float num2 = Vector3.Distance(shuyanTransform.position, enemyCombatController.transform.position);
-			if (enemyCombatController.isKnockedDown() || enemyCombatController.isDead() || num2 > maxEnemyAttackDistance)
+			float enemyDistance = Vector3.Distance(shuyanTransform.position, enemyCombatController.transform.position);
+			if (enemyCombatController.isKnockedDown() || enemyCombatController.isDead() || enemyDistance > maxEnemyAttackDistance)
 			{
 				// Resetting the timer to 0 keeps the next tap from pairing with this one as a
 				// double tap.
-				if ((flag && num < 2.5f) || num2 > maxEnemyAttackDistance)
+				if ((isDoubleTap && tapDistance < 2.5f) || enemyDistance > maxEnemyAttackDistance)
 				{
 					doubleTapTimer = 0f;
 				}
@@ -341,13 +341,13 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		tappedOnEnemy = false;
 		TapPoint = TapPosition;
 		TapPoint.y = 0f;
-		bool flag = false;
+		bool isDoubleTap = false;
 		if (doubleTapTimer > 0f)
 		{
-			flag = IsDoubleTap(eventDataPressPos);
+			isDoubleTap = IsDoubleTap(eventDataPressPos);
 		}
 		doubleTapTimer = Time.timeSinceLevelLoad;
-		if (flag)
+		if (isDoubleTap)
 		{
 			SuccessfulDoubleTap(TapPoint);
 		}

@@ -82,11 +82,11 @@ public class FocusInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 
 	private float SwipeAngle()
 	{
-		Vector2 vector = CurrentPosition - PressPosition;
-		float num = Mathf.Atan2(vector.y, vector.x) * 57.29578f;
+		Vector2 swipe = CurrentPosition - PressPosition;
+		float angle = Mathf.Atan2(swipe.y, swipe.x) * Mathf.Rad2Deg;
 		// Adding 180 maps Atan2's -180..180 to 0..360, with a leftward swipe at 0 and rightward at
 		// 180.
-		return num + 180f;
+		return angle + 180f;
 	}
 
 	private bool IsTapHigh()
