@@ -33,7 +33,7 @@ public class InteractableCarryItem : Interactable
 			// The delay lets the rest of Interact and its effects run before the object goes.
 			Object.Destroy(base.gameObject, 0.25f);
 		}
-		bool flag = false;
+		bool dropOffSent = false;
 		if (ActionType == ActionTypes.DropOff)
 		{
 			if (Inventory)
@@ -50,17 +50,17 @@ public class InteractableCarryItem : Interactable
 						}
 						if (DropPositions[DropPositionIndex] != null)
 						{
-							if (!flag)
+							if (!dropOffSent)
 							{
 								Events.EventManager.Instance.SendEvent(new Events.InteractableTriggeredEvent
 								{
 									InteractableType = ActionTypes.DropOff,
 									InteractableNumber = TriggerNumber
 								});
-								flag = true;
+								dropOffSent = true;
 							}
-							GameObject gameObject = Object.Instantiate(DropObject, DropPositions[DropPositionIndex].transform.position, DropPositions[DropPositionIndex].transform.rotation);
-							gameObject.transform.parent = base.transform;
+							GameObject droppedObject = Object.Instantiate(DropObject, DropPositions[DropPositionIndex].transform.position, DropPositions[DropPositionIndex].transform.rotation);
+							droppedObject.transform.parent = base.transform;
 							DropPositionIndex++;
 						}
 						else
