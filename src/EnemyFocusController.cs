@@ -663,11 +663,11 @@ public class EnemyFocusController : MonoBehaviour
 		{
 			startedAttackEvent.FocusAttack = (FocusAttackTypes)EnemyAnimator.GetInteger(FocusAttackNoId);
 			Events.EventManager.Instance.SendEvent(startedAttackEvent);
-			FocusUIElementMove uIDeffensiveMove = Singleton<FocusModeManager>.Instance.GetUIDeffensiveMove();
+			FocusUIElementMove defensiveMove = Singleton<FocusModeManager>.Instance.GetUIDeffensiveMove();
 			// The slowdown and speed-up at the end of the wind-up only apply when no defensive UI
 			// move is pending, or once the offensive UI move has succeeded. Otherwise the tap
 			// circle or swipe arrow is shown instead.
-			if (uIDeffensiveMove == null || Singleton<GameManager>.Instance.Shuyan.FocusController.UIElementOffensiveSuccessed)
+			if (defensiveMove == null || Singleton<GameManager>.Instance.Shuyan.FocusController.UIElementOffensiveSuccessed)
 			{
 				if (CurrentAttack.SlowTimeMode == FocusAttackMove.SlowTimeModeTypes.AnticEnd)
 				{
@@ -678,15 +678,15 @@ public class EnemyFocusController : MonoBehaviour
 					SetAnimationSpeed(CurrentAttack);
 				}
 			}
-			else if (uIDeffensiveMove.UIElementType == FocusUIElementMove.UIElementTypes.TapCircle)
+			else if (defensiveMove.UIElementType == FocusUIElementMove.UIElementTypes.TapCircle)
 			{
 				Singleton<FocusModeManager>.Instance.SetActiveUIMoveType(FocusModeManager.ActiveUIMoveTypes.Deffensive);
-				Enemy.ShowTapCircle(CurrentAttack, uIDeffensiveMove);
+				Enemy.ShowTapCircle(CurrentAttack, defensiveMove);
 			}
-			else if (uIDeffensiveMove.UIElementType == FocusUIElementMove.UIElementTypes.SwipeArrow)
+			else if (defensiveMove.UIElementType == FocusUIElementMove.UIElementTypes.SwipeArrow)
 			{
 				Singleton<FocusModeManager>.Instance.SetActiveUIMoveType(FocusModeManager.ActiveUIMoveTypes.Deffensive);
-				Enemy.ShowSwipeArrow(CurrentAttack, uIDeffensiveMove, uIDeffensiveMove.ForceHardArrow);
+				Enemy.ShowSwipeArrow(CurrentAttack, defensiveMove, defensiveMove.ForceHardArrow);
 			}
 			Enemy.PlayWhooshSound();
 			Singleton<GameManager>.Instance.Shuyan.FocusController.EnemyAttackWarmed();
@@ -1014,13 +1014,12 @@ public class EnemyFocusController : MonoBehaviour
 
 	public void TechniqueAttackHit(FocusTechniqueAttack AttackObj)
 	{
-		float num = AttackObj.Damage;
 		if (IsFatalDamage(AttackObj) && EnemyAnimator.GetBool(AllowReturnIdleId) && AttackObj.VisualType == FocusTechniqueAttack.VisualTypes.None)
 		{
 			EnemyAnimator.SetBool(SoftDeathId, true);
 			CollapseDeathTime = Time.timeSinceLevelLoad + 0.7f;
 		}
-		TakeDamage(num, AttackObj.TrailEffectType);
+		TakeDamage(AttackObj.Damage, AttackObj.TrailEffectType);
 	}
 
 	public void StopExposureMode()
