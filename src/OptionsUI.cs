@@ -277,8 +277,8 @@ public class OptionsUI : BaseGameUI
     }
     /// <summary>
     /// On selects simplified and off selects traditional. SetOptionValuesFromSave sets this toggle
-    /// the opposite way (off for index 1, on for index 2), so opening the screen can switch the
-    /// language variant.
+    /// by the saved language (off for index 1, zht; on for index 2, zhs), so opening the screen
+    /// keeps the language variant.
     /// </summary>
     public void ToggleChinese(bool value)
     {
