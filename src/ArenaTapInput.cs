@@ -197,7 +197,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		// Angle is measured clockwise from world +Z: a point straight ahead on +Z gives 90 - 90 =
 		// 0, one on +X gives 90.
 		float angle = Mathf.Atan2(direction.z, direction.x) * Mathf.Rad2Deg;
-		return (0f - angle) + 90f;
+		return 90f - angle;
 	}
 
 	private float GetGreetAngle(Vector2 FirstPosition, Vector2 TargetPosition)
@@ -205,7 +205,7 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		Vector2 direction = TargetPosition - FirstPosition;
 		// Same convention in screen space: an upward swipe gives 0, a rightward swipe gives 90.
 		float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
-		return (0f - angle) + 90f;
+		return 90f - angle;
 	}
 
 	private void SuccessfulDoubleTap(Vector3 lookPoint)
@@ -259,10 +259,10 @@ public class ArenaTapInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		{
 			// A miss on enemies still snaps to an enemy near the tapped point before falling back
 			// to floor.
-			Transform transform = Singleton<ArenaInterfaceManager>.Instance.CheckEnemyNearTap(hitInfo.point);
-			if (transform)
+			Transform nearEnemy = Singleton<ArenaInterfaceManager>.Instance.CheckEnemyNearTap(hitInfo.point);
+			if (nearEnemy)
 			{
-				TappedOnAttackable(transform, hitInfo.point, eventDataPressPos);
+				TappedOnAttackable(nearEnemy, hitInfo.point, eventDataPressPos);
 			}
 			else
 			{
