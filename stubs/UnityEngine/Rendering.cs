@@ -188,10 +188,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        // Cuts the rect out of the texture in Unity; here the sprite only holds its texture.
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+        // Cuts the rect out of the texture in Unity; nothing is drawn here, so the sprite holds none.
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
     public class Font : Object { }
