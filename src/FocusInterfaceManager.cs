@@ -122,7 +122,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         ActiveFocusElement = null;
 
         // The resource bar comes back only when neither a focus run nor a frenzy run is active.
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
+        if (!FocusBar.isResourceRunActive())
         {
             ShowResourceBar();
         }
@@ -153,7 +153,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         TapCircle.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
+        if (!FocusBar.isResourceRunActive())
         {
             ShowResourceBar();
         }
@@ -182,7 +182,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         MultiTapCircle.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
+        if (!FocusBar.isResourceRunActive())
         {
             ShowResourceBar();
         }
@@ -217,7 +217,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         MultiCircle.gameObject.SetActive(false);
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
+        if (!FocusBar.isResourceRunActive())
         {
             ShowResourceBar();
         }
@@ -235,7 +235,7 @@ public class FocusInterfaceManager : Singleton<FocusInterfaceManager>
         if (ActiveFocusElement) { ActiveFocusElement.SetActive(false); }
         ActiveFocusElement = null;
 
-        if (!FocusBar.isFocusRunActive() && !FocusBar.isFrenzyRunActive())
+        if (!FocusBar.isResourceRunActive())
         {
             ShowResourceBar();
         }
