@@ -307,14 +307,11 @@ public class InGameUIInterfaceManager : Singleton<InGameUIInterfaceManager>
                     // Music fades over 2 seconds only for a full victory with a clip assigned.
                     MusicManager.Instance.StopAllMusic(2.0f);
                 }
-                if (victorySound != null)
-                {
-                    // The victory clip follows the saved music volume times the inspector volume,
-                    // e.g. 0.8 music volume and 0.5 gives 0.4; with no options data it uses 1.0 as
-                    // the reference.
-                    float victorySoundRefVolume = ShuyanSceneManager.Instance && ShuyanSceneManager.Instance.optionsSerializeData != null ? ShuyanSceneManager.Instance.optionsSerializeData.musicVolume : 1.0f;
-                    AudioSource.PlayClipAtPoint(victorySound, Vector3.zero, victorySoundRefVolume * victorySoundVolume);
-                }
+                // The victory clip follows the saved music volume times the inspector volume,
+                // e.g. 0.8 music volume and 0.5 gives 0.4; with no options data it uses 1.0 as the
+                // reference.
+                float victorySoundRefVolume = ShuyanSceneManager.Instance && ShuyanSceneManager.Instance.optionsSerializeData != null ? ShuyanSceneManager.Instance.optionsSerializeData.musicVolume : 1.0f;
+                AudioSource.PlayClipAtPoint(victorySound, Vector3.zero, victorySoundRefVolume * victorySoundVolume);
             }
         }
     }
