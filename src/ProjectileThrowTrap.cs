@@ -87,11 +87,6 @@ public class ProjectileThrowTrap : MonoBehaviour
 			return;
 		}
 
-		if(SoundEffect!=null)
-		{
-			SoundEffect.Play();
-		}
-
 		Vector3			TargetPos=			Muzzle.position + Muzzle.forward;
 
 		if(ProjectileShootType==ShootType.ShootAtTarget)
@@ -103,12 +98,17 @@ public class ProjectileThrowTrap : MonoBehaviour
 
 			TargetPos=						Target.position;
 
-			// An out-of-range target skips the shot without spending ammo or resetting the timer,
-			// so it retries every frame.
+			// An out-of-range target skips the shot (and its sound) without spending ammo or
+			// resetting the timer, so it retries every frame.
 			if(!TargetInShootingRange(TargetPos))
 			{
 				return;
 			}
+		}
+
+		if(SoundEffect!=null)
+		{
+			SoundEffect.Play();
 		}
 
 		EnemyProjectile ProjectileInstance=	(EnemyProjectile)Instantiate(ProjectilePrefab, Muzzle.position, Muzzle.rotation);

@@ -204,10 +204,11 @@ namespace GameStart
         }
 
         // A knife trap at the muzzle's place and yaw, throwing at Shuyan (its target unless one is
-        // set) every 2 s while she is in its reach.
+        // set) every 2 s while she is in its reach, with the sound of a throw.
         public static ProjectileThrowTrap KnifeThrower(Vector3 position, float yaw)
         {
             var trap = new GameObject("KnifeTrap").AddComponent<ProjectileThrowTrap>();
+            trap.gameObject.AddComponent<AudioSource>();
             trap.transform.position = position;
             trap.transform.rotation = Quaternion.Euler(0, yaw, 0);
             trap.Muzzle = trap.transform;

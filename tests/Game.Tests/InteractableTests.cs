@@ -216,8 +216,8 @@ public class InteractableTests
 
     static Rigidbody Knife() { return GameObject.Find("Knife(Clone)").GetComponent<Rigidbody>(); }
 
-    // The trap aims at a scarecrow out of its reach until a script turns it on Shuyan, 3 m in front
-    // of it: its knife flies at her and strikes for 30.
+    // The trap aims at a scarecrow out of its reach, silent, until a script turns it on Shuyan, 3 m
+    // in front of it: its knife flies at her, with its sound, and strikes for 30.
     [Fact]
     public void TheScriptTurnsTheKnifeTrapOnShuyanAndItsKnifeWoundsHer()
     {
@@ -226,13 +226,18 @@ public class InteractableTests
         var trap = PiecesScene.Piece<ProjectileThrowTrap>("KnifeTrap");
         trap.Target = new GameObject("Scarecrow").transform;
         trap.Target.position = LevelPieces.KnifeTrap + new Vector3(10, 0, 0);
+        var sound = trap.GetComponent<AudioSource>();
+        sound.Stop();
+        sound.loop = true;   // so that a play shows until stopped
         scene.Stand(LevelPieces.KnifeTrap + new Vector3(3, -1, 0));
         float health = scene.ShuyanHealth.value;
         Assert.Null(GameObject.Find("Knife(Clone)"));
+        Assert.False(sound.isPlaying);
         Script().Fsm.AddState("Ambush", new SetTargetForProjectileThrowTrap { throwTrap = trap, target = scene.Shuyan.transform });
         game.Host.Wait(0.05f);
         Rigidbody knife = Knife();
         Assert.True(Vector3.Angle(knife.velocity, Vector3.right) < 1 && Mathf.Abs(knife.velocity.magnitude - 12) < 0.01f);
+        Assert.True(sound.isPlaying);
         game.Host.Wait(0.3f);
         Assert.Equal(health - 30, scene.ShuyanHealth.value);
         game.Host.Wait(2.1f);
