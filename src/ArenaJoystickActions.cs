@@ -44,7 +44,7 @@ public class ArenaJoystickActions : MonoBehaviour, IPointerDownHandler, IPointer
                         break;
 
                     case ActionToPerform.Blocks:
-                        ArenaInterfaceManager.Instance.GreetClicked (GameManager.Instance.Shuyan.ShuyanTransform.rotation.y);
+                        ArenaInterfaceManager.Instance.GreetClicked (GameManager.Instance.Shuyan.ShuyanTransform.eulerAngles.y);
                         break;
                 }
                 tap = false;

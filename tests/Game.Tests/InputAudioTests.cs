@@ -63,17 +63,19 @@ public class InputAudioTests
         Assert.Equal(0f, scene.ShuyanAnimator.GetFloat("SpeedZ"));
     }
 
-    // Held past a tap's length the block button greets; letting go still ends the block its press
-    // began.
+    // Held past a tap's length the block button greets the way Shuyan faces, with no enemy about;
+    // letting go still ends the block its press began.
     [Fact]
     public void ReleasingAHeldBlockButtonEndsTheBlock()
     {
         using var game = new TestGame(boot: false);
         PlayerPrefs.SetInt("TapInputEnabled", 0);
-        var scene = CombatScene.Load(game, 4f);
+        var scene = CombatScene.Load(game, 4f, s => s.Enemy.SetActive(false));
+        scene.Shuyan.transform.rotation = Quaternion.Euler(0, 90, 0);
         game.Host.Execute("press BlockButton");
         game.Host.Execute("wait 0.3");   // past the 0.2 s hold
         Assert.True(scene.ShuyanAnimator.GetBool("Block"));
+        Assert.Equal(90f, scene.Shuyan.transform.eulerAngles.y, 1);
         game.Host.Execute("release BlockButton");
         Assert.False(scene.ShuyanAnimator.GetBool("Block"));
     }
