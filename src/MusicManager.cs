@@ -424,6 +424,7 @@ public class MusicManager : Singleton<MusicManager>
 					{
 						volume *= Singleton<ShuyanSceneManager>.Instance.optionsSerializeData.musicVolume;
 					}
+					StopPlayback(newSource);
 					newSource.volume = volume;
 					newSource.Play();
 				}
@@ -465,6 +466,19 @@ public class MusicManager : Singleton<MusicManager>
 		}
 
 		StartCoroutine(playbackCoroutine);
+	}
+
+	/// <summary>
+	/// Stops the source's running fade, if any, so that a volume set at once is not faded over.
+	/// </summary>
+	void StopPlayback(AudioSource audioSource)
+	{
+		IEnumerator value = null;
+		if (fadingAudioSources.TryGetValue(audioSource, out value))
+		{
+			StopCoroutine(value);
+			fadingAudioSources.Remove(audioSource);
+		}
 	}
 
 	/// <summary>
@@ -588,6 +602,7 @@ public class MusicManager : Singleton<MusicManager>
 				{
 					volume *= Singleton<ShuyanSceneManager>.Instance.optionsSerializeData.musicVolume;
 				}
+				StopPlayback(audioSource);
 				audioSource.volume = volume;
 			}
 			else

@@ -184,6 +184,18 @@ public class InputAudioTests
         Assert.Equal(0f, Playing(ambience, "Rain").volume);
     }
 
+    // A volume set at once while the calm track still fades in holds: the fade stops there.
+    [Fact]
+    public void AVolumeSetAtOnceStopsTheRunningFade()
+    {
+        using var game = new TestGame();
+        var music = MusicLevel(game);
+        game.Host.Wait(0.3f);
+        music.ChangeVolume(MusicManager.MusicCategory.Background, 0.4f, 0);
+        game.Host.Wait(0.9f);
+        Assert.Equal(0.2f, Playing(music.backgroundAudioSources, "Calm").volume, 3);
+    }
+
     static AudioSource[] Channels => AudioManager.Instance.GetComponentsInChildren<AudioSource>();   // loop, then 5 one-shot
 
     // Effects at half in the options: Shuyan's blow makes the enemy cry out (LightPain_Male1), on
