@@ -2,7 +2,8 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 
 /// <summary>
-/// Asks TimeManager to slow time and finishes after the duration in real time.
+/// Asks TimeManager to slow time and, after the duration in real time, sends eventToTrigger and
+/// finishes.
 /// </summary>
 [ActionCategory("Shuyan Custom Actions")]
 public class SlowDownGame : FsmStateAction
@@ -23,6 +24,7 @@ public class SlowDownGame : FsmStateAction
         }
         else
         {
+            Fsm.Event(eventToTrigger);
             Finish();
         }
     }
@@ -38,6 +40,7 @@ public class SlowDownGame : FsmStateAction
 
         if(timer + duration < Time.unscaledTime)
         {
+            Fsm.Event(eventToTrigger);
             Finish();
         }
     }

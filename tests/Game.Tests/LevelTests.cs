@@ -161,15 +161,15 @@ public class LevelTests
         area.AddComponent<TriggerArea>().TriggerNo = number;
     }
 
-    // SlowDownGame slows time through TimeManager for its duration and then the script goes on
-    // at normal speed; a cutscene state pauses the game (PauseOrResumeGame) and resumes it when
+    // SlowDownGame slows time through TimeManager for its duration and then sends its event, on
+    // which the script goes on at normal speed; a cutscene state pauses the game (PauseOrResumeGame) and resumes it when
     // left.
     [Fact]
     public void SlowMotionLastsItsDurationAndAPausedCutsceneResumesOnExit()
     {
         using var level = new Level(fsm =>
         {
-            fsm.AddState("Slow", new SlowDownGame { timeValue = 0.25f, duration = 1f }).AddTransition("FINISHED", "Walk");
+            fsm.AddState("Slow", new SlowDownGame { timeValue = 0.25f, duration = 1f, eventToTrigger = E("WALK") }).AddTransition("WALK", "Walk");
             fsm.AddState("Walk", new WaitForTick { Ticks = 30, eventToTrigger = E("CUT") }).AddTransition("CUT", "Cutscene");
             fsm.AddState("Cutscene", new PauseOrResumeGame { PauseGame = true, ResumeOnExit = true },
                 new WaitForTick { Ticks = 30, eventToTrigger = E("DONE") }).AddTransition("DONE", "Play");
