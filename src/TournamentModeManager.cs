@@ -401,6 +401,8 @@ public class TournamentModeManager : Singleton<TournamentModeManager> {
                     Singleton<ArenaInputManager>.Instance.LightAttackEnabled = true;
                     Singleton<FocusInputManager>.Instance.AttackHighEnabled = true;
                     Singleton<FocusInputManager>.Instance.AttackLowEnabled = true;
+                    // Arm Twist is the focus technique until GreetCounter replaces it.
+                    Singleton<GameManager>.Instance.Shuyan.FocusController.ArmTwistEnabled = true;
                     break;
                 case UpgradeSystem.MovesList.Movement:
                     Singleton<ArenaInputManager>.Instance.MovementEnabled = true;

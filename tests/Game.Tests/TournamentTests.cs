@@ -63,7 +63,8 @@ public class TournamentTests
 
     // As a player does it once episode 1's last scene is viewed (marked in the save here): the
     // Tournament button enters the first round, whose ladder menu hands over to the duel; taps on
-    // the focus input win it (a tenth of the opponent's health each that lands).
+    // the focus input win it (a tenth of the opponent's health each that lands). Below GreetCounter
+    // her focus technique is Arm Twist.
     [Fact]
     public void TheTournamentButtonEntersTheFirstRoundWhichTapsWin()
     {
@@ -73,6 +74,7 @@ public class TournamentTests
         game.Host.Execute("click TournamentButton");
         game.Host.Execute("wait 8");
         Assert.Equal(GameStart.Tournament.Name, SceneManager.GetActiveScene().name);
+        Assert.True(GameManager.Instance.Shuyan.GetComponent<ShuyanFocusController>().ArmTwistEnabled);
         Assert.True(Tournament.Win(game.Host));
     }
 
