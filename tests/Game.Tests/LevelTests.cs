@@ -162,8 +162,8 @@ public class LevelTests
     }
 
     // SlowDownGame slows time through TimeManager for its duration and then sends its event, on
-    // which the script goes on at normal speed; a cutscene state pauses the game (PauseOrResumeGame) and resumes it when
-    // left.
+    // which the script goes on at normal speed; a cutscene state pauses the game
+    // (PauseOrResumeGame) and resumes it when left.
     [Fact]
     public void SlowMotionLastsItsDurationAndAPausedCutsceneResumesOnExit()
     {
